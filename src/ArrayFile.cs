@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+namespace BrivaTia
+{
+	public class ArrayFile
+	{
+		public const string FileExtension = "ffc";
+
+		public static bool TryLoad(string fileName, out List<ModelFile> toneList, out string errStr)
+		{
+			toneList = new List<ModelFile>();
+			errStr = fileName + " - file does not exist or is empty";
+			if (!FileStore2.r(fileName, out var data))
+			{
+				return false;
+			}
+			if (data.Length == 0)
+			{
+				return false;
+			}
+			ByteBuffer fileReader = new ByteBuffer();
+			fileReader.b(data);
+			fileReader.SeekInt64(0L);
+			FileHeader fileHeader = new FileHeader();
+			fileHeader.Process(fileReader);
+			// Header field i must equal 31, the value Save writes, and the count g must not be
+			// negative.
+			if (fileHeader.g < 0 || fileHeader.i != 31)
+			{
+				errStr = "Unknown file format.";
+				return false;
+			}
+			switch (fileHeader.e)
+			{
+			// Versions 0 and 1 are rejected; only version 2 is read.
+			case 0:
+			case 1:
+				errStr = "Unknown file version.";
+				return false;
+			case 2:
+			{
+				// The first model after the header is read and discarded; Save writes a matching
+				// empty model so counts line up.
+				ModelFile model = new ModelFile();
+				model.Process(fileReader);
+				for (int i = 0; i < fileHeader.g; i++)
+				{
+					model = new ModelFile();
+					model.Process(fileReader);
+					toneList.Add(model);
+				}
+				break;
+			}
+			default:
+				errStr = "Unknown file version.";
+				return false;
+			}
+			return true;
+		}
+
+		public static void Save(string fileName, List<ModelFile> toneList)
+		{
+			ByteBuffer fileWriter = new ByteBuffer();
+			FileHeader fileHeader = new FileHeader();
+			fileHeader.a = "EASE\u0003\0";
+			fileHeader.b = 1;
+			fileHeader.c = 20;
+			fileHeader.d = "fc";
+			fileHeader.e = 2;
+			fileHeader.f = 1;
+			fileHeader.g = toneList.Count;
+			fileHeader.h = 220;
+			fileHeader.i = 31;
+			fileHeader.Write(fileWriter);
+			// Placeholder model written before the list to mirror the one TryLoad skips.
+			ModelFile model = new ModelFile();
+			model.Write(fileWriter);
+			for (int i = 0; i < toneList.Count; i++)
+			{
+				toneList[i].Write(fileWriter);
+			}
+			byte[] data = fileWriter.a();
+			FileStore2.s(fileName, data);
+		}
+
+		public static void ConvertSample()
+		{
+			string text = "u:/EASE40Data/Amphitheatre-Arraytest/amphitheatre-arraytest-doe.ffc";
+			if (!TryLoad(text, out var toneList, out var _))
+			{
+				return;
+			}
+			text += "_";
+			Save(text, toneList);
+		}
+	}
+}

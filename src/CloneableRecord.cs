@@ -1,0 +1,15 @@
+namespace BrivaTia
+{
+	public class CloneableRecord : ItemCollection<rp>
+	{
+		/// <summary>
+		/// Copies this collection's items into a new instance via b.
+		/// </summary>
+		public CloneableRecord Clone()
+		{
+			CloneableRecord copy = new CloneableRecord();
+			this.b(copy);
+			return copy;
+		}
+	}
+}

@@ -1,0 +1,18 @@
+namespace BrivaTia
+{
+	public class ClusterSetupList : CopyableList<ConfigEntry>
+	{
+		/// <summary>
+		/// Copies the setups through the base class into a new list.
+		/// </summary>
+		public ClusterSetupList Clone()
+		{
+			var copy = new ClusterSetupList();
+			checked
+			{
+				this.b(copy);
+				return copy;
+			}
+		}
+	}
+}

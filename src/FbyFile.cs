@@ -1,0 +1,94 @@
+using System.Collections.Generic;
+using S3;
+namespace BrivaTia {
+    public class FbyFile {
+        public const string Extension = "fby";
+        /// <summary>
+        /// On failure, message explains why. items is always non-null, and stays empty when the
+        /// load fails.
+        /// </summary>
+        public static bool TryLoad(string path, out List<ro> items, out string message) {
+            items = new List<ro>();
+            message = path+" - file does not exist or is empty";
+            byte[] content;
+            if(FileStore2.r(path, out content)==false) return false;
+            // An empty file is reported with the same "does not exist or is empty" message as a
+            // missing one.
+            if(content.Length==0) return false;
+            var buffer =new ByteBuffer();
+            buffer.b(content);
+            buffer.SeekInt64(0L);
+            var header=new FileHeader();
+            header.Process(buffer);
+            // Only header versions 0 and 1 are understood.
+            if (header.e != 1 && header.e != 0) {
+                message = "Unknown file version.";
+                return false;
+            }
+            // g is the item count and must not be negative. i must equal 31, the value Save
+            // writes.
+            if (header.g < 0 || header.i != 31) {
+                message = "Unknown file format.";
+                return false;
+            }
+            switch (header.e) {
+                // Version 0 carries no items, so the list stays empty and the load still succeeds.
+                case 0:
+                    break;
+                case 1:
+                    // The first record after the header is read and discarded. Save writes a blank
+                    // leading record to match, so the item count g does not include it.
+                    ro item= new ro();
+                    item.Process(buffer);
+                    for (var index = 0; index < header.g; index++) {
+                        item = new ro();
+                        item.Process(buffer);
+                        items.Add(item);
+                    }
+                    break;
+            }
+            return true;
+        }
+        /// <summary>
+        /// Layout: header, one blank leading record, then each item. This matches what TryLoad
+        /// expects for version 1.
+        /// </summary>
+        public static void Save(string path, List<ro> items) {
+            var buffer = new ByteBuffer();
+            var header = new FileHeader();
+            header.a = "EASE\u0003\0";
+            header.d = "by";
+            header.e = 1;
+            header.f = 1;
+            // TryLoad reads back exactly g records after the leading one.
+            header.g = items.Count;
+            header.b = 1;
+            header.c = 20;
+            header.h = 232;
+            header.i = 31;
+            header.Write(buffer);
+            var leading= new ro();
+            leading.Write(buffer);
+            for (var index=0; index<items.Count; index++) {
+                items[index].Write(buffer);
+            }
+            var bytes = buffer.a();
+            FileStore2.s(path, bytes);
+        }
+        /// <summary>
+        /// Rewrites a fixed file to the same path with "_" appended.
+        /// </summary>
+        public static void ConvertGreenpoint() {
+            var path = "u:/EASE40Data/GREENPOINT KOMPLETT KONV+LA/greenpoint komplett konv+la la anpass.fby";
+            List<ro> items;
+            string message;
+            var loaded = FbyFile.TryLoad(path, out items, out message);
+            if (loaded == false) return;
+            var target = path + "_";
+            Save(target, items);
+            return;
+        }
+        public FbyFile() {
+        }
+    }
+}

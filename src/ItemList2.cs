@@ -1,0 +1,23 @@
+namespace BrivaTia
+{
+	public class ItemList2 : ItemCollection<NodeEntry>
+	{
+		/// <summary>
+		/// Copies items through the base class into a new list.
+		/// </summary>
+		public ItemList2 Clone()
+		{
+			var copy = new ItemList2();
+			checked
+			{
+				this.b(copy);
+				return copy;
+			}
+		}
+
+		public int AddItem(NodeEntry item)
+		{
+			return this.c(item);
+		}
+	}
+}

@@ -1,0 +1,58 @@
+using S3.Acoustic.LoudspeakerBalloon;
+using System;
+
+namespace BrivaTia
+{
+    public class MainSection : LevelSection, IHasArea
+    {
+        private MainSection()
+        { }
+
+        public MainSection(Spectrum spectrum) : base(defaultKind, defaultSettings, spectrum)
+        { }
+
+        /// <summary>
+        /// The phases and offset from the source are read but discarded; only the levels are
+        /// stored.
+        /// </summary>
+        public MainSection(SourceData source) : base(defaultKind, defaultSettings, source.a)
+        {
+            Spectrum spectrum; double[] levels, phases; double offset;
+            source.b(out spectrum, out levels, out phases, out offset);
+            Store(spectrum, levels);
+        }
+
+        public void CopyFrom(MainSection target)
+        { base.CopyFrom(target); }
+
+        public MainSection Clone4()
+        {
+            var copy = new MainSection();
+            CopyFrom(copy);
+            return copy;
+        }
+
+        public Channel2 Area
+        {
+            get
+            {
+                // This section always reports mono.
+                return Channel2.Mono;
+            }
+        }
+
+        public MainSection WithSpectrum(Spectrum spectrum)
+        {
+            // The new section has the requested spectrum and is filled from this section's
+            // decibels.
+            var result = new MainSection(spectrum); ComputeDecibels(result);
+            return result;
+        }
+
+        private static ChannelState.ChannelKind defaultKind = ChannelState.ChannelKind.Secondary;
+        /// <summary>
+        /// Values are stored as Int16 in steps of 0.01 within the range -200 to 200.
+        /// </summary>
+        private static QuantizedSequence.SequenceSettings defaultSettings = new QuantizedSequence.SequenceSettings(QuantizedSequence.StorageKind.Int16, 0.01, -200, 200);
+    }
+}

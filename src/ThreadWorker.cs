@@ -1,0 +1,40 @@
+using System;
+using System.Threading;
+
+namespace BrivaTia
+{
+    internal class ThreadWorker : IStartable
+    {
+        public AutoResetEvent WakeEvent { get; private set; }
+        public Thread WorkerThread { get; private set; }
+
+        /// <summary>
+        /// Queue and Start do nothing, so this worker never runs work, never raises Completed and
+        /// never sets IsFinished.
+        /// </summary>
+        public void Queue(Action action)
+        {
+        }
+
+        public void Start()
+        {
+        }
+
+        public void Stop()
+        {
+            this.StopRequested = true;
+        }
+
+        public bool StopRequested { get; private set; }
+
+        public bool IsFinished { get; private set; }
+
+        public uint IntervalTicks { get; set; }
+
+        public uint DelayTicks { get; set; }
+
+        public object Tag { get; private set; }
+
+        public event Action Completed;
+    }
+}
