@@ -1,5 +1,6 @@
 using S4.SoundSources;
 using S4.SoundSources.DllInterfaceTypes;
+using Message = S4.SoundSources.DllInterfaceTypes.Message;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -148,18 +149,21 @@ namespace BrivaTia
 
             HandlerRegistry.Clear();
 
+            // Texts of the panel, the statics messages and the report follow the UI culture.
+            LocalizedText.SetCulture(System.Globalization.CultureInfo.CurrentUICulture.Name);
+
             // Construction throws when neither data file is found, because GetGllFileName raises
             // an exception rather than returning null.
             Gll = new PinPointController(GetGllFileName());
-            Gll.b += this.OnGllPropertyChanged;
+            Gll.PropertyChanged += this.OnGllPropertyChanged;
             
             // Each binding's PropertyChanged handler is attached before Initialize, so any change
             // notifications raised while the binding initializes reach the handler.
-            stateBinding = Gll.CommandChannel.y<IStreamState>();
+            stateBinding = Gll.CommandChannel.CreateSubscription<IStreamState>();
             stateBinding.PropertyChanged += this.OnStatePropertiesChanged;
             stateBinding.Initialize();
             
-            sourceBinding = Gll.CommandChannel.y<IStreamSource>();
+            sourceBinding = Gll.CommandChannel.CreateSubscription<IStreamSource>();
             sourceBinding.PropertyChanged += this.OnSourcePropertiesChanged;
             sourceBinding.Initialize();
 
@@ -217,7 +221,7 @@ namespace BrivaTia
                         {
                             // Listeners receive the position in external axes, the same values
                             // GetPosition returns.
-                            var wc = ToExternal(Gll.Session.dy.Curve);
+                            var wc = ToExternal(Gll.Session.Layout.Curve);
                             wb(null, new SourcePositionChangedEventArgs(wc[0], wc[1], wc[2]));
                         }
                         
@@ -230,7 +234,7 @@ namespace BrivaTia
                         {
                             // Orientation is passed through in radians without any axis mapping,
                             // unlike position.
-                            wd(null, new SourceOrientationChangedEventArgs(Gll.Session.dy.Response[0], Gll.Session.dy.Response[1], Gll.Session.dy.Response[2]));
+                            wd(null, new SourceOrientationChangedEventArgs(Gll.Session.Layout.Response[0], Gll.Session.Layout.Response[1], Gll.Session.Layout.Response[2]));
                         }
                         
                         break;
@@ -289,7 +293,7 @@ namespace BrivaTia
             {
                 // The raw data is sent with encoding 0, the same values GetGllConfiguration
                 // returns.
-                wa(null, new GllConfigurationChangedEventArgs(true, Gll.Session.dy.Raw, 0));
+                wa(null, new GllConfigurationChangedEventArgs(true, Gll.Session.Layout.Raw, 0));
             }
         }
 
@@ -305,7 +309,7 @@ namespace BrivaTia
             if (ck == null)
             {
                 GuiHost = new PinPointPresenter(Gll);
-                GuiHost.b += this.OnSplayRequested;
+                GuiHost.StateChanged += this.OnSplayRequested;
                 GuiHost.RedrawRequested += this.OnHeightLimitEditorRequested;
                 GuiHost.SetFormatProvider(System.Globalization.CultureInfo.CurrentCulture);
                 GuiHost.SetUnits(UnitScale, UnitLabel);
@@ -319,9 +323,9 @@ namespace BrivaTia
         /// Maps the controller's axes to the host's axes as (x, y, z) -&gt; (-y, x, z). For
         /// example, internal (1, 2, 3) becomes external (-2, 1, 3).
         /// </summary>
-        private Vector32 ToExternal(Vector32 point)
+        private PositionVector ToExternal(PositionVector point)
         {
-            return new Vector32(-point[1], point[0], point[2]);
+            return new PositionVector(-point[1], point[0], point[2]);
         }
 
         /// <summary>
@@ -329,9 +333,9 @@ namespace BrivaTia
         /// internal (1, 2, 3). Position values must pass through this pair in matching directions,
         /// or sources move to rotated places.
         /// </summary>
-        private Vector32 ToInternal(Vector32 point)
+        private PositionVector ToInternal(PositionVector point)
         {
-            return new Vector32(point[1], -point[0], point[2]);
+            return new PositionVector(point[1], -point[0], point[2]);
         }
 
         public event GllConfigurationChangedEvent GllConfigurationChanged
@@ -377,7 +381,7 @@ namespace BrivaTia
         {
             try
             {
-                laData = Gll.Session.dy.Raw;
+                laData = Gll.Session.Layout.Raw;
                 iEncoding = 0;
                 return true;
             }
@@ -405,7 +409,7 @@ namespace BrivaTia
         public void LoadGllData(byte[] data)
         {
             Gll.ApplyPinPointData(data);
-            Gll.SetPinPointState(PinPointMode.Alternate, 0, 0);
+            Gll.SetPinPointState(PinPointMode.Primary, 0, 0);
         }
 
         /// <summary>
@@ -444,7 +448,7 @@ namespace BrivaTia
 
         public int GetMouseHandleCount()
         {
-            return Gll.Session.dy.Buffer.Count;
+            return Gll.Session.Layout.Buffer.Count;
         }
 
         /// <summary>
@@ -461,7 +465,7 @@ namespace BrivaTia
                     break;
                 }
                 
-                var wg = Gll.Session.dy.Buffer.Results[handleNum];
+                var wg = Gll.Session.Layout.Buffer.Results[handleNum];
                 var wa = this.ToExternal(wg.Minimum)[0];
                 var wb = this.ToExternal(wg.Minimum)[2];
                 
@@ -496,19 +500,19 @@ namespace BrivaTia
             
             // Rejects out-of-range indices and any properties that are not a line segment, and
             // reports failure with false without sending a command.
-            if (handleNum < 0 || handleNum >= Gll.Session.dy.Buffer.Count || we == null)
+            if (handleNum < 0 || handleNum >= Gll.Session.Layout.Buffer.Count || we == null)
             {
                 return false;
             }
             
-            var wg = Gll.Session.dy.Buffer.Results[handleNum];
+            var wg = Gll.Session.Layout.Buffer.Results[handleNum];
             // Reverse of the degree conversion in GetMouseHandleProperties. For example, 90
             // degrees gives pi/2. Only the second orientation component is replaced; the first and
             // third are kept from the current result.
             var wb = ((MouseHandlePropertiesLine)we).AngleDegrees / 360 * 2 * Math.PI;
-            var wc = new Direction(wg.Levels[0], wb, wg.Levels[2]);
+            var wc = new AngleVector(wg.Levels[0], wb, wg.Levels[2]);
             var wd = wg.AddLevel(wc);
-            Gll.CommandChannel.z(wd);
+            Gll.CommandChannel.ExecuteChange(wd);
             
             return true;
         }
@@ -532,7 +536,7 @@ namespace BrivaTia
 
         public void GetPosition(out double x, out double y, out double z)
         {
-            var wa = ToExternal(Gll.Session.dy.Curve);
+            var wa = ToExternal(Gll.Session.Layout.Curve);
             x = wa[0];
             y = wa[1];
             z = wa[2];
@@ -544,16 +548,16 @@ namespace BrivaTia
         /// </summary>
         public void SetPosition(double x, double y, double z)
         {
-            var wb = ToInternal(new Vector32(x, y, z));
-            var wa = Gll.Session.dy.AddPeak(wb);
-            Gll.CommandChannel.z(wa);
+            var wb = ToInternal(new PositionVector(x, y, z));
+            var wa = Gll.Session.Layout.AddPeak(wb);
+            Gll.CommandChannel.ExecuteChange(wa);
         }
 
         public void GetOrientation(out double horRadians, out double verRadians, out double rotRadians)
         {
-            horRadians = Gll.Session.dy.Response[0];
-            verRadians = Gll.Session.dy.Response[1];
-            rotRadians = Gll.Session.dy.Response[2];
+            horRadians = Gll.Session.Layout.Response[0];
+            verRadians = Gll.Session.Layout.Response[1];
+            rotRadians = Gll.Session.Layout.Response[2];
         }
 
         public void SetOrientation(double horRadians, double verRadians, double rotRadians)
@@ -561,15 +565,15 @@ namespace BrivaTia
             // Only a change of more than 1E-06 radians in the vertical angle counts as a real
             // change. Smaller differences, such as rounding from a round trip, leave the pin point
             // state alone.
-            var wb = Math.Abs(verRadians - Gll.Session.dy.Response[1]) > 1E-06;
-            var wc = Gll.Session.dy.AddLevel(new Direction(horRadians, verRadians, rotRadians));
-            Gll.CommandChannel.z(wc);
+            var wb = Math.Abs(verRadians - Gll.Session.Layout.Response[1]) > 1E-06;
+            var wc = Gll.Session.Layout.AddLevel(new AngleVector(horRadians, verRadians, rotRadians));
+            Gll.CommandChannel.ExecuteChange(wc);
             
             // A vertical change resets the pin point state to Alternate with both indices 0, the
             // same state LoadGllData sets after applying new data.
             if (wb)
             {
-                Gll.SetPinPointState(PinPointMode.Alternate, 0, 0);
+                Gll.SetPinPointState(PinPointMode.Primary, 0, 0);
             }
         }
 
@@ -652,9 +656,9 @@ namespace BrivaTia
             get
             {
                 
-                string speaker_pole = Gll.Session.dy.Buffer.Sink.cp.ct;
-                string bumperstick = Gll.Session.dy.Buffer.Results[0].Bands.bi;
-                string brace = Gll.Session.dy.Buffer.Results[0].Summary.Item1;
+                string speaker_pole = Gll.Session.Layout.Buffer.Sink.Snapshot.Name;
+                string bumperstick = Gll.Session.Layout.Buffer.Results[0].Bands.Name;
+                string brace = Gll.Session.Layout.Buffer.Results[0].Summary.Item1;
 
                 var AdditionalRiggingInfo = new List<IReportGraphics>();
 
@@ -689,7 +693,7 @@ namespace BrivaTia
                 // "SFrame2" branch is reached only when that test fails.
                 if (Gll.CountNonFiveBChannels() > 0 && Gll.CountNonFiveWChannels() > 0)
                 {
-                    if (Gll.Session.dy.Buffer.Sink.cp.cv) {AdditionalRiggingInfo.Add(new ReportGraphic(LocalizedText.LinkBassToTopLabel, ReportImages.h));}
+                    if (Gll.Session.Layout.Buffer.Sink.Snapshot.IsValid) {AdditionalRiggingInfo.Add(new ReportGraphic(LocalizedText.LinkBassToTopLabel, ReportImages.h));}
                     else {AdditionalRiggingInfo.Add(new ReportGraphic(LocalizedText.LinkBassToTopLabel, ReportImages.i));}
                 }
 
@@ -698,12 +702,12 @@ namespace BrivaTia
                     // Starts empty, so when no channel is "key_10N" or "key_10W" neither Contains
                     // test matches and no picture is added.
                     string parfil = ""; 
-                    for(int i = 0; i < Gll.Session.dy.Buffer.Count; i++)
+                    for(int i = 0; i < Gll.Session.Layout.Buffer.Count; i++)
                     {
                         // Later channels overwrite earlier ones, so the last matching channel's
                         // summary decides the picture.
-                        if (Gll.Session.fp(i).Bands.bi == "key_10N" || Gll.Session.fp(i).Bands.bi == "key_10W") 
-                        {parfil = Gll.Session.fp(i).Summary.Item1;}
+                        if (Gll.Session.GetCabinet(i).Bands.Name == "key_10N" || Gll.Session.GetCabinet(i).Bands.Name == "key_10W") 
+                        {parfil = Gll.Session.GetCabinet(i).Summary.Item1;}
                     }
                     if (parfil.Contains("B")) {AdditionalRiggingInfo.Add(new ReportGraphic(LocalizedText.LinkBassToTopLabel + "/" + LocalizedText.UseSequenza10FrameLinkWarning, ReportImages.f));}
                     else if (parfil.Contains("A")) {AdditionalRiggingInfo.Add(new ReportGraphic(LocalizedText.LinkBassToTopLabel + "/" + LocalizedText.UseSequenza10FrameLinkWarning, ReportImages.g));}

@@ -28,7 +28,7 @@ namespace BrivaTia
             SourceEntry copy = new SourceEntry();
             copy.Tag = this.Tag;
             copy.Name = this.Name;
-            copy.Details = this.details.a();
+            copy.Details = this.details.Clone();
             return copy;
         }
         
@@ -96,20 +96,20 @@ namespace BrivaTia
                     this.tag = reader.ReadString();
                     this.name = reader.ReadString();
                     ConfigInfo config = new ConfigInfo();
-                    if (config.bn(reader) != 0)
+                    if (config.Process(reader) != 0)
                     {
                         reader.SeekInt64(start + size);
                         return -1;
                     }
                     this.details = new Curve();
-                    this.details.b = config;
-                    this.details.a = "";
+                    this.details.Items = config;
+                    this.details.Name = "";
                 }
                 else
                 {
                     this.tag = reader.ReadString();
                     this.name = reader.ReadString();
-                    if (this.details.bn(reader) != 0)
+                    if (this.details.Process(reader) != 0)
                     {
                         reader.SeekInt64(start + size);
                         return -1;
@@ -123,15 +123,15 @@ namespace BrivaTia
         public void Write(IIntegerWriter writer)
         {
             ByteWriterScope scope = new ByteWriterScope(writer);
-            scope.a();
+            scope.Begin();
             short version = 1;
             writer.WriteInt16(version);
             short flag = 0;
             writer.WriteInt16(flag);
             writer.WriteString(this.tag);
             writer.WriteString(this.name);
-            this.details.bo(writer);
-            scope.b();
+            this.details.Write(writer);
+            scope.End();
         }
         
         /// <summary>
@@ -149,7 +149,7 @@ namespace BrivaTia
         public SampleItemCollection Duplicate()
         {
             SampleItemCollection copy = new SampleItemCollection();
-            this.b(copy);
+            this.CopyTo(copy);
             return copy;
         }
     }

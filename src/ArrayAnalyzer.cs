@@ -50,8 +50,8 @@ namespace BrivaTia
             ArrayAnalyzer newDoc = new ArrayAnalyzer();
             newDoc.model = this.model.Clone();
             newDoc.elements = this.elements.Copy();
-            newDoc.segments = this.segments.a();
-            newDoc.feed = this.feed.a();
+            newDoc.segments = this.segments.Copy();
+            newDoc.feed = this.feed.Clone();
             return newDoc;
         }
         /// <summary>
@@ -88,44 +88,44 @@ namespace BrivaTia
         private void Rebuild()
         {
             if (!dirty) return;
-            this.elements.dx();
-            for(int pvv_Speaker = 0; pvv_Speaker < this.model.Cabinets.av; pvv_Speaker++)
+            this.elements.Clear();
+            for(int pvv_Speaker = 0; pvv_Speaker < this.model.Cabinets.Count; pvv_Speaker++)
             {
-                this.elements.c(new Container());
-                this.elements[pvv_Speaker].Data.a = this.model.GetCabinetPosition(pvv_Speaker).a();
-                this.elements[pvv_Speaker].Data.b = this.model.GetCabinetDirection(pvv_Speaker).a();
-                this.elements[pvv_Speaker].Data.c(this.feed);
+                this.elements.Add(new Container());
+                this.elements[pvv_Speaker].Data.Position = this.model.GetCabinetPosition(pvv_Speaker).Clone();
+                this.elements[pvv_Speaker].Data.Direction = this.model.GetCabinetDirection(pvv_Speaker).Clone();
+                this.elements[pvv_Speaker].Data.TransformBy(this.feed);
             }
             // Set again for each cabinet. It is true when all of that cabinet's points fit within
             // GroupingDistance of each other.
             bool pvv_Speaker_KeineZeitverzoegerung_fuer_verschiedene_Messpunkte = false;
-            this.segments.dx();
-            for (int pvv_Speaker = 0; pvv_Speaker < this.model.Cabinets.av; pvv_Speaker++)
+            this.segments.Clear();
+            for (int pvv_Speaker = 0; pvv_Speaker < this.model.Cabinets.Count; pvv_Speaker++)
             {
                 // Largest pairwise distance between this cabinet's points. With zero or one point
                 // it stays 0, so the cabinet becomes a single group.
                 double pvt_max_abstand = 0;
-                for (int pvv_Messpunkt = 0; pvv_Messpunkt < this.model.Cabinets[pvv_Speaker].a.c.av; pvv_Messpunkt++)
-                    for (int pvt_Messpunkt = pvv_Messpunkt + 1; pvt_Messpunkt < this.model.Cabinets[pvv_Speaker].a.c.av; pvt_Messpunkt++)
-                        pvt_max_abstand = Math.Max(pvt_max_abstand, (this.model.Cabinets[pvv_Speaker].a.c[pvv_Messpunkt].a.a - this.model.Cabinets[pvv_Speaker].a.c[pvt_Messpunkt].a.a).b);
+                for (int pvv_Messpunkt = 0; pvv_Messpunkt < this.model.Cabinets[pvv_Speaker].Loudspeaker.Sections.Count; pvv_Messpunkt++)
+                    for (int pvt_Messpunkt = pvv_Messpunkt + 1; pvt_Messpunkt < this.model.Cabinets[pvv_Speaker].Loudspeaker.Sections.Count; pvt_Messpunkt++)
+                        pvt_max_abstand = Math.Max(pvt_max_abstand, (this.model.Cabinets[pvv_Speaker].Loudspeaker.Sections[pvv_Messpunkt].Placement.Position - this.model.Cabinets[pvv_Speaker].Loudspeaker.Sections[pvt_Messpunkt].Placement.Position).Length);
                 pvv_Speaker_KeineZeitverzoegerung_fuer_verschiedene_Messpunkte = pvt_max_abstand < GroupingDistance;
                 if (pvv_Speaker_KeineZeitverzoegerung_fuer_verschiedene_Messpunkte)
                 {
                     // One segment that holds every point index 0..n-1 and is placed at the
                     // cabinet's own position and direction.
-                    ArrayRecord pvv_Speakergruppe = new ArrayRecord() { Revision = pvv_Speaker, Values = new int[this.model.Cabinets[pvv_Speaker].a.c.av] };
+                    ArrayRecord pvv_Speakergruppe = new ArrayRecord() { Revision = pvv_Speaker, Values = new int[this.model.Cabinets[pvv_Speaker].Loudspeaker.Sections.Count] };
                     for (int pvv_Messpunkt = 0; pvv_Messpunkt < pvv_Speakergruppe.Values.Length; pvv_Messpunkt++)
                         pvv_Speakergruppe.Values[pvv_Messpunkt] = pvv_Messpunkt;
-                    pvv_Speakergruppe.Payload.a = this.model.GetCabinetPosition(pvv_Speaker).a();
-                    pvv_Speakergruppe.Payload.b = this.model.GetCabinetDirection(pvv_Speaker).a();
-                    pvv_Speakergruppe.Payload.c(this.feed);
-                    this.segments.c(pvv_Speakergruppe);
+                    pvv_Speakergruppe.Payload.Position = this.model.GetCabinetPosition(pvv_Speaker).Clone();
+                    pvv_Speakergruppe.Payload.Direction = this.model.GetCabinetDirection(pvv_Speaker).Clone();
+                    pvv_Speakergruppe.Payload.TransformBy(this.feed);
+                    this.segments.Add(pvv_Speakergruppe);
                 }
                 else
                 {
                     //Komponentenweise raeumliche Sortierung
                     double[] pvt_ax_k_max = new double[3], pvt_ax_k_min = new double[3];
-                    for (int pvt_k = 0; pvt_k < this.model.Cabinets[pvv_Speaker].a.c.av; pvt_k++)
+                    for (int pvt_k = 0; pvt_k < this.model.Cabinets[pvv_Speaker].Loudspeaker.Sections.Count; pvt_k++)
                     {
                         PositionVector qvt_dx_k = this.model.GetCabinetPartPosition(pvv_Speaker, pvt_k);
                         for (int pvt_i = 0; pvt_i < 3; pvt_i++)
@@ -148,7 +148,7 @@ namespace BrivaTia
                     for (int pvt_i = 0; pvt_i < 3; pvt_i++) pvt_jmax[pvt_i] = 1 + (int)Math.Ceiling((pvt_ax_k_max[pvt_i] - pvt_ax_k_min[pvt_i]) / GroupingDistance);
 
                     List<int>[, ,] pvt_j = new List<int>[pvt_jmax[0], pvt_jmax[1], pvt_jmax[2]];
-                    for (int pvt_k = 0; pvt_k < this.model.Cabinets[pvv_Speaker].a.c.av; pvt_k++)
+                    for (int pvt_k = 0; pvt_k < this.model.Cabinets[pvv_Speaker].Loudspeaker.Sections.Count; pvt_k++)
                     {
                         PositionVector qvt_dx_k = this.model.GetCabinetPartPosition(pvv_Speaker, pvt_k);
                         int[] pvt_jk = new int[3];
@@ -171,10 +171,10 @@ namespace BrivaTia
                                         pvv_Speakergruppe.Values[pvt] = pvt_j[pvt_i, pvt_i1, pvt_i2][pvt];
                                     // The segment takes the position and direction of the first
                                     // point that fell into its cell, not a cell centre.
-                                    pvv_Speakergruppe.Payload.a = this.model.GetCabinetPartPosition(pvv_Speaker, pvt_j[pvt_i, pvt_i1, pvt_i2][0]).a();
-                                    pvv_Speakergruppe.Payload.b = this.model.GetCabinetPartDirection(pvv_Speaker, pvt_j[pvt_i, pvt_i1, pvt_i2][0]).a();
-                                    pvv_Speakergruppe.Payload.c(this.feed);
-                                    this.segments.c(pvv_Speakergruppe);
+                                    pvv_Speakergruppe.Payload.Position = this.model.GetCabinetPartPosition(pvv_Speaker, pvt_j[pvt_i, pvt_i1, pvt_i2][0]).Clone();
+                                    pvv_Speakergruppe.Payload.Direction = this.model.GetCabinetPartDirection(pvv_Speaker, pvt_j[pvt_i, pvt_i1, pvt_i2][0]).Clone();
+                                    pvv_Speakergruppe.Payload.TransformBy(this.feed);
+                                    this.segments.Add(pvv_Speakergruppe);
                                 }
                             }
                 }
@@ -218,18 +218,18 @@ namespace BrivaTia
         {
             if (this.dirty) this.Rebuild();
             Payload pvt_Trafo = new Payload();
-            pvt_Trafo.a = pvv_Position.a();
-            pvt_Trafo.b(this.feed);
+            pvt_Trafo.Position = pvv_Position.Clone();
+            pvt_Trafo.InverseTransformBy(this.feed);
             Waveform pvt_Pegel;
-            this.model.ComputeResponseAt(pvv_Speaker, pvt_Trafo.a, pvv_Freq, pvv_Empf_Index, pvv_Win, out pvt_Pegel);
+            this.model.ComputeResponseAt(pvv_Speaker, pvt_Trafo.Position, pvv_Freq, pvv_Empf_Index, pvv_Win, out pvt_Pegel);
             // Path-length difference between the listening position and the reference point.
-            double pvt_dSchallweg = (pvv_Position - pvv_Ref_Position).b;
+            double pvt_dSchallweg = (pvv_Position - pvv_Ref_Position).Length;
             if (pvv_pn)
             {
                 double[] pvt_phi, pvt_a;
                 double pvt_t0;
                 pvt_Pegel.Unpack(out pvv_Win, out pvt_phi, out pvt_a, out pvt_t0);
-                for (int pvt = 0; pvt < pvt_Pegel.Settings.a; pvt++)
+                for (int pvt = 0; pvt < pvt_Pegel.Settings.Count; pvt++)
                     pvt_phi[pvt] = pvt_phi[pvt] - pvt_dSchallweg * pvv_Freq.GetGainAt(pvt);
                 pvt_Pegel.Store(pvv_Win, pvt_phi, pvt_a, pvt_t0);
             }
@@ -246,14 +246,14 @@ namespace BrivaTia
             if (this.dirty) this.Rebuild();
             // The reference is the cabinet's element position, so the delay is measured from the
             // cabinet itself.
-            this.ComputeResponse(pvv_Speaker, pvv_Position, pvv_Freq, pvv_pn, this.elements[pvv_Speaker].Data.a.a(), null, pvv_Win, out pvv_Pegel, out pvv_Time);
+            this.ComputeResponse(pvv_Speaker, pvv_Position, pvv_Freq, pvv_pn, this.elements[pvv_Speaker].Data.Position.Clone(), null, pvv_Win, out pvv_Pegel, out pvv_Time);
         }
         public void ComputeSegmentResponse(int pvv_Group, PositionVector pvv_Position, IExtendedGainControls pvv_Freq, bool pvv_pn, Spectrum pvv_Win, out Waveform pvv_Pegel, out double pvv_Time)
         {
             if (this.dirty) this.Rebuild();
             // Group indices refer to the segment list. The cabinet number comes from Revision, and
             // the reference is the segment's own position.
-            this.ComputeResponse(segments[pvv_Group].Revision, pvv_Position, pvv_Freq, pvv_pn, segments[pvv_Group].Payload.a.a(), segments[pvv_Group].Values, pvv_Win, out pvv_Pegel, out pvv_Time);
+            this.ComputeResponse(segments[pvv_Group].Revision, pvv_Position, pvv_Freq, pvv_pn, segments[pvv_Group].Payload.Position.Clone(), segments[pvv_Group].Values, pvv_Win, out pvv_Pegel, out pvv_Time);
         }
 
         public PointSet GetPoints(int pvv_Speaker)
@@ -288,7 +288,7 @@ namespace BrivaTia
         public void ComputeAllResponses(PositionVector pvv_Position, IExtendedGainControls pvv_Freq, bool pvv_pn, Spectrum pvv_Win, out Waveform pvv_je)
         {
             pvv_je = new Waveform(pvv_Win);
-            for (int pvt_Speaker = 0; pvt_Speaker < this.Model.Cabinets.av; pvt_Speaker++)
+            for (int pvt_Speaker = 0; pvt_Speaker < this.Model.Cabinets.Count; pvt_Speaker++)
             {
                 Waveform pvt_Speaker_je;
                 double pvt_Speaker_time;
@@ -299,26 +299,26 @@ namespace BrivaTia
                 // The first cabinet replaces the placeholder. Later ones are combined into it with
                 // e.
                 if (pvt_Speaker == 0) pvv_je = pvt_Speaker_je;
-                else pvv_je.e(pvt_Speaker_je);
+                else pvv_je.AttachFirst(pvt_Speaker_je);
             }
         }
         public PointSet SumPoints()
         {
             PointSet pvv_ha = new PointSet();
-            for (int pvt_Speaker = 0; pvt_Speaker < this.Model.Cabinets.av; pvt_Speaker++)
+            for (int pvt_Speaker = 0; pvt_Speaker < this.Model.Cabinets.Count; pvt_Speaker++)
                 pvv_ha.b(this.GetPoints(pvt_Speaker));
             return pvv_ha;
         }
         private MainSection GetMinimumLevel(Spectrum pvv_Win)
         {
-            double[] pvt_Pegel_min = new double[pvv_Win.a];
-            for (int pvv_Speaker = 0; pvv_Speaker < this.Model.Cabinets.av; pvv_Speaker++)
+            double[] pvt_Pegel_min = new double[pvv_Win.Count];
+            for (int pvv_Speaker = 0; pvv_Speaker < this.Model.Cabinets.Count; pvv_Speaker++)
             {
                 MainSection pvt_Speaker_pegel = this.GetFieldAt(pvv_Speaker, pvv_Win);
                 Spectrum pvt_Speaker_win;
                 double[] pvt_Speaker_dB;
                 pvt_Speaker_pegel.Export(out pvt_Speaker_win, out pvt_Speaker_dB);
-                for (int pvt = 0; pvt < pvv_Win.a; pvt++) 
+                for (int pvt = 0; pvt < pvv_Win.Count; pvt++) 
                     if (pvt_Speaker_dB[pvt] < pvt_Pegel_min[pvt] || pvv_Speaker == 0) pvt_Pegel_min[pvt] = pvt_Speaker_dB[pvt];
             }
             MainSection pvv_jc = new MainSection(pvv_Win);
@@ -329,7 +329,7 @@ namespace BrivaTia
         {
             double pvt_Pegel_min_db = 0;
             pvv_Pegel_Max_db = 0;
-            for (int pvv_Speaker = 0; pvv_Speaker < this.Model.Cabinets.av; pvv_Speaker++)
+            for (int pvv_Speaker = 0; pvv_Speaker < this.Model.Cabinets.Count; pvv_Speaker++)
             {
                 double pvt_Speaker_Pegel_max_db;
                 double pvt_Speaker_Pegel_db = this.MeasureValue(pvv_Speaker, pvv_Pegel, out pvt_Speaker_Pegel_max_db);
@@ -349,10 +349,10 @@ namespace BrivaTia
                 // Low-frequency path: the per-bin minimum field and the reference field are both
                 // brought onto the same spectrum before the segments are swapped into
                 // qvt_Pegel_mv.
-                MainSection pvt_Pegel = this.GetMinimumLevel(pvv_Win).WithSpectrum(@or.b(@or.hmk.d));
+                MainSection pvt_Pegel = this.GetMinimumLevel(pvv_Win).WithSpectrum(Catalog.Get(Catalog.CatalogKind.d));
                 pvv_Pegel_min = pvt_Pegel.Clone4();
-                MainSection pvt_Pegel_rel = pvv_Pegel.WithSpectrum(@or.b(@or.hmk.d));
-                LogResponseModel qvt_Pegel_mv = new LogResponseModel(@or.b(@or.hmk.d));
+                MainSection pvt_Pegel_rel = pvv_Pegel.WithSpectrum(Catalog.Get(Catalog.CatalogKind.d));
+                LogResponseModel qvt_Pegel_mv = new LogResponseModel(Catalog.Get(Catalog.CatalogKind.d));
                 pvt_Pegel.SwapSegment(pvt_Pegel_rel, qvt_Pegel_mv);
                 pvv_Pegel_min_db = qvt_Pegel_mv.MaximumValue();
                 pvt_Pegel_rel.SetValue(pvv_Pegel_min_db);
@@ -386,10 +386,10 @@ namespace BrivaTia
             pvv_Pegel_max_db = 0;
             if (pvv_LF)
             {
-                MainSection pvt_Pegel = this.GetSubsetField(pvv_Group, pvv_Empf_Index, pvv_Win).WithSpectrum(@or.b(@or.hmk.d));
+                MainSection pvt_Pegel = this.GetSubsetField(pvv_Group, pvv_Empf_Index, pvv_Win).WithSpectrum(Catalog.Get(Catalog.CatalogKind.d));
                 pvv_Pegel_min = pvt_Pegel.Clone4();
-                MainSection pvt_Pegel_rel = pvv_Pegel.WithSpectrum(@or.b(@or.hmk.d));
-                LogResponseModel qvt_Pegel_mv = new LogResponseModel(@or.b(@or.hmk.d));
+                MainSection pvt_Pegel_rel = pvv_Pegel.WithSpectrum(Catalog.Get(Catalog.CatalogKind.d));
+                LogResponseModel qvt_Pegel_mv = new LogResponseModel(Catalog.Get(Catalog.CatalogKind.d));
                 pvt_Pegel.SwapSegment(pvt_Pegel_rel, qvt_Pegel_mv);
                 pvv_Pegel_min_db = qvt_Pegel_mv.MaximumValue();
                 pvt_Pegel_rel.SetValue(pvv_Pegel_min_db);
@@ -427,7 +427,7 @@ namespace BrivaTia
         private void UpdateLevel()
         {
             if (!this.levelDirty) return;
-            Spectrum qvv_win = Catalog.a(Catalog.CatalogKind.Hann);
+            Spectrum qvv_win = Catalog.Get(Catalog.CatalogKind.Hann);
             PointSet pvt_ha = SumPoints();
             double pvt_ha_min, pvt_ha_max;
             pvt_ha.e(out pvt_ha_min, out pvt_ha_max);

@@ -9,7 +9,7 @@ namespace BrivaTia
 		{
 			toneList = new List<ModelFile>();
 			errStr = fileName + " - file does not exist or is empty";
-			if (!FileStore2.r(fileName, out var data))
+			if (!FileStore2.TryReadAllBytes(fileName, out var data))
 			{
 				return false;
 			}
@@ -18,18 +18,18 @@ namespace BrivaTia
 				return false;
 			}
 			ByteBuffer fileReader = new ByteBuffer();
-			fileReader.b(data);
+			fileReader.Load(data);
 			fileReader.SeekInt64(0L);
 			FileHeader fileHeader = new FileHeader();
 			fileHeader.Process(fileReader);
 			// Header field i must equal 31, the value Save writes, and the count g must not be
 			// negative.
-			if (fileHeader.g < 0 || fileHeader.i != 31)
+			if (fileHeader.Count < 0 || fileHeader.Format != 31)
 			{
 				errStr = "Unknown file format.";
 				return false;
 			}
-			switch (fileHeader.e)
+			switch (fileHeader.Version)
 			{
 			// Versions 0 and 1 are rejected; only version 2 is read.
 			case 0:
@@ -42,7 +42,7 @@ namespace BrivaTia
 				// empty model so counts line up.
 				ModelFile model = new ModelFile();
 				model.Process(fileReader);
-				for (int i = 0; i < fileHeader.g; i++)
+				for (int i = 0; i < fileHeader.Count; i++)
 				{
 					model = new ModelFile();
 					model.Process(fileReader);
@@ -61,15 +61,15 @@ namespace BrivaTia
 		{
 			ByteBuffer fileWriter = new ByteBuffer();
 			FileHeader fileHeader = new FileHeader();
-			fileHeader.a = "EASE\u0003\0";
-			fileHeader.b = 1;
-			fileHeader.c = 20;
-			fileHeader.d = "fc";
-			fileHeader.e = 2;
-			fileHeader.f = 1;
-			fileHeader.g = toneList.Count;
-			fileHeader.h = 220;
-			fileHeader.i = 31;
+			fileHeader.Signature = "EASE\u0003\0";
+			fileHeader.Revision = 1;
+			fileHeader.Mode = 20;
+			fileHeader.Kind = "fc";
+			fileHeader.Version = 2;
+			fileHeader.Flags = 1;
+			fileHeader.Count = toneList.Count;
+			fileHeader.Stride = 220;
+			fileHeader.Format = 31;
 			fileHeader.Write(fileWriter);
 			// Placeholder model written before the list to mirror the one TryLoad skips.
 			ModelFile model = new ModelFile();
@@ -78,8 +78,8 @@ namespace BrivaTia
 			{
 				toneList[i].Write(fileWriter);
 			}
-			byte[] data = fileWriter.a();
-			FileStore2.s(fileName, data);
+			byte[] data = fileWriter.ToArray();
+			FileStore2.WriteAllBytes(fileName, data);
 		}
 
 		public static void ConvertSample()

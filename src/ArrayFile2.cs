@@ -153,10 +153,10 @@ namespace BrivaTia {
                 target.Correction = correction.a();
             }
             if (band != null) {
-                target.Band = band.b();
+                target.Band = band.Clone2();
             }
             if (level != null) {
-                target.Level = level.a();
+                target.Level = level.Clone();
             }
             target.Weighting2 = weighting2.Clone();
             target.Label = label;
@@ -190,10 +190,10 @@ namespace BrivaTia {
             levelOffset = 0;
             gainOffset = 0;
             resolution = mode;
-            Spectrum baseSpectrum = Catalog.a(ToFilterKind(resolution));
+            Spectrum baseSpectrum = Catalog.Get(ToFilterKind(resolution));
             // The default directivity grid is axially symmetric, 5 by 5, and uses the mode's
             // spectrum.
-            filter = new SpeakerArray2(new SphericalMath.SymmetryGrid(SphericalMath.SymmetryKind.Axial, false, 5, 5), baseSpectrum.b());
+            filter = new SpeakerArray2(new SphericalMath.SymmetryGrid(SphericalMath.SymmetryKind.Axial, false, 5, 5), baseSpectrum.Clone());
             bandwidth = 2.828427;
             scale = 1;
             delay = 0;
@@ -203,13 +203,13 @@ namespace BrivaTia {
             duration = 60;
             pressure = 101.325;
             calibration = null;
-            spectrum = new Waveform(baseSpectrum.b());
+            spectrum = new Waveform(baseSpectrum.Clone());
             spacing = 8;
             correction = null;
-            band = new ImpedanceModel(baseSpectrum.b());
+            band = new ImpedanceModel(baseSpectrum.Clone());
             level = new pw();
             weighting2 = new SpeakerArray();
-            weighting2.Source = new MainSection(baseSpectrum.b());
+            weighting2.Source = new MainSection(baseSpectrum.Clone());
             timestamp = DateTime.Now;
         }
         public string Title {
@@ -546,14 +546,14 @@ namespace BrivaTia {
         void UpdateCache(Spectrum conditions) {
             // The cast assumes the cached Waveform is a ChannelModel, so that its Settings can be
             // compared with the requested conditions.
-            if (cachedCurve != null && ((ChannelModel)cachedCurve).Settings.c(conditions)) {
+            if (cachedCurve != null && ((ChannelModel)cachedCurve).Settings.IsSameAs(conditions)) {
                 return;
             }
             var curve = spectrum.Clone2();
             curve.SetValue(LevelCorrection());
             curve.Accumulate(TimeShift());
             var converted = curve.FromSamples(conditions);
-            var reverse = new ReverseStage(conditions.b());
+            var reverse = new ReverseStage(conditions.Clone());
             converted.ApplyTo(reverse);
             // Both cache fields are assigned together at the end, so one is never left stale
             // beside a fresh one.
@@ -574,7 +574,7 @@ namespace BrivaTia {
             double lower;
             double upper;
             // Only the first of the two integration outputs is returned.
-            BuildSpectrum().Area(Scaling.a(lowFrequency),Scaling.a(highFrequency), out lower, out upper);
+            BuildSpectrum().GetRange(Scaling.a(lowFrequency),Scaling.a(highFrequency), out lower, out upper);
             return lower;
         }
         /// <summary>
@@ -632,14 +632,14 @@ namespace BrivaTia {
         public MainSection ComputeResponse(Spectrum conditions) {
             var curve = BuildSpectrum().FromSamples(conditions);
             var section = GetCorrection(conditions);
-            section.AttachFirst(curve);
+            section.WriteFirst(curve);
             // Removes the same 20*log10(2.828427) ≈ 9.03 dB reference that LevelCorrection applies
             // at the default bandwidth.
-            section.w(-20*Math.Log10(2.828427));
+            section.SetValue(-20*Math.Log10(2.828427));
             return section;
         }
         public Waveform GetReferenceSpectrum() {
-            var curve = BuildSpectrum().FromSamples(Catalog.a(Catalog.CatalogKind.b));
+            var curve = BuildSpectrum().FromSamples(Catalog.Get(Catalog.CatalogKind.b));
             return curve;
         }
         public hd GetRange() {
@@ -653,13 +653,20 @@ namespace BrivaTia {
             return level.b;
         }
         /// <summary>
+        /// The directivity, responses and time shift of a source definition all refer to the
+        /// origin of its own coordinates, so that is its acoustic centre.
+        /// </summary>
+        public Point3 GetAcousticCenter() {
+            return new Point3(0, 0, 0);
+        }
+        /// <summary>
         /// The version is 4 unless a piston or other analysis model is set, in which case it is 5
         /// and the model is appended. Files without one stay readable by version-4 readers. The
         /// revision is always 6.
         /// </summary>
         public void Write(IIntegerWriter writer) {
             var scope = new ByteWriterScope(writer);
-            scope.a();
+            scope.Begin();
             short version = 4;
             if (filterType != Severity.Trace) {
                 version = 5;
@@ -746,7 +753,7 @@ namespace BrivaTia {
                 writer.WriteInt32(analysisCode);
                 analysis.Write(writer);
             }
-            scope.b();
+            scope.End();
         }
         /// <summary>
         /// Reads what Write produced and older layouts. Returns 0 or -1, and always seeks to start
@@ -811,7 +818,7 @@ namespace BrivaTia {
             // Versions below 4 store the spectrum in a legacy form, which is converted to a
             // Waveform.
             if (version < 4) {
-                var legacySpectrum = new SourceData(Catalog.a(Catalog.CatalogKind.Hann));
+                var legacySpectrum = new SourceData(Catalog.Get(Catalog.CatalogKind.Hann));
                 if (legacySpectrum.Process(reader) != 0) {
                     reader.SeekInt64(start + size);
                     return -1;
@@ -819,7 +826,7 @@ namespace BrivaTia {
                 spectrum = new Waveform(legacySpectrum);
             }
             else {
-                spectrum = new Waveform(Catalog.a(Catalog.CatalogKind.Hann));
+                spectrum = new Waveform(Catalog.Get(Catalog.CatalogKind.Hann));
                 if (spectrum.Process(reader) != 0) {
                     reader.SeekInt64(start + size);
                     return -1;
@@ -837,7 +844,7 @@ namespace BrivaTia {
                 }
             }
             if (version < 4) {
-                var legacySource = new Source(Catalog.a(Catalog.CatalogKind.Hann));
+                var legacySource = new Source(Catalog.Get(Catalog.CatalogKind.Hann));
                 if (legacySource.Process(reader) != 0) {
                     reader.SeekInt64(start + size);
                     return -1;
@@ -845,7 +852,7 @@ namespace BrivaTia {
                 band = new ImpedanceModel(legacySource);
             }
             else {
-                band = new ImpedanceModel(Catalog.a(Catalog.CatalogKind.Hann));
+                band = new ImpedanceModel(Catalog.Get(Catalog.CatalogKind.Hann));
                 if (band.Process(reader) != 0) {
                     reader.SeekInt64(start + size);
                     return -1;
@@ -888,7 +895,7 @@ namespace BrivaTia {
                 // its value at that frequency becomes 0, then raised to the stored level minus the
                 // spacing term. With spacing 16, a stored 100 dB gives about 96.99 dB.
                 if (revision < 2) {
-                    var referenceCurve = spectrum.FromSamples(Catalog.a(Catalog.CatalogKind.b));
+                    var referenceCurve = spectrum.FromSamples(Catalog.Get(Catalog.CatalogKind.b));
                     var position = Scaling.a(frequency);
                     var offset = -referenceCurve.Value(position);
                     spectrum.SetValue(offset);

@@ -26,7 +26,7 @@ namespace BrivaTia
 
                     // Input-state sources take levels from the job configuration; every other
                     // state reads the activation's own Areawise table.
-                    switch (sourceActivations[sourceActivationIndex].Footer.SourceState)
+                    switch (sourceActivations[sourceActivationIndex].Footer.Input)
                     {
                         case Side.Input:
                             Process(getCameraLoudness, filterDelays, noise);
@@ -66,7 +66,7 @@ namespace BrivaTia
         {
             for (var filterIndex = 0; filterIndex < filterDelays.Count; filterIndex++)
             {
-                var addition = sourceActivations[sourceActivationIndex].Footer.Areawise[filterDelays[filterIndex]].Loudness;
+                var addition = sourceActivations[sourceActivationIndex].Footer.Slots[filterDelays[filterIndex]].Payload;
                 for (var frequencyBandIndex = 0; frequencyBandIndex < addition.Bands.Length; frequencyBandIndex++)
                 {
                     noise[filterIndex] += addition.Bands[frequencyBandIndex].Level;
@@ -77,7 +77,7 @@ namespace BrivaTia
         private static void Cloud(IList<IGroup> sourceActivations, int sourceActivationIndex, ICollection<int> filterDelays, IList<double> noise)
         {
             // One loudness applies to every filter, so each slot receives the same total.
-            var addition = sourceActivations[sourceActivationIndex].Source.Loudness;
+            var addition = sourceActivations[sourceActivationIndex].Source.Source;
             for (var filterIndex = 0; filterIndex < filterDelays.Count; filterIndex++)
             {
                 for (var frequencyBandIndex = 0; frequencyBandIndex < addition.Bands.Length; frequencyBandIndex++)

@@ -49,12 +49,12 @@ namespace BrivaTia
 
             if (!FileStore2.k(FilePath))
             {
-                sErrorString = LoadDetails.a("Could not find file!");
+                sErrorString = LoadDetails.Failure("Could not find file!");
                 return sErrorString.a;
             }
             if (new System.IO.FileInfo(FilePath).Length == 0L)
             {
-                sErrorString = LoadDetails.a("File has zero length!");
+                sErrorString = LoadDetails.Failure("File has zero length!");
                 return sErrorString.a;
             }
             double[] channel_data_or_point_list;
@@ -85,7 +85,7 @@ namespace BrivaTia
             }
             catch
             {
-                sErrorString = LoadDetails.a("Could not access file reading functions! (EASELaud.dll missing?)");
+                sErrorString = LoadDetails.Failure("Could not access file reading functions! (EASELaud.dll missing?)");
                 return sErrorString.a;
             }
            
@@ -118,7 +118,7 @@ namespace BrivaTia
                 if (measurementPoints && fileDataType == AudioFileIo.SampleFormat.Polar)
                 {
                     if (ydata_type_and_representation == AudioFileIo.RawDataCode.Angle)
-                        VectorOps.ag(array2, 0.017453292519943295);
+                        VectorOps.MultiplyScalar(array2, 0.017453292519943295);
                     for (var index = 0; index < yData.Length; ++index)
                     {
                         var yd = yData[index];
@@ -160,7 +160,7 @@ namespace BrivaTia
                         }
                     }
                     else if (ydata_type_and_representation == AudioFileIo.RawDataCode.Angle)
-                        VectorOps.ag(array2, 0.017453292519943295);
+                        VectorOps.MultiplyScalar(array2, 0.017453292519943295);
                 }
                 else
                     array2 = new double[yData.Length];
@@ -225,7 +225,7 @@ namespace BrivaTia
             Channel2 ar = oResult1.Area;
             if (ar == Channel2.Mono)
             {
-                oResult = ((Waveform)oResult1).FromSamples(Catalog.a(Catalog.CatalogKind.Hann));
+                oResult = ((Waveform)oResult1).FromSamples(Catalog.Get(Catalog.CatalogKind.Hann));
             }
             else
             {
@@ -273,13 +273,13 @@ namespace BrivaTia
             {
                 if (!AudioFileIo.SupportsTimeData(eFileFormat))
                 {
-                    sErrorString = LoadDetails.a("The specified file format does not support time domain data.");
+                    sErrorString = LoadDetails.Failure("The specified file format does not support time domain data.");
                     return sErrorString.a;
                 }
             }
             else if (eDomainFlag == AudioFileIo.DataDomain.Frequency && !AudioFileIo.SupportsFrequencyData(eFileFormat))
             {
-                sErrorString = LoadDetails.a("The specified file format does not support frequency domain data.");
+                sErrorString = LoadDetails.Failure("The specified file format does not support frequency domain data.");
                 return sErrorString.a;
             }
             var helperFunctionsErrorConstants = Direction.Up;
@@ -313,7 +313,7 @@ namespace BrivaTia
         {
             if (!AudioFileIo.SupportsTimeData(eFileFormat))
             {
-                sErrorString = LoadDetails.a("Specified file format does not support time data.");
+                sErrorString = LoadDetails.Failure("Specified file format does not support time data.");
                 return sErrorString.a;
             }
             if (AudioFileIo.IsClioTimeFormat(eFileFormat))
@@ -342,12 +342,12 @@ namespace BrivaTia
             var length2 = YImag.Length;
             if (length1 != length2)
             {
-                sErrorString = LoadDetails.a("Lengths of real and imaginary part must be equal.");
+                sErrorString = LoadDetails.Failure("Lengths of real and imaginary part must be equal.");
                 return sErrorString.a;
             }
             if (!AudioFileIo.SupportsFrequencyData(eFileFormat))
             {
-                sErrorString = LoadDetails.a("Specified file format does not support frequency data.");
+                sErrorString = LoadDetails.Failure("Specified file format does not support frequency data.");
                 return sErrorString.a;
             }
             var length3 = YReal.Length;
@@ -1118,13 +1118,13 @@ namespace BrivaTia
                 var initError = AudioFileIo.NativeAudioLibrary.EnsureInitialized();
                 if (initError != "")
                 {
-                    sOut = LoadDetails.a(initError);
+                    sOut = LoadDetails.Failure(initError);
                     return sOut.a;
                 }
                 initError = AudioFileIo.NativeAudioLibrary.CheckInterfaceVersion();
                 if (initError != "")
                 {
-                    sOut = LoadDetails.a(initError);
+                    sOut = LoadDetails.Failure(initError);
                     return sOut.a;
                 }
                 AudioFileIo.NativeAudioLibrary.Aud_GetDllVersion();
@@ -1136,13 +1136,13 @@ namespace BrivaTia
                 var errorNr1 = AudioFileIo.NativeAudioLibrary.Aud_OpenGetFile(sFilename, fileFormat, 0);
                 if (errorNr1 != 0)
                 {
-                    sOut = LoadDetails.a("Could not open file: " + System.Environment.NewLine + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr1));
+                    sOut = LoadDetails.Failure("Could not open file: " + System.Environment.NewLine + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr1));
                     return sOut.a;
                 }
                 int errorNr2;
                 if ((errorNr2 = AudioFileIo.NativeAudioLibrary.Aud_GetNumberOfFiles(ref num1)) != 0)
                 {
-                    sOut = LoadDetails.a("Could not read file: " + System.Environment.NewLine + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr2));
+                    sOut = LoadDetails.Failure("Could not read file: " + System.Environment.NewLine + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr2));
                     return sOut.a;
                 }
                 var channelFlags = 0;
@@ -1150,28 +1150,28 @@ namespace BrivaTia
                     channelFlags = num1 / 2;
                 if ((errorNr2 = AudioFileIo.NativeAudioLibrary.Aud_GetNumberOfChannels(channelFlags, ref lpChannelCount)) != 0)
                 {
-                    sOut = LoadDetails.a("Could not read number of channels in file: " + System.Environment.NewLine + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr2));
+                    sOut = LoadDetails.Failure("Could not read number of channels in file: " + System.Environment.NewLine + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr2));
                     return sOut.a;
                 }
                 var lpFileProperties = new AudioFileIo.NativeAudioLibrary.FileProperties();
                 var lpFilePropExtension = new AudioFileIo.NativeAudioLibrary.FileDetails();
                 if ((errorNr2 = AudioFileIo.NativeAudioLibrary.Aud_GetFileProperties(channelFlags, ref lpFileProperties, ref lpFilePropExtension)) != 0)
                 {
-                    sOut = LoadDetails.a("Could not read file properties: " + System.Environment.NewLine + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr2));
+                    sOut = LoadDetails.Failure("Could not read file properties: " + System.Environment.NewLine + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr2));
                     return sOut.a;
                 }
                 var lpChannelProperties = new AudioFileIo.NativeAudioLibrary.ChannelProperties();
                 var iChannelIndex = 0;
                 if ((errorNr2 = AudioFileIo.NativeAudioLibrary.Aud_GetChannelProperties(channelFlags, iChannelIndex, ref lpChannelProperties)) != 0)
                 {
-                    sOut = LoadDetails.a("Could not read channel properties: " + System.Environment.NewLine + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr2));
+                    sOut = LoadDetails.Failure("Could not read channel properties: " + System.Environment.NewLine + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr2));
                     return sOut.a;
                 }
                 z_resolution = lpChannelProperties.Level;
                 data_values = new double[lpFileProperties.SampleCount];
                 if ((errorNr2 = AudioFileIo.NativeAudioLibrary.Aud_GetChannelDataDoubles(channelFlags, iChannelIndex, ref data_values[0])) != 0)
                 {
-                    sOut = LoadDetails.a("Could not read channel data: " + System.Environment.NewLine + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr2));
+                    sOut = LoadDetails.Failure("Could not read channel data: " + System.Environment.NewLine + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr2));
                     return sOut.a;
                 }
                 AudioFileIo.NativeAudioLibrary.Aud_CloseGetFile();
@@ -1195,7 +1195,7 @@ namespace BrivaTia
                 else
                 {
                     string str = "Could not read file data: " + System.Environment.NewLine + "Unknown Data Type";
-                    sOut = LoadDetails.a(str);
+                    sOut = LoadDetails.Failure(str);
                     return sOut.a;
                 }
                 measurementPoints = lpFilePropExtension.HasImaginary != 0;
@@ -1223,13 +1223,13 @@ namespace BrivaTia
                 var initError = AudioFileIo.NativeAudioLibrary.EnsureInitialized();
                 if (initError != "")
                 {
-                    sOut = LoadDetails.a(initError);
+                    sOut = LoadDetails.Failure(initError);
                     return sOut.a;
                 }
                 initError = AudioFileIo.NativeAudioLibrary.CheckInterfaceVersion();
                 if (initError != "")
                 {
-                    sOut = LoadDetails.a(initError);
+                    sOut = LoadDetails.Failure(initError);
                     return sOut.a;
                 }
                 AudioFileIo.NativeAudioLibrary.Aud_GetDllVersion();
@@ -1239,14 +1239,14 @@ namespace BrivaTia
                 if (errorNr1 != 0)
                 {
                     string str = "Could not open file for save." + "\n" + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr1);
-                    sOut = LoadDetails.a(str);
+                    sOut = LoadDetails.Failure(str);
                     return sOut.a;
                 }
                 var numChannels = 1;
                 if ((errorNr1 = AudioFileIo.NativeAudioLibrary.Aud_PutNumberOfChannels(0, numChannels)) != 0)
                 {
                     string str = "Could not set number of channels." + "\n" + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr1);
-                    sOut = LoadDetails.a(str);
+                    sOut = LoadDetails.Failure(str);
                     return sOut.a;
                 }
                 var lpFileProperties = new AudioFileIo.NativeAudioLibrary.FileProperties()
@@ -1274,20 +1274,20 @@ namespace BrivaTia
                 if ((errorNr1 = AudioFileIo.NativeAudioLibrary.Aud_PutFileProperties(0, ref lpFileProperties, ref lpFilePropExtension)) != 0)
                 {
                     string str = "Could not set file properties." + "\n" + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr1);
-                    sOut = LoadDetails.a(str);
+                    sOut = LoadDetails.Failure(str);
                     return sOut.a;
                 }
                 if ((errorNr1 = AudioFileIo.NativeAudioLibrary.Aud_PutChannelDataDoubles(0, 0, ref data_values[0])) != 0)
                 {
                     string str = "Could not set channel data." + "\n" + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr1);
-                    sOut = LoadDetails.a(str);
+                    sOut = LoadDetails.Failure(str);
                     return sOut.a;
                 }
                 var errorNr2 = AudioFileIo.NativeAudioLibrary.Aud_ClosePutFile();
                 if (errorNr2 != 0)
                 {
                     string str = "Could not save file." + "\n" + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr2);
-                    sOut = LoadDetails.a(str);
+                    sOut = LoadDetails.Failure(str);
                     return sOut.a;
                 }
                 sOut = LoadDetails.b();

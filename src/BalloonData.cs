@@ -374,12 +374,12 @@ namespace BrivaTia
             this.isValidated = isValidated;
             this.includesOmega = includesOmega;
             this.isEnabled = isEnabled;
-            this.sensitivity = new double[this.frequencies.a];
-            this.maxPower = new double[this.frequencies.a];
-            this.impedance = new double[this.frequencies.a];
-            this.measInputVoltage = new double[this.frequencies.a];
-            this.axialSpectrum = new double[BalloonData.BalloonFrequencies.a];
-            this.balloons = new BalloonData.BalloonGrid[this.frequencies.a];
+            this.sensitivity = new double[this.frequencies.Count];
+            this.maxPower = new double[this.frequencies.Count];
+            this.impedance = new double[this.frequencies.Count];
+            this.measInputVoltage = new double[this.frequencies.Count];
+            this.axialSpectrum = new double[BalloonData.BalloonFrequencies.Count];
+            this.balloons = new BalloonData.BalloonGrid[this.frequencies.Count];
             int band = 0;
             while (true)
             {
@@ -401,7 +401,7 @@ namespace BrivaTia
         /// </summary>
         public static void FromExport(ArrayFile2 export, lf specs, SphericalMath.SymmetryGrid grid, Spectrum frequencies, out BalloonData balloon)
         {
-            Spectrum catalogFrequencies = Catalog.a(Catalog.CatalogKind.Hann);
+            Spectrum catalogFrequencies = Catalog.Get(Catalog.CatalogKind.Hann);
             Spectrum resultFrequencies = null;
 
             balloon = new BalloonData(grid, true, frequencies, false, true);
@@ -425,13 +425,13 @@ namespace BrivaTia
             double sensitivityDelay;
             sensitivityCurve.Unpack(out resultFrequencies, out sensitivityLevels, out sensitivityPhases, out sensitivityDelay);
 
-            ImpedanceModel impedanceCurve = export.Band.c(frequencies);
+            ImpedanceModel impedanceCurve = export.Band.WithSettings(frequencies);
             bool hasImpedance = false;
             double[] impedanceValues;
             double[] impedancePhases;
             double impedanceDelay;
             impedanceCurve.UnpackAlt(out resultFrequencies, out impedanceValues, out impedancePhases, out impedanceDelay);
-            for (int band = 0; band < frequencies.a; band++)
+            for (int band = 0; band < frequencies.Count; band++)
             {
                 if (impedanceValues[band] != 0)
                 {
@@ -439,7 +439,7 @@ namespace BrivaTia
                     break;
                 }
             }
-            for (int band = 0; band < frequencies.a; band++)
+            for (int band = 0; band < frequencies.Count; band++)
             {
                 // Sensitivity is moved from the rated impedance to an 8 ohm reference. At a rated
                 // 4 ohm this adds 10*log10(4/8) ≈ -3.0 dB. A Spacing of 0 gives negative infinity.
@@ -464,7 +464,7 @@ namespace BrivaTia
             double[] axialPhases;
             double axialDelay;
             axialCurve.Unpack(out resultFrequencies, out axialLevels, out axialPhases, out axialDelay);
-            for (int band = 0; band < BalloonData.BalloonFrequencies.a; band++)
+            for (int band = 0; band < BalloonData.BalloonFrequencies.Count; band++)
             {
                 balloon.AxialSpectrum[band] = axialLevels[band];
             }
@@ -495,13 +495,13 @@ namespace BrivaTia
                 export.BuildCurve(polarAngles[node], azimuthAngles[node], catalogFrequencies, out nodeCurve);
                 nodeCurve = nodeCurve.FromSamples(frequencies);
                 nodeCurve.Unpack(out resultFrequencies, out nodeLevels, out nodePhases, out nodeDelay);
-                for (int band = 0; band < frequencies.a; band++)
+                for (int band = 0; band < frequencies.Count; band++)
                 {
                     balloon.Balloons[band].Real[azimuthIndices[node], polarIndices[node]] = -(nodeLevels[band] - referenceLevels[band]);
                     // The linear phase of the node delay (2πf·delay) is removed first. The result
                     // is then wrapped into the range given by the π argument, before being
                     // converted to degrees.
-                    double phase = TrigHelpers.c(nodePhases[band] - frequencies.h(band) * 2 * Math.PI * nodeDelay, Math.PI);
+                    double phase = TrigHelpers.WrapAngle(nodePhases[band] - frequencies.h(band) * 2 * Math.PI * nodeDelay, Math.PI);
                     balloon.Balloons[band].Phase[azimuthIndices[node], polarIndices[node]] = phase * (180d / Math.PI);
                     // At the poles every azimuth row describes the same direction. The pole value
                     // is copied into all rows so that no row stays at the zero it was allocated
@@ -532,35 +532,35 @@ namespace BrivaTia
             specFile.Header.data.StartFrame = 15;
             int band;
             int source;
-            for (band = 0; band < fileFrequencies.a; band++)
+            for (band = 0; band < fileFrequencies.Count; band++)
             {
                 source = balloon.Frequencies.d(fileFrequencies.h(band));
-                specFile.Header.data.Tracks[band].a = (float)Math.Round(balloon.Sensitivity[source], 1);
-                specFile.Header.data.Tracks[band].b = 0;
-                specFile.Header.data.Tracks[band].c = (float)Math.Round(balloon.Sensitivity[source], 1);
-                specFile.Header.data.Tracks[band].d = 0;
-                specFile.Header.data.Tracks[band].e = (float)Math.Round(balloon.MaxPower[source], 1);
-                specFile.Header.data.Tracks[band].f = (float)Math.Round(balloon.Impedance[source], 1);
-                specFile.Header.data.Tracks[band].l = balloon.ImportSource;
-                specFile.Header.data.Tracks[band].j = 0;
+                specFile.Header.data.Tracks[band].Minimum = (float)Math.Round(balloon.Sensitivity[source], 1);
+                specFile.Header.data.Tracks[band].Maximum = 0;
+                specFile.Header.data.Tracks[band].Value = (float)Math.Round(balloon.Sensitivity[source], 1);
+                specFile.Header.data.Tracks[band].Weight = 0;
+                specFile.Header.data.Tracks[band].Bias = (float)Math.Round(balloon.MaxPower[source], 1);
+                specFile.Header.data.Tracks[band].Gain = (float)Math.Round(balloon.Impedance[source], 1);
+                specFile.Header.data.Tracks[band].Tag = balloon.ImportSource;
+                specFile.Header.data.Tracks[band].Index = 0;
                 // An SPK band is marked valid only if its frequency lies within the balloon's
                 // outer band limits.
-                if (fileFrequencies.h(band) >= balloon.Frequencies.j(0) && fileFrequencies.h(band) <= balloon.Frequencies.k(balloon.Frequencies.a - 1))
+                if (fileFrequencies.h(band) >= balloon.Frequencies.LowerEdge(0) && fileFrequencies.h(band) <= balloon.Frequencies.UpperEdge(balloon.Frequencies.Count - 1))
                 {
-                    specFile.Header.data.Tracks[band].j = 1;
+                    specFile.Header.data.Tracks[band].Index = 1;
                 }
             }
             for (int row = 0; row < 72; row++)
             {
                 for (int column = 0; column < 37; column++)
                 {
-                    for (int fileBand = 0; fileBand < fileFrequencies.a; fileBand++)
+                    for (int fileBand = 0; fileBand < fileFrequencies.Count; fileBand++)
                     {
                         int sourceBand = balloon.Frequencies.d(fileFrequencies.h(fileBand));
                         // SPK stores levels and phases as shorts in hundredths, transposed to
                         // column-major order. Values beyond ±327.67 overflow the short cast.
-                        specFile.Boxes[fileBand].kfq.h[column, row] = (short)(balloon.Balloons[sourceBand].Real[row, column] * 100);
-                        specFile.Phases[fileBand].kec.h[column, row] = (short)(balloon.Balloons[sourceBand].Phase[row, column] * 100);
+                        specFile.Boxes[fileBand].header.Grid[column, row] = (short)(balloon.Balloons[sourceBand].Real[row, column] * 100);
+                        specFile.Phases[fileBand].header.Grid[column, row] = (short)(balloon.Balloons[sourceBand].Phase[row, column] * 100);
                     }
                 }
             }
@@ -762,17 +762,17 @@ namespace BrivaTia
         public static bool ToSpeakerModel(BalloonData balloon, double ratedPower, double ratedImpedance, string fileName, out ArrayFile2 model)
         {
             Spectrum modelFrequencies;
-            ArrayFile2.hmm resolution;
+            ArrayFile2.ResolutionMode resolution;
             model = null;
-            if (((Scaling)balloon.Frequencies).b == 3)
+            if (((Scaling)balloon.Frequencies).Resolution == 3)
             {
-                modelFrequencies = Catalog.a(Catalog.CatalogKind.b);
-                resolution = ArrayFile2.hmm.ThirdOctave;
+                modelFrequencies = Catalog.Get(Catalog.CatalogKind.b);
+                resolution = ArrayFile2.ResolutionMode.ThirdOctave;
             }
-            else if (((Scaling)balloon.Frequencies).b == 1)
+            else if (((Scaling)balloon.Frequencies).Resolution == 1)
             {
-                modelFrequencies = Catalog.a(Catalog.CatalogKind.c);
-                resolution = ArrayFile2.hmm.OctaveOne;
+                modelFrequencies = Catalog.Get(Catalog.CatalogKind.c);
+                resolution = ArrayFile2.ResolutionMode.OctaveOne;
             }
             else
             {
@@ -780,16 +780,16 @@ namespace BrivaTia
             }
             SphericalMath.SymmetryGrid grid = balloon.AngleGrid.Clone();
             double lowestFrequency = balloon.Frequencies.h(0);
-            double highestFrequency = balloon.Frequencies.h(balloon.Frequencies.a - 1);
+            double highestFrequency = balloon.Frequencies.h(balloon.Frequencies.Count - 1);
             int lowerEdge = modelFrequencies.d(lowestFrequency);
             int upperEdge = modelFrequencies.d(highestFrequency);
-            double[] levels = new double[modelFrequencies.a];
-            double[] phases = new double[modelFrequencies.a];
+            double[] levels = new double[modelFrequencies.Count];
+            double[] phases = new double[modelFrequencies.Count];
             model = new ArrayFile2(balloon.Name, balloon.Designer, resolution);
             model.Comment = balloon.Origin;
             model.Filter = new SpeakerArray2(grid, modelFrequencies);
-            model.LowFrequency = balloon.Frequencies.j(0);
-            model.HighFrequency = balloon.Frequencies.k(balloon.Frequencies.a - 1);
+            model.LowFrequency = balloon.Frequencies.LowerEdge(0);
+            model.HighFrequency = balloon.Frequencies.UpperEdge(balloon.Frequencies.Count - 1);
             DateTime importTime = DateTime.UtcNow;
             model.Source = "Imported File: " + fileName + Environment.NewLine + "Import Date: " + importTime.ToLocalTime() + Environment.NewLine + "Valid bandwidth found: " + Math.Round(model.LowFrequency).ToString() + " Hz - " + Math.Round(model.HighFrequency).ToString() + " Hz";
             short[] polarIndices;
@@ -797,7 +797,7 @@ namespace BrivaTia
             grid.GetNodeIndices(out polarIndices, out azimuthIndices);
             for (int node = 0; node < polarIndices.Length; node++)
             {
-                for (int band = 0; band < balloon.Frequencies.a; band++)
+                for (int band = 0; band < balloon.Frequencies.Count; band++)
                 {
                     int target = modelFrequencies.d(balloon.Frequencies.h(band));
                     // The levels and phases arrays are reused for every node and for the later
@@ -818,7 +818,7 @@ namespace BrivaTia
             model.Level.b = Math.Sqrt(voltageSquared);
             model.Level.c = Math.Sqrt(voltageSquared);
             float referenceImpedance = 8f;
-            for (int band = 0; band < balloon.Frequencies.a; band++)
+            for (int band = 0; band < balloon.Frequencies.Count; band++)
             {
                 int target = modelFrequencies.d(balloon.Frequencies.h(band));
                 // This reverses the 8 ohm reference used in FromExport. At a rated 16 ohm,
@@ -832,10 +832,10 @@ namespace BrivaTia
             ExtendEdges(lowerEdge, true, phases);
             ExtendEdges(upperEdge, false, levels);
             ExtendEdges(upperEdge, false, phases);
-            Waveform sensitivityCurve = new Waveform(modelFrequencies.b());
-            sensitivityCurve.Store(modelFrequencies.b(), levels, phases, 0);
+            Waveform sensitivityCurve = new Waveform(modelFrequencies.Clone());
+            sensitivityCurve.Store(modelFrequencies.Clone(), levels, phases, 0);
             model.SetSpectrum(sensitivityCurve);
-            for (int band = 0; band < balloon.Frequencies.a; band++)
+            for (int band = 0; band < balloon.Frequencies.Count; band++)
             {
                 int target = modelFrequencies.d(balloon.Frequencies.h(band));
                 levels[target] = balloon.Impedance[band];
@@ -845,8 +845,8 @@ namespace BrivaTia
             ExtendEdges(lowerEdge, true, phases);
             ExtendEdges(upperEdge, false, levels);
             ExtendEdges(upperEdge, false, phases);
-            ImpedanceModel impedanceCurve = new ImpedanceModel(modelFrequencies.b());
-            impedanceCurve.Assign(modelFrequencies.b(), levels, phases, 0);
+            ImpedanceModel impedanceCurve = new ImpedanceModel(modelFrequencies.Clone());
+            impedanceCurve.Assign(modelFrequencies.Clone(), levels, phases, 0);
             model.Band = impedanceCurve;
             model.Spacing = ratedImpedance;
             ArrayFile2 noteTarget = model;
@@ -955,7 +955,7 @@ namespace BrivaTia
                         }
                         // Only octave or 1/3-octave files with at least one band are accepted, and
                         // the value checked through the Scaling cast must lie from 5 to 22000.
-                        if (((Scaling)frequencies).b != 1 && ((Scaling)frequencies).b != 3 || (frequencies.a < 1 || ((Scaling)frequencies).a < 5 || ((Scaling)frequencies).a > 22000))
+                        if (((Scaling)frequencies).Resolution != 1 && ((Scaling)frequencies).Resolution != 3 || (frequencies.Count < 1 || ((Scaling)frequencies).StartFrequency < 5 || ((Scaling)frequencies).StartFrequency > 22000))
                         {
                             error = "Unknown spectral resolution!";
                             return false;
@@ -999,12 +999,12 @@ namespace BrivaTia
                         fileIo.GetImpedance(ref impedanceValues);
                         int rows = grid.ThetaCount();
                         int columns = grid.PhiCount();
-                        levels = new float[rows, columns, frequencies.a];
-                        phases = new float[rows, columns, frequencies.a];
-                        maxPower = new float[frequencies.a];
-                        sensitivity = new float[frequencies.a];
-                        impedance = new float[frequencies.a];
-                        for (int band = 0; band < frequencies.a; band++)
+                        levels = new float[rows, columns, frequencies.Count];
+                        phases = new float[rows, columns, frequencies.Count];
+                        maxPower = new float[frequencies.Count];
+                        sensitivity = new float[frequencies.Count];
+                        impedance = new float[frequencies.Count];
+                        for (int band = 0; band < frequencies.Count; band++)
                         {
                             maxPower[band] = (float)maxPowerValues[band];
                             sensitivity[band] = (float)sensitivityValues[band];
@@ -1102,20 +1102,20 @@ namespace BrivaTia
                         notes = notes + Environment.NewLine + "Import Notes: " + spec.Header.data.Note;
                         // Bit 128 of the SPK flags marks the data as checked.
                         notes = notes + Environment.NewLine + "Data Checked: " + ((spec.Header.data.Flags & 128) != 0 ? "Yes" : "No");
-                        importSource = spec.Header.data.Tracks[10].l;
+                        importSource = spec.Header.data.Tracks[10].Tag;
                         int firstBand = -1;
                         int lastBand = -1;
                         for (int band = 0; band < 21; band++)
                         {
-                            sensitivity[band] = spec.Header.data.Tracks[band].c;
-                            maxPower[band] = spec.Header.data.Tracks[band].e;
-                            impedance[band] = spec.Header.data.Tracks[band].f;
+                            sensitivity[band] = spec.Header.data.Tracks[band].Value;
+                            maxPower[band] = spec.Header.data.Tracks[band].Bias;
+                            impedance[band] = spec.Header.data.Tracks[band].Gain;
                             for (int row = 0; row < 72; row++)
                             {
                                 for (int column = 0; column < 37; column++)
                                 {
-                                    levels[row, column, band] = (float)(spec.Boxes[band].kfq.h[column, row] * 0.01);
-                                    phases[row, column, band] = (float)(spec.Phases[band].kec.h[column, row] * 0.01 * (Math.PI / 180d));
+                                    levels[row, column, band] = (float)(spec.Boxes[band].header.Grid[column, row] * 0.01);
+                                    phases[row, column, band] = (float)(spec.Phases[band].header.Grid[column, row] * 0.01 * (Math.PI / 180d));
                                 }
                             }
                             if (spec.Header.IsItemEnabled(band))
@@ -1213,13 +1213,13 @@ namespace BrivaTia
                             }
                             // The band list is cut down to the SPK bands marked valid. If no band
                             // is marked valid, the full list is kept.
-                            frequencies = new Spectrum(frequencies.h(firstBand), ((Scaling)frequencies).b, lastBand - firstBand + 1);
-                            float[,,] validLevels = new float[72, 37, frequencies.a];
-                            float[,,] validPhases = new float[72, 37, frequencies.a];
-                            float[] validMaxPower = new float[frequencies.a];
-                            float[] validSensitivity = new float[frequencies.a];
-                            float[] validImpedance = new float[frequencies.a];
-                            for (int band = 0; band < frequencies.a; band++)
+                            frequencies = new Spectrum(frequencies.h(firstBand), ((Scaling)frequencies).Resolution, lastBand - firstBand + 1);
+                            float[,,] validLevels = new float[72, 37, frequencies.Count];
+                            float[,,] validPhases = new float[72, 37, frequencies.Count];
+                            float[] validMaxPower = new float[frequencies.Count];
+                            float[] validSensitivity = new float[frequencies.Count];
+                            float[] validImpedance = new float[frequencies.Count];
+                            for (int band = 0; band < frequencies.Count; band++)
                             {
                                 validMaxPower[band] = maxPower[band + firstBand];
                                 validSensitivity[band] = sensitivity[band + firstBand];
@@ -1311,7 +1311,7 @@ namespace BrivaTia
             balloon.Distributor = distributor;
             balloon.Remarks = remarks;
             balloon.Version = version;
-            for (int band = 0; band < frequencies.a; band++)
+            for (int band = 0; band < frequencies.Count; band++)
             {
                 balloon.Sensitivity[band] = sensitivity[band];
                 balloon.MaxPower[band] = maxPower[band];

@@ -31,7 +31,7 @@ namespace BrivaTia
             ArraySourceEntry copy = new ArraySourceEntry();
             copy.Tag = this.Tag;
             copy.Name = this.Name;
-            copy.Data = this.data.b();
+            copy.Data = this.data.Clone();
             return copy;
         }
         
@@ -107,7 +107,7 @@ namespace BrivaTia
             {
                 this.tag = reader.ReadString();
                 this.name = reader.ReadString();
-                if (this.data.bn(reader) != 0)
+                if (this.data.Process(reader) != 0)
                 {
                     reader.SeekInt64(start + size);
                     return -1;
@@ -120,15 +120,15 @@ namespace BrivaTia
         public void Write(IIntegerWriter writer)
         {
             ByteWriterScope scope = new ByteWriterScope(writer);
-            scope.a();
+            scope.Begin();
             short version = 0;
             writer.WriteInt16(version);
             short flag = 0;
             writer.WriteInt16(flag);
             writer.WriteString(this.tag);
             writer.WriteString(this.name);
-            this.data.bo(writer);
-            scope.b();
+            this.data.Write(writer);
+            scope.End();
         }
         
         object IBoxed.GetValue()
@@ -157,23 +157,23 @@ namespace BrivaTia
             string notFound = (path + " - file does not exist or is empty");
             error = notFound;
             byte[] bytes;
-            bool exists = FileStore2.r(path, out bytes);
+            bool exists = FileStore2.TryReadAllBytes(path, out bytes);
             if (exists)
             {
                 if (bytes.Length != 0)
                 {
                     ByteBuffer buffer = new ByteBuffer();
-                    buffer.b(bytes);
-                    buffer.eb(0L);
+                    buffer.Load(bytes);
+                    buffer.SeekInt64(0L);
                     FileHeader header = new FileHeader();
-                    header.bn(buffer);
-                    if ((header.e == 1 || header.e == 0))
+                    header.Process(buffer);
+                    if ((header.Version == 1 || header.Version == 0))
                     {
                         // g must not be negative and i must be 31. Save writes records.Count into
                         // g and 31 into i, so its own files pass this check.
-                        if ((header.g >= 0 && header.i == 31))
+                        if ((header.Count >= 0 && header.Format == 31))
                         {
-                            switch (header.e)
+                            switch (header.Version)
                             {
                                 case 0:
                                 {
@@ -185,12 +185,12 @@ namespace BrivaTia
                                     // writes a default ShoeboxRecord in that slot, so removing
                                     // this read would shift every record by one.
                                     ShoeboxRecord record = new ShoeboxRecord();
-                                    record.bn(buffer);
+                                    record.Process(buffer);
                                     int index = 0;
-                                    for (; (index < header.g); ++index)
+                                    for (; (index < header.Count); ++index)
                                     {
                                         record = new ShoeboxRecord();
-                                        record.bn(buffer);
+                                        record.Process(buffer);
                                         records.Add(record);
                                     }
                                     break;
@@ -229,27 +229,27 @@ namespace BrivaTia
         {
             ByteBuffer buffer = new ByteBuffer();
             FileHeader header = new FileHeader();
-            header.d = "st";
-            header.e = 1;
-            header.f = 1;
-            header.g = records.Count;
-            header.h = 304;
-            header.i = 31;
-            header.c = 20;
-            header.b = 1;
-            header.a = "EASE\u0003\0";
-            header.bo(buffer);
+            header.Kind = "st";
+            header.Version = 1;
+            header.Flags = 1;
+            header.Count = records.Count;
+            header.Stride = 304;
+            header.Format = 31;
+            header.Mode = 20;
+            header.Revision = 1;
+            header.Signature = "EASE\u0003\0";
+            header.Write(buffer);
             // Placeholder record that Load reads and discards. It must stay ahead of the data
             // records.
             ShoeboxRecord template = new ShoeboxRecord();
-            template.bo(buffer);
+            template.Write(buffer);
             int index = 0;
             for (; (index < records.Count); ++index)
             {
-                records[index].bo(buffer);
+                records[index].Write(buffer);
             }
-            byte[] bytes = buffer.a();
-            FileStore2.s(path, bytes);
+            byte[] bytes = buffer.ToArray();
+            FileStore2.WriteAllBytes(path, bytes);
             return;
         }
         
@@ -287,21 +287,21 @@ namespace BrivaTia
             string notFound = (path + " - file does not exist or is empty");
             error = notFound;
             byte[] bytes;
-            bool exists = FileStore2.r(path, out bytes);
+            bool exists = FileStore2.TryReadAllBytes(path, out bytes);
             if (exists)
             {
                 if (bytes.Length != 0)
                 {
                     ByteBuffer buffer = new ByteBuffer();
-                    buffer.b(bytes);
-                    buffer.eb(0L);
+                    buffer.Load(bytes);
+                    buffer.SeekInt64(0L);
                     FileHeader header = new FileHeader();
-                    header.bn(buffer);
-                    if ((header.e == 1 || header.e == 0))
+                    header.Process(buffer);
+                    if ((header.Version == 1 || header.Version == 0))
                     {
-                        if ((header.g >= 0 && header.i == 31))
+                        if ((header.Count >= 0 && header.Format == 31))
                         {
-                            switch (header.e)
+                            switch (header.Version)
                             {
                                 case 0:
                                 {
@@ -312,12 +312,12 @@ namespace BrivaTia
                                     // Discarded slot matching the template record that Save writes
                                     // first.
                                     FlmRecord record = new FlmRecord();
-                                    record.bn(buffer);
+                                    record.Process(buffer);
                                     int index = 0;
-                                    for (; (index < header.g); ++index)
+                                    for (; (index < header.Count); ++index)
                                     {
                                         record = new FlmRecord();
-                                        record.bn(buffer);
+                                        record.Process(buffer);
                                         records.Add(record);
                                     }
                                     break;
@@ -352,26 +352,26 @@ namespace BrivaTia
         {
             ByteBuffer buffer = new ByteBuffer();
             FileHeader header = new FileHeader();
-            header.d = "lm";
-            header.e = 1;
-            header.f = 1;
-            header.g = records.Count;
-            header.h = 286;
-            header.i = 31;
-            header.c = 20;
-            header.b = 1;
-            header.a = "EASE\u0003\0";
-            header.bo(buffer);
+            header.Kind = "lm";
+            header.Version = 1;
+            header.Flags = 1;
+            header.Count = records.Count;
+            header.Stride = 286;
+            header.Format = 31;
+            header.Mode = 20;
+            header.Revision = 1;
+            header.Signature = "EASE\u0003\0";
+            header.Write(buffer);
             // Placeholder that Load reads and discards. It must stay ahead of the data records.
             FlmRecord template = new FlmRecord();
-            template.bo(buffer);
+            template.Write(buffer);
             int index = 0;
             for (; (index < records.Count); ++index)
             {
-                records[index].bo(buffer);
+                records[index].Write(buffer);
             }
-            byte[] bytes = buffer.a();
-            FileStore2.s(path, bytes);
+            byte[] bytes = buffer.ToArray();
+            FileStore2.WriteAllBytes(path, bytes);
             return;
         }
         
@@ -395,7 +395,7 @@ namespace BrivaTia
         public ListItemCollection Duplicate()
         {
             ListItemCollection copy = new ListItemCollection();
-            this.b(copy);
+            this.CopyTo(copy);
             return copy;
         }
     }

@@ -67,12 +67,12 @@ namespace BrivaTia
 
       foreach (Point3D point in points)
       {
-        MinX = Math.Min(MinX, point.a);
-        MaxX = Math.Max(MaxX, point.a);
-        MinY = Math.Min(MinY, point.b);
-        MaxY = Math.Max(MaxY, point.b);
-        MinZ = Math.Min(MinZ, point.c);
-        MaxZ = Math.Max(MaxZ, point.c);
+        MinX = Math.Min(MinX, point.X);
+        MaxX = Math.Max(MaxX, point.X);
+        MinY = Math.Min(MinY, point.Y);
+        MaxY = Math.Max(MaxY, point.Y);
+        MinZ = Math.Min(MinZ, point.Z);
+        MaxZ = Math.Max(MaxZ, point.Z);
       }
     }
 

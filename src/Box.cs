@@ -290,10 +290,35 @@ namespace BrivaTia {
 			this.AnalyzeSubset(position, gains, config, null, spectrum, out result);
 		}
 		
+		/// <summary>
+		/// Sums the responses of the listed sections (all sections when parts is null) at a point
+		/// given in box coordinates. Each section contributes its directivity toward the point,
+		/// its source curve, its driver and filter data from config, 1/r attenuation and its
+		/// propagation delay; the contributions are summed with their phases.
+		/// </summary>
+		public void AnalyzeSubset(PositionVector position, IExtendedGainControls gains, JobConfig config, int[] parts, Spectrum spectrum, out Waveform result) {
+			int count = (parts == null) ? sections.Count : parts.Length;
+			result = new Waveform(spectrum);
+			for (int part = 0; part < count; part++) {
+				int index = (parts == null) ? part : parts[part];
+				Waveform contribution = new Waveform(spectrum);
+				Stage curve;
+				double attenuation;
+				sections[index].Evaluate(position, gains, spectrum, Channel.ChannelKind.Secondary, contribution, out curve, out attenuation);
+				contribution.AttachSecond(curve);
+				contribution.AttachSecond(config.Predict(index, spectrum));
+				contribution.SetValue(20.0 * System.Math.Log10(attenuation));
+				if (part == 0)
+					result = contribution;
+				else
+					result.AttachFirst(contribution);
+			}
+		}
+		
 		public PointSet CollectItems() {
 			PointSet points = new PointSet();
 			for (int index = 0; index < sections.Count; index++) {
-				Point3 point = sections[index].Driver.Balloon.GetAcousticCenter();
+				Point3 point = sections[index].Auxiliary.Balloon.GetAcousticCenter();
 				points.Add(point);
 			}
 			
@@ -308,7 +333,7 @@ namespace BrivaTia {
 		public MainSection MinimumResponse(JobConfig config, Spectrum spectrum) {
 			double[] minimum = new double[spectrum.Count];
 			for (int index = 0; index < sections.Count; index++) {
-				MainSection domain = sections[index].Driver.Balloon.CreateDomain(spectrum);
+				MainSection domain = sections[index].Auxiliary.Balloon.ComputeResponse(spectrum);
 				domain.WriteLast(config.Predict(index, spectrum));
 				Spectrum exported;
 				double[] values;
@@ -332,7 +357,7 @@ namespace BrivaTia {
 			double[] minimum = null;
 			for (int position = 0; position < indices.Length; position++) {
 				int index = indices[position];
-				MainSection domain = sections[index].Driver.Balloon.CreateDomain(spectrum);
+				MainSection domain = sections[index].Auxiliary.Balloon.ComputeResponse(spectrum);
 				domain.WriteLast(config.Predict(index, spectrum));
 				Spectrum exported;
 				if (minimum == null)
@@ -360,7 +385,7 @@ namespace BrivaTia {
 			double ratio = 0.0;
 			minimumLevel = 0.0;
 			for (int index = 0; index < sections.Count; index++) {
-				double level = sections[index].Driver.Balloon.GetMaximumLevel();
+				double level = sections[index].Auxiliary.Balloon.GetPressure();
 				if (level < minimumLevel || index == 0)
 					minimumLevel = level;
 				MainSection domain = target.Clone4();
@@ -384,7 +409,7 @@ namespace BrivaTia {
 			minimumLevel = double.MaxValue;
 			for (int position = 0; position < indices.Length; position++) {
 				int index = indices[position];
-				double level = sections[index].Driver.Balloon.GetMaximumLevel();
+				double level = sections[index].Auxiliary.Balloon.GetPressure();
 				minimumLevel = System.Math.Min(minimumLevel, level);
 				MainSection domain = target.Clone4();
 				domain.WriteFirst(config.Predict(index, ((ResponseModel)target).Parameters));

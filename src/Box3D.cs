@@ -27,18 +27,18 @@ namespace BrivaTia
     {
       set
       {
-        double num1 = this.bottomLowerLeftField.a;
-        double x = value.a;
+        double num1 = this.bottomLowerLeftField.X;
+        double x = value.X;
         // Setting equal coordinates returns early, so Changed fires only on a real change.
         if (num1 == x)
         {
-          double num2 = this.bottomLowerLeftField.b;
-          double y = value.b;
-          if (num2 == y && this.bottomLowerLeftField.c == value.c)
+          double num2 = this.bottomLowerLeftField.Y;
+          double y = value.Y;
+          if (num2 == y && this.bottomLowerLeftField.Z == value.Z)
             return;
         }
         this.bottomLowerLeftField = value;
-        ChangeNotifier.d(this.BoxChanged);
+        ChangeNotifier.UseAction(this.BoxChanged);
       }
       get
       {
@@ -50,17 +50,17 @@ namespace BrivaTia
     {
       set
       {
-        double num1 = this.topUpperRightField.a;
-        double x = value.a;
+        double num1 = this.topUpperRightField.X;
+        double x = value.X;
         if (num1 == x)
         {
-          double num2 = this.topUpperRightField.b;
-          double y = value.b;
-          if (num2 == y && this.topUpperRightField.c == value.c)
+          double num2 = this.topUpperRightField.Y;
+          double y = value.Y;
+          if (num2 == y && this.topUpperRightField.Z == value.Z)
             return;
         }
         this.topUpperRightField = value;
-        ChangeNotifier.d(this.BoxChanged);
+        ChangeNotifier.UseAction(this.BoxChanged);
       }
       get
       {
@@ -96,14 +96,14 @@ namespace BrivaTia
     public void Apply(IArchive archive, ConfigKey prefix, ILoadContext context)
     {
       // Loading overwrites the corners without raising Changed.
-      Serializer.d(archive, prefix + Box3D.BoxNames.BottomLowerLeftName, out this.bottomLowerLeftField);
-      Serializer.d(archive, prefix + Box3D.BoxNames.TopUpperRightName, out this.topUpperRightField);
+      Serializer.ReadPoint(archive, prefix + Box3D.BoxNames.BottomLowerLeftName, out this.bottomLowerLeftField);
+      Serializer.ReadPoint(archive, prefix + Box3D.BoxNames.TopUpperRightName, out this.topUpperRightField);
     }
 
     public void Attach(IArchive archive, ConfigKey prefix, ISaveContext context)
     {
-      Serializer.m(archive, prefix + Box3D.BoxNames.BottomLowerLeftName, this.bottomLowerLeftField);
-      Serializer.m(archive, prefix + Box3D.BoxNames.TopUpperRightName, this.topUpperRightField);
+      Serializer.WritePoint(archive, prefix + Box3D.BoxNames.BottomLowerLeftName, this.bottomLowerLeftField);
+      Serializer.WritePoint(archive, prefix + Box3D.BoxNames.TopUpperRightName, this.topUpperRightField);
     }
     #endregion
 

@@ -17,9 +17,9 @@ namespace BrivaTia
             var drehungX = new Quaternion(drehachseX, winkel[0]);
             var dreheVektor = new Point3D(x, y, z);
             // Rotations do not commute; changing this order changes the result.
-            var verdreht = drehungZ.Rotate(dreheVektor);
-            verdreht = drehungY.Rotate(verdreht);
-            verdreht = drehungX.Rotate(verdreht);
+            var verdreht = drehungZ.Apply(dreheVektor);
+            verdreht = drehungY.Apply(verdreht);
+            verdreht = drehungX.Apply(verdreht);
             var translate = verdreht + new Point3D(vektor[0], vektor[1], vektor[2]);
             return new PositionVector(translate[0], translate[1], translate[2]);
         }

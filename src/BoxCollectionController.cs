@@ -38,26 +38,26 @@ namespace BrivaTia
             this.frameBinding.PropertyChanged += this.OnFrameChanged;
             this.frameBinding.Initialize();
 
-            this.controller.b += this.OnControllerPropertyChanged;
+            this.controller.PropertyChanged += this.OnControllerPropertyChanged;
 
             // This controller and each BoxController subscribe to the same collection event. This
             // one updates the array-wide filter display and each box controller updates its own
             // filters.
-            this.controller.PinPointCollection.b += this.OnFilterSettingsChanged;
+            this.controller.PinPointCollection.PropertyChanged += this.OnFilterSettingsChanged;
 
             List<int> boxCounts = this.GetBoxCounts();
 
-            int numberOfBoxes = this.controller.Session.dy.eg.Count;
+            int numberOfBoxes = this.controller.Session.Layout.Buffer.Count;
             var labels = new List<string>();
-            foreach (KeyValuePair<string, LabelEntry> label in this.controller.SessionLoader.d)
+            foreach (KeyValuePair<string, LabelEntry> label in this.controller.SessionLoader.Configuration)
             {
-                labels.Add(label.Value.cu);
+                labels.Add(label.Value.Label);
             }
 
-            string selectedLabel = this.controller.Session.dy.eg.Sink.Snapshot.cu;
-            bool frameFlag = this.controller.Session.dy.eg.Sink.Snapshot.cv;
-            double scale = this.controller.Session.dy.eg.Scale;
-            var loadPoints = this.controller.Session.dy.eg.Sink.Snapshot.cw.ToList();
+            string selectedLabel = this.controller.Session.Layout.Buffer.Sink.Snapshot.Label;
+            bool frameFlag = this.controller.Session.Layout.Buffer.Sink.Snapshot.IsValid;
+            double scale = this.controller.Session.Layout.Buffer.Scale;
+            var loadPoints = this.controller.Session.Layout.Buffer.Sink.Snapshot.Entries.ToList();
             var pinPointLabels = new List<string>();
             int index;
             for (index = 0; index < loadPoints.Count; index++)
@@ -68,13 +68,13 @@ namespace BrivaTia
             double orientationOffset = this.controller.OrientationOffset;
             // The rigging control starts from the current frame: box count range, frame labels,
             // pin point labels and indices, mode, orientation offset and low-cut filter state.
-            this.riggingControl = new RiggingControl(this.formatProvider, boxCounts, numberOfBoxes, labels, selectedLabel, frameFlag, scale, pinPointLabels, this.controller.PrimaryPinPointIndex, this.controller.SecondaryPinPointIndex, this.controller.PinPointMode, orientationOffset, this.controller.PinPointCollection.UsedLowShelfFiltersInfoString, this.controller.PinPointCollection.b, flag);
+            this.riggingControl = new RiggingControl(this.formatProvider, boxCounts, numberOfBoxes, labels, selectedLabel, frameFlag, scale, pinPointLabels, this.controller.PrimaryPinPointIndex, this.controller.SecondaryPinPointIndex, this.controller.PinPointMode, orientationOffset, this.controller.PinPointCollection.UsedLowShelfFiltersInfoString, this.controller.PinPointCollection.LowCutFiltersEnabled, flag);
             this.riggingControl.SetFormatProvider(this.formatProvider);
-            this.riggingControl.d += this.OnRiggingPropertyChanged;
-            this.riggingControl.b += this.OnRiggingChangeNotified;
+            this.riggingControl.PropertyChanged += this.OnRiggingPropertyChanged;
+            this.riggingControl.ChangeNotified += this.OnRiggingChangeNotified;
 
             this.boxControllers = new List<BoxController>();
-            IStreamState state = this.controller.Session.dy.eg;
+            IStreamState state = this.controller.Session.Layout.Buffer;
             index = 0;
             // One BoxController per current box, added in index order, so list position equals box
             // index; the incremental resize in OnStreamStateChanged relies on this.
@@ -148,8 +148,8 @@ namespace BrivaTia
             // Each limit is used only when its ea flag is set. Minimum values of 0 or below fall
             // back to 1 and maximum values above 30 fall back to 30. For example, limits 3 and 12
             // give 3 through 12, and no limits give 1 through 30.
-            AngleLimit minimum = this.controller.Session.dy.eg.Sink.Snapshot.da;
-            AngleLimit maximum = this.controller.Session.dy.eg.Sink.Snapshot.cz;
+            AngleLimit minimum = this.controller.Session.Layout.Buffer.Sink.Snapshot.Right;
+            AngleLimit maximum = this.controller.Session.Layout.Buffer.Sink.Snapshot.Left;
             int first;
             int last;
 
@@ -188,7 +188,7 @@ namespace BrivaTia
         /// </summary>
         private void UpdateBoxCountLimits()
         {
-            var numberOfBoxes = this.controller.Session.dy.eg.Count;
+            var numberOfBoxes = this.controller.Session.Layout.Buffer.Count;
 
             var boxCounts = this.GetBoxCounts();
 
@@ -201,7 +201,7 @@ namespace BrivaTia
         private void UpdateAutoSplayAvailability()
         {
             // Auto splay needs at least two boxes and is never offered for the FFrame2 frame.
-            this.riggingControl.AutoSplayEnabled = this.controller.Session.dy.eg.Count > 1 && this.controller.Session.dy.eg.Sink.Snapshot.ct != "FFrame2";
+            this.riggingControl.AutoSplayEnabled = this.controller.Session.Layout.Buffer.Count > 1 && this.controller.Session.Layout.Buffer.Sink.Snapshot.Name != "FFrame2";
         }
 
         /// <summary>
@@ -218,8 +218,8 @@ namespace BrivaTia
                         this.UpdateAutoSplayAvailability();
                         break;
                     case "Boxes":
-                        IStreamState state = this.controller.Session.dy.eg;
-                        this.riggingControl.d = state.Scale;
+                        IStreamState state = this.controller.Session.Layout.Buffer;
+                        this.riggingControl.Weight = state.Scale;
 
                         int index = this.boxControllers.Count;
                         // Boxes are only added or removed at the end of the list. New results past
@@ -266,11 +266,11 @@ namespace BrivaTia
                 switch (change.Item2.PropertyName)
                 {
                     case "FrameTypeDefinition":
-                        this.riggingControl.c = this.controller.Session.dy.eg.Sink.Snapshot.cv;
-                        this.riggingControl.d = this.controller.Session.dy.eg.Scale;
+                        this.riggingControl.DockToBottom = this.controller.Session.Layout.Buffer.Sink.Snapshot.IsValid;
+                        this.riggingControl.Weight = this.controller.Session.Layout.Buffer.Scale;
                         // FFrame2 and SFrame4 disable pin point editing; auto splay is
                         // re-evaluated in both branches because it also depends on the frame.
-                        if (change.Item1.Snapshot.ct == "FFrame2" || change.Item1.Snapshot.ct == "SFrame4")
+                        if (change.Item1.Snapshot.Name == "FFrame2" || change.Item1.Snapshot.Name == "SFrame4")
                         {
                             this.riggingControl.PinPointEnabled = false;
                             this.UpdateAutoSplayAvailability();
@@ -282,7 +282,7 @@ namespace BrivaTia
                         }
 
                         // Catch some further parameters
-                        this.riggingControl.b = this.controller.Session.dy.eg.Sink.Snapshot.cu;
+                        this.riggingControl.SelectedFrameLabel = this.controller.Session.Layout.Buffer.Sink.Snapshot.Label;
                         break;
                     case "MinMaxBoxCountLimits":
                         this.UpdateBoxCountLimits();
@@ -299,7 +299,7 @@ namespace BrivaTia
             switch (e.PropertyName)
             {
                 case "PinPointLabels":
-                    var loadPoints = this.controller.Session.dy.eg.Sink.Snapshot.cw.ToList();
+                    var loadPoints = this.controller.Session.Layout.Buffer.Sink.Snapshot.Entries.ToList();
 
                     var labels = new List<string>();
 
@@ -332,7 +332,7 @@ namespace BrivaTia
         /// </summary>
         private void OnFilterSettingsChanged(object sender, PropertyChangedEventArgs e)
         {
-            this.riggingControl.UseLowCutFilters = this.controller.PinPointCollection.b;
+            this.riggingControl.UseLowCutFilters = this.controller.PinPointCollection.LowCutFiltersEnabled;
 
             // Catch the used filters
             this.riggingControl.UsedFiltersText = this.controller.PinPointCollection.UsedLowShelfFiltersInfoString;
@@ -346,7 +346,7 @@ namespace BrivaTia
             switch (e.PropertyName)
             {
                 case "SelectedNumberOfBoxes":
-                    var change = this.controller.Session.dy.eg.Advance(this.riggingControl.a);
+                    var change = this.controller.Session.Layout.Buffer.Advance(this.riggingControl.SelectedNumberOfBoxes);
                     this.controller.CommandChannel.ExecuteChange(change);
                     this.undoStack.CreateCheckpoint();
                     break;
@@ -357,16 +357,16 @@ namespace BrivaTia
                     int index;
                     // When several labels match, the last one wins. With no match, label stays
                     // null and is passed to Observe as null.
-                    for (index = 0; index < this.controller.SessionLoader.d.Values.Count; index++)
+                    for (index = 0; index < this.controller.SessionLoader.Configuration.Values.Count; index++)
                     {
-                        LabelEntry candidate = this.controller.SessionLoader.d.Values.ElementAt(index);
-                        if (candidate.cu == this.riggingControl.b)
+                        LabelEntry candidate = this.controller.SessionLoader.Configuration.Values.ElementAt(index);
+                        if (candidate.Label == this.riggingControl.SelectedFrameLabel)
                         {
                             label = candidate;
                         }
                     }
 
-                    var observation = this.controller.Session.dy.eg.Sink.Observe(label);
+                    var observation = this.controller.Session.Layout.Buffer.Sink.Observe(label);
                     this.controller.CommandChannel.ExecuteChange(observation);
                     this.undoStack.CreateCheckpoint();
                     break;
@@ -382,7 +382,7 @@ namespace BrivaTia
                     this.undoStack.CreateCheckpoint();
                     break;
                 case "UseLowCutFilters":
-                    this.controller.PinPointCollection.b = this.riggingControl.UseLowCutFilters;
+                    this.controller.PinPointCollection.LowCutFiltersEnabled = this.riggingControl.UseLowCutFilters;
                     this.undoStack.CreateCheckpoint();
                     break;
             }

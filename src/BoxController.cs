@@ -62,30 +62,30 @@ namespace BrivaTia
             this.sourceBinding.Initialize();
             // Subscribed in the constructor and removed in Detach; a controller that is dropped
             // without Detach stays reachable through this event.
-            this.controller.PinPointCollection.b += this.OnFilterSettingsChanged;
+            this.controller.PinPointCollection.PropertyChanged += this.OnFilterSettingsChanged;
 
             // Create the box box type collection
             var boxTypes = new List<IBand>();
             // The values of BandMap are copied into a new list, so later changes to the map reach
             // the control only through the AvailableBoxTypeDefinitions notification.
-            foreach (IBand boxTypeDefinition in this.controller.Session.dy.eg.Results[this.boxIndex].BandMap.Values)
+            foreach (IBand boxTypeDefinition in this.controller.Session.Layout.Buffer.Results[this.boxIndex].BandMap.Values)
             {
                 boxTypes.Add(boxTypeDefinition);
             }
 
-            var splayAngle = this.controller.Session.dy.eg.Results[this.boxIndex].Summary;
-            var boxType = this.controller.Session.dy.eg.Results[this.boxIndex].Bands;
+            var splayAngle = this.controller.Session.Layout.Buffer.Results[this.boxIndex].Summary;
+            var boxType = this.controller.Session.Layout.Buffer.Results[this.boxIndex].Bands;
             // boxType is also read below to choose the filter mode, so the current type must be
             // read before the filter control is built.
             this.boxTypeControl = new BoxTypeControl(this.boxIndex, boxTypes, boxType);
-            this.boxTypeControl.b += this.OnBoxTypeControlChanged;
+            this.boxTypeControl.PropertyChanged += this.OnBoxTypeControlChanged;
 
             // Create the gain control
-            this.gainControl = new GainControl(this.controller.b, this.controller.GetChannelValue(this.boxIndex));
-            this.gainControl.b += this.OnGainControlChanged;
+            this.gainControl = new GainControl(this.controller.LevelSteps, this.controller.GetChannelValue(this.boxIndex));
+            this.gainControl.PropertyChangedEvent += this.OnGainControlChanged;
 
             this.splayAngleControl = new SplayAngleControl(source.Series.ToList(), splayAngle);
-            this.splayAngleControl.b += this.OnSplayControlChanged;
+            this.splayAngleControl.PropertyChangedEvent += this.OnSplayControlChanged;
 
             // Create the filter
             if (PinPointController.IsWattKey(boxType.Name))
@@ -121,7 +121,7 @@ namespace BrivaTia
 
             // Subscribed only after construction, so the initial values passed in raise no
             // write-back.
-            this.filterSettingControl.b += this.OnFilterControlChanged;
+            this.filterSettingControl.PropertyChangedEvent += this.OnFilterControlChanged;
         }
 
         internal BoxTypeControl BoxType => this.boxTypeControl;
@@ -152,11 +152,11 @@ namespace BrivaTia
         internal void Detach()
         {
             this.sourceBinding.PropertyChanged -= this.OnSourcesChanged<IAnalysisResult>;
-            this.boxTypeControl.b -= this.OnBoxTypeControlChanged;
-            this.gainControl.b -= this.OnGainControlChanged;
-            this.splayAngleControl.b -= this.OnSplayControlChanged;
-            this.filterSettingControl.b -= this.OnFilterControlChanged;
-            this.controller.PinPointCollection.b -= this.OnFilterSettingsChanged;
+            this.boxTypeControl.PropertyChanged -= this.OnBoxTypeControlChanged;
+            this.gainControl.PropertyChangedEvent -= this.OnGainControlChanged;
+            this.splayAngleControl.PropertyChangedEvent -= this.OnSplayControlChanged;
+            this.filterSettingControl.PropertyChangedEvent -= this.OnFilterControlChanged;
+            this.controller.PinPointCollection.PropertyChanged -= this.OnFilterSettingsChanged;
         }
 
         private void OnSourcesChanged<T>(IEnumerable<Tuple<T, PropertyChangedEventArgs>> changes)
@@ -175,7 +175,7 @@ namespace BrivaTia
                     switch (change.Item2.PropertyName)
                     {
                         case "SplayAngleRad":
-                            this.splayAngleControl.a = source.Summary;
+                            this.splayAngleControl.SelectedSplayAngle = source.Summary;
                             break;
                         case "PossibleSplayAnglesRad":
                             this.splayAngleControl.Angles = source.Series;
@@ -184,19 +184,19 @@ namespace BrivaTia
                         // filter selection and whether gain and splay can be edited, so all of
                         // them are refreshed together.
                         case "BoxTypeDefinition":
-                            this.boxTypeControl.a = source.Bands;
+                            this.boxTypeControl.SelectedBoxType = source.Bands;
 
                             if (PinPointController.IsWattKey(source.Bands.Name))
                             {
-                                this.filterSettingControl.a = FilterSettingControl.FilterMode.Toggles;
+                                this.filterSettingControl.type = FilterSettingControl.FilterMode.Toggles;
                             }
                             else if (PinPointController.IsBKey(source.Bands.Name))
                             {
-                                this.filterSettingControl.a = FilterSettingControl.FilterMode.BassFilter;
+                                this.filterSettingControl.type = FilterSettingControl.FilterMode.BassFilter;
                             }
                             else
                             {
-                                this.filterSettingControl.a = FilterSettingControl.FilterMode.Combined;
+                                this.filterSettingControl.type = FilterSettingControl.FilterMode.Combined;
                             }
 
                             this.filterSettingControl.Filters = this.controller.PinPointCollection.GetFilterOptions(this.boxIndex);
@@ -217,10 +217,10 @@ namespace BrivaTia
                                 index++;
                             }
 
-                            this.boxTypeControl.b = availableTypes;
+                            this.boxTypeControl.BoxTypes = availableTypes;
                             break;
                         case "Gain":
-                            this.gainControl.a = source.Average;
+                            this.gainControl.gain = source.Average;
                             break;
                         default:
                             break;
@@ -233,7 +233,7 @@ namespace BrivaTia
         {
             // The collection can be shorter than this box's index while boxes are being removed;
             // reading the filter state for an index that is gone is skipped.
-            if (this.boxIndex >= this.controller.Session.dy.eg.Count)
+            if (this.boxIndex >= this.controller.Session.Layout.Buffer.Count)
             {
                 return;
             }
@@ -252,7 +252,7 @@ namespace BrivaTia
                     // The model edit is built from the Results entry and applied through the
                     // command channel before the checkpoint, so the checkpoint captures the new
                     // state.
-                    IMergeable change = this.controller.Session.dy.eg.Results[this.boxIndex].AddBand(this.boxTypeControl.a);
+                    IMergeable change = this.controller.Session.Layout.Buffer.Results[this.boxIndex].AddBand(this.boxTypeControl.SelectedBoxType);
                     this.controller.CommandChannel.ExecuteChange(change);
                     this.undoStack.CreateCheckpoint();
                     break;
@@ -264,7 +264,7 @@ namespace BrivaTia
             switch (e.PropertyName)
             {
                 case "Gain":
-                    this.controller.SetChannelValue(this.boxIndex, this.gainControl.a);
+                    this.controller.SetChannelValue(this.boxIndex, this.gainControl.gain);
                     this.undoStack.CreateCheckpoint();
                     break;
             }
@@ -275,11 +275,11 @@ namespace BrivaTia
             switch (e.PropertyName)
             {
                 case "SplayAngleRad":
-                    IMergeable change = this.controller.Session.dy.eg.Results[this.boxIndex].AddSummary(this.splayAngleControl.a);
+                    IMergeable change = this.controller.Session.Layout.Buffer.Results[this.boxIndex].AddSummary(this.splayAngleControl.SelectedSplayAngle);
                     this.controller.CommandChannel.ExecuteChange(change);
                     // After a splay change the pin point state is reset to Balloon with both
                     // indices set to 0.
-                    this.controller.SetPinPointState(PinPointMode.Balloon, 0, 0);
+                    this.controller.SetPinPointState(PinPointMode.Primary, 0, 0);
                     this.undoStack.CreateCheckpoint();
                     break;
             }

@@ -73,7 +73,7 @@ namespace BrivaTia
             target.parentName = parentName;
             if (this.child != null)
             {
-                target.child = this.child.a();
+                target.child = this.child.Clone();
             }
             target.Speed = this.speed;
         }
@@ -133,7 +133,7 @@ namespace BrivaTia
         {
             // Falls back to the named preset's details; the preset must exist in
             // specification.Presets.
-            return this.HasChild ? this.child : specification.Presets[specification.Presets.dz(this.parentName)].Details;
+            return this.HasChild ? this.child : specification.Presets[specification.Presets.IndexOf(this.parentName)].Details;
         }
 
         public void GetNeighbourNames(int index, out string previousName, out string currentName)
@@ -157,7 +157,7 @@ namespace BrivaTia
         /// </summary>
         public void TrimFrames(Specification specification, int count)
         {
-            int av = this.Frames.av;
+            int av = this.Frames.Count;
             if (count > av)
             {
                 // The last frame can repeat directly, so clones are just appended.
@@ -167,7 +167,7 @@ namespace BrivaTia
                     for (int i = 0; i < count - av; i++)
                     {
                         JobConfig lr2 = this.Frames[av - 1].Clone();
-                        this.Frames.c(lr2);
+                        this.Frames.Add(lr2);
                     }
                     return;
                 }
@@ -192,22 +192,22 @@ namespace BrivaTia
                     // backwards to restore the original order.
                     for (int i = av - 1; i > foundPasteIndex; i--)
                     {
-                        qx.c(this.Frames[i].Clone());
+                        qx.Add(this.Frames[i].Clone());
                         this.Frames.d(i);
                     }
 
                     for (int j = 0; j < count - av; j++)
                     {
                         JobConfig lr2 = this.Frames[foundPasteIndex].Clone();
-                        this.Frames.c(lr2);
+                        this.Frames.Add(lr2);
                     }
 
-                    for (int j = 0; j < qx.av; j++)
+                    for (int j = 0; j < qx.Count; j++)
                     {
-                        JobConfig item2 = qx[qx.av - 1 - j].Clone();
-                        this.Frames.c(item2);
+                        JobConfig item2 = qx[qx.Count - 1 - j].Clone();
+                        this.Frames.Add(item2);
                     }
-                    qx.dx();
+                    qx.Clear();
                 }
                 return;
             }
@@ -231,14 +231,14 @@ namespace BrivaTia
         {
             string d = specification.FilterGroups[filterGroupIndex].Name;
             this.boxName = d;
-            int key = specification.Limits.b(this.GetBoxName(), FrameLimits.EntryKind.a);
+            int key = specification.Limits.IndexOfEntry(this.GetBoxName(), FrameLimits.EntryKind.MaximumCabinets);
             const int limit = 100;
-            int num = (key >= 0) ? ((int)specification.Limits[key].c) : limit;
-            if (this.Frames.av > num)
+            int num = (key >= 0) ? ((int)specification.Limits[key].Value) : limit;
+            if (this.Frames.Count > num)
             {
                 this.TrimFrames(specification, num);
             }
-            for (int j = 0; j < this.Frames.av; j++)
+            for (int j = 0; j < this.Frames.Count; j++)
             {
                 string text;
                 string text2;
@@ -247,15 +247,15 @@ namespace BrivaTia
                 double a;
                 if (num2 >= 0)
                 {
-                    int key2 = specification.Connectors[num2].b(this.Frames[j].Frequency);
-                    a = specification.Connectors[num2].d[key2].a;
+                    int key2 = specification.Connectors[num2].FindClosestIndex(this.Frames[j].Frequency);
+                    a = specification.Connectors[num2].Table[key2].a;
                     this.Frames[j].Frequency = a;
                 }
                 else
                 {
                     num2 = -1;
                     int k;
-                    for (k = 0; k < specification.BoxTypes.av; k++)
+                    for (k = 0; k < specification.BoxTypes.Count; k++)
                     {
                         num2 = specification.ChooseOrder(text, specification.BoxTypes[k].Name, this.GetBoxName());
                         if (num2 >= 0)
@@ -265,10 +265,10 @@ namespace BrivaTia
                     }
                     if (num2 >= 0)
                     {
-                        this.Frames[j].Reinitialize(specification.BoxTypes[k].Name, specification.BoxTypes[k].Sections.av);
+                        this.Frames[j].Reinitialize(specification.BoxTypes[k].Name, specification.BoxTypes[k].Sections.Count);
                         specification.LoadConnector(this.Frames[j]);
-                        int key3 = specification.Connectors[num2].b(this.Frames[j].Frequency);
-                        a = specification.Connectors[num2].d[key3].a;
+                        int key3 = specification.Connectors[num2].FindClosestIndex(this.Frames[j].Frequency);
+                        a = specification.Connectors[num2].Table[key3].a;
                         this.Frames[j].Frequency = a;
                     }
                     else
@@ -286,12 +286,12 @@ namespace BrivaTia
 
         private void BuildFrames(Curve curve, Specification specification)
         {
-            this.frames.dx();
-            for (int k = 0; k < curve.b.av; k++)
+            this.frames.Clear();
+            for (int k = 0; k < curve.Items.Count; k++)
             {
-                string name = curve.b[k].b;
-                Box box = specification.BoxTypes.a(name);
-                this.frames.c(new JobConfig(name, box.Sections.av, 0.0));
+                string name = curve.Items[k].BoxName;
+                Box box = specification.BoxTypes.Find(name);
+                this.frames.Add(new JobConfig(name, box.Sections.Count, 0.0));
                 specification.LoadConnector(this.frames[k]);
             }
         }
@@ -335,20 +335,20 @@ namespace BrivaTia
             int num3 = -1;
             int num2;
 
-            for (num2 = 0; num2 < speakerItem.Set.FilterGroups.av; num2++)
+            for (num2 = 0; num2 < speakerItem.Set.FilterGroups.Count; num2++)
             {
-                flag2 = speakerItem.Set.FilterGroups[num2].b;
+                flag2 = speakerItem.Set.FilterGroups[num2].Enabled;
                 this.boxName = speakerItem.Set.FilterGroups[num2].Name;
-                for (int num4 = 0; num4 < speakerItem.Set.BoxTypes.av; num4++)
+                for (int num4 = 0; num4 < speakerItem.Set.BoxTypes.Count; num4++)
                 {
                     Box box = speakerItem.Set.BoxTypes[num4];
                     if (flag2)
                     {
-                        num = speakerItem.Set.Connectors.b(this.boxName, box.Name, this.boxName);
+                        num = speakerItem.Set.Connectors.FindIndex(this.boxName, box.Name, this.boxName);
                     }
                     else
                     {
-                        num = speakerItem.Set.Connectors.b(box.Name, this.boxName, this.boxName);
+                        num = speakerItem.Set.Connectors.FindIndex(box.Name, this.boxName, this.boxName);
                     }
                     if (num >= 0)
                     {
@@ -366,21 +366,21 @@ namespace BrivaTia
                 // Without any frame-box connection no chain can be built.
                 throw new Exception("None of the available Frames connects to a Box!");
             }
-            flag2 = speakerItem.Set.FilterGroups[num2].b;
+            flag2 = speakerItem.Set.FilterGroups[num2].Enabled;
             this.boxName = speakerItem.Set.FilterGroups[num2].Name;
             Box item = speakerItem.Set.BoxTypes[0];
-            for (int num5 = 0; num5 < speakerItem.Set.BoxTypes.av; num5++)
+            for (int num5 = 0; num5 < speakerItem.Set.BoxTypes.Count; num5++)
             {
                 Box box2 = speakerItem.Set.BoxTypes[num5];
                 if (flag2)
                 {
-                    num6 = speakerItem.Set.Connectors.b(box2.Name, box2.Name, this.boxName);
-                    num7 = speakerItem.Set.Connectors.b(this.boxName, box2.Name, this.boxName);
+                    num6 = speakerItem.Set.Connectors.FindIndex(box2.Name, box2.Name, this.boxName);
+                    num7 = speakerItem.Set.Connectors.FindIndex(this.boxName, box2.Name, this.boxName);
                 }
                 else
                 {
-                    num6 = speakerItem.Set.Connectors.b(box2.Name, box2.Name, this.boxName);
-                    num7 = speakerItem.Set.Connectors.b(box2.Name, this.boxName, this.boxName);
+                    num6 = speakerItem.Set.Connectors.FindIndex(box2.Name, box2.Name, this.boxName);
+                    num7 = speakerItem.Set.Connectors.FindIndex(box2.Name, this.boxName, this.boxName);
                 }
                 if (num6 >= 0 && num7 >= 0)
                 {
@@ -389,7 +389,7 @@ namespace BrivaTia
                 }
             }
             item = speakerItem.Set.BoxTypes[num3];
-            this.frames.dx();
+            this.frames.Clear();
             // No box type connects both ways, so a single-element chain is built from the first
             // connection found.
             if (num7 < 0)
@@ -397,9 +397,9 @@ namespace BrivaTia
                 num7 = num;
                 num6 = -1;
             }
-            int key = speakerItem.Set.Connectors[num7].b(0.0);
-            double a = speakerItem.Set.Connectors[num7].d[key].a;
-            this.frames.c(new JobConfig(item.Name, item.Sections.av, a));
+            int key = speakerItem.Set.Connectors[num7].FindClosestIndex(0.0);
+            double a = speakerItem.Set.Connectors[num7].Table[key].a;
+            this.frames.Add(new JobConfig(item.Name, item.Sections.Count, a));
             if (num6 >= 0)
             {
                 // Default element count is 8 when flag b is set and 4 otherwise. The type-a and
@@ -413,34 +413,34 @@ namespace BrivaTia
                 {
                     num8 = 4;
                 }
-                int key2 = speakerItem.Set.Limits.b(this.boxName, FrameLimits.EntryKind.a);
+                int key2 = speakerItem.Set.Limits.IndexOfEntry(this.boxName, FrameLimits.EntryKind.MaximumCabinets);
                 if (key2 >= 0)
                 {
-                    int num9 = (int)speakerItem.Set.Limits[key2].c;
+                    int num9 = (int)speakerItem.Set.Limits[key2].Value;
                     num8 = ((num9 < num8) ? num9 : num8);
                 }
-                int key3 = speakerItem.Set.Limits.c(this.boxName, item.Name, FrameLimits.EntryKind.b);
+                int key3 = speakerItem.Set.Limits.IndexOfMatch(this.boxName, item.Name, FrameLimits.EntryKind.b);
                 if (key3 >= 0)
                 {
-                    int num10 = (int)speakerItem.Set.Limits[key3].c;
+                    int num10 = (int)speakerItem.Set.Limits[key3].Value;
                     num8 = ((num10 < num8) ? num10 : num8);
                 }
-                int key4 = speakerItem.Set.Limits.b(this.boxName, FrameLimits.EntryKind.f);
+                int key4 = speakerItem.Set.Limits.IndexOfEntry(this.boxName, FrameLimits.EntryKind.MinimumCabinets);
                 if (key4 >= 0)
                 {
-                    int num11 = (int)speakerItem.Set.Limits[key4].c;
+                    int num11 = (int)speakerItem.Set.Limits[key4].Value;
                     num8 = ((num11 > num8) ? num11 : num8);
                 }
                 for (int num12 = 0; num12 < num8 - 1; num12++)
                 {
                     // The angles step by 2 degrees converted to radians (0.017453... per degree),
                     // so element n asks for 2n degrees. b selects the nearest table entry.
-                    int key5 = speakerItem.Set.Connectors[num6].b((double)(2.0 * num12 * 0.017453292519943295));
-                    double a2 = speakerItem.Set.Connectors[num6].d[key5].a;
-                    this.frames.c(new JobConfig(item.Name, item.Sections.av, a2));
+                    int key5 = speakerItem.Set.Connectors[num6].FindClosestIndex((double)(2.0 * num12 * 0.017453292519943295));
+                    double a2 = speakerItem.Set.Connectors[num6].Table[key5].a;
+                    this.frames.Add(new JobConfig(item.Name, item.Sections.Count, a2));
                 }
             }
-            for (int num13 = 0; num13 < this.frames.av; num13++)
+            for (int num13 = 0; num13 < this.frames.Count; num13++)
             {
                 speakerItem.Set.LoadConnector(this.frames[num13]);
             }
@@ -453,8 +453,8 @@ namespace BrivaTia
             this.boxName = "";
             this.kind = SpeakerItem.SpeakerKind.Loudspeaker;
             Box box = speakerItem.Set.BoxTypes[index];
-            this.frames.dx();
-            this.frames.c(new JobConfig(box.Name, box.Sections.av, 0.0));
+            this.frames.Clear();
+            this.frames.Add(new JobConfig(box.Name, box.Sections.Count, 0.0));
             speakerItem.Set.LoadConnector(this.frames[0]);
         }
 
@@ -528,7 +528,7 @@ namespace BrivaTia
             // The scope brackets the record; a() presumably writes the start and length header
             // that Process reads, and b() completes it after the body is written.
             ByteWriterScope scope = new ByteWriterScope(writer);
-            scope.a();
+            scope.Begin();
             short num = 0;
             writer.WriteInt16(num);
             // Always writes version 1, so the kind field is always present.
@@ -561,7 +561,7 @@ namespace BrivaTia
                     this.child.Write(writer);
                 }
             }
-            scope.b();
+            scope.End();
         }
 
         object IBoxed.GetValue()

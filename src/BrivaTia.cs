@@ -284,7 +284,7 @@ namespace BrivaTia
             frameSet = new FrameSet();
             error = path + " - file does not exist or is empty";
             byte[] array;
-            if (!FileStore2.r(path, out array))
+            if (!FileStore2.TryReadAllBytes(path, out array))
             {
                 return false;
             }
@@ -294,25 +294,25 @@ namespace BrivaTia
             }
 
             ByteBuffer buffer = new ByteBuffer();
-            buffer.b(array);
+            buffer.Load(array);
             buffer.SeekInt64(0L);
 
             FileHeader header = new FileHeader();
             header.Process(buffer);
 
             // Only header versions 0 and 1 are accepted; each has its own body layout below.
-            if (header.e != 1 && header.e != 0)
+            if (header.Version != 1 && header.Version != 0)
             {
                 error = "Unknown file version.";
                 return false;
             }
             // The load requires field i to be exactly 31; Save writes that same value.
-            if (header.g < 0 || header.i != 31)
+            if (header.Count < 0 || header.Format != 31)
             {
                 error = "Unknown file format.";
                 return false;
             }
-            switch (header.e)
+            switch (header.Version)
             {
                 case 0:
                     {
@@ -342,16 +342,16 @@ namespace BrivaTia
             ByteBuffer buffer = new ByteBuffer();
 
             FileHeader header = new FileHeader();
-            header.a = "EASE\u0003\0";
-            header.b = 1;
-            header.c = 20;
-            header.d = "rd";
-            header.e = 1;
-            header.f = 3;
-            header.g = 1;
+            header.Signature = "EASE\u0003\0";
+            header.Revision = 1;
+            header.Mode = 20;
+            header.Kind = "rd";
+            header.Version = 1;
+            header.Flags = 3;
+            header.Count = 1;
             // 20 + 864 = 884.
-            header.h = 20 + 864;
-            header.i = 31;
+            header.Stride = 20 + 864;
+            header.Format = 31;
             header.Write(buffer);
 
             // A default-valued set fills the leading slot that TryLoad reads and then discards.
@@ -359,12 +359,12 @@ namespace BrivaTia
             empty.Write(buffer);
 
             // g is 1 here, so exactly one real set follows the placeholder.
-            for (short num = 1; num <= header.g; num += 1)
+            for (short num = 1; num <= header.Count; num += 1)
             {
                 frameSet.Write(buffer);
             }
-            byte[] array = buffer.a();
-            FileStore2.s(path, array);
+            byte[] array = buffer.ToArray();
+            FileStore2.WriteAllBytes(path, array);
         }
 
 
@@ -391,7 +391,7 @@ namespace BrivaTia
     public class FrameListFile
     {
         /// <summary>
-        /// A frame list is a header, a name table, a leading record and then header.g records.
+        /// A frame list is a header, a name table, a leading record and then header.Count records.
         /// version must equal the header's version field.
         /// </summary>
         public static bool TryLoadList(string path, int version, out List<FrameRecord> records, out string[] names, out string error)
@@ -400,7 +400,7 @@ namespace BrivaTia
             names = new string[0];
             error = path + " - file does not exist or is empty";
             byte[] array;
-            if (!FileStore2.r(path, out array))
+            if (!FileStore2.TryReadAllBytes(path, out array))
             {
                 return false;
             }
@@ -409,17 +409,17 @@ namespace BrivaTia
                 return false;
             }
             ByteBuffer buffer = new ByteBuffer();
-            buffer.b(array);
+            buffer.Load(array);
             buffer.SeekInt64(0L);
             FileHeader header = new FileHeader();
             header.Process(buffer);
             // Unlike FrameFile, this check accepts any i of 31 or more.
-            if (header.g < 0 || header.i < 31)
+            if (header.Count < 0 || header.Format < 31)
             {
                 error = "Unknown file format.";
                 return false;
             }
-            if (header.e != (short)version)
+            if (header.Version != (short)version)
             {
                 error = "Unknown file version.";
                 return false;
@@ -448,7 +448,7 @@ namespace BrivaTia
             // is not returned.
             FrameRecord record = new FrameRecord();
             record.Process(buffer);
-            for (int j = 0; j < (int)header.g; j++)
+            for (int j = 0; j < (int)header.Count; j++)
             {
                 record = new FrameRecord();
                 record.Process(buffer);
@@ -463,15 +463,15 @@ namespace BrivaTia
             ByteBuffer buffer = new ByteBuffer();
 
             FileHeader header = new FileHeader();
-            header.a = "EASE\u0003\0";
-            header.b = 2;
-            header.c = 20;
-            header.d = title;
-            header.e = (short)version;
-            header.f = 1;
-            header.g = records.Count;
-            header.h = 154;
-            header.i = 0;
+            header.Signature = "EASE\u0003\0";
+            header.Revision = 2;
+            header.Mode = 20;
+            header.Kind = title;
+            header.Version = (short)version;
+            header.Flags = 1;
+            header.Count = records.Count;
+            header.Stride = 154;
+            header.Format = 0;
             header.Write(buffer);
 
             // 16 plus, for each name, its length + 2; for example names "ab" and "c" give 16 + 4 +
@@ -500,23 +500,23 @@ namespace BrivaTia
             // Takes the current 64-bit position and adds 1, then rewinds to offset 0 and rewrites
             // the header with i set. It then seeks back to i - 1, which is the end of the name
             // table, so the records follow there.
-            header.i = (int)(buffer.ReadInt64() + 1L);
+            header.Format = (int)(buffer.ReadInt64() + 1L);
             buffer.WriteInt64(0L);
             header.Write(buffer);
-            buffer.WriteInt64(header.i - 1L);
+            buffer.WriteInt64(header.Format - 1L);
             firstRecord.Write(buffer);
 
             for (int k = 0; k < records.Count; k++)
             {
                 records[k].Write(buffer);
             }
-            byte[] array = buffer.a();
-            FileStore2.s(path, array);
+            byte[] array = buffer.ToArray();
+            FileStore2.WriteAllBytes(path, array);
         }
     }
 
 
-    public class PatchData : ISampleProcessor
+    public class PatchData : ISampleProcessor, ISampleWriter
     {
         public PatchHeader header;
 
@@ -546,6 +546,29 @@ namespace BrivaTia
                 }
             }
             return 0;
+        }
+
+
+        /// <summary>
+        /// Writes the fields in the order Process reads them, the grid again 37 values for each of
+        /// the 72 columns.
+        /// </summary>
+        public void Write(IIntegerWriter writer)
+        {
+            writer.WriteTextCount(this.header.Name ?? "", 16);
+            writer.WriteInt32(this.header.Id);
+            writer.WriteSingle(this.header.Start);
+            writer.WriteSingle(this.header.End);
+            writer.WriteInt16(this.header.Kind);
+            writer.WriteInt16(this.header.Layer);
+            writer.WriteInt32(this.header.Count);
+            for (int i = 0; i < 72; i++)
+            {
+                for (int j = 0; j < 37; j++)
+                {
+                    writer.WriteInt16(this.header.Grid[j, i]);
+                }
+            }
         }
 
 

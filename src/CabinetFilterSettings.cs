@@ -561,13 +561,13 @@ namespace BrivaTia
             // at least one entry per cabinet, in layout order.
             ILabelSet[] Lptr = this.BuildCabinetConfigurations();
 
-            for (int cii = 0; cii < FrmCabinetlayout.Layout.Cabinets.Count; cii++)
+            for (int cii = 0; cii < FrmCabinetlayout.Layout.Buffer.Count; cii++)
             {
-                if (FrmCabinetlayout.GetCabinet(cii).Configuration.LibraryEntry.Short != Lptr[cii].Short)
+                if (FrmCabinetlayout.GetCabinet(cii).Spectrum.Header.Short != Lptr[cii].Short)
                 {
                     // UpdateAllButId keeps each cabinet's identity and takes everything else from
                     // the new configuration.
-                    allUpdatedCabinets.Add(FrmCabinetlayout.GetCabinet(cii).Configuration.UpdateAllButId(Lptr[cii]));
+                    allUpdatedCabinets.Add(FrmCabinetlayout.GetCabinet(cii).Spectrum.AddLabel(Lptr[cii]));
                 }
                 Logger.Instance.Write("Cabinet " + (cii + 1) + " : " + Lptr[cii].Title, Step.First);
             }
@@ -578,12 +578,72 @@ namespace BrivaTia
             // Changes are sent in a single batch after the loop, not one per cabinet.
             if (allUpdatedCabinets.Count > 0)
             {
-                FrmCabinetlayout.StateManager.ChangeCabinets(allUpdatedCabinets);
+                FrmCabinetlayout.StateManager.ExecuteChanges(allUpdatedCabinets);
             }
 
             // The summary is refreshed even when no cabinet changed, because channel counts may
             // differ.
             GetUsedLowShelfFiltersInfoString();
+        }
+
+        /// <summary>
+        /// One target preset per cabinet, in layout order. The cabinet's type key picks the name:
+        /// the bass cabinets take their pattern filter, the tops take the code name built from
+        /// the number of tops of their size. The name is looked up among the presets of the
+        /// cabinet's box type; a cabinet of another type, or one whose type offers no preset of
+        /// that name, keeps its current preset, and the latter is reported in Messages.
+        /// </summary>
+        private ILabelSet[] BuildCabinetConfigurations()
+        {
+            mMessages.Clear();
+            int numberOfSpeakers = FrmConfigFilter.CountNonTenWChannels();
+            int numberOfSubwoofers = FrmConfigFilter.CountNonFiveWChannels();
+            ILabelSet[] configurations = new ILabelSet[FrmCabinetlayout.Layout.Buffer.Count];
+            for (int cabinetIndex = 0; cabinetIndex < configurations.Length; cabinetIndex++)
+            {
+                IAnalysisResult cabinet = FrmCabinetlayout.GetCabinet(cabinetIndex);
+                string typeKey = cabinet.Bands.Name;
+                string presetName = null;
+                if (PinPointController.IsTenBFrontKey(typeKey))
+                {
+                    presetName = GetSequenza10Filter(mConfigurationModel, cabinetIndex);
+                }
+                else if (PinPointController.IsTenBRearKey(typeKey))
+                {
+                    presetName = GetCressonettFilter(mConfigurationModel, cabinetIndex);
+                }
+                else if (PinPointController.IsFiveBKey(typeKey))
+                {
+                    presetName = GetSubwooferFilter(mConfigurationModel, cabinetIndex);
+                }
+                else if (PinPointController.IsTenWattKey(typeKey))
+                {
+                    presetName = GetSequenza10CodeName(numberOfSpeakers, mConfigurationModel, cabinetIndex);
+                }
+                else if (PinPointController.IsFiveWattKey(typeKey))
+                {
+                    presetName = GetSubwooferCodeName(numberOfSubwoofers, mConfigurationModel, cabinetIndex);
+                }
+
+                ILabelSet preset;
+                if (presetName != null && cabinet.Bands.Tags.TryGetValue(presetName, out preset))
+                {
+                    configurations[cabinetIndex] = preset;
+                }
+                else
+                {
+                    configurations[cabinetIndex] = cabinet.Spectrum.Header;
+                    if (presetName != null)
+                    {
+                        Message message = new Message();
+                        message.Category = "Filter Settings";
+                        message.Type = MessageType.Warning;
+                        message.Text = "Cabinet " + (cabinetIndex + 1) + ": the filter setting " + presetName + " is not available, the current setting is kept.";
+                        mMessages.Add(message);
+                    }
+                }
+            }
+            return configurations;
         }
 
         private void GetUsedLowShelfFiltersInfoString()
@@ -615,15 +675,15 @@ namespace BrivaTia
         {
             // The cabinet's type key decides which of the three filter families applies. Cabinets
             // of any other type give an empty string.
-            if (PinPointController.IsTenBFrontKey(FrmCabinetlayout.GetCabinet(cabinetIndex).Definition.TypeKey))
+            if (PinPointController.IsTenBFrontKey(FrmCabinetlayout.GetCabinet(cabinetIndex).Bands.Name))
             {
                 return GetSequenza10Filter(mConfigurationModel, cabinetIndex);
             }
-            else if (PinPointController.IsTenBRearKey(FrmCabinetlayout.GetCabinet(cabinetIndex).Definition.TypeKey))
+            else if (PinPointController.IsTenBRearKey(FrmCabinetlayout.GetCabinet(cabinetIndex).Bands.Name))
             {
                 return GetCressonettFilter(mConfigurationModel, cabinetIndex);
             }
-            else if (PinPointController.IsFiveBKey(FrmCabinetlayout.GetCabinet(cabinetIndex).Definition.TypeKey))
+            else if (PinPointController.IsFiveBKey(FrmCabinetlayout.GetCabinet(cabinetIndex).Bands.Name))
             {
                 return GetSubwooferFilter(mConfigurationModel, cabinetIndex);
             }
@@ -638,7 +698,7 @@ namespace BrivaTia
         /// </summary>
         internal List<Tuple<string, string>> GetFilterOptions(int cabinetIndex)
         {
-            if (PinPointController.IsTenBFrontKey(FrmCabinetlayout.GetCabinet(cabinetIndex).Definition.TypeKey))
+            if (PinPointController.IsTenBFrontKey(FrmCabinetlayout.GetCabinet(cabinetIndex).Bands.Name))
             {
                 var lShelfWet = mConfigurationModel.BassBoostFlag;
                 if (lShelfWet)
@@ -668,7 +728,7 @@ namespace BrivaTia
                     return retval;
                 }
             }
-            else if (PinPointController.IsTenBRearKey(FrmCabinetlayout.GetCabinet(cabinetIndex).Definition.TypeKey))
+            else if (PinPointController.IsTenBRearKey(FrmCabinetlayout.GetCabinet(cabinetIndex).Bands.Name))
             {
                 var lShelfWet = mConfigurationModel.BassBoostFlag;
 
@@ -695,7 +755,7 @@ namespace BrivaTia
                     return retval;
                 }
             }
-            else if (PinPointController.IsFiveBKey(FrmCabinetlayout.GetCabinet(cabinetIndex).Definition.TypeKey))
+            else if (PinPointController.IsFiveBKey(FrmCabinetlayout.GetCabinet(cabinetIndex).Bands.Name))
             {
                 var item1 = new Tuple<string, string>("5B", "Standard");
                 var item2 = new Tuple<string, string>("5B + 5B-BASSB", "Bass Boost");
@@ -736,15 +796,15 @@ namespace BrivaTia
         /// </summary>
         internal void SetFilterPattern(int cabinetIndex, string filterClass)
         {
-            if (PinPointController.IsTenBFrontKey(FrmCabinetlayout.GetCabinet(cabinetIndex).Definition.TypeKey))
+            if (PinPointController.IsTenBFrontKey(FrmCabinetlayout.GetCabinet(cabinetIndex).Bands.Name))
             {
                 this.mConfigurationModel.PatternTypes[cabinetIndex] = GetSequenza10FilterType(filterClass);
             }
-            else if (PinPointController.IsTenBRearKey(FrmCabinetlayout.GetCabinet(cabinetIndex).Definition.TypeKey))
+            else if (PinPointController.IsTenBRearKey(FrmCabinetlayout.GetCabinet(cabinetIndex).Bands.Name))
             {
                 this.mConfigurationModel.RearPatternTypes[cabinetIndex] = GetCardioidFilterType(filterClass);
             }
-            else if (PinPointController.IsFiveBKey(FrmCabinetlayout.GetCabinet(cabinetIndex).Definition.TypeKey))
+            else if (PinPointController.IsFiveBKey(FrmCabinetlayout.GetCabinet(cabinetIndex).Bands.Name))
             {
                 this.mConfigurationModel.BassTypes[cabinetIndex] = GetSubwooferFilterType(filterClass);
             }
@@ -766,21 +826,21 @@ namespace BrivaTia
                 Logger.Instance.Write("======= Read filters from GLL : start ========", Step.First);
                 Logger.Instance.Write("==============================================", Step.First);
 
-                for (int ic = 0; ic < FrmCabinetlayout.Layout.Cabinets.Count; ic++)
+                for (int ic = 0; ic < FrmCabinetlayout.Layout.Buffer.Count; ic++)
                 {
                     // Low-cut is ORed over all cabinets, so one cabinet with low-cut switches it
                     // on for the whole array at the next write.
-                    Lptr.BassBoostFlag = Lptr.BassBoostFlag || GetWetStateCressonettFilter(FrmCabinetlayout.GetCabinet(ic).Configuration.LibraryEntry.Short);
-                    Lptr.HighBassFlags[ic] = GetHighBoostStateCressonettFilter(FrmCabinetlayout.GetCabinet(ic).Configuration.LibraryEntry.Short);
-                    Lptr.StraightFlags[ic] = GetStraitStateCressonettFilter(FrmCabinetlayout.GetCabinet(ic).Configuration.LibraryEntry.Short);
+                    Lptr.BassBoostFlag = Lptr.BassBoostFlag || GetWetStateCressonettFilter(FrmCabinetlayout.GetCabinet(ic).Spectrum.Header.Short);
+                    Lptr.HighBassFlags[ic] = GetHighBoostStateCressonettFilter(FrmCabinetlayout.GetCabinet(ic).Spectrum.Header.Short);
+                    Lptr.StraightFlags[ic] = GetStraitStateCressonettFilter(FrmCabinetlayout.GetCabinet(ic).Spectrum.Header.Short);
                     // All three converters run on every cabinet, and each falls back to its
                     // default for names of other families. Only the one matching the cabinet type
                     // is used later.
-                    Lptr.PatternTypes[ic] = GetSequenza10FilterType(FrmCabinetlayout.GetCabinet(ic).Configuration.LibraryEntry.Short);
-                    Lptr.RearPatternTypes[ic] = GetCardioidFilterType(FrmCabinetlayout.GetCabinet(ic).Configuration.LibraryEntry.Short);
-                    Lptr.BassTypes[ic] = GetSubwooferFilterType(FrmCabinetlayout.GetCabinet(ic).Configuration.LibraryEntry.Short);
+                    Lptr.PatternTypes[ic] = GetSequenza10FilterType(FrmCabinetlayout.GetCabinet(ic).Spectrum.Header.Short);
+                    Lptr.RearPatternTypes[ic] = GetCardioidFilterType(FrmCabinetlayout.GetCabinet(ic).Spectrum.Header.Short);
+                    Lptr.BassTypes[ic] = GetSubwooferFilterType(FrmCabinetlayout.GetCabinet(ic).Spectrum.Header.Short);
 
-                    Logger.Instance.Write("Cabinet " + (ic + 1) + " : " + FrmCabinetlayout.GetCabinet(ic).Configuration.LibraryEntry.Title, Step.First);
+                    Logger.Instance.Write("Cabinet " + (ic + 1) + " : " + FrmCabinetlayout.GetCabinet(ic).Spectrum.Header.Title, Step.First);
                 }
                 Logger.Instance.Write("==============================================", Step.First);
                 Logger.Instance.Write("======= Read filters from GLL : finisched ====", Step.First);

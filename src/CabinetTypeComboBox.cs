@@ -66,7 +66,7 @@ namespace BrivaTia
             if (this.lastSelectedIndex != this.SelectedIndex)
             {
                 this.lastSelectedIndex = this.SelectedIndex;
-                ChangeNotifier.d(this.SelectionChanged);
+                ChangeNotifier.UseAction(this.SelectionChanged);
             }
         }
 

@@ -209,10 +209,10 @@ namespace BrivaTia
                 {
                     // Each bin is wrapped again before and after the delay term is added, so the
                     // sum stays within plus or minus pi before the final unwrap.
-                    phases[index] = TrigHelpers.Wrap(phases[index], System.Math.PI);
+                    phases[index] = TrigHelpers.WrapAngle(phases[index], System.Math.PI);
                     // Adding index*step*2*pi*delay undoes the linear phase that the fit found,
                     // which leaves only the residual phase.
-                    phases[index] = TrigHelpers.Wrap(phases[index] + index * step * 2 * System.Math.PI * estimatedDelay, System.Math.PI);
+                    phases[index] = TrigHelpers.WrapAngle(phases[index] + index * step * 2 * System.Math.PI * estimatedDelay, System.Math.PI);
                 }
                 VectorOps.Unwrap(phases);
             }
@@ -800,9 +800,9 @@ namespace BrivaTia
         /// </summary>
         protected void IntegrateRange(double from, double to, Channel.ChannelKind kind, out double level, out double phase)
         {
-            double start = settings.IndexAt(from);
+            double start = settings.FractionalIndex(from);
             int startIndex = (int)System.Math.Round(start);
-            double end = settings.IndexAt(to);
+            double end = settings.FractionalIndex(to);
             int endIndex = (int)System.Math.Round(end);
             // A zero-width range divides by zero here.
             double width = settings.FrequencyAt(end) - settings.FrequencyAt(start);
@@ -854,8 +854,8 @@ namespace BrivaTia
         /// </summary>
         protected void WeightedSum(double from, double to, Channel.ChannelKind kind, out double result)
         {
-            int startIndex = (int)System.Math.Round(settings.IndexAt(from));
-            int endIndex = (int)System.Math.Round(settings.IndexAt(to));
+            int startIndex = (int)System.Math.Round(settings.FractionalIndex(from));
+            int endIndex = (int)System.Math.Round(settings.FractionalIndex(to));
             double sum = 0;
             double weight = (1.0 / (endIndex - startIndex + 1));
             for (int band = startIndex; band <= endIndex; band++)
@@ -908,7 +908,7 @@ namespace BrivaTia
         protected void Propagate(ChannelModel.Pass pass, double step, ChannelModel output)
         {
             Spectrum target = output.Settings;
-            bool sameSettings = target.SameAs(this.Settings);
+            bool sameSettings = target.IsSameAs(this.Settings);
             if (sameSettings)
             {
                 double requested = step;
@@ -938,7 +938,7 @@ namespace BrivaTia
         /// </summary>
         public void Refresh(Spectrum target)
         {
-            if(target.SameAs(this.Settings))
+            if(target.IsSameAs(this.Settings))
             {
                 return;
             }
@@ -968,7 +968,7 @@ namespace BrivaTia
             this.Unpack(out spectrum, out first, out second, out offset);
             double[] levels;
             double[] phases;
-            if (target.SameAs(this.Settings))
+            if (target.IsSameAs(this.Settings))
             {
                 levels = first;
                 phases = second;
@@ -1064,7 +1064,7 @@ namespace BrivaTia
         protected void Combine(ChannelModel other, ChannelModel.Combination mode)
         {
             ChannelModel source = other;
-            bool sameSettings = settings.SameAs(other.Settings);
+            bool sameSettings = settings.IsSameAs(other.Settings);
             if (!sameSettings)
             {
                 source = this.Clone();
@@ -1262,7 +1262,7 @@ namespace BrivaTia
                 // input is blended into a clone of the output, so the caller's models are never
                 // modified.
                 resampled[input] = inputs[input];
-                if (!spectrum.SameAs(inputs[input].Settings))
+                if (!spectrum.IsSameAs(inputs[input].Settings))
                 {
                     resampled[input] = output.Clone();
                     inputs[input].Blend(ChannelModel.Pass.Forward, resampled[input]);
@@ -1273,7 +1273,7 @@ namespace BrivaTia
                     for (int filter = 0; filter < filters.GetLength(1); filter++)
                     {
                         resampledFilters[input, filter] = filters[input, filter];
-                        if (!spectrum.SameAs(filters[input, filter].Settings))
+                        if (!spectrum.IsSameAs(filters[input, filter].Settings))
                         {
                             resampledFilters[input, filter] = output.Clone();
                             filters[input, filter].Blend(ChannelModel.Pass.Forward, resampledFilters[input, filter]);

@@ -68,13 +68,13 @@ namespace BrivaTia
 
             // The payload is enclosed by scope.a and scope.b, which frame the block that Process
             // reads as a start position followed by a length.
-            scope.a(); {
+            scope.Begin(); {
                 const short version = 0; const short minorVersion = 0;
                 writer.WriteInt16(version);
                 writer.WriteInt16(minorVersion);
                 processor.Write(writer);
             }
-            scope.b();
+            scope.End();
         }
 
         public int Process(IIntegerReader reader)

@@ -1,6 +1,6 @@
 namespace BrivaTia
 {
-	public class CloneableRecord : ItemCollection<rp>
+	public class CloneableRecord : ItemCollection<InputItem>
 	{
 		/// <summary>
 		/// Copies this collection's items into a new instance via b.
@@ -8,7 +8,7 @@ namespace BrivaTia
 		public CloneableRecord Clone()
 		{
 			CloneableRecord copy = new CloneableRecord();
-			this.b(copy);
+			this.CopyTo(copy);
 			return copy;
 		}
 	}

@@ -20,7 +20,7 @@ namespace BrivaTia
                 // Null and wrong-category files are rejected before any field is set.
                 throw new ArgumentNullException();
             }
-            if (gll.Category != GllTypes.Cluster)
+            if (gll.Category != SpeakerItem.SpeakerKind.Cluster)
             {
                 throw new ArgumentException("gll-file is not of gll-type Cluster!");
             }
@@ -28,15 +28,15 @@ namespace BrivaTia
             _soundSources = new Dictionary<string, IBand>();
             // Dictionary.Add throws on a repeated name, so source names must be unique in the
             // file.
-            for (var sourceIndex = 0; sourceIndex < _gll.Set.Sources.Length; sourceIndex++)
+            for (var sourceIndex = 0; sourceIndex < _gll.Set.BoxTypes.Count; sourceIndex++)
             {
-                _soundSources.Add(_gll.Set.Sources[sourceIndex].Name, new SequenceModel(_gll, _gll.Set.Sources[sourceIndex]));
+                _soundSources.Add(_gll.Set.BoxTypes[sourceIndex].Name, new SequenceModel(_gll, _gll.Set.BoxTypes[sourceIndex]));
             }
             // Built after the sources because each configuration is given the source dictionary.
             _soundSourceConfiguration = new Dictionary<string, SoundSourceConfiguration>();
-            for (var sourceConfigurationIndex = 0; sourceConfigurationIndex < _gll.Set.SourceConfigurations.Length; sourceConfigurationIndex++)
+            for (var sourceConfigurationIndex = 0; sourceConfigurationIndex < _gll.Set.Presets.Count; sourceConfigurationIndex++)
             {
-                _soundSourceConfiguration.Add(_gll.Set.SourceConfigurations[sourceConfigurationIndex].Name, new SoundSourceConfiguration(_soundSources, _gll.Set.SourceConfigurations[sourceConfigurationIndex]));
+                _soundSourceConfiguration.Add(_gll.Set.Presets[sourceConfigurationIndex].Name, new SoundSourceConfiguration(_soundSources, _gll.Set.Presets[sourceConfigurationIndex]));
             }
         }
         public SpeakerItem Gll

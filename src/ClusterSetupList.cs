@@ -10,7 +10,7 @@ namespace BrivaTia
 			var copy = new ClusterSetupList();
 			checked
 			{
-				this.b(copy);
+				this.CopyTo(copy);
 				return copy;
 			}
 		}

@@ -25,7 +25,7 @@ namespace BrivaTia
             ByteBuffer chinBinStream = new ByteBuffer();
             byte[] heapObjects;
 
-            FileStore2.ReadFile(fp1, out heapObjects);
+            FileStore2.TryReadAllBytes(fp1, out heapObjects);
             chinBinStream.Load(heapObjects);
             // The first two integers of the job file are read only to move past them.
             chinBinStream.ReadInt32();
@@ -66,7 +66,7 @@ namespace BrivaTia
             MeasurementPoint dan = new MeasurementPoint(0, big, loudspeaker, length, depth / 1000, throughput, t_DeltaL, 4, 0.0, 0.0, 0);
             // The same buffer is reloaded with the coefficient file, so no job-file field can be
             // read after this line.
-            FileStore2.ReadFile(fp2, out heapObjects);
+            FileStore2.TryReadAllBytes(fp2, out heapObjects);
             chinBinStream.Load(heapObjects);
             // Reads the Q doubles that FitCoefficients writes, in the same order.
             double[] coeffs = new double[Q];
@@ -339,7 +339,7 @@ namespace BrivaTia
                 chouBinStream.WriteDouble(coefficients[i]);
             }
             byte[] ur = chouBinStream.ToArray();
-            FileStore2.WriteFile("C:\\RemoteCoeffs.dat", ur);
+            FileStore2.WriteAllBytes("C:\\RemoteCoeffs.dat", ur);
 
 
 

@@ -20,6 +20,7 @@ namespace BrivaTia
             this.mDescription = description;
         }
 
+        public abstract void Apply ();
         public abstract IMergeable Merge (IMergeable other);
         public abstract object Resolve();
     }

@@ -5,7 +5,7 @@ namespace BrivaTia
 		public Container Clone()
 		{
 			var copy = new Container();
-			copy.data = this.data.a();
+			copy.data = this.data.Clone();
 			return copy;
 		}
 
@@ -50,7 +50,7 @@ namespace BrivaTia
 					reader.ReadInt32();
 				}
 				// A failure in either part seeks to the record end and returns -1.
-				if (this.data.a.Process(reader) != 0)
+				if (this.data.Position.Process(reader) != 0)
 				{
 					reader.SeekInt64(start + length);
 					return -1;
@@ -60,7 +60,7 @@ namespace BrivaTia
 					reader.ReadInt32();
 					reader.ReadInt32();
 				}
-				if (this.data.b.Process(reader) != 0)
+				if (this.data.Direction.Process(reader) != 0)
 				{
 					reader.SeekInt64(start + length);
 					return -1;
@@ -73,13 +73,13 @@ namespace BrivaTia
 		public void Write(IIntegerWriter writer)
 		{
 			var scope = new ByteWriterScope(writer);
-			scope.a();
+			scope.Begin();
 			writer.WriteInt16(0);
 			// Writes version 1, so the skipped version 0 fields are never produced.
 			short version = (short)1;
 			writer.WriteInt16(version);
 			this.data.Write(writer);
-			scope.b();
+			scope.End();
 		}
 
 		object IBoxed.GetValue()

@@ -14,7 +14,7 @@ namespace BrivaTia
         {
             // Scaling by ln(10)/20 and then exponentiating gives 10^(level/20); for example 20 dB
             // becomes exp(2.3026), which is 10.
-            ArrayOps.m(Math.Log(10) / 20, levels);
+            ArrayOps.Scale(Math.Log(10) / 20, levels);
             ArrayOps.o(levels);
         }
 
@@ -26,7 +26,7 @@ namespace BrivaTia
         public static void PowerFromDbInPlace(double[] levels)
         {
             // Scaling by ln(10)/10 turns exp into 10^(level/10); 10 dB gives a power of 10.
-            ArrayOps.m(Math.Log(10) / 10, levels);
+            ArrayOps.Scale(Math.Log(10) / 10, levels);
             ArrayOps.o(levels);
         }
 
@@ -40,7 +40,7 @@ namespace BrivaTia
             // Natural log first, then scaling by 20/ln(10), gives 20·log10; an amplitude of 10
             // gives 20 dB.
             ArrayOps.q(amplitudes);
-            ArrayOps.m(20 / Math.Log(10), amplitudes);
+            ArrayOps.Scale(20 / Math.Log(10), amplitudes);
         }
 
         public static double DbFromPower(double power)
@@ -51,7 +51,7 @@ namespace BrivaTia
         public static void DbFromPowerInPlace(double[] powers)
         {
             ArrayOps.q(powers);
-            ArrayOps.m(10 / Math.Log(10), powers);
+            ArrayOps.Scale(10 / Math.Log(10), powers);
         }
 
         public static double SquareRoot(double value)
@@ -84,7 +84,7 @@ namespace BrivaTia
         public static void DbPolarToRectArrays(double[] levels, double[] phases, out double[] real, out double[] imaginary)
         {
             // The levels are copied first so the caller's array is not converted in place.
-            var amplitudes = VectorOps.z(levels);
+            var amplitudes = VectorOps.Copy(levels);
             AmplitudeFromDbInPlace(amplitudes);
             ArrayOps.af(amplitudes, phases, out real, out imaginary);
         }
@@ -93,7 +93,7 @@ namespace BrivaTia
         {
             // The levels array is overwritten with amplitudes before it is applied to the values.
             AmplitudeFromDbInPlace(levels);
-            VectorOps.ay(levels, values);
+            VectorOps.PolarToComplex(levels, values);
         }
 
         public static void SqrtPolarToRect(double power, double phase, out double real, out double imaginary)
@@ -105,7 +105,7 @@ namespace BrivaTia
 
         public static void SqrtPolarToRectArrays(double[] powers, double[] phases, out double[] real, out double[] imaginary)
         {
-            var amplitudes = VectorOps.z(powers);
+            var amplitudes = VectorOps.Copy(powers);
             SquareRootInPlace(amplitudes);
             ArrayOps.af(amplitudes, phases, out real, out imaginary);
         }
@@ -114,7 +114,7 @@ namespace BrivaTia
         {
             // The powers array is overwritten with its square roots.
             SquareRootInPlace(powers);
-            VectorOps.ay(powers, values);
+            VectorOps.PolarToComplex(powers, values);
         }
 
         public static void PolarToRect(double amplitude, double phase, out double real, out double imaginary)
@@ -130,7 +130,7 @@ namespace BrivaTia
 
         public static void ApplyGain(double[] gains, double[] values)
         {
-            VectorOps.ay(gains, values);
+            VectorOps.PolarToComplex(gains, values);
         }
 
         public static double MagnitudeDb(double real, double imaginary)
@@ -225,28 +225,28 @@ namespace BrivaTia
 
         public static void InterpolateSpectrum(Spectrum source, double[] levels, Spectrum target, double bandwidth, out double[] result)
         {
-            var positions = new double[source.a];
+            var positions = new double[source.Count];
             // The end slopes are the first and last level differences scaled by the spectrum's
             // spacing factor; at least two bands are required.
-            var startSlope = (levels[1] - levels[0]) * ((Scaling)source).b;
-            var endSlope = (levels[source.a - 1] - levels[source.a - 2]) * ((Scaling)source).b;
-            for (var i = 0; i < source.a; i++)
+            var startSlope = (levels[1] - levels[0]) * ((Scaling)source).Resolution;
+            var endSlope = (levels[source.Count - 1] - levels[source.Count - 2]) * ((Scaling)source).Resolution;
+            for (var i = 0; i < source.Count; i++)
             {
-                positions[i] = source.p(i);
+                positions[i] = source.CenterFrequency(i);
             }
             // Levels are clamped to the range -200 to 200 during interpolation.
-            var interpolator = new Interpolator(source.a, ref positions, ref levels, startSlope, endSlope, -200, 200);
+            var interpolator = new Interpolator(source.Count, ref positions, ref levels, startSlope, endSlope, -200, 200);
             var quadrature = new Optimizer(interpolator, 10, 0.1, 0.001, 2);
-            target.f();
+            target.GetFrequencies();
             // Source band edges bound the integration of the interpolated curve.
-            var sourceEdges = source.f();
-            result = new double[target.a];
-            for (var i = 0; i < target.a; i++)
+            var sourceEdges = source.GetFrequencies();
+            result = new double[target.Count];
+            for (var i = 0; i < target.Count; i++)
             {
                 // Each target band spans half the bandwidth either side of its centre, mapped
                 // through Scaling.b before integration.
-                var lower = Scaling.b(target.p(i) - 0.5 * bandwidth);
-                var upper = Scaling.b(target.p(i) + 0.5 * bandwidth);
+                var lower = Scaling.ToHertz(target.CenterFrequency(i) - 0.5 * bandwidth);
+                var upper = Scaling.ToHertz(target.CenterFrequency(i) + 0.5 * bandwidth);
                 result[i] = Fitter.d(quadrature, sourceEdges, lower, upper);
             }
             // The integrated values are powers, so they are converted with the 10·log10 rule, not
@@ -256,26 +256,26 @@ namespace BrivaTia
 
         public static void InterpolateSpectrumFiltered(Spectrum source, double[] levels, Spectrum target, out double[] result)
         {
-            var positions = new double[source.a];
-            var startSlope = (levels[1] - levels[0]) * ((Scaling)source).b;
-            var endSlope = (levels[source.a - 1] - levels[source.a - 2]) * ((Scaling)source).b;
-            for (var i = 0; i < source.a; i++)
+            var positions = new double[source.Count];
+            var startSlope = (levels[1] - levels[0]) * ((Scaling)source).Resolution;
+            var endSlope = (levels[source.Count - 1] - levels[source.Count - 2]) * ((Scaling)source).Resolution;
+            for (var i = 0; i < source.Count; i++)
             {
-                positions[i] = source.p(i);
+                positions[i] = source.CenterFrequency(i);
             }
-            var interpolator = new Interpolator(source.a, ref positions, ref levels, startSlope, endSlope, -200, 200);
+            var interpolator = new Interpolator(source.Count, ref positions, ref levels, startSlope, endSlope, -200, 200);
             var quadrature = new Optimizer(interpolator, 10, 0.1, 0.001, 2);
             var targetEdges = target.g();
-            var sourceEdges = source.f();
-            result = new double[target.a];
+            var sourceEdges = source.GetFrequencies();
+            result = new double[target.Count];
             Fitter.f(quadrature, sourceEdges, targetEdges, result);
             DbFromPowerInPlace(result);
         }
 
         public static void ResampleIndices(Spectrum source, double[] values, Spectrum target, out double[] result)
         {
-            result = new double[target.a];
-            for (var i = 0; i < target.a; i++)
+            result = new double[target.Count];
+            for (var i = 0; i < target.Count; i++)
             {
                 // The fractional source index is rounded and clamped to the valid range, so
                 // targets outside the source repeat the first or last value.

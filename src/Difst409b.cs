@@ -38,7 +38,7 @@ namespace BrivaTia
             double defaultSpeed = 340;
             double speedOfSound = defaultSpeed;
             Waveform result = new Waveform(spectrum);
-            double[] frequencies = spectrum.f();
+            double[] frequencies = spectrum.GetFrequencies();
             double[] levels = new double[frequencies.Length];
             double[] phases = new double[frequencies.Length];
             if ((theta > 0))
@@ -56,7 +56,7 @@ namespace BrivaTia
                     phases[index] = value.e;
                 }
             }
-            result.Store(spectrum.b(), levels, phases, 0);
+            result.Store(spectrum.Clone(), levels, phases, 0);
             return result;
         }
         
@@ -66,13 +66,13 @@ namespace BrivaTia
         public void Write(IIntegerWriter writer)
         {
             ByteWriterScope scope = new ByteWriterScope(writer);
-            scope.a();
+            scope.Begin();
             short version = 0;
             writer.WriteInt16(version);
             short flag = 0;
             writer.WriteInt16(flag);
             writer.WriteDouble(this.radius);
-            scope.b();
+            scope.End();
         }
         
         /// <summary>
@@ -157,7 +157,7 @@ namespace BrivaTia
             double defaultSpeed = 340;
             double speedOfSound = defaultSpeed;
             Waveform result = new Waveform(spectrum);
-            double[] frequencies = spectrum.f();
+            double[] frequencies = spectrum.GetFrequencies();
             double[] levels = new double[frequencies.Length];
             double[] phases = new double[frequencies.Length];
             if ((theta > 0))
@@ -190,21 +190,21 @@ namespace BrivaTia
                     phases[index] = value.e;
                 }
             }
-            result.Store(spectrum.b(), levels, phases, 0);
+            result.Store(spectrum.Clone(), levels, phases, 0);
             return result;
         }
         
         public void Write(IIntegerWriter writer)
         {
             ByteWriterScope scope = new ByteWriterScope(writer);
-            scope.a();
+            scope.Begin();
             short version = 0;
             writer.WriteInt16(version);
             short flag = 0;
             writer.WriteInt16(flag);
             writer.WriteDouble(this.width);
             writer.WriteDouble(this.height);
-            scope.b();
+            scope.End();
         }
         
         /// <summary>
@@ -247,7 +247,7 @@ namespace BrivaTia
         public NamedEntryCollection Duplicate()
         {
             NamedEntryCollection copy = new NamedEntryCollection();
-            this.b(copy);
+            this.CopyTo(copy);
             return copy;
         }
         
@@ -258,7 +258,7 @@ namespace BrivaTia
         public int IndexOfEntry(string name, FrameLimits.EntryKind kind)
         {
             int index = 0;
-            for (; index < this.av; ++index)
+            for (; index < this.Count; ++index)
             {
                 if ((this[index].b == "" || this[index].b == name))
                 {
@@ -277,7 +277,7 @@ namespace BrivaTia
         public int IndexOfMatch(string name, string detail, FrameLimits.EntryKind kind)
         {
             int index = 0;
-            for (; index < this.av; ++index)
+            for (; index < this.Count; ++index)
             {
                 if ((this[index].b == "" || this[index].b == name))
                 {

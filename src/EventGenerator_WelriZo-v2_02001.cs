@@ -104,11 +104,11 @@ namespace BrivaTia
 		/// </summary>
 		public static bool Exists(IArchive dicLoad, ConfigKey rootKey)
 		{
-			if (dicLoad.ContainsKey(rootKey))
+			if (dicLoad.Exists(rootKey))
 				return true;
 			else
 			{
-				if (dicLoad.IsReference(rootKey))
+				if (dicLoad.IsEmptyEntry(rootKey))
 					return true;
 				else
 					return dicLoad.IsNullEntry(rootKey);
@@ -139,16 +139,16 @@ namespace BrivaTia
 				return loadHelpData.LoadedObjects[rootKey];
 			}
 
-			if (dicLoad.IsReference(rootKey))
+			if (dicLoad.IsEmptyEntry(rootKey))
 			{
 				// A reference entry holds the key under which the object was first saved; loading
 				// continues there, so every referring key yields the one instance.
-				ConfigKey referencedKey = dicLoad.GetReference(rootKey);
+				ConfigKey referencedKey = dicLoad.ResolveKey(rootKey);
 				return Load(dicLoad, referencedKey, loadHelpData);
 			}
 
 			// first lets determine the type of the object to be loaded. 
-			string type = dicLoad.GetType_(rootKey);
+			string type = dicLoad.ReadString(rootKey);
 
 			// Any type name absent from the registry stops the load; no fallback type is tried.
 			if (!_registeredCreatorMethods.ContainsKey(type))
@@ -156,10 +156,10 @@ namespace BrivaTia
 
 
 			Factory instanceCreator;
-			if (dicLoad.HasVersion)
+			if (dicLoad.IsPersistent)
 			{
-				int v1 = dicLoad.GetVersion1(rootKey),
-					v2 = dicLoad.GetVersion2(rootKey);
+				int v1 = dicLoad.ReadSize(rootKey),
+					v2 = dicLoad.ReadCount(rootKey);
 				Version ver = new Version(v1, v2);
 				List<Tuple<Version, Factory>> possibleCreators = new List<Tuple<Version, Factory>>();
 				foreach (Tuple<Version, Factory> tup in _registeredCreatorMethods[type])
@@ -217,11 +217,11 @@ namespace BrivaTia
 				// An object seen before is written once under its first key; any other key gets
 				// only a reference to that key. Saving again under the same first key writes
 				// nothing.
-				if (saveHelpData.Contains(lslt.Identity))
+				if (saveHelpData.Contains(lslt.Metadata))
 				{
-					if (rootKey != saveHelpData.GetRootKey(lslt.Identity))
+					if (rootKey != saveHelpData.GetRootKey(lslt.Metadata))
 					{
-						dicSave.SetEntry(rootKey, saveHelpData.GetRootKey(lslt.Identity).ToText());
+						dicSave.WriteLabel(rootKey, saveHelpData.GetRootKey(lslt.Metadata).ToText());
 						return;
 					}
 				}
@@ -234,14 +234,14 @@ namespace BrivaTia
 
 					// Registered before Attach so that child objects pointing back to this object
 					// are written as references instead of being saved again.
-					saveHelpData.Add(new KeyValuePair<CloneContext,ConfigKey>(objectToSave.Identity, rootKey));
+					saveHelpData.Add(new KeyValuePair<CloneContext,ConfigKey>(objectToSave.Metadata, rootKey));
 					
-					dicSave.SetType(rootKey, objectToSave.Title);
+					dicSave.WriteString(rootKey, objectToSave.Title);
 					
-					if (dicSave.HasVersion)
+					if (dicSave.IsPersistent)
 					{
-						dicSave.SetVersion1(rootKey, objectToSave.Owner.MajorVersion);
-						dicSave.SetVersion2(rootKey, objectToSave.Owner.MinorVersion);
+						dicSave.WriteInt(rootKey, objectToSave.Owner.MajorVersion);
+						dicSave.WriteSize(rootKey, objectToSave.Owner.MinorVersion);
 					}
 					
 					lslt.Attach(dicSave, rootKey, saveHelpData);
@@ -249,7 +249,7 @@ namespace BrivaTia
 				}
 			}
 			else
-				dicSave.SetNullEntry(rootKey);
+				dicSave.WriteNull(rootKey);
 		}
 
 
@@ -260,10 +260,10 @@ namespace BrivaTia
 		public static bool IsNestedPresent(IArchive dicLoad, ConfigKey rootKey)
 		{
 			ConfigKey newKey = rootKey.ToCollectionKey();
-			if (dicLoad.HasValue(newKey))
+			if (dicLoad.Contains(newKey))
 				return true;
 			else
-				return dicLoad.IsReference(newKey);
+				return dicLoad.IsEmptyEntry(newKey);
 		}
 
 		// load collection of loadable objects
@@ -278,8 +278,8 @@ namespace BrivaTia
 				throw new Exception("The dictionary to load from does not contain an entry with the key \"" + rootKey.ToText() + "\".");
 
 			ConfigKey newKey = rootKey.ToCollectionKey();
-			if (dicLoad.IsReference(newKey))
-				LoadCollection<_ReturnType>(loadToCollection, dicLoad, dicLoad.GetReference(newKey), loadHelpData);
+			if (dicLoad.IsEmptyEntry(newKey))
+				LoadCollection<_ReturnType>(loadToCollection, dicLoad, dicLoad.ResolveKey(newKey), loadHelpData);
 			else
 			{
 				// in this variant, there is no designated "count" specified
@@ -295,7 +295,7 @@ namespace BrivaTia
 				
 				// Elements are read from index 0 until the first missing index; the count written
 				// at save time is not consulted, so a gap ends the list early.
-				while (dicLoad.ContainsKey(loadKey) || dicLoad.IsReference(loadKey))
+				while (dicLoad.Exists(loadKey) || dicLoad.IsEmptyEntry(loadKey))
 				{
 					// A saved null element leaves neither data nor a reference, so the loop stops
 					// there and later elements are not loaded.
@@ -326,7 +326,7 @@ namespace BrivaTia
 			{
 				if (newKey != saveHelpData.GetCollectionRootKey(saveCollection))
 				{
-					dicSave.SetEntry(newKey, saveHelpData.GetCollectionRootKey(saveCollection).ToText());
+					dicSave.WriteLabel(newKey, saveHelpData.GetCollectionRootKey(saveCollection).ToText());
 					return;
 				}
 			}
@@ -338,7 +338,7 @@ namespace BrivaTia
 				saveHelpData.AddCollection(new KeyValuePair<object, ConfigKey>(saveCollection, newKey));
 				// The count is written so IsNestedPresent finds the collection even when it is
 				// empty.
-				dicSave.SetValue(newKey, saveCollection.Count);
+				dicSave.PutValue(newKey, saveCollection.Count);
 
 				int saveCount = 0;
 				foreach (_InputType lslt in saveCollection)
@@ -359,11 +359,11 @@ namespace BrivaTia
 		public static bool IsPresentInPath(IArchive dicLoad, ConfigKey rootKey)
 		{
 			ConfigKey newKey = rootKey.ToDictionaryKey();
-			if (dicLoad.HasValue(newKey))
+			if (dicLoad.Contains(newKey))
 				return true;
 			else
 			{
-				if (dicLoad.IsReference(newKey))
+				if (dicLoad.IsEmptyEntry(newKey))
 					return true;
 				else
 					return dicLoad.IsNullEntry(rootKey);
@@ -388,9 +388,9 @@ namespace BrivaTia
 			if (loadHelpData.Dictionaries.ContainsKey(newKey))
 				return (Dictionary<string, _ReturnType>) loadHelpData.Dictionaries[newKey];
 
-			if (dicLoad.IsReference(newKey))
+			if (dicLoad.IsEmptyEntry(newKey))
 			{
-				newKey = dicLoad.GetReference(newKey);
+				newKey = dicLoad.ResolveKey(newKey);
 				// After following a reference the cache is checked again under the target key,
 				// where a dictionary loaded first is stored.
 				if (loadHelpData.Dictionaries.ContainsKey(newKey))
@@ -412,7 +412,7 @@ namespace BrivaTia
 				ConfigKey keyKey = entryKey + KeySuffix, valueKey = entryKey + ValueSuffix;
 				// Entries whose value is missing are skipped; a duplicate or missing stored key
 				// would make Add throw, since a missing key reads as "".
-				if (dicLoad.ContainsKey(valueKey) || dicLoad.IsReference(valueKey))
+				if (dicLoad.Exists(valueKey) || dicLoad.IsEmptyEntry(valueKey))
 				{
 					string key;
 					dicLoad.GetValue(keyKey, out key, "");
@@ -432,7 +432,7 @@ namespace BrivaTia
 		{
 			if (saveDictionary == null)
 			{
-				dicSave.SetNullEntry(rootKey);
+				dicSave.WriteNull(rootKey);
 				return;
 			}
 
@@ -441,7 +441,7 @@ namespace BrivaTia
 			{
 				if (newKey != saveHelpData.GetCollectionRootKey(saveDictionary))
 				{
-					dicSave.SetEntry(newKey, saveHelpData.GetCollectionRootKey(saveDictionary).ToText());
+					dicSave.WriteLabel(newKey, saveHelpData.GetCollectionRootKey(saveDictionary).ToText());
 					return;
 				}
 			}
@@ -451,7 +451,7 @@ namespace BrivaTia
 					throw new Exception("Another object has already been saved under the key \"" + rootKey.ToText() + "\".");
 
 				saveHelpData.AddCollection(new KeyValuePair<object, ConfigKey>(saveDictionary, newKey));
-				dicSave.SetValue(newKey, saveDictionary.Count);
+				dicSave.PutValue(newKey, saveDictionary.Count);
 
 				int saveCount = 0;
 				foreach (KeyValuePair<string, _InputType> kvp in saveDictionary)
@@ -460,7 +460,7 @@ namespace BrivaTia
 					// value, e.g. entry 0 writes 0K and 0V under the dictionary key.
 					ConfigKey entryKey = newKey.Append(saveCount);
 					ConfigKey keyKey = entryKey + KeySuffix, valueKey = entryKey + ValueSuffix;
-					dicSave.SetValue(keyKey, kvp.Key);
+					dicSave.PutValue(keyKey, kvp.Key);
 					Save(kvp.Value, dicSave, valueKey, saveHelpData);
 					++saveCount;
 				}

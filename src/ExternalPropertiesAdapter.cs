@@ -15,7 +15,7 @@ namespace BrivaTia
         {
             // Returns the member named a of whatever GetGuiHost() yields, read fresh on every
             // access.
-            get { return soundSource.GetGuiHost().a; }
+            get { return soundSource.GetGuiHost().Viewport; }
         }
     }
 }

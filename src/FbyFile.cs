@@ -11,27 +11,27 @@ namespace BrivaTia {
             items = new List<ro>();
             message = path+" - file does not exist or is empty";
             byte[] content;
-            if(FileStore2.r(path, out content)==false) return false;
+            if(FileStore2.TryReadAllBytes(path, out content)==false) return false;
             // An empty file is reported with the same "does not exist or is empty" message as a
             // missing one.
             if(content.Length==0) return false;
             var buffer =new ByteBuffer();
-            buffer.b(content);
+            buffer.Load(content);
             buffer.SeekInt64(0L);
             var header=new FileHeader();
             header.Process(buffer);
             // Only header versions 0 and 1 are understood.
-            if (header.e != 1 && header.e != 0) {
+            if (header.Version != 1 && header.Version != 0) {
                 message = "Unknown file version.";
                 return false;
             }
             // g is the item count and must not be negative. i must equal 31, the value Save
             // writes.
-            if (header.g < 0 || header.i != 31) {
+            if (header.Count < 0 || header.Format != 31) {
                 message = "Unknown file format.";
                 return false;
             }
-            switch (header.e) {
+            switch (header.Version) {
                 // Version 0 carries no items, so the list stays empty and the load still succeeds.
                 case 0:
                     break;
@@ -40,7 +40,7 @@ namespace BrivaTia {
                     // leading record to match, so the item count g does not include it.
                     ro item= new ro();
                     item.Process(buffer);
-                    for (var index = 0; index < header.g; index++) {
+                    for (var index = 0; index < header.Count; index++) {
                         item = new ro();
                         item.Process(buffer);
                         items.Add(item);
@@ -56,24 +56,24 @@ namespace BrivaTia {
         public static void Save(string path, List<ro> items) {
             var buffer = new ByteBuffer();
             var header = new FileHeader();
-            header.a = "EASE\u0003\0";
-            header.d = "by";
-            header.e = 1;
-            header.f = 1;
+            header.Signature = "EASE\u0003\0";
+            header.Kind = "by";
+            header.Version = 1;
+            header.Flags = 1;
             // TryLoad reads back exactly g records after the leading one.
-            header.g = items.Count;
-            header.b = 1;
-            header.c = 20;
-            header.h = 232;
-            header.i = 31;
+            header.Count = items.Count;
+            header.Revision = 1;
+            header.Mode = 20;
+            header.Stride = 232;
+            header.Format = 31;
             header.Write(buffer);
             var leading= new ro();
             leading.Write(buffer);
             for (var index=0; index<items.Count; index++) {
                 items[index].Write(buffer);
             }
-            var bytes = buffer.a();
-            FileStore2.s(path, bytes);
+            var bytes = buffer.ToArray();
+            FileStore2.WriteAllBytes(path, bytes);
         }
         /// <summary>
         /// Rewrites a fixed file to the same path with "_" appended.

@@ -11,7 +11,7 @@ namespace BrivaTia {
         public static void Save(string path, List<FrameRecord> frames, string[] names) {
             // A placeholder frame with both fields set to "SPHERE" goes to the shared writer
             // together with the "hn" tag.
-            var defaultFrame = new FrameRecord(){a="SPHERE",b="SPHERE"};
+            var defaultFrame = new FrameRecord(){Name="SPHERE",Type="SPHERE"};
             FrameListFile.SaveList(path,2, frames, names,"hn", defaultFrame);
         }
         /// <summary>

@@ -406,7 +406,7 @@ namespace BrivaTia
             this.comboBoxBassFilter.Name = "comboBoxBassFilter";
             this.comboBoxBassFilter.Size = new System.Drawing.Size(121, 21);
             this.comboBoxBassFilter.TabIndex = 2;
-            this.comboBoxBassFilter.SelectedIndexChangedEvent += new System.Action(this.comboBoxBassFilter_SelectedIndexChanged);
+            this.comboBoxBassFilter.SelectionChanged += new System.Action(this.comboBoxBassFilter_SelectedIndexChanged);
             // 
             // FilterSettingControl
             // 
@@ -748,7 +748,7 @@ namespace BrivaTia
             this.comboBoxSplayAngle.Name = "angleComboBox";
             this.comboBoxSplayAngle.Size = new System.Drawing.Size(98, 21);
             this.comboBoxSplayAngle.TabIndex = 0;
-            this.comboBoxSplayAngle.SelectedIndexChangedEvent += new System.Action(this.comboBoxSplayAngle_SelectedIndexChanged);
+            this.comboBoxSplayAngle.SelectionChanged += new System.Action(this.comboBoxSplayAngle_SelectedIndexChanged);
             // 
             // SplayAngleControl
             // 
@@ -957,7 +957,7 @@ namespace BrivaTia
             this.comboBoxGain.Name = "gainComboBox";
             this.comboBoxGain.Size = new System.Drawing.Size(98, 21);
             this.comboBoxGain.TabIndex = 0;
-            this.comboBoxGain.SelectedIndexChangedEvent += new System.Action(this.comboBoxGain_SelectedIndexChanged);
+            this.comboBoxGain.SelectionChanged += new System.Action(this.comboBoxGain_SelectedIndexChanged);
             // 
             // GainControl
             // 

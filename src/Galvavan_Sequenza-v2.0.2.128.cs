@@ -59,7 +59,7 @@ public ArrayRecord() {
 
 public ArrayRecord Copy() {
 ArrayRecord copy = new ArrayRecord();
-copy.Payload = payload.a();
+copy.Payload = payload.Clone();
 copy.Revision = revision;
 // The array is cloned so the copy and the original do not share values.
 copy.Values = values.Clone() as int[];
@@ -140,7 +140,7 @@ return 0;
 /// </summary>
 public void Write(IIntegerWriter writer) {
 ByteWriterScope scope = new ByteWriterScope(writer);
-scope.a();
+scope.Begin();
 writer.WriteInt16((short)0);
 writer.WriteInt16((short)0);
 payload.Write(writer);
@@ -149,7 +149,7 @@ writer.WriteInt32(values.Length);
 for (int index = 0; index < values.Length; index++) {
 	writer.WriteInt32(values[index]);
 	}
-scope.b();
+scope.End();
 }
 
 object IBoxed.GetValue() {
@@ -197,7 +197,7 @@ for (int index = 0; index < 10000000; index++) {
 	public class QrList : CopyableList<Box> {
 		public QrList Copy() {
 QrList copy = new QrList();
-this.b(copy);
+this.CopyTo(copy);
 return copy;
 }
 	}
@@ -264,12 +264,12 @@ return 0;
 
 public void Write(IIntegerWriter writer) {
 ByteWriterScope scope = new ByteWriterScope(writer);
-scope.a();
+scope.Begin();
 writer.WriteInt16((short)0);
 writer.WriteInt16((short)0);
 writer.WriteString(label);
 writer.WriteDouble(amount);
-scope.b();
+scope.End();
 }
 
 object IBoxed.GetValue() {
@@ -288,12 +288,12 @@ position = new PositionVector();
 public PositionedLabel(string text, double x, double y, double z) {
 position = new PositionVector();
 this.text = text;
-position.b(x, y, z);
+position.Set(x, y, z);
 }
 
 public PositionedLabel Copy() {
 PositionedLabel copy = new PositionedLabel();
-copy.Position = position.a();
+copy.Position = position.Clone();
 copy.Id = id;
 copy.Text = text;
 return copy;
@@ -363,13 +363,13 @@ return 0;
 
 public void Write(IIntegerWriter writer) {
 ByteWriterScope scope = new ByteWriterScope(writer);
-scope.a();
+scope.Begin();
 writer.WriteInt16((short)0);
 writer.WriteInt16((short)0);
 writer.WriteInt32(id);
 position.Write(writer);
 writer.WriteString(text);
-scope.b();
+scope.End();
 }
 
 object IBoxed.GetValue() {
@@ -379,12 +379,12 @@ return this.Copy();
 	public class PositionedLabelList : ItemCollection<PositionedLabel> {
 		public PositionedLabelList Copy() {
 PositionedLabelList copy = new PositionedLabelList();
-this.b(copy);
+this.CopyTo(copy);
 return copy;
 }
 
 public int IndexOfItem(PositionedLabel item) {
-return this.c(item);
+return this.Add(item);
 }
 	}
 	public class RoomData : ISampleProcessor, ISampleWriter {
@@ -503,16 +503,16 @@ public int Count;
 public static void LoadDefaultRoom() {
 string path = "u:/EASE40Data/Shoe40b/shoebox.far";
 byte[] data = (byte[])default;
-FileStore2.r(path, out data);
+FileStore2.TryReadAllBytes(path, out data);
 ByteBuffer buffer = new ByteBuffer();
-buffer.b(data);
+buffer.Load(data);
 buffer.SeekInt64(0L);
 FileHeader header = new FileHeader();
 header.Process(buffer);
 RoomData room = new RoomData();
 room.Process(buffer);
 // Each Process call overwrites the same RoomData, so after the loop it holds the last record read.
-for (int index = 0; index < header.g; index++) {
+for (int index = 0; index < header.Count; index++) {
 	room.Process(buffer);
 	}
 }
@@ -697,9 +697,9 @@ public static void LoadDefaultSpeaker() {
 SpeakerData speaker = new SpeakerData();
 string path = "U:/EASE SpeakerLab/FS/jbl4887.frd";
 byte[] data = (byte[])default;
-FileStore2.r(path, out data);
+FileStore2.TryReadAllBytes(path, out data);
 ByteBuffer buffer = new ByteBuffer();
-buffer.b(data);
+buffer.Load(data);
 // The first 30 bytes are skipped, then two records are read in a row into the same object. The
 // second read overwrites the first.
 buffer.SeekInt64(30L);
@@ -712,7 +712,7 @@ speaker.Process(buffer);
 	public class ItemList : CopyableList<oi> {
 		public ItemList Copy() {
 ItemList copy = new ItemList();
-this.b(copy);
+this.CopyTo(copy);
 return copy;
 }
 	}
@@ -771,7 +771,7 @@ return copy;
 		private bool LoadLicense(byte[] licenseData) {
 ByteBuffer buffer;
 buffer = new ByteBuffer(true);
-buffer.b(licenseData);
+buffer.Load(licenseData);
 DSACryptoServiceProvider provider = nj.d();
 if (nj.a(buffer, provider, out licensee, out version, out expiryDate, out featureCodes, out betaKeys, out this.betaValues, out this.alphaKeys, out this.alphaValues, out this.gammaKeys, out this.gammaValues, out this.deltaKeys, out this.deltaValues, out this.isBlocked)) {
 return true;
@@ -902,7 +902,7 @@ kinds = new LicenseVerifier.LicenseKind[]{LicenseVerifier.LicenseKind.Beta, Lice
 	public class ValueList : ItemCollection<CabinetEntry> {
 		public ValueList Copy() {
 ValueList copy = new ValueList();
-this.b(copy);
+this.CopyTo(copy);
 return copy;
 }
 	}

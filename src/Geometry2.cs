@@ -1006,7 +1006,7 @@ namespace BrivaTia
 					return;
 				}
 				lowerLeft = value;
-				ChangeNotifier.Raise(LoadedCore);
+				ChangeNotifier.UseAction(LoadedCore);
 			}
 		}
 
@@ -1030,7 +1030,7 @@ namespace BrivaTia
 					return;
 				}
 				upperRight = value;
-				ChangeNotifier.Raise(LoadedCore);
+				ChangeNotifier.UseAction(LoadedCore);
 			}
 		}
 
@@ -1133,7 +1133,7 @@ namespace BrivaTia
 			// half-updated rectangle; no ordering between the corners is enforced.
 			lowerLeft = newLowerLeft;
 			upperRight = newUpperRight;
-			ChangeNotifier.Raise(LoadedCore);
+			ChangeNotifier.UseAction(LoadedCore);
 		}
 
 		/// <summary>
@@ -1481,8 +1481,8 @@ namespace BrivaTia
 			double real, imaginary;
 			// Loading replaces the phasor without raising Changed, so listeners are not told about
 			// a rotation read from an archive.
-			archive.ReadDouble(key + "RotationReal", out real, 0);
-			archive.ReadDouble(key + "RotationImag", out imaginary, 0);
+			archive.GetValue(key + "RotationReal", out real, 0);
+			archive.GetValue(key + "RotationImag", out imaginary, 0);
 			// Missing keys read as 0, which would give the phasor (0, 0); rotating by that
 			// collapses every point to the origin, so both keys must be present in the archive.
 			phasor = new Complex(real, imaginary);
@@ -1493,8 +1493,8 @@ namespace BrivaTia
 		/// </summary>
 		public void Attach(IArchive archive, ConfigKey key, ISaveContext context)
 		{
-			archive.WriteDouble(key + "RotationReal", phasor.Real);
-			archive.WriteDouble(key + "RotationImag", phasor.Imaginary);
+			archive.PutValue(key + "RotationReal", phasor.Real);
+			archive.PutValue(key + "RotationImag", phasor.Imaginary);
 		}
 
 		private static IDeserializable Create()

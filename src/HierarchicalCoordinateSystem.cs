@@ -52,7 +52,7 @@ namespace BrivaTia
 			return pointInHigherSystem;
 		}
 		
-		public CloneContext Annotations
+		public CloneContext Metadata
 		{
 			get{return configValues;}
 		}

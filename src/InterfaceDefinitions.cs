@@ -10,6 +10,11 @@ namespace BrivaTia
     public interface IStartable
     {
         void Start ();
+        void Start (System.Action action);
+        void Stop ();
+        bool StopRequested { get; }
+        bool IsFinished { get; }
+        event System.Action Completed;
     }
     public interface IMergeable
     {
@@ -18,6 +23,7 @@ namespace BrivaTia
         /// results.
         /// </summary>
         IMergeable Merge (IMergeable other);
+        void Apply ();
     }
     public interface IToggleable
     {
@@ -34,10 +40,17 @@ namespace BrivaTia
     {
         System.Collections.Generic.IEnumerable<System.Type> GetTypes ();
         System.Collections.Generic.IEnumerable<IDescribable> GetChildren ();
+        event ChildrenHandler RecordsAdded;
+        event ChildrenHandler RecordsRemoved;
+        event ChangeHandler SetChanged;
     }
     public interface IProcessor
     {
         Agent Input { get; }
+        DataObject Self { get; }
+        Kind Status { get; }
+        void Attach (Agent agent);
+        void Detach (Agent agent);
         bool IsReady ();
         bool Accept (float value);
         void Begin ();
@@ -54,6 +67,11 @@ namespace BrivaTia
     }
     public interface IFilterSource : INamed
     {
+        /// <summary>
+        /// The object's identity token: an object met again in one save pass is written as a
+        /// reference to its first key.
+        /// </summary>
+        CloneContext Metadata { get; }
         void Attach (IArchive archive, ConfigKey key, ISaveContext context);
     }
     public interface IBinaryCodec

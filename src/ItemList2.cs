@@ -10,14 +10,14 @@ namespace BrivaTia
 			var copy = new ItemList2();
 			checked
 			{
-				this.b(copy);
+				this.CopyTo(copy);
 				return copy;
 			}
 		}
 
 		public int AddItem(NodeEntry item)
 		{
-			return this.c(item);
+			return this.Add(item);
 		}
 	}
 }

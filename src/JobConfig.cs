@@ -240,7 +240,7 @@ namespace BrivaTia
             {
                 recompute = true;
             }
-            else if (!lastConditions.Matches(conditions))
+            else if (!lastConditions.IsSameAs(conditions))
             {
                 lastConditions = null;
                 recompute = true;
@@ -250,12 +250,12 @@ namespace BrivaTia
                 return;
             }
             Waveform wave = primaryParams[index].CreateWaveform(conditions);
-            wave.Combine(secondaryParams[index].CreateWaveform(conditions));
+            wave.AttachSecond(secondaryParams[index].CreateWaveform(conditions));
             wave.SetValue(offset);
             // The stage gets its own copy of the conditions, so later changes by the caller do not
             // affect it.
             ReverseStage stage = new ReverseStage(conditions.Clone());
-            wave.FromSamples(stage);
+            wave.ApplyTo(stage);
             stages[index] = stage;
             waveforms[index] = wave;
             // A copy is stored for the same reason: Matches must compare against the conditions as

@@ -32,7 +32,7 @@ namespace BrivaTia
 
         public void WriteFirst(Stage stage)
         {
-            var segment = new ScaledResponseModel(Model.Kind, Model.Processor.GetSettings(), base.Parameters.b()); stage.WriteTo(segment);
+            var segment = new ScaledResponseModel(Model.Kind, Model.Processor.GetSettings(), base.Parameters.Clone()); stage.WriteTo(segment);
             AppendLast(segment);
         }
 
@@ -52,7 +52,7 @@ namespace BrivaTia
 
         public void WriteLast(Stage stage)
         {
-            var segment = new ScaledResponseModel(Model.Kind, Model.Processor.GetSettings(), base.Parameters.b()); stage.WriteTo(segment);
+            var segment = new ScaledResponseModel(Model.Kind, Model.Processor.GetSettings(), base.Parameters.Clone()); stage.WriteTo(segment);
             AppendMiddle(segment);
         }
 
@@ -68,7 +68,7 @@ namespace BrivaTia
             {
                 // Power summation: each band level is converted to linear power, summed, and
                 // returned in dB; two bands at 0 dB give about 3.01 dB.
-                for (var i = 0; i < spectrum.a; i++)
+                for (var i = 0; i < spectrum.Count; i++)
                 {
                     sum = sum + System.Math.Pow(10, levels[i] * 0.1);
                 }

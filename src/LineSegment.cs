@@ -51,7 +51,7 @@ namespace BrivaTia
 					return;
 				
 				start = value;
-				ChangeNotifier.Raise(changed);
+				ChangeNotifier.UseAction(changed);
 			}
 		}
 		
@@ -63,7 +63,7 @@ namespace BrivaTia
 				if(end.X == value.X && end.Y == value.Y && end.Z == value.Z)
 					return;
 				end = value;
-				ChangeNotifier.Raise(changed);
+				ChangeNotifier.UseAction(changed);
 			}
 		}
 		
@@ -89,7 +89,7 @@ namespace BrivaTia
 			}
 		}
 		
-		public CloneContext Annotations
+		public CloneContext Metadata
 		{
 			get{return configValues;}
 		}	
@@ -108,14 +108,14 @@ namespace BrivaTia
 		{
 			// Missing keys leave whatever TryRead writes to its out parameter, and no change
 			// notification is raised.
-			Serializer.TryRead(node, instanceName + "StartPoint", out start);
-			Serializer.TryRead(node, instanceName + "EndPoint", out end);	
+			Serializer.ReadPoint(node, instanceName + "StartPoint", out start);
+			Serializer.ReadPoint(node, instanceName + "EndPoint", out end);	
 		}
 
 		public void Attach(IArchive node, ConfigKey instanceName, ISaveContext context)
 		{
-			Serializer.Write(node, instanceName + "StartPoint", start);
-			Serializer.Write(node, instanceName + "EndPoint", end);
+			Serializer.WritePoint(node, instanceName + "StartPoint", start);
+			Serializer.WritePoint(node, instanceName + "EndPoint", end);
 		}
 		
 		static IDeserializable CreateSelf()

@@ -526,7 +526,7 @@ namespace BrivaTia
             }
             // Air absorption depends on the catalog entry's frequency for each band and on the
             // environment's MidGain.
-            Conditions conditions = Catalog.b();
+            Spectrum conditions = Catalog.b();
             Environment2 environment = new Environment2(new BaseEnvironment(), conditions);
             double[] coefficients = new double[21];
             for (int band = 0; band < coefficients.Length; band++)
@@ -539,7 +539,7 @@ namespace BrivaTia
 
         internal static void ConfigureSystemMargin()
         {
-            Environment2 environment = new Environment2(new BaseEnvironment(), Catalog.a(Catalog.CatalogKind.b));
+            Environment2 environment = new Environment2(new BaseEnvironment(), Catalog.Get(Catalog.CatalogKind.b));
             environment.MidGain = 60;
         }
         internal static double ComputeErrorRateFromArray(double[] levels, ErrorModel model)

@@ -90,7 +90,7 @@ namespace BrivaTia
 		{
 			int num = 0;
 			double num2 = 0.0;
-			for (int i = 0; i < this.Table.av; i++)
+			for (int i = 0; i < this.Table.Count; i++)
 			{
 				double num3 = Math.Abs(value - this.Table[i].a);
 				// The first entry seeds the best distance so no sentinel value is needed.
@@ -153,7 +153,7 @@ namespace BrivaTia
 		public void Write(IIntegerWriter writer)
 		{
 			ByteWriterScope scope = new ByteWriterScope(writer);
-			scope.a();
+			scope.Begin();
 			// Must stay 1 to match the check in Process.
 			short version = 1;
 			writer.WriteInt16(version);
@@ -162,7 +162,7 @@ namespace BrivaTia
 			writer.WriteString(this.category);
 			writer.WriteString(this.description);
 			this.table.Write(writer);
-			scope.b();
+			scope.End();
 		}
 
 		object IBoxed.GetValue()

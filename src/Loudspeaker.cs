@@ -17,7 +17,7 @@ namespace BrivaTia
             {
                 throw new ArgumentNullException();
             }
-            if (gll.Category != GllTypes.Loudspeaker)
+            if (gll.Category != SpeakerItem.SpeakerKind.Loudspeaker)
             {
                 throw new ArgumentException("gll-file is not of gll-type Loudspeaker!");
             }
@@ -25,9 +25,9 @@ namespace BrivaTia
             _soundSources = new Dictionary<string, IBand>();
 
             // A repeated source name makes Add throw during construction.
-            for (var sourceIndex = 0; sourceIndex < _gll.Set.Sources.Length; sourceIndex++)
+            for (var sourceIndex = 0; sourceIndex < _gll.Set.BoxTypes.Count; sourceIndex++)
             {
-                _soundSources.Add(_gll.Set.Sources[sourceIndex].Name, new SequenceModel(_gll, _gll.Set.Sources[sourceIndex]));
+                _soundSources.Add(_gll.Set.BoxTypes[sourceIndex].Name, new SequenceModel(_gll, _gll.Set.BoxTypes[sourceIndex]));
             }
         }
         public SpeakerItem Gll { get { return _gll; } }

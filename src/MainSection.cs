@@ -15,10 +15,10 @@ namespace BrivaTia
         /// The phases and offset from the source are read but discarded; only the levels are
         /// stored.
         /// </summary>
-        public MainSection(SourceData source) : base(defaultKind, defaultSettings, source.a)
+        public MainSection(SourceData source) : base(defaultKind, defaultSettings, source.Settings)
         {
             Spectrum spectrum; double[] levels, phases; double offset;
-            source.b(out spectrum, out levels, out phases, out offset);
+            source.Unpack(out spectrum, out levels, out phases, out offset);
             Store(spectrum, levels);
         }
 

@@ -217,6 +217,18 @@ namespace BrivaTia
                 this.Apply(false);
             }
 
+            /// <summary>
+            /// Carries the operation out: with commit false the xor below adds for an addition and
+            /// removes for a removal, so this is Rollback, not Commit.
+            /// </summary>
+            public void Apply() {
+                this.Rollback();
+            }
+
+            public IMergeable Merge(IMergeable other) {
+                throw new NotSupportedException("Record set operations are not merged.");
+            }
+
             public void Commit() {
                 this.Apply(true);
             }

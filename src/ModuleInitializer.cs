@@ -14,6 +14,7 @@ namespace BrivaTia
 		/// <summary>
 		/// Force initialization of unit.
 		/// </summary>
+		[System.Runtime.CompilerServices.ModuleInitializer]
 		public static void Initialize()
 		{
 			// The flag makes repeated calls do nothing; it is not thread-safe.

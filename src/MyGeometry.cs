@@ -352,7 +352,7 @@ namespace BrivaTia {
 				enumerator.MoveNext(); _points[ 0 ] = enumerator.Current;
 				enumerator.MoveNext(); _points[ 1 ] = enumerator.Current;
 				enumerator.MoveNext(); _points[ 2 ] = enumerator.Current;
-				ChangeNotifier.Notify( _changed );
+				ChangeNotifier.UseAction( _changed );
 			}
 		}
 
@@ -374,7 +374,7 @@ namespace BrivaTia {
 				// event.
 				if( value.X != _points[ i ].X || value.Y != _points[ i ].Y || value.Z != _points[ i ].Z ) {
 					_points[ i ] = value;
-					ChangeNotifier.Notify( _changed );
+					ChangeNotifier.UseAction( _changed );
 				}
 			}
 		}
@@ -388,7 +388,7 @@ namespace BrivaTia {
 				var b = _points[ 2 ] - _points[ 0 ];
 				// Half the length of the cross product of two edges from corner 0. Example:
 				// (0,0,0), (2,0,0), (0,3,0) give cross (0,0,6), area 3. Collinear points give 0.
-				return 0.5 * a.CrossProduct( b ).LengthXYZ;
+				return 0.5 * a.Cross( b ).Length;
 			}
 		}
 
@@ -502,9 +502,9 @@ namespace BrivaTia {
 		/// to points[2].
 		/// </summary>
 		LineSegment EdgeAfterShortest( IList<Point3D> points ) {
-			var first = (points[ 0 ] - points[ 1 ]).Norm;
-			var second = (points[ 1 ] - points[ 2 ]).Norm;
-			var third = (points[ 2 ] - points[ 0 ]).Norm;
+			var first = (points[ 0 ] - points[ 1 ]).Length;
+			var second = (points[ 1 ] - points[ 2 ]).Length;
+			var third = (points[ 2 ] - points[ 0 ]).Length;
 			if( first <= second && first <= third )
 				return new LineSegment( points[ 1 ], points[ 2 ] );
 			if( second <= third && second <= first )
@@ -759,7 +759,7 @@ namespace BrivaTia {
 
 			// A missing distance reads as 0, putting the plane through the origin.
 			Serializer.ReadPoint( archive, key + PlaneDescriptor.NormalVectorName, out _normalVector );
-			archive.ReadDouble( key + PlaneDescriptor.DistanceName, out _distanceFromOrigin, 0d );
+			archive.GetValue( key + PlaneDescriptor.DistanceName, out _distanceFromOrigin, 0d );
 
 		}
 
@@ -772,7 +772,7 @@ namespace BrivaTia {
 		public void Attach( IArchive archive, ConfigKey key, ISaveContext context ) {
 
 			Serializer.WritePoint( archive, key + PlaneDescriptor.NormalVectorName, _normalVector );
-			archive.WriteDouble( key + PlaneDescriptor.DistanceName, _distanceFromOrigin );
+			archive.PutValue( key + PlaneDescriptor.DistanceName, _distanceFromOrigin );
 
 		}
 
@@ -810,7 +810,7 @@ namespace BrivaTia {
 			_metadata = new CloneContext();
 			if( distanceFromOrigin < 0 )
 				throw new Exception( "Distances are per definition always positive" );
-			_normalVector = normal.Normalize();
+			_normalVector = normal.Normalized();
 			_distanceFromOrigin = distanceFromOrigin;
 		}
 
@@ -824,23 +824,23 @@ namespace BrivaTia {
 		public Plane( Point3D normal, Point3D spanVecA, Point3D spanVecB ) {
 			_metadata = new CloneContext();
 
-			var cross = spanVecA.CrossProduct( spanVecB );
+			var cross = spanVecA.Cross( spanVecB );
 			// Collinear or zero span vectors give a zero cross product, which has no direction to
 			// normalize.
-			if( cross.LengthXYZ == 0 )
+			if( cross.Length == 0 )
 				throw new Exception( "The two span vectors must not be collinear." );
 			// The normal is flipped so that it points toward the side of the given point; a point
 			// exactly on the origin-facing boundary (dot product zero) takes the negated cross
 			// product.
-			if( normal.DotProduct( cross ) > 0 )
-				_normalVector = cross.Normalize();
+			if( normal.Dot( cross ) > 0 )
+				_normalVector = cross.Normalized();
 			else
-				_normalVector = -cross.Normalize();
+				_normalVector = -cross.Normalized();
 			// The distance is the normal's projection of the point, so it can come out negative
 			// when the point lies on the far side of the origin, unlike the other constructor
 			// which throws on negative distances. Example: normal (0,0,1) and point (0,0,-2) give
 			// -2.
-			_distanceFromOrigin = _normalVector.DotProduct( normal );
+			_distanceFromOrigin = _normalVector.Dot( normal );
 		}
 
 		Point3D _normalVector;
@@ -856,11 +856,11 @@ namespace BrivaTia {
 			}
 			set {
 				// A zero vector cannot be normalized, so it is rejected instead of being stored.
-				if( value.LengthXYZ != 0 ) {
-					var toAssign = value.Normalize();
+				if( value.Length != 0 ) {
+					var toAssign = value.Normalized();
 					// Double.Epsilon is the smallest positive double, so any nonzero difference
 					// raises the event; only an exactly equal normal is ignored.
-					if( (toAssign - _normalVector).Norm >= Double.Epsilon ) {
+					if( (toAssign - _normalVector).Length >= Double.Epsilon ) {
 						_normalVector = toAssign;
 						RaiseChanged( PlaneChange.Normal );
 					}
@@ -896,7 +896,7 @@ namespace BrivaTia {
 			// Signed distance along the unit normal, made non-negative. Example: normal (0,0,1),
 			// distance 2, point (0,0,5) gives |2 - 5| = 3. This holds only while the normal is
 			// unit length, which the constructors and the Normal setter keep by normalizing.
-			return Math.Abs( _distanceFromOrigin - _normalVector.DotProduct( point ) );
+			return Math.Abs( _distanceFromOrigin - _normalVector.Dot( point ) );
 		}
 
 		Action<PlaneChange> _changed;

@@ -85,13 +85,13 @@ namespace BrivaTia
 		public void Write(IIntegerWriter writer)
 		{
 			var scope = new ByteWriterScope(writer);
-			scope.a();
+			scope.Begin();
 			writer.WriteInt16(0);
 			short version = 0;
 			writer.WriteInt16(version);
 			writer.WriteInt32(this.number);
 			writer.WriteString(this.text);
-			scope.b();
+			scope.End();
 		}
 
 		object IBoxed.GetValue()

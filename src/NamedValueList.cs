@@ -6,7 +6,7 @@ namespace BrivaTia {
     public class NamedValueList : ItemCollection<NamedValue> {
         public NamedValueList Clone() {
             var copy = new NamedValueList();
-            this.b(copy);
+            this.CopyTo(copy);
             return copy;
         }
     }

@@ -30,14 +30,14 @@ namespace BrivaTia
 			this.comment = "";
 			this.label = label;
 			this.name = name;
-			this.placement.a.b(x, y, z);
+			this.placement.Position.Set(x, y, z);
 			this.comment = comment;
 		}
 
 		public Panel2 Clone()
 		{
 			Panel2 copy = new Panel2();
-			copy.Placement = this.placement.a();
+			copy.Placement = this.placement.Clone();
 			copy.Label = this.label;
 			copy.Name = this.name;
 			copy.comment = this.comment;
@@ -133,13 +133,13 @@ namespace BrivaTia
 					if (num2 >= 0)
 					{
 						this.comment = reader.ReadString();
-						if (this.placement.a.Process(reader) != 0)
+						if (this.placement.Position.Process(reader) != 0)
 						{
 							reader.SeekInt64(position + length);
 							result = -1;
 							return result;
 						}
-						if (this.placement.b.Process(reader) != 0)
+						if (this.placement.Direction.Process(reader) != 0)
 						{
 							reader.SeekInt64(position + length);
 							result = -1;
@@ -160,7 +160,7 @@ namespace BrivaTia
 		public void Write(IIntegerWriter writer)
 		{
 			ByteWriterScope scope = new ByteWriterScope(writer);
-			scope.a();
+			scope.Begin();
 			// Field order here must match the read order in Process: comment, placement, label,
 			// name.
 			short version = 0;
@@ -170,7 +170,7 @@ namespace BrivaTia
 			this.placement.Write(writer);
 			writer.WriteString(this.label);
 			writer.WriteString(this.name);
-			scope.b();
+			scope.End();
 		}
 
 		object IBoxed.GetValue()
@@ -180,13 +180,13 @@ namespace BrivaTia
 
 		public void Evaluate(PositionVector posi, IExtendedGainControls gainControls, Spectrum targi, Channel.ChannelKind attenFactor, Stage raySegment, out Stage raySeg2, out double attenVal)
 		{
-			PositionVector diffPos = posi - this.placement.a;
-			AngleVector imagKug = this.placement.b.a();
-			double[] srcVec = diffPos.c();
-			double[] reflVec = imagKug.c();
+			PositionVector diffPos = posi - this.placement.Position;
+			AngleVector imagKug = this.placement.Direction.Clone();
+			double[] srcVec = diffPos.Components();
+			double[] reflVec = imagKug.Components();
 			SphericalMath.CartesianToSpherical(srcVec, reflVec, out double refl_hori, out double refl_vert);
-			this.auxiliary.b(refl_hori, refl_vert, targi, attenFactor, raySegment, out raySeg2);
-			double imagDist = diffPos.b;
+			this.auxiliary.ResolveCurve(refl_hori, refl_vert, targi, attenFactor, raySegment, out raySeg2);
+			double imagDist = diffPos.Length;
 			// Distances under 0.01 are clamped so 1/distance stays finite; at 0.005 the
 			// attenuation is 100, not 200.
 			if (imagDist < 0.01)
@@ -195,7 +195,7 @@ namespace BrivaTia
 			}
 			// Inverse-distance attenuation: 2.0 away gives 0.5.
 			attenVal = 1.0 / imagDist;
-			raySegment.am(imagDist / gainControls.MasterGain);
+			raySegment.Accumulate(imagDist / gainControls.MasterGain);
 		}
 	}
 }

@@ -44,8 +44,8 @@ namespace BrivaTia
         public PinPointController(string filename)
         {
             sessionLoader = SessionFactory.c(new FileInfo(filename));
-            session = sessionLoader.a();
-            commandChannel = session.bj;
+            session = sessionLoader.LinearArrayNetwork();
+            commandChannel = session.StateManager;
 
             externalMessageSource = new StaticsCalculator(this);
 
@@ -57,7 +57,7 @@ namespace BrivaTia
             configurationBinding.PropertyChanged += new PropertyChangedBatchHandler<IObservable>(OnConfigurationChanged);
             configurationBinding.Initialize();
 
-            if (session.dy.eg.ef.cp.cv)
+            if (session.Layout.Buffer.Sink.Snapshot.IsValid)
             {
                 pinPointMode = PinPointMode.Primary;
                 SwitchToSecondaryMode();
@@ -69,7 +69,7 @@ namespace BrivaTia
 
             // Repeats the test above so that a non-closed frame never keeps a primary index, even
             // though the field already starts at its default of 0.
-            if (!session.dy.eg.ef.cp.cv)
+            if (!session.Layout.Buffer.Sink.Snapshot.IsValid)
             {
                 primaryPinPointIndex = -1;
             }
@@ -81,18 +81,18 @@ namespace BrivaTia
         {
             get
             {
-                return session.by;
+                return session.Id;
             }
         }
 
         internal double GetChannelValue(int idx)
         {
-            return session.dy.eg.ch[idx].Average;
+            return session.Layout.Buffer.Results[idx].Average;
         }
 
         internal void SetChannelValue(int idx, double value)
         {
-            IMergeable change = session.dy.eg.ch[idx].AddAverage(value);
+            IMergeable change = session.Layout.Buffer.Results[idx].AddAverage(value);
             commandChannel.ExecuteChange(change);
         }
 
@@ -104,10 +104,10 @@ namespace BrivaTia
             ConfigWriter writer = new ConfigWriter();
 
             ConfigKey key = new ConfigKey("FocusConfiguration");
-            writer.ed(key + "Label", this.label); writer.ed(key + "PinPointMode", (int)pinPointMode);
-            writer.ed(key + "PrimaryPinPointIndex", primaryPinPointIndex); writer.ed(key + "SecondaryPinPointIndex", secondaryPinPointIndex);
-            writer.ed(key + "XglcConfig", session.dy.cj);
-            return writer.a(true);
+            writer.PutValue(key + "Label", this.label); writer.PutValue(key + "PinPointMode", (int)pinPointMode);
+            writer.PutValue(key + "PrimaryPinPointIndex", primaryPinPointIndex); writer.PutValue(key + "SecondaryPinPointIndex", secondaryPinPointIndex);
+            writer.PutValue(key + "XglcConfig", session.Layout.Raw);
+            return writer.ToBytes(true);
         }
 
         /// <summary>
@@ -117,7 +117,7 @@ namespace BrivaTia
         /// </summary>
         public void ApplyPinPointData(byte[] state)
         {
-            IMergeable change = session.dy.ft(state);
+            IMergeable change = session.Layout.AddRaw(state);
             pinPointCollection.UnsubscribeConfigChanged();
             commandChannel.ExecuteChange(change);
             pinPointCollection.SubscribeConfigChanged();
@@ -135,14 +135,14 @@ namespace BrivaTia
         internal void RestoreConfiguration(byte[] state)
         {
             ConfigWriter reader = new ConfigWriter();
-            reader.b(state, true);
+            reader.Load(state, true);
 
             ConfigKey key = new ConfigKey("FocusConfiguration");
-            string storedLabel; reader.cb(key + "Label", out storedLabel, ""); this.Label = storedLabel;
-            int storedMode; reader.cb(key + "PinPointMode", out storedMode, 0); pinPointMode = (PinPointMode)storedMode;
-            reader.cb(key + "PrimaryPinPointIndex", out primaryPinPointIndex, -1); reader.cb(key + "SecondaryPinPointIndex", out secondaryPinPointIndex, -1);
-            byte[] tempXgl; reader.cb(key + "XglcConfig", out tempXgl, new byte[0]);
-            IMergeable change = session.dy.ft(tempXgl);
+            string storedLabel; reader.GetValue(key + "Label", out storedLabel, ""); this.Label = storedLabel;
+            int storedMode; reader.GetValue(key + "PinPointMode", out storedMode, 0); pinPointMode = (PinPointMode)storedMode;
+            reader.GetValue(key + "PrimaryPinPointIndex", out primaryPinPointIndex, -1); reader.GetValue(key + "SecondaryPinPointIndex", out secondaryPinPointIndex, -1);
+            byte[] tempXgl; reader.GetValue(key + "XglcConfig", out tempXgl, new byte[0]);
+            IMergeable change = session.Layout.AddRaw(tempXgl);
             pinPointCollection.UnsubscribeConfigChanged();
             commandChannel.ExecuteChange(change);
 
@@ -159,11 +159,11 @@ namespace BrivaTia
         /// </summary>
         internal int CountNonTenWChannels()
         {
-            IList<IAnalysisResult> channels = session.dy.eg.ch;
+            IList<IAnalysisResult> channels = session.Layout.Buffer.Results;
             int count = 0;
             for (int index = 0; index < channels.Count; index++)
             {
-                if (IsTenWattKey(channels[index].Bands.bi))
+                if (IsTenWattKey(channels[index].Bands.Name))
                     count++;
             }
             return count;
@@ -171,11 +171,11 @@ namespace BrivaTia
 
         internal int CountNonTenBChannels()
         {
-            IList<IAnalysisResult> channels = session.dy.eg.ch;
+            IList<IAnalysisResult> channels = session.Layout.Buffer.Results;
             int count = 0;
             for (int index = 0; index < channels.Count; index++)
             {
-                if (IsTenBKey(channels[index].Bands.bi))
+                if (IsTenBKey(channels[index].Bands.Name))
                     count++;
             }
             return count;
@@ -183,11 +183,11 @@ namespace BrivaTia
 
         internal int CountNonFiveWChannels()
         {
-            IList<IAnalysisResult> channels = session.dy.eg.ch;
+            IList<IAnalysisResult> channels = session.Layout.Buffer.Results;
             int count = 0;
             for (int index = 0; index < channels.Count; index++)
             {
-                if (IsFiveWattKey(channels[index].Bands.bi))
+                if (IsFiveWattKey(channels[index].Bands.Name))
                     count++;
             }
             return count;
@@ -195,11 +195,11 @@ namespace BrivaTia
 
         internal int CountNonFiveBChannels()
         {
-            IList<IAnalysisResult> channels = session.dy.eg.ch;
+            IList<IAnalysisResult> channels = session.Layout.Buffer.Results;
             int count = 0;
             for (int index = 0; index < channels.Count; index++)
             {
-                if (IsFiveBKey(channels[index].Bands.bi))
+                if (IsFiveBKey(channels[index].Bands.Name))
                     count++;
             }
             return count;
@@ -211,7 +211,7 @@ namespace BrivaTia
         /// </summary>
         internal bool IsChannelEmpty(int idx)
         {
-            return session.dy.eg.ch[idx].Spectrum.eo.Count == 0;
+            return session.Layout.Buffer.Results[idx].Spectrum.Groups.Count == 0;
         }
 
         static internal bool IsAdapterKey(string key)
@@ -281,7 +281,7 @@ namespace BrivaTia
         /// </summary>
         private void UpdateNearestPinPoint(out bool indexChanged)
         {
-            int nearestPinPointIndex = session.dy.gd(session.dy.cc[1]);
+            int nearestPinPointIndex = session.Layout.FindIndex(session.Layout.Response[1]);
             indexChanged = nearestPinPointIndex != primaryPinPointIndex;
             primaryPinPointIndex = nearestPinPointIndex;
         }
@@ -292,10 +292,10 @@ namespace BrivaTia
         /// </summary>
         private void SnapToPrimaryPinPoint(out bool orientationChanged)
         {
-            double twistFromIndex = session.dy.gc(primaryPinPointIndex);
+            double twistFromIndex = session.Layout.GetSample(primaryPinPointIndex);
 
-            orientationChanged = Math.Abs(session.dy.cc[1] - twistFromIndex) > PinPointTolerance;
-            IMergeable change = session.dy.ez(new AngleVector(session.dy.cc[0], twistFromIndex, session.dy.cc[2]));
+            orientationChanged = Math.Abs(session.Layout.Response[1] - twistFromIndex) > PinPointTolerance;
+            IMergeable change = session.Layout.AddLevel(new AngleVector(session.Layout.Response[0], twistFromIndex, session.Layout.Response[2]));
             commandChannel.ExecuteChange(change);
         }
 
@@ -360,14 +360,14 @@ namespace BrivaTia
                     {
                         pinPointMode = PinPointMode.Secondary;
                         modeChanged = true;
-                        int nearestPinPointIndex = session.dy.gd(session.dy.cc[1]);
+                        int nearestPinPointIndex = session.Layout.FindIndex(session.Layout.Response[1]);
                         redrawPins = primaryPinPointIndex != nearestPinPointIndex;
                         primaryPinPointIndex = nearestPinPointIndex;
-                        double twistFromIndex = session.dy.gc(primaryPinPointIndex);
-                        if (Math.Abs(session.dy.cc[1] - twistFromIndex) > PinPointTolerance)
+                        double twistFromIndex = session.Layout.GetSample(primaryPinPointIndex);
+                        if (Math.Abs(session.Layout.Response[1] - twistFromIndex) > PinPointTolerance)
                         {
                             orientationChanged = true;
-                            IMergeable change = session.dy.ez(new AngleVector(session.dy.cc[0], twistFromIndex, session.dy.cc[2]));
+                            IMergeable change = session.Layout.AddLevel(new AngleVector(session.Layout.Response[0], twistFromIndex, session.Layout.Response[2]));
                             commandChannel.ExecuteChange(change);
                         }
                         redrawPins = redrawPins || secondaryPinPointIndex != -1;
@@ -423,8 +423,8 @@ namespace BrivaTia
             bool redrawPins = false;
             bool orientationChanged = false;
 
-            bool closedFrameType = session.dy.eg.ef.cp.cv;
-            bool sFrame4 = session.dy.eg.ef.cp.ct == "SFrame4";
+            bool closedFrameType = session.Layout.Buffer.Sink.Snapshot.IsValid;
+            bool sFrame4 = session.Layout.Buffer.Sink.Snapshot.Name == "SFrame4";
             switch (pinPointMode)
             {
                 case PinPointMode.None:
@@ -526,21 +526,21 @@ namespace BrivaTia
                 switch (item.Item2.PropertyName)
                 {
                     case "FrameTypeDefinition":
-                        if (session.dy.eg.ef.cp.ct == "FFrame2")
+                        if (session.Layout.Buffer.Sink.Snapshot.Name == "FFrame2")
                         {
                             turnIndexToPrimary = false;
                             turnIndexToSecondary = true;
                             doReinildXgl = false;
                             redrawPins = false;
                         }
-                        else if (session.dy.eg.ef.cp.ct == "SFrame4")
+                        else if (session.Layout.Buffer.Sink.Snapshot.Name == "SFrame4")
                         {
                             turnIndexToPrimary = false;
                             turnIndexToSecondary = false;
                             doReinildXgl = true;
                             redrawPins = false;
                         }
-                        else if (!session.dy.eg.ef.cp.cv)
+                        else if (!session.Layout.Buffer.Sink.Snapshot.IsValid)
                         {
                             turnIndexToPrimary = true;
                             turnIndexToSecondary = false;
@@ -564,7 +564,7 @@ namespace BrivaTia
             // mode to None and clears both indices.
             if (turnIndexToPrimary)
             {
-                IMergeable blah = session.dy.ez(new AngleVector(session.dy.cc[0], 0.0, session.dy.cc[2]));
+                IMergeable blah = session.Layout.AddLevel(new AngleVector(session.Layout.Response[0], 0.0, session.Layout.Response[2]));
                 commandChannel.ExecuteChange(blah);
                 UpdatePinPointModeForFrameType(false);
                 this.RaisePropertyChanged("PinPointLabels");
@@ -573,7 +573,7 @@ namespace BrivaTia
             {
                 pinPointMode = PinPointMode.Primary;
 
-                IMergeable blah = session.dy.ez(new AngleVector(session.dy.cc[0], 0.0, session.dy.cc[2]));
+                IMergeable blah = session.Layout.AddLevel(new AngleVector(session.Layout.Response[0], 0.0, session.Layout.Response[2]));
                 commandChannel.ExecuteChange(blah);
 
                 UpdatePinPointModeForFrameType(true);
@@ -828,9 +828,9 @@ namespace BrivaTia
         {
             get
             {
-                if (session.dy.eg.ef.cp.cv)
+                if (session.Layout.Buffer.Sink.Snapshot.IsValid)
                 {
-                    return session.dy.cc[1] - session.dy.gc(primaryPinPointIndex);
+                    return session.Layout.Response[1] - session.Layout.GetSample(primaryPinPointIndex);
                 }
                 else
                 {
@@ -867,7 +867,7 @@ namespace BrivaTia
                     var limitMessage = new Message();
                     limitMessage.Category = "gll Limit";
                     limitMessage.Type = MessageType.Warning;
-                    foreach (Tuple<double, ISample> limit in session.dy.eg.ei)
+                    foreach (Tuple<double, ISample> limit in session.Layout.Buffer.Pairs)
                     {
                         limitMessage.Text = limit.Item2.Describe();
                         messages.Add(limitMessage);
@@ -878,7 +878,7 @@ namespace BrivaTia
 
                 messages.AddRange(externalMessages);
 
-                messages.AddRange(pinPointCollection.a);
+                messages.AddRange(pinPointCollection.Messages);
 
                 return messages;
             }

@@ -89,7 +89,7 @@ namespace BrivaTia
 
             // The external message source, the controller and the collection all feed the same
             // viewport refresh through t.
-            this.controller.ExternalMessageSource.b += this.OnExternalMessagesChanged;
+            this.controller.ExternalMessageSource.Finished += this.OnExternalMessagesChanged;
             this.controller.PinPointCollection.PropertyChanged += this.OnDebugMessagesChanged;
 
             // The viewport is seeded from the session before its handlers are attached, so this
@@ -97,9 +97,9 @@ namespace BrivaTia
             this.viewport = new SoundSourceViewport();
             this.viewport.b = this.controller.Label;
             this.viewport.c =
-                new PositionVector(this.controller.Session.dy.Curve[0], this.controller.Session.dy.Curve[1], this.controller.Session.dy.Curve[2]);
+                new PositionVector(this.controller.Session.Layout.Curve[0], this.controller.Session.Layout.Curve[1], this.controller.Session.Layout.Curve[2]);
             this.viewport.d = new AngleVector(
-                this.controller.Session.dy.Response[0], this.controller.Session.dy.Response[1], this.controller.Session.dy.Response[2]);
+                this.controller.Session.Layout.Response[0], this.controller.Session.Layout.Response[1], this.controller.Session.Layout.Response[2]);
             // Format and units are pushed before the handlers are attached, so the first display
             // already uses them.
             this.viewport.q(this.formatProvider);
@@ -111,8 +111,8 @@ namespace BrivaTia
             // The box collection controller is built after the viewport exists because its object
             // is handed to the viewport next.
             this.boxCollectionController = new BoxCollectionController(this.controller, false);
-            this.boxCollectionController.b += this.OnBoxCollectionRefreshed;
-            this.viewport.r(this.boxCollectionController.a);
+            this.boxCollectionController.RefreshRequested += this.OnBoxCollectionRefreshed;
+            this.viewport.r(this.boxCollectionController.Rigging);
         }
 
         #endregion Constructors and Destructors
@@ -227,13 +227,13 @@ namespace BrivaTia
                     case "Position":
                         this.viewport.c =
                             new PositionVector(
-                            this.controller.Session.dy.Curve[0], this.controller.Session.dy.Curve[1], this.controller.Session.dy.Curve[2]);
+                            this.controller.Session.Layout.Curve[0], this.controller.Session.Layout.Curve[1], this.controller.Session.Layout.Curve[2]);
                         continue;
                     case "Orientation":
                         this.viewport.d = new AngleVector(
-                            this.controller.Session.dy.Response[0], this.controller.Session.dy.Response[1], this.controller.Session.dy.Response[2]);
+                            this.controller.Session.Layout.Response[0], this.controller.Session.Layout.Response[1], this.controller.Session.Layout.Response[2]);
                         // The splay angle of the box collection follows every orientation change.
-                        this.boxCollectionController.a.SplayAngle = this.controller.OrientationOffset;
+                        this.boxCollectionController.Rigging.SplayAngle = this.controller.OrientationOffset;
                         continue;
                 }
             }
@@ -252,11 +252,11 @@ namespace BrivaTia
                     case "FrameTypeDefinition":
                         // FFrame2 always turns the flag off, whatever the session buffer snapshot
                         // says.
-                        if (change.Item1.Snapshot.ct == "FFrame2")
+                        if (change.Item1.Snapshot.Name == "FFrame2")
                         {
                             this.viewport.ae_ = false;
                         }
-                        else if (this.controller.Session.dy.Buffer.ef.Snapshot.cv)
+                        else if (this.controller.Session.Layout.Buffer.Sink.Snapshot.IsValid)
                         {
                             this.viewport.ae_ = true;
                         }
@@ -289,7 +289,7 @@ namespace BrivaTia
                     break;
                 case "Position":
                     var positionChange =
-                        this.controller.Session.dy.AddPeak(
+                        this.controller.Session.Layout.AddPeak(
                             new PositionVector(this.viewport.c[0], this.viewport.c[1], this.viewport.c[2]));
                     this.controller.CommandChannel.ExecuteChange(positionChange);
                     this.undoStack.CreateCheckpoint();
@@ -298,17 +298,17 @@ namespace BrivaTia
                 case "OrientationVer":
                     // A vertical change made while in Vertical mode switches the controller to
                     // Both.
-                    if (this.controller.PinPointMode == PinPointMode.Vertical
+                    if (this.controller.PinPointMode == PinPointMode.Secondary
                         && e.PropertyName == "OrientationVer")
                     {
-                        this.controller.SetPinPointMode(PinPointMode.Both);
+                        this.controller.SetPinPointMode(PinPointMode.Primary);
                     }
 
                     // The rotation part is taken from the session, not the view, so only the
                     // horizontal and vertical angles come from the user edit.
-                    var rotation = this.controller.Session.dy.Response[2];
+                    var rotation = this.controller.Session.Layout.Response[2];
                     var orientationChange =
-                        this.controller.Session.dy.AddLevel(
+                        this.controller.Session.Layout.AddLevel(
                             new AngleVector(this.viewport.d[0], this.viewport.d[1], rotation));
                     this.controller.CommandChannel.ExecuteChange(orientationChange);
                     this.undoStack.CreateCheckpoint();

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using S3.Base;
-using S3.Base.Extensions;
 
 namespace BrivaTia
 {
@@ -86,7 +84,7 @@ namespace BrivaTia
 				for (int second = first + 1; second < candidates.Count; second++)
 				{
 					if (replacements.ContainsKey(candidates[second])) continue;
-					if ((candidates[first].Position - candidates[second].Position).d < threshold)
+					if ((candidates[first].Position - candidates[second].Position).LengthSquared < threshold)
 					{
 						replacements.Add(candidates[second], candidates[first]);
 					}
@@ -176,7 +174,7 @@ namespace BrivaTia
 				// even when the outline lies far from the origin.
 				Point2D current = cycle[index].Position - centroid;
 				Point2D next = cycle[nextIndex].Position - centroid;
-				sum = sum + (current.b * next.c - current.c * next.b);
+				sum = sum + (current.X * next.Y - current.Y * next.X);
 			}
 			// The factor 0.99999999^n shrinks the area slightly as the vertex count grows, so of
 			// two equal-area cycles the one with fewer vertices wins. For example, 100 vertices
@@ -186,7 +184,7 @@ namespace BrivaTia
 
 		private Point2D CalculateCentroid(IEnumerable<Vertex> points)
 		{
-			Point2D sum = Point2D.c();
+			Point2D sum = Point2D.Zero();
 			double count = 0;
 			foreach (Vertex vertex in points)
 			{
@@ -207,41 +205,41 @@ namespace BrivaTia
 
 			double maxX = vertices.Max(delegate(Vertex vertex)
 			{
-				return vertex.Position.b;
+				return vertex.Position.X;
 			});
 			starts.Add(vertices.First(delegate(Vertex vertex)
 			{
-				return vertex.Position.b == maxX;
+				return vertex.Position.X == maxX;
 			}));
 			directions.Add(new Point2D(1, 0));
 
 			double minX = vertices.Min(delegate(Vertex vertex)
 			{
-				return vertex.Position.b;
+				return vertex.Position.X;
 			});
 			starts.Add(vertices.First(delegate(Vertex vertex)
 			{
-				return vertex.Position.b == minX;
+				return vertex.Position.X == minX;
 			}));
 			directions.Add(new Point2D(-1, 0));
 
 			double maxY = vertices.Max(delegate(Vertex vertex)
 			{
-				return vertex.Position.c;
+				return vertex.Position.Y;
 			});
 			starts.Add(vertices.First(delegate(Vertex vertex)
 			{
-				return vertex.Position.c == maxY;
+				return vertex.Position.Y == maxY;
 			}));
 			directions.Add(new Point2D(0, 1));
 
 			double minY = vertices.Min(delegate(Vertex vertex)
 			{
-				return vertex.Position.c;
+				return vertex.Position.Y;
 			});
 			starts.Add(vertices.First(delegate(Vertex vertex)
 			{
-				return vertex.Position.c == minY;
+				return vertex.Position.Y == minY;
 			}));
 			directions.Add(new Point2D(0, -1));
 
@@ -449,7 +447,7 @@ namespace BrivaTia
 			{
 				// Uses the same squared tolerance that MergeCloseVertices gets when called with
 				// tolerance, so a point snaps to the first stored vertex within that range.
-				if ((point - existing.Position).d < toleranceSquared)
+				if ((point - existing.Position).LengthSquared < toleranceSquared)
 				{
 					return existing;
 				}
@@ -572,7 +570,7 @@ namespace BrivaTia
 
 			private double NormalizedAngle(Point2D from, Point2D to)
 			{
-				double angle = AngleExtensions.AngleTo(from, to).a;
+				double angle = AngleExtensions.AngleTo(from, to).Angle;
 				if (angle < 0)
 				{
 					angle = angle + (2 * Math.PI);

@@ -17,13 +17,13 @@ namespace BrivaTia
 		{
 			this.coordinates = new PositionVector();
 			this.label = label;
-			this.coordinates.b(x, y, z);
+			this.coordinates.Set(x, y, z);
 		}
 
 		public Point Clone()
 		{
 			Point copy = new Point();
-			copy.Coordinates = this.coordinates.a();
+			copy.Coordinates = this.coordinates.Clone();
 			copy.Order = this.order;
 			copy.Label = this.label;
 			return copy;
@@ -124,7 +124,7 @@ namespace BrivaTia
 		public void Write(IIntegerWriter writer)
 		{
 			ByteWriterScope scope = new ByteWriterScope(writer);
-			scope.a();
+			scope.Begin();
 			short version = 0;
 			writer.WriteInt16(version);
 			writer.WriteInt16(0);
@@ -132,7 +132,7 @@ namespace BrivaTia
 			writer.WriteInt32(this.order);
 			this.coordinates.Write(writer);
 			writer.WriteString(this.label);
-			scope.b();
+			scope.End();
 		}
 
 		object IBoxed.GetValue()

@@ -28,7 +28,7 @@ namespace BrivaTia
         {
             get { return false; }
         }
-        public void Activate()
+        public void Apply()
         {
             // Assigns the shared PositionVector reference held since construction.
             _soundSource.Peak = _position;

@@ -43,7 +43,7 @@ namespace BrivaTia
 			return position.Apply(point);
 		}
 		
-		public CloneContext Annotations
+		public CloneContext Metadata
 		{
 			get{return propertyStore;}
 		}

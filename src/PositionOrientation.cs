@@ -53,7 +53,7 @@ namespace BrivaTia
 			orientation.Rotate(o);
 		}
 		
-		public CloneContext Annotations
+		public CloneContext Metadata
 		{
 			get{return PropertyStore;}
 		}

@@ -50,7 +50,7 @@ namespace BrivaTia
                 this.WaitForPulse();
             }
             // Completed is raised on the worker thread after the loop exits.
-            ChangeNotifier.d(this.Completed);
+            ChangeNotifier.UseAction(this.Completed);
         }
 
         private void InvokeWork()

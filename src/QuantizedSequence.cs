@@ -114,7 +114,7 @@ namespace BrivaTia
 
 				case QuantizedSequence.StorageKind.Double:
 					// 64-Bit double-precision floating point type.
-					target.doubleValues = VectorOps.z(this.doubleValues);
+					target.doubleValues = VectorOps.Copy(this.doubleValues);
 					target.doubleExtremes = new double[2];
 					break;
 			}
@@ -218,12 +218,12 @@ namespace BrivaTia
 			{
 				case StorageKind.Double:
 					// 64-Bit double-precision floating point type.
-					values = VectorOps.z(this.doubleValues);
+					values = VectorOps.Copy(this.doubleValues);
 					// Multiplying by a Scale of exactly 1 would change nothing, so that pass is
 					// skipped.
 					if (this.settings.Scale != 1.0)
 					{
-						ArrayOps.m(this.settings.Scale, values);
+						ArrayOps.Scale(this.settings.Scale, values);
 					}
 					break;
 
@@ -279,7 +279,7 @@ namespace BrivaTia
 					this.doubleValues.CopyTo(values, 0);
 					if (this.settings.Scale != 1.0)
 					{
-						ArrayOps.m(this.settings.Scale, values);
+						ArrayOps.Scale(this.settings.Scale, values);
 					}
 
 					break;
@@ -298,7 +298,7 @@ namespace BrivaTia
 			{
 				if (ck >= this.settings.Max || ck <= this.settings.Min)
 				{
-					ck = TrigHelpers.c(ck, this.settings.Max);
+					ck = TrigHelpers.WrapAngle(ck, this.settings.Max);
 				}
 			}
 			else
@@ -664,7 +664,7 @@ namespace BrivaTia
 			// The two leading zero Int16 values must stay in this order: Process rejects a block
 			// whose first Int16 is not 0 and reads the payload only when the second is not
 			// negative.
-			scope.a();
+			scope.Begin();
 			writer.WriteInt16((short)0);
 			writer.WriteInt16((short)0);
 			switch (this.settings.Kind)
@@ -722,7 +722,7 @@ namespace BrivaTia
 					}
 			}
 			// Closes the block opened by scope.a() before the payload was written.
-			scope.b();
+			scope.End();
 		}
 
 		public int Process(IIntegerReader reader)

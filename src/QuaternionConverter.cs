@@ -17,14 +17,14 @@ namespace BrivaTia
       Quaternion rotationX = new Quaternion(xAxis, aRotationX);
       // Composition order is X, then Y, then Z as written; ToEulerAngles must use the same
       // convention to round-trip.
-      return Quaternion.c(rotationX, Quaternion.c(rotationY, rotationZ));
+      return Quaternion.Multiply(rotationX, Quaternion.Multiply(rotationY, rotationZ));
     }
 
     public EulerAngles ToEulerAngles(Quaternion aQuaternion)
     {
-      Matrix3 components = aQuaternion.an_;
-      double w = components.a;
-      Point3D vector = components.b;
+      Matrix3 components = aQuaternion.Components;
+      double w = components.Scalar;
+      Point3D vector = components.Vector;
       double x = vector[0];
       double y = vector[1];
       double z = vector[2];

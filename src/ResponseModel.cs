@@ -286,7 +286,7 @@ namespace BrivaTia {
       int first = (int)System.Math.Round(lowerIndex);
       double upperIndex = spectrum.FractionalIndex(center + 0.5 * width);
       int last = (int)System.Math.Round(upperIndex);
-      double span = spectrum.EdgeAt(upperIndex) - spectrum.EdgeAt(lowerIndex);
+      double span = spectrum.FrequencyAt(upperIndex) - spectrum.FrequencyAt(lowerIndex);
       double sum = 0.0;
       double value = 0.0;
       for (int index = first; index <= last; index++) {
@@ -294,13 +294,13 @@ namespace BrivaTia {
           double lowerEdge = spectrum.LowerEdge(index);
           double upperEdge = spectrum.UpperEdge(index);
           if (index == first) {
-            lowerEdge = spectrum.EdgeAt(lowerIndex);
+            lowerEdge = spectrum.FrequencyAt(lowerIndex);
           }
           if (index == last) {
-            upperEdge = spectrum.EdgeAt(upperIndex);
+            upperEdge = spectrum.FrequencyAt(upperIndex);
           }
           double weight = (upperEdge - lowerEdge) / span;
-          double bandCenter = spectrum.Center(index);
+          double bandCenter = spectrum.CenterFrequency(index);
           value = this.SlopeAt(bandCenter);
           sum += weight * value;
         }
@@ -327,7 +327,7 @@ namespace BrivaTia {
     /// </summary>
     protected void ApplyTo(ResponseModel.ApplyMode mode, ResponseModel target) {
       Spectrum targetSpectrum = target.Parameters;
-      if (targetSpectrum.Matches(this.Parameters)) {
+      if (targetSpectrum.IsSameAs(this.Parameters)) {
         this.CopyTo(target);
         return;
       }
@@ -403,7 +403,7 @@ namespace BrivaTia {
       double[] values;
       double[] otherValues;
       this.Export(out spectrum, out values);
-      if (this.spectrum.Matches(other.Parameters)) {
+      if (this.spectrum.IsSameAs(other.Parameters)) {
         other.Export(out spectrum, out otherValues);
       } else {
         // The other response is resampled onto a clone so that it matches this model's bands.
@@ -415,11 +415,11 @@ namespace BrivaTia {
         case ResponseModel.CombineOperation.Add:
           DecibelMath.AmplitudeFromDbInPlace(values);
           DecibelMath.AmplitudeFromDbInPlace(otherValues);
-          ArrayOps.Accumulate(otherValues, values);
+          ArrayOps.Add(otherValues, values);
           DecibelMath.DbFromAmplitudeInPlace(values);
           break;
         case ResponseModel.CombineOperation.Subtract:
-          ArrayOps.Accumulate(otherValues, values);
+          ArrayOps.Add(otherValues, values);
           break;
         case ResponseModel.CombineOperation.Multiply:
           ArrayOps.Compose(otherValues, values);

@@ -107,9 +107,9 @@ namespace BrivaTia {
                 // Unlike the other panels, the splay panel has no placeholder row. With top
                 // docking it is moved down one row (24 px) to stay in line with the gain and
                 // filter rows. For example, a designer top of 14 becomes 38.
-                this.panelSplayAngles.Location = new Point(this.panelSplayAngles.Location.X, this.splayAnglesPanelTop);
+                this.panelSplayAngles.Location = new System.Drawing.Point(this.panelSplayAngles.Location.X, this.splayAnglesPanelTop);
             } else {
-                this.panelSplayAngles.Location = new Point(this.panelSplayAngles.Location.X, this.splayAnglesPanelTop + this.rowHeight);
+                this.panelSplayAngles.Location = new System.Drawing.Point(this.panelSplayAngles.Location.X, this.splayAnglesPanelTop + this.rowHeight);
             }
             
             this.PopulateBoxCounts(boxCounts, selectedNumberOfBoxes);
@@ -216,9 +216,9 @@ namespace BrivaTia {
                     }
 
                     if (this.dockToBottom) {
-                        this.panelSplayAngles.Location = new Point(this.panelSplayAngles.Location.X, this.splayAnglesPanelTop);
+                        this.panelSplayAngles.Location = new System.Drawing.Point(this.panelSplayAngles.Location.X, this.splayAnglesPanelTop);
                     } else {
-                        this.panelSplayAngles.Location = new Point(this.panelSplayAngles.Location.X, this.splayAnglesPanelTop + this.rowHeight);
+                        this.panelSplayAngles.Location = new System.Drawing.Point(this.panelSplayAngles.Location.X, this.splayAnglesPanelTop + this.rowHeight);
                     }
                 }
             }
@@ -552,7 +552,7 @@ namespace BrivaTia {
         private void UpdatePinPointControls() {
             // The PinPoint index selections are only shown while PinPoint is active.
             switch (this.pinPointMode) {
-                case PinPointMode.NoPinPoint:
+                case PinPointMode.None:
                     this.checkBoxPinPoint.Visible = false;
                     this.SetPinPointChecked(false);
                     this.comboBoxPrimaryPinPointLabels.Enabled = false;
@@ -563,7 +563,7 @@ namespace BrivaTia {
                     this.textBoxDelta.Enabled = false;
                     this.textBoxDelta.Visible = false;
                     break;
-                case PinPointMode.AllSpeakersActive:
+                case PinPointMode.Primary:
                     this.checkBoxPinPoint.Visible = !this.userSpecifiedSetup;
                     this.SetPinPointChecked(false);
                     this.comboBoxPrimaryPinPointLabels.Enabled = false;
@@ -577,7 +577,7 @@ namespace BrivaTia {
                     this.textBoxDelta.Enabled = false;
                     this.textBoxDelta.Visible = !this.userSpecifiedSetup;
                     break;
-                case PinPointMode.Primary:
+                case PinPointMode.Secondary:
                     this.checkBoxPinPoint.Visible = !this.userSpecifiedSetup;
                     // This also updates pinPointChecked, so the check box handler does not treat
                     // the update as a user action.
@@ -590,7 +590,7 @@ namespace BrivaTia {
                     this.textBoxDelta.Enabled = false;
                     this.textBoxDelta.Visible = false;
                     break;
-                case PinPointMode.Secondary:
+                case PinPointMode.Both:
                     this.checkBoxPinPoint.Visible = !this.userSpecifiedSetup;
                     this.SetPinPointChecked(!this.userSpecifiedSetup);
                     this.comboBoxPrimaryPinPointLabels.Enabled = !this.userSpecifiedSetup;
@@ -625,13 +625,13 @@ namespace BrivaTia {
             // choice is kept. Unchecking falls back to AllSpeakersActive, except that NoPinPoint
             // is never left from here.
             if (this.checkBoxPinPoint.Checked) {
-                if (this.pinPointMode == PinPointMode.AllSpeakersActive) {
-                    this.pinPointMode = PinPointMode.Primary;
+                if (this.pinPointMode == PinPointMode.Primary) {
+                    this.pinPointMode = PinPointMode.Secondary;
                 }
             }
             else {
-                if (this.pinPointMode != PinPointMode.NoPinPoint) {
-                    this.pinPointMode = PinPointMode.AllSpeakersActive;
+                if (this.pinPointMode != PinPointMode.None) {
+                    this.pinPointMode = PinPointMode.Primary;
                 }
             }
 
@@ -997,7 +997,7 @@ namespace BrivaTia {
             this.comboBoxSecondaryPinPointLabels.Name = "comboBoxSecondaryPinPointLabels";
             this.comboBoxSecondaryPinPointLabels.Size = new System.Drawing.Size(92, 21);
             this.comboBoxSecondaryPinPointLabels.TabIndex = 6;
-            this.comboBoxSecondaryPinPointLabels.a += new Action(this.OnSecondaryPinPointSelected);
+            this.comboBoxSecondaryPinPointLabels.SelectionChanged += new Action(this.OnSecondaryPinPointSelected);
             // 
             // comboBoxPrimaryPinPointLabels
             // 
@@ -1008,7 +1008,7 @@ namespace BrivaTia {
             this.comboBoxPrimaryPinPointLabels.Name = "comboBoxPrimaryPinPointLabels";
             this.comboBoxPrimaryPinPointLabels.Size = new System.Drawing.Size(63, 21);
             this.comboBoxPrimaryPinPointLabels.TabIndex = 5;
-            this.comboBoxPrimaryPinPointLabels.a += new Action(this.OnPrimaryPinPointSelected);
+            this.comboBoxPrimaryPinPointLabels.SelectionChanged += new Action(this.OnPrimaryPinPointSelected);
             // 
             // textBoxDisplayOfWeight
             // 
@@ -1042,7 +1042,7 @@ namespace BrivaTia {
             this.comboBoxFrame.Name = "comboBoxFrame";
             this.comboBoxFrame.Size = new System.Drawing.Size(159, 21);
             this.comboBoxFrame.TabIndex = 0;
-            this.comboBoxFrame.a += new Action(this.OnFrameSelected);
+            this.comboBoxFrame.SelectionChanged += new Action(this.OnFrameSelected);
             // 
             // labelFrame
             // 
@@ -1064,7 +1064,7 @@ namespace BrivaTia {
             this.comboBoxNumberOfBoxes.Name = "comboBoxNumberOfBoxes";
             this.comboBoxNumberOfBoxes.Size = new System.Drawing.Size(64, 21);
             this.comboBoxNumberOfBoxes.TabIndex = 1;
-            this.comboBoxNumberOfBoxes.a += new Action(this.OnNumberOfBoxesSelected);
+            this.comboBoxNumberOfBoxes.SelectionChanged += new Action(this.OnNumberOfBoxesSelected);
             // 
             // labelNumberOfBoxes
             // 

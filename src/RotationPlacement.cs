@@ -17,11 +17,11 @@ namespace BrivaTia
     {
       // The model is orbited about the pivot: its offset is rotated, the pivot is added back, and
       // then its own orientation is turned by the same rotation.
-      Point3D center = rotationPosition.Position.ab;
-      Point3D offset = model.Translation.ab - center;
-      Point3D rotated = rotation.bd(offset);
-      model.Translation.ab = center + rotated;
-      model.Orientation.d(rotation);
+      Point3D center = rotationPosition.Position.Level;
+      Point3D offset = model.Translation.Level - center;
+      Point3D rotated = rotation.Apply(offset);
+      model.Translation.Level = center + rotated;
+      model.Orientation.Rotate(rotation);
     }
   }
 }

@@ -20,8 +20,8 @@ namespace BrivaTia {
         public Line2D(Point2D first, Point2D second) {
             // With both points equal, the delta is zero and the line has no usable normal.
             Point2D delta = first - second;
-            Point2D perpendicular = new Point2D(-delta.c, delta.b);
-            this.normal = perpendicular.e();
+            Point2D perpendicular = new Point2D(-delta.Y, delta.X);
+            this.normal = perpendicular.Normalized();
             this.distance = (this.normal * first);
         }
         
@@ -33,10 +33,10 @@ namespace BrivaTia {
         }
         
         public bool Intersect(Line2D other, ref Point2D result) {
-            double nx1 = this.normal.b;
-            double ny1 = this.normal.c;
-            double nx2 = other.normal.b;
-            double ny2 = other.normal.c;
+            double nx1 = this.normal.X;
+            double ny1 = this.normal.Y;
+            double nx2 = other.normal.X;
+            double ny2 = other.normal.Y;
             // Cramer's rule on normal1 * p = d1 and normal2 * p = d2. For example, normals (1,0)
             // and (0,1) with d1 = 3 and d2 = 4 give determinant 1 and the point (3,4).
             double determinant = ((nx1 * ny2) 
@@ -105,13 +105,13 @@ namespace BrivaTia {
         
         public double Length {
             get {
-                return ((this.points[0] - this.points[1]).d());
+                return ((this.points[0] - this.points[1]).Length());
             }
         }
         
         public double LengthSquared {
             get {
-                return (this.points[0] - this.points[1]).d;
+                return (this.points[0] - this.points[1]).LengthSquared;
             }
         }
         
@@ -136,11 +136,11 @@ namespace BrivaTia {
         }
         
         public void Apply(IArchive archive, ConfigKey key, ILoadContext context) {
-            Serializer.b(archive, key + "Points", out this.points);
+            Serializer.ReadPoints(archive, key + "Points", out this.points);
         }
         
         public void Attach(IArchive archive, ConfigKey key, ISaveContext context) {
-            Serializer.k(archive, key + "Points", this.points);
+            Serializer.WritePoints(archive, key + "Points", this.points);
         }
         
         public double DistanceTo(Point2D point) {
@@ -152,12 +152,12 @@ namespace BrivaTia {
             if (((parameter >= 0) 
                         && (parameter <= this.Length))) {
                 Point2D offset = (point - projected);
-                return offset.d();
+                return offset.Length();
             }
             // The projection falls outside the segment, so the nearer endpoint gives the distance.
             Point2D fromStart = (point - this.points[0]);
-            return Math.Min(fromStart.d(), 
-                            (point - this.points[1]).d());
+            return Math.Min(fromStart.Length(), 
+                            (point - this.points[1]).Length());
         }
         
         public LineSegment2D PointAt(double factor) {
@@ -197,7 +197,7 @@ namespace BrivaTia {
         
         public double ParameterOf(Point2D point) {
             Point2D direction = (this.points[1] - this.points[0]);
-            Point2D unit = direction.e();
+            Point2D unit = direction.Normalized();
             return (unit * (point - this.points[0]));
         }
         

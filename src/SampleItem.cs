@@ -94,7 +94,7 @@ namespace BrivaTia {
             // The scope brackets the body. a() and b() must enclose every write so the record's
             // start and size frame it.
             var scope = new ByteWriterScope(writer);
-            scope.a();
+            scope.Begin();
             writer.WriteInt16((short)0);
             writer.WriteInt16((short)0);
             writer.WriteString(text);
@@ -107,7 +107,7 @@ namespace BrivaTia {
                     writer.WriteByte((byte)data.GetValue(index));
                 }
             }
-            scope.b();
+            scope.End();
         }
         /// <summary>
         /// Boxed access returns a deep copy, so callers cannot change this instance through it.

@@ -4,20 +4,20 @@ namespace BrivaTia
   {
     public static Point3D IntersectSegment(this LineSegment aSegment, Plane aPlane, out Slope aResult)
     {
-      double startDistance = aPlane.a.g(aSegment.a) - aPlane.Distance;
-      double endDistance = aPlane.a.g(aSegment.b) - aPlane.Distance;
+      double startDistance = aPlane.Normal.Dot(aSegment.Start) - aPlane.Distance;
+      double endDistance = aPlane.Normal.Dot(aSegment.End) - aPlane.Distance;
       // Both ends lying in the plane is reported as Gentle with the zero point.
       if (startDistance == 0.0 && endDistance == 0.0)
       {
         aResult = Slope.Gentle;
-        return Point3D.d();
+        return Point3D.Zero();
       }
       // Equal nonzero distances mean the segment is parallel to the plane and off it, which also
       // guards the division below.
       if (startDistance == endDistance)
       {
         aResult = Slope.Flat;
-        return Point3D.d();
+        return Point3D.Zero();
       }
       // Linear interpolation of signed distances: start 2 and end -6 give t = 0.25.
       double t = startDistance / (startDistance - endDistance);
@@ -27,13 +27,13 @@ namespace BrivaTia
         return aSegment.PointAt(t);
       }
       aResult = Slope.Flat;
-      return Point3D.d();
+      return Point3D.Zero();
     }
 
     public static bool CrossesPlane(this Plane aPlane, Point3D aFirst, Point3D aSecond)
     {
-      double firstDistance = aPlane.a.g(aFirst) - aPlane.Distance;
-      double secondDistance = aPlane.a.g(aSecond) - aPlane.Distance;
+      double firstDistance = aPlane.Normal.Dot(aFirst) - aPlane.Distance;
+      double secondDistance = aPlane.Normal.Dot(aSecond) - aPlane.Distance;
       // Touching counts as crossing, since a zero product returns true.
       return firstDistance * secondDistance <= 0.0;
     }

@@ -20,7 +20,7 @@ namespace BrivaTia
             {
                 throw new ArgumentNullException();
             }
-            if (gll.Category != GllTypes.Linearray)
+            if (gll.Category != SpeakerItem.SpeakerKind.LineArray)
             {
                 throw new ArgumentException("gll-file is not of gll-type Linearray!");
             }
@@ -28,20 +28,20 @@ namespace BrivaTia
             _soundSources = new Dictionary<string, IBand>();
 
             // Duplicate source or configuration names make Add throw and abort construction.
-            for (var sourceIndex = 0; sourceIndex < _gll.Set.Sources.Length; sourceIndex++)
+            for (var sourceIndex = 0; sourceIndex < _gll.Set.BoxTypes.Count; sourceIndex++)
             {
-                _soundSources.Add(_gll.Set.Sources[sourceIndex].Name, new SequenceModel(_gll, _gll.Set.Sources[sourceIndex]));
+                _soundSources.Add(_gll.Set.BoxTypes[sourceIndex].Name, new SequenceModel(_gll, _gll.Set.BoxTypes[sourceIndex]));
             }
             _receivers = new List<Coordinate>();
-            for (var recieverIndex = 0; recieverIndex < _gll.Set.Recievers.Length; recieverIndex++)
+            for (var recieverIndex = 0; recieverIndex < _gll.Set.Connectors.Count; recieverIndex++)
             {
                 // Receivers keep the file order; they are not keyed, so duplicates are kept.
-                _receivers.Add(new Coordinate(_gll.Set.Recievers[recieverIndex]));
+                _receivers.Add(new Coordinate(_gll.Set.Connectors[recieverIndex]));
             }
 
             _configuration = new Dictionary<string, LabelEntry>();
-            for (var configurationIndex = 0; configurationIndex < _gll.Set.Configurations.Length; configurationIndex++)
-                _configuration.Add(_gll.Set.Configurations[configurationIndex].Name, new LabelEntry(_gll.Set.Configurations[configurationIndex], _gll));
+            for (var configurationIndex = 0; configurationIndex < _gll.Set.FilterGroups.Count; configurationIndex++)
+                _configuration.Add(_gll.Set.FilterGroups[configurationIndex].Name, new LabelEntry(_gll.Set.FilterGroups[configurationIndex], _gll));
         }
         public SpeakerItem Gll { get { return _gll; } }
         /// <summary>

@@ -37,8 +37,8 @@ namespace BrivaTia
         Enabled = this.enabled,
         Weight = this.weight,
         Sources = this.sources.Clone(),
-        PrimaryInputs = this.primaryInputs.a(),
-        SecondaryInputs = this.secondaryInputs.a(),
+        PrimaryInputs = this.primaryInputs.Clone(),
+        SecondaryInputs = this.secondaryInputs.Clone(),
         Children = this.children.Clone()
       };
     }
@@ -211,7 +211,7 @@ namespace BrivaTia
     public void Write(IIntegerWriter writer)
     {
       ByteWriterScope scope = new ByteWriterScope(writer);
-      scope.a();
+      scope.Begin();
       writer.WriteInt16((short) 1);
       writer.WriteInt16((short) 1);
       writer.WriteString(this.name2);
@@ -222,7 +222,7 @@ namespace BrivaTia
       writer.WriteDouble(this.weight);
       this.children.Write(writer);
       writer.WriteString(this.name);
-      scope.b();
+      scope.End();
     }
 
     object IBoxed.GetValue()

@@ -30,7 +30,7 @@ namespace BrivaTia
     {
       for (int index = 0; index <= 1; index++)
       {
-        string path = this.item.Set.Frames[index].b;
+        string path = this.item.Set.Frames[index].Text;
         if (path != "")
         {
           // Relative paths are resolved against the folder taken from the setup file name, so the
@@ -44,8 +44,8 @@ namespace BrivaTia
             byte[] data = null;
             // The bytes are stored on the frame only when the read succeeds, so a failed read
             // keeps the frame's earlier data.
-            if (FileStore2.r(path, out data))
-              this.item.Set.Frames[index].a = data;
+            if (FileStore2.TryReadAllBytes(path, out data))
+              this.item.Set.Frames[index].Data = data;
             else
             {
               errors = errors + "Logo #" + Convert.ToString(index + 1) + " : " + PathDisplay.a(path) + " could not be read" + Environment.NewLine;
@@ -68,7 +68,7 @@ namespace BrivaTia
     /// </summary>
     public ValidationResult ValidateSources(string fileName, ref string warnings, ref string errors)
     {
-      for (int index = 0; index < this.item.Set.Sources.av; index++)
+      for (int index = 0; index < this.item.Set.Sources.Count; index++)
       {
         string path = this.item.Set.Sources[index].a;
         if (path == "")
@@ -85,7 +85,7 @@ namespace BrivaTia
           // read" error as a failed parse.
           if (path.ToLower().EndsWith("gss") && GssFile.TryRead(path, out source))
           {
-            this.item.Set.Sources[index].b = source;
+            this.item.Set.Sources[index].Balloon = source;
             failed = false;
           }
           if (failed)
@@ -105,7 +105,7 @@ namespace BrivaTia
     /// </summary>
     public ValidationResult ValidatePresets(string fileName, ref string warnings, ref string errors)
     {
-      for (int index = 0; index < this.item.Set.AdditionalDataFiles.av; index++)
+      for (int index = 0; index < this.item.Set.AdditionalDataFiles.Count; index++)
       {
         string path = this.item.Set.AdditionalDataFiles[index].c;
         if (path == "")
@@ -135,7 +135,7 @@ namespace BrivaTia
           errors = errors + "Preset " + this.item.Set.AdditionalDataFiles[index].Name + " : " + PathDisplay.a(path) + " could not be included: " + Environment.NewLine + Environment.NewLine + message;
           return ValidationResult.Failure;
         }
-        this.item.Set.AdditionalDataFiles[index].b = sequence;
+        this.item.Set.AdditionalDataFiles[index].Configuration = sequence;
       }
       return ValidationResult.Success;
     }
@@ -146,14 +146,14 @@ namespace BrivaTia
     /// </summary>
     public ValidationResult ValidateAdditionalData(string fileName, ref string warnings, ref string errors)
     {
-      for (int index = 0; index < this.item.Set.AuthorizationFiles.av; index++)
+      for (int index = 0; index < this.item.Set.AuthorizationFiles.Count; index++)
       {
         string path = this.item.Set.AuthorizationFiles[index].d;
         if (path != "")
         {
           path = FileStore2.m(path, FileStore2.c(fileName));
           byte[] data = null;
-          if (FileStore2.r(path, out data))
+          if (FileStore2.TryReadAllBytes(path, out data))
           {
             this.item.Set.AuthorizationFiles[index].c = data;
             this.item.Set.AuthorizationFiles[index].b = FileStore2.g(path);
@@ -174,15 +174,15 @@ namespace BrivaTia
     /// </summary>
     public ValidationResult ValidateAuthorizations(string fileName, ref string warnings, ref string errors)
     {
-      for (int index = 0; index < this.item.Set.FrameSetups.av; index++)
+      for (int index = 0; index < this.item.Set.FrameSetups.Count; index++)
       {
-        string path = this.item.Set.FrameSetups[index].b;
+        string path = this.item.Set.FrameSetups[index].Text;
         if (path != "")
         {
           path = FileStore2.m(path, FileStore2.c(fileName));
           byte[] data = null;
-          if (FileStore2.r(path, out data))
-            this.item.Set.FrameSetups[index].a = data;
+          if (FileStore2.TryReadAllBytes(path, out data))
+            this.item.Set.FrameSetups[index].Data = data;
           else
           {
             errors = errors + "Authorization File #" + Convert.ToString(index + 1) + " : " + PathDisplay.a(path) + " could not be read" + Environment.NewLine;
@@ -199,27 +199,27 @@ namespace BrivaTia
     /// </summary>
     public ValidationResult ValidateAll(ref string warnings, ref string errors)
     {
-      for (int index = 0; index < this.item.Set.BoxTypes.av; index++)
+      for (int index = 0; index < this.item.Set.BoxTypes.Count; index++)
       {
         if (this.ValidateBoxType(index, this.item.Set, ref errors) == ValidationResult.Failure)
           return ValidationResult.Failure;
       }
-      for (int index = 0; index < this.item.Set.Connectors.av; index++)
+      for (int index = 0; index < this.item.Set.Connectors.Count; index++)
       {
         if (this.ValidateConnector(index, this.item.Set, ref errors) == ValidationResult.Failure)
           return ValidationResult.Failure;
       }
-      for (int index = 0; index < this.item.Set.Limits.av; index++)
+      for (int index = 0; index < this.item.Set.Limits.Count; index++)
       {
         if (this.ValidateLimit(index, this.item.Set, ref errors) == ValidationResult.Failure)
           return ValidationResult.Failure;
       }
-      for (int index = 0; index < this.item.Set.Warnings.av; index++)
+      for (int index = 0; index < this.item.Set.Warnings.Count; index++)
       {
         if (this.ValidateWarning(index, this.item.Set, ref errors) == ValidationResult.Failure)
           return ValidationResult.Failure;
       }
-      for (int index = 0; index < this.item.Set.Presets.av; index++)
+      for (int index = 0; index < this.item.Set.Presets.Count; index++)
       {
         if (this.ValidateClusterSetup(index, this.item.Set, ref errors) == ValidationResult.Failure)
           return ValidationResult.Failure;
@@ -235,16 +235,16 @@ namespace BrivaTia
     private ValidationResult ValidateFilterGroupPair(int firstIndex, int secondIndex, ref string errors)
     {
       string header = "The Filter Groups " + PathDisplay.a(this.item.Set.ClusterSetups[firstIndex].Name) + " and " + PathDisplay.a(this.item.Set.ClusterSetups[secondIndex].Name) + " are assigned to same Input." + Environment.NewLine;
-      if (this.item.Set.ClusterSetups[firstIndex].c.av != this.item.Set.ClusterSetups[secondIndex].c.av)
+      if (this.item.Set.ClusterSetups[firstIndex].Options.Count != this.item.Set.ClusterSetups[secondIndex].Options.Count)
       {
         errors = errors + header + Environment.NewLine + "They must include the same number of Filter Definitions." + Environment.NewLine;
         return ValidationResult.Failure;
       }
-      for (int index = 0; index < this.item.Set.ClusterSetups[firstIndex].c.av; index++)
+      for (int index = 0; index < this.item.Set.ClusterSetups[firstIndex].Options.Count; index++)
       {
-        if (this.item.Set.ClusterSetups[firstIndex].c.dz(this.item.Set.ClusterSetups[secondIndex].c[index].Name) < 0)
+        if (this.item.Set.ClusterSetups[firstIndex].Options.IndexOf(this.item.Set.ClusterSetups[secondIndex].Options[index].Name) < 0)
         {
-          errors = errors + header + Environment.NewLine + "The keys of one Filter Group must exist in the other Filter Group also. The key  " + PathDisplay.a(this.item.Set.ClusterSetups[secondIndex].c[index].Name) + " is missing in Filter Group " + PathDisplay.a(this.item.Set.ClusterSetups[firstIndex].Name) + "." + Environment.NewLine;
+          errors = errors + header + Environment.NewLine + "The keys of one Filter Group must exist in the other Filter Group also. The key  " + PathDisplay.a(this.item.Set.ClusterSetups[secondIndex].Options[index].Name) + " is missing in Filter Group " + PathDisplay.a(this.item.Set.ClusterSetups[firstIndex].Name) + "." + Environment.NewLine;
           return ValidationResult.Failure;
         }
       }
@@ -257,40 +257,40 @@ namespace BrivaTia
     /// </summary>
     private ValidationResult ValidateBoxType(int boxIndex, Specification spec, ref string errors)
     {
-      for (int sourceIndex = 0; sourceIndex < spec.BoxTypes[boxIndex].c.av; sourceIndex++)
+      for (int sourceIndex = 0; sourceIndex < spec.BoxTypes[boxIndex].Sections.Count; sourceIndex++)
       {
-        string sourceName = spec.BoxTypes[boxIndex].c[sourceIndex].c;
-        if (spec.Sources.dz(sourceName) < 0)
+        string sourceName = spec.BoxTypes[boxIndex].Sections[sourceIndex].Comment;
+        if (spec.Sources.IndexOf(sourceName) < 0)
         {
-          errors = errors + "Source " + spec.BoxTypes[boxIndex].c[sourceIndex].Name + " in Box Type " + spec.BoxTypes[boxIndex].Name + " refers to unknown Source Sefinition: " + PathDisplay.a(sourceName) + Environment.NewLine;
+          errors = errors + "Source " + spec.BoxTypes[boxIndex].Sections[sourceIndex].Name + " in Box Type " + spec.BoxTypes[boxIndex].Name + " refers to unknown Source Sefinition: " + PathDisplay.a(sourceName) + Environment.NewLine;
           return ValidationResult.Failure;
         }
       }
-      if (spec.BoxTypes[boxIndex].c.av > 0 && spec.BoxTypes[boxIndex].d.av == 0)
+      if (spec.BoxTypes[boxIndex].Sections.Count > 0 && spec.BoxTypes[boxIndex].Layers.Count == 0)
       {
         errors = errors + "There is at least one Source defined for Box Type " + spec.BoxTypes[boxIndex].Name + ", but there is no Input Configuration defined." + Environment.NewLine;
         return ValidationResult.Failure;
       }
-      for (int configIndex = 0; configIndex < spec.BoxTypes[boxIndex].d.av; configIndex++)
+      for (int configIndex = 0; configIndex < spec.BoxTypes[boxIndex].Layers.Count; configIndex++)
       {
-        if (spec.BoxTypes[boxIndex].d[configIndex].b.av == 0)
+        if (spec.BoxTypes[boxIndex].Layers[configIndex].Items.Count == 0)
         {
-          errors = errors + "Input Configuration " + spec.BoxTypes[boxIndex].d[configIndex].Name + " in Box Type " + spec.BoxTypes[boxIndex].Name + " does not have any Inputs." + Environment.NewLine;
+          errors = errors + "Input Configuration " + spec.BoxTypes[boxIndex].Layers[configIndex].Name + " in Box Type " + spec.BoxTypes[boxIndex].Name + " does not have any Inputs." + Environment.NewLine;
           return ValidationResult.Failure;
         }
         // Marks which sources of the box type are already used by an input of this configuration.
         // It is reset for each configuration, so two inputs in one configuration may not share a
         // source, but different configurations may.
-        bool[] linked = new bool[spec.BoxTypes[boxIndex].c.av];
-        for (int inputIndex = 0; inputIndex < spec.BoxTypes[boxIndex].d[configIndex].b.av; inputIndex++)
+        bool[] linked = new bool[spec.BoxTypes[boxIndex].Sections.Count];
+        for (int inputIndex = 0; inputIndex < spec.BoxTypes[boxIndex].Layers[configIndex].Items.Count; inputIndex++)
         {
-          string inputLabel = "Input #" + (inputIndex + 1).ToString() + " of Input Configuration " + spec.BoxTypes[boxIndex].d[configIndex].Name + " in Box Type " + spec.BoxTypes[boxIndex].Name;
+          string inputLabel = "Input #" + (inputIndex + 1).ToString() + " of Input Configuration " + spec.BoxTypes[boxIndex].Layers[configIndex].Name + " in Box Type " + spec.BoxTypes[boxIndex].Name;
           string source;
           string filterGroup;
           // An input that returns false here is linked to no source at all, which is an error.
-          if (spec.BoxTypes[boxIndex].d[configIndex].b[inputIndex].e(out source, out filterGroup))
+          if (spec.BoxTypes[boxIndex].Layers[configIndex].Items[inputIndex].GetNames(out source, out filterGroup))
           {
-            if (spec.BoxTypes[boxIndex].c.dz(source) < 0)
+            if (spec.BoxTypes[boxIndex].Sections.IndexOf(source) < 0)
             {
               errors = errors + inputLabel + " links to unknown Source: " + PathDisplay.a(source) + Environment.NewLine;
               return ValidationResult.Failure;
@@ -306,10 +306,10 @@ namespace BrivaTia
           bool anyLinked = false;
           // Walks every source of the box type to find all the sources linked from this input, not
           // just the first one.
-          for (int index = 0; index < spec.BoxTypes[boxIndex].c.av; index++)
+          for (int index = 0; index < spec.BoxTypes[boxIndex].Sections.Count; index++)
           {
-            source = spec.BoxTypes[boxIndex].c[index].Name;
-            if (spec.BoxTypes[boxIndex].d[configIndex].b[inputIndex].c(source, out filterGroup))
+            source = spec.BoxTypes[boxIndex].Sections[index].Name;
+            if (spec.BoxTypes[boxIndex].Layers[configIndex].Items[inputIndex].TryGetLink(source, out filterGroup))
             {
               if (linked[index])
               {
@@ -323,7 +323,7 @@ namespace BrivaTia
               if (filterGroup != "")
               {
                 int groupIndex;
-                if ((groupIndex = spec.ClusterSetups.dz(filterGroup)) < 0)
+                if ((groupIndex = spec.ClusterSetups.IndexOf(filterGroup)) < 0)
                 {
                   errors = errors + inputLabel + " refers to unknown Filter Group: " + PathDisplay.a(filterGroup) + Environment.NewLine;
                   return ValidationResult.Failure;
@@ -371,22 +371,22 @@ namespace BrivaTia
     /// </summary>
     private ValidationResult ValidateConnector(int connectorIndex, Specification spec, ref string errors)
     {
-      string name = spec.Connectors[connectorIndex].c;
-      if (name != "" && spec.FilterGroups.dz(name) < 0)
+      string name = spec.Connectors[connectorIndex].Description;
+      if (name != "" && spec.FilterGroups.IndexOf(name) < 0)
       {
         errors = errors + "Connector #" + (connectorIndex + 1).ToString() + " refers to unknown frame: " + PathDisplay.a(name) + Environment.NewLine;
         return ValidationResult.Failure;
       }
-      name = spec.Connectors[connectorIndex].b;
-      if (spec.FilterGroups.dz(name) < 0 && spec.BoxTypes.dz(name) < 0)
+      name = spec.Connectors[connectorIndex].Category;
+      if (spec.FilterGroups.IndexOf(name) < 0 && spec.BoxTypes.IndexOf(name) < 0)
       {
         errors = errors + "Connector #" + (connectorIndex + 1).ToString() + " refers to unknown lower box or frame: " + PathDisplay.a(name) + Environment.NewLine;
         return ValidationResult.Failure;
       }
-      name = spec.Connectors[connectorIndex].a;
-      if (spec.FilterGroups.dz(name) >= 0)
+      name = spec.Connectors[connectorIndex].Identifier;
+      if (spec.FilterGroups.IndexOf(name) >= 0)
         return ValidationResult.Success;
-      if (spec.BoxTypes.dz(name) >= 0)
+      if (spec.BoxTypes.IndexOf(name) >= 0)
         return ValidationResult.Success;
       errors = errors + "Connector #" + (connectorIndex + 1).ToString() + " refers to unknown upper box or frame: " + PathDisplay.a(name) + Environment.NewLine;
       return ValidationResult.Failure;
@@ -395,7 +395,7 @@ namespace BrivaTia
     private ValidationResult ValidateLimit(int limitIndex, Specification spec, ref string errors)
     {
       string name = spec.Limits[limitIndex].b;
-      if (name != "" && spec.FilterGroups.dz(name) < 0)
+      if (name != "" && spec.FilterGroups.IndexOf(name) < 0)
       {
         errors = errors + "Limit #" + (limitIndex + 1).ToString() + " refers to unknown frame: " + PathDisplay.a(name) + Environment.NewLine;
         return ValidationResult.Failure;
@@ -404,7 +404,7 @@ namespace BrivaTia
       if (spec.Limits[limitIndex].a == FrameLimits.EntryKind.b)
       {
         name = spec.Limits[limitIndex].d;
-        if (spec.FilterGroups.dz(name) < 0 && spec.BoxTypes.dz(name) < 0)
+        if (spec.FilterGroups.IndexOf(name) < 0 && spec.BoxTypes.IndexOf(name) < 0)
         {
           errors = errors + "Limit #" + (limitIndex + 1).ToString() + " refers to unknown box: " + PathDisplay.a(name) + Environment.NewLine;
           return ValidationResult.Failure;
@@ -413,10 +413,10 @@ namespace BrivaTia
       // For entries of kind f, the value c must not be greater than c of any kind-e entry for the
       // same frame. An empty frame name on either side counts as matching every frame. Example: f
       // with c=5 and e with c=3 fails.
-      if (spec.Limits[limitIndex].a == FrameLimits.EntryKind.f)
-        for (int index = 0; index < spec.Limits.av; index++)
+      if (spec.Limits[limitIndex].a == FrameLimits.EntryKind.MinimumCabinets)
+        for (int index = 0; index < spec.Limits.Count; index++)
         {
-          if (spec.Limits[index].a == FrameLimits.EntryKind.e && (spec.Limits[index].b == spec.Limits[limitIndex].b || spec.Limits[index].b == "" || spec.Limits[limitIndex].b == "") && spec.Limits[limitIndex].c > spec.Limits[index].c)
+          if (spec.Limits[index].a == FrameLimits.EntryKind.e && (spec.Limits[index].b == spec.Limits[limitIndex].b || spec.Limits[index].b == "" || spec.Limits[limitIndex].b == "") && spec.Limits[limitIndex].Value > spec.Limits[index].Value)
           {
             errors = errors + "Limit #" + (limitIndex + 1).ToString() + " defines a minimum number of boxes that is greater than the allowed maximum number of boxes given by Limit #" + (index + 1).ToString() + ".\r";
             return ValidationResult.Failure;
@@ -428,7 +428,7 @@ namespace BrivaTia
     private ValidationResult ValidateWarning(int warningIndex, Specification spec, ref string errors)
     {
       string name = spec.Warnings[warningIndex].b;
-      if (name != "" && spec.FilterGroups.dz(name) < 0)
+      if (name != "" && spec.FilterGroups.IndexOf(name) < 0)
       {
         errors = errors + "Warning #" + (warningIndex + 1).ToString() + " refers to unknown Frame: " + PathDisplay.a(name) + '\r';
         return ValidationResult.Failure;
@@ -439,10 +439,10 @@ namespace BrivaTia
     private ValidationResult ValidateClusterSetup(int setupIndex, Specification spec, ref string errors)
     {
       // Every box in the cluster setup must name a known box type. An empty setup passes.
-      for (int index = 0; index < spec.Presets[setupIndex].b.b.av; index++)
+      for (int index = 0; index < spec.Presets[setupIndex].Details.Items.Count; index++)
       {
-        string boxType = spec.Presets[setupIndex].b.b[index].b;
-        if (spec.BoxTypes.dz(boxType) < 0)
+        string boxType = spec.Presets[setupIndex].Details.Items[index].BoxName;
+        if (spec.BoxTypes.IndexOf(boxType) < 0)
         {
           errors = errors + "Box #" + (index + 1).ToString() + " in Cluster Setup " + spec.Presets[setupIndex].Name + " refers to unknown box type: " + PathDisplay.a(boxType) + Environment.NewLine;
           return ValidationResult.Failure;

@@ -4,9 +4,9 @@ namespace BrivaTia
   {
     public static Plane TransformPlane(this IFrameOwner aTransform, Plane aPlane)
     {
-      Point3D origin = aTransform.bb(Point3D.d());
-      Point3D normalTip = aTransform.bb(aPlane.a);
-      Point3D pointOnPlane = aTransform.bb(aPlane.a * aPlane.Distance);
+      Point3D origin = aTransform.ReadChannel(Point3D.Zero());
+      Point3D normalTip = aTransform.ReadChannel(aPlane.Normal);
+      Point3D pointOnPlane = aTransform.ReadChannel(aPlane.Normal * aPlane.Distance);
       Point3D normal = normalTip - origin;
       // The distance is the projection of a transformed plane point on the new normal.
       double distance = pointOnPlane * normal;
@@ -22,9 +22,9 @@ namespace BrivaTia
 
     public static Plane TransformPlaneNormal(this IFrameOwner aTransform, Plane aPlane)
     {
-      Point3D origin = aTransform.ba(Point3D.d());
-      Point3D normalTip = aTransform.ba(aPlane.a);
-      Point3D pointOnPlane = aTransform.ba(aPlane.a * aPlane.Distance);
+      Point3D origin = aTransform.ReadAll(Point3D.Zero());
+      Point3D normalTip = aTransform.ReadAll(aPlane.Normal);
+      Point3D pointOnPlane = aTransform.ReadAll(aPlane.Normal * aPlane.Distance);
       Point3D normal = normalTip - origin;
       double distance = pointOnPlane * normal;
       if (distance < 0.0)

@@ -38,7 +38,7 @@ namespace BrivaTia
                 this.work();
             else
             {
-                ChangeNotifier.d(this.Completed);
+                ChangeNotifier.UseAction(this.Completed);
                 return;
             }
             // Re-registering after each run means the work repeats about every second even without

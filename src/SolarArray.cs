@@ -147,13 +147,13 @@ namespace BrivaTia
 		public ItemList FilterByPower(double value, double divisor, double limit)
 		{
 			ItemList list = new ItemList();
-			for (int i = 0; i < this.elements.av; i++)
+			for (int i = 0; i < this.elements.Count; i++)
 			{
 				if (!this.TryComputePower(this.elements[i], value, divisor, limit, out var _, out var _))
 				{
 					continue;
 				}
-				int index = list.c(this.elements[i]);
+				int index = list.Add(this.elements[i]);
 			}
 			return list;
 		}
@@ -220,7 +220,7 @@ namespace BrivaTia
 		public void Write(IIntegerWriter writer)
 		{
 			ByteWriterScope scope = new ByteWriterScope(writer);
-			scope.a();
+			scope.Begin();
 			// Field order must match Process: title, name, width, length, depth, elements.
 			short version = 0;
 			writer.WriteInt16(version);
@@ -231,7 +231,7 @@ namespace BrivaTia
 			writer.WriteDouble(this.length);
 			writer.WriteDouble(this.depth);
 			this.elements.Write(writer);
-			scope.b();
+			scope.End();
 		}
 
 		object IBoxed.GetValue()

@@ -39,33 +39,62 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 				"PositionInSoundsystemCoordinates",
 				() =>
 				{
-					ChangeNotifier.b<Phase2>( this.stateChanged, Phase2.Idle );
+					ChangeNotifier.UseAction<Phase2>( this.stateChanged, Phase2.Idle );
 				}
 			},
 			{
 				"OrientationInSoundsystemCoordinates",
 				() =>
 				{
-					ChangeNotifier.b<Phase2>( this.stateChanged, Phase2.Running );
+					ChangeNotifier.UseAction<Phase2>( this.stateChanged, Phase2.Running );
 				}
 			},
 			{
 				"SplayAngleRad",
 				() =>
 				{
-					ChangeNotifier.b<Phase2>( this.stateChanged, Phase2.Paused );
+					ChangeNotifier.UseAction<Phase2>( this.stateChanged, Phase2.Paused );
 				}
 			},
 			{
 				"BoxTypeDefinition",
 				() =>
 				{
-					ChangeNotifier.b<Phase2>( this.stateChanged, Phase2.Done );
+					ChangeNotifier.UseAction<Phase2>( this.stateChanged, Phase2.Done );
 				}
 			},
 			#endregion ParameterDescription and -Changed Action
 		};
 
+	}
+	/// <summary>
+	/// A box of a line array, the only kind a Document builds. The box type is the one the
+	/// configuration names, and the splay is the allowed entry equal to the configured frequency,
+	/// so the configuration must already be snapped onto one of the splay angles. The pose
+	/// starts at the origin until the document places the box.
+	/// </summary>
+	internal SoundSource( SpeakerItem item, JobConfig config, int boxIndex, IDictionary<String, IBand> boxTypes, IEnumerable<Tuple<String,double>> splayAngles, bool isMirrored )
+		: this()
+	{
+		if( IsInvalidConfiguration( Level2.Peak, null, splayAngles ) )
+		{
+			throw new ArgumentException( "A box of a line array needs a list of splay angles." );
+		}
+		this.sourceKind = Level2.Peak;
+		this.speakerItem = item;
+		this.speakerConfig = config;
+		this.count = boxIndex;
+		this.mirrored = isMirrored;
+		this.availableBoxTypes = new Dictionary<String, IBand>( boxTypes );
+		this.boxType = this.availableBoxTypes[config.GetName()];
+		this.possibleSplayAngles = splayAngles.ToArray();
+		this.gain = config.Offset;
+
+		this.ResetPoseFromSplayAngle();
+
+		this.component = new BoxComponent( this.speakerConfig, this.boxType, this.speakerItem );
+		this.component.SetChanged += new ChangeHandler( this.OnInputConfigChanged );
+		this.UpdatePosition();
 	}
 	#endregion--- Constructors ---
 
@@ -116,14 +145,14 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 	{
 		get
 		{
-			return this.centerPosition.a();
+			return this.centerPosition.Clone();
 		}
 	}
 	internal PositionVector ComputedPosition
 	{
 		get
 		{
-			return BoxCalculator.a( this.boxType.Start, position, orientation );
+			return BoxCalculator.Einziel( this.boxType.Start, position, orientation );
 		}
 	}
 	public int Count
@@ -164,7 +193,7 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 						position = new PositionVector( value[0], value[1], value[2] );						
 						this.UpdatePosition();
 					}
-					this.sourceLayout.Geometry.a = new PositionVector( value[0], value[1], value[2] );
+					this.sourceLayout.Geometry.Position = new PositionVector( value[0], value[1], value[2] );
 					break;
 
 				case Level2.Peak:
@@ -200,7 +229,7 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 					{
 						orientation = value;
 						this.UpdatePosition();
-						this.sourceLayout.Geometry.b = new AngleVector( value[0], value[1], value[2] );
+						this.sourceLayout.Geometry.Direction = new AngleVector( value[0], value[1], value[2] );
 					}
 					break;
 
@@ -381,9 +410,9 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 					// Listeners are told that the old component is detaching before it is replaced
 					// and that the new one is attaching after it is created, so that they can move
 					// their subscriptions across.
-					EventBroadcaster.a( this.detachingHandlers, this, new List<BoxComponent>() { this.component } );
+					EventBroadcaster.OnChange( this.detachingHandlers, this, new List<BoxComponent>() { this.component } );
 					this.component = new BoxComponent( this.speakerConfig, this.boxType, this.speakerItem );
-					EventBroadcaster.a( this.attachingHandlers, this, new List<BoxComponent>() { this.component } );
+					EventBroadcaster.OnChange( this.attachingHandlers, this, new List<BoxComponent>() { this.component } );
 				}
 				else
 				{
@@ -391,8 +420,8 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 				}
 				// Attaching listeners are notified a second time here, and the new component gets
 				// its change subscription at this point.
-				EventBroadcaster.a( this.attachingHandlers, this, new List<BoxComponent>() { this.component } );
-				this.component.IsEnabled += new ChangeHandler( this.OnInputConfigChanged );
+				EventBroadcaster.OnChange( this.attachingHandlers, this, new List<BoxComponent>() { this.component } );
+				this.component.SetChanged += new ChangeHandler( this.OnInputConfigChanged );
 
 				this.RaisePropertyChanged( "BoxTypeDefinition" );
 			}
@@ -453,7 +482,7 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 			}
 		}
 	}
-	public event ChildrenHandler Attaching
+	public event ChildrenHandler RecordsAdded
 	{
 		add
 		{
@@ -470,7 +499,7 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 			}
 		}
 	}
-	public event ChildrenHandler Detaching
+	public event ChildrenHandler RecordsRemoved
 	{
 		add
 		{
@@ -487,7 +516,7 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 			}
 		}
 	}
-	public event ChangeHandler IsEnabled
+	public event ChangeHandler SetChanged
 	{
 		add
 		{
@@ -566,8 +595,8 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 	/// </summary>
 	private void ResetPoseFromLayout()
 	{
-		this.position = new PositionVector( this.sourceLayout.Geometry.a[0], this.sourceLayout.Geometry.a[1], this.sourceLayout.Geometry.a[2] );
-		this.orientation = new AngleVector( this.sourceLayout.Geometry.b[0], this.sourceLayout.Geometry.b[1], this.sourceLayout.Geometry.b[2] );
+		this.position = new PositionVector( this.sourceLayout.Geometry.Position[0], this.sourceLayout.Geometry.Position[1], this.sourceLayout.Geometry.Position[2] );
+		this.orientation = new AngleVector( this.sourceLayout.Geometry.Direction[0], this.sourceLayout.Geometry.Direction[1], this.sourceLayout.Geometry.Direction[2] );
 
 		this.splayAngle = null;
 	}
@@ -599,7 +628,7 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 	{
 		// Recomputes the cached center from the box type's center offset and the current pose.
 		// Every pose change has to call this so that Minimum stays current.
-		this.centerPosition = BoxCalculator.a( this.boxType.Center, position, orientation );
+		this.centerPosition = BoxCalculator.Einziel( this.boxType.Center, position, orientation );
 	}
 
 	/// <summary>
@@ -633,8 +662,8 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 
 		clone.mirrored = this.mirrored;
 
-		clone.position = this.position.a();
-		clone.orientation = this.orientation.a();
+		clone.position = this.position.Clone();
+		clone.orientation = this.orientation.Clone();
 		clone.splayAngle = this.splayAngle;
 		if( this.possibleSplayAngles != null )
 		{
@@ -655,7 +684,7 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 		clone.deviation = this.deviation;
 
 		clone.component = this.component.Serialize( context ) as BoxComponent;
-		clone.component.IsEnabled += new ChangeHandler( clone.OnInputConfigChanged );
+		clone.component.SetChanged += new ChangeHandler( clone.OnInputConfigChanged );
 
 		clone.centerPosition = new PositionVector( this.centerPosition[0], this.centerPosition[1], this.centerPosition[2] );
 	}
@@ -666,8 +695,8 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 	/// </summary>
 	private void RaisePropertyChanged( string propertyName )
 	{
-		EventBroadcaster.b( this.changeHandlers, typeof( IAnalysisResult ), this, new PropertyChangedEventArgs( propertyName ) );
-		this.parameterActions.a( propertyName )();
+		EventBroadcaster.OnChange( this.changeHandlers, typeof( IAnalysisResult ), this, new PropertyChangedEventArgs( propertyName ) );
+		this.parameterActions.GetAction( propertyName )();
 	}
 
 	internal void AttachSpeakerState( JobConfig config )
@@ -710,8 +739,8 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 
 			this.sourceLayout = layout;
 			
-			this.Peak = new PositionVector( layout.Geometry.a[0], layout.Geometry.a[1], layout.Geometry.a[2] );
-			this.Levels = new AngleVector( layout.Geometry.b[0], layout.Geometry.b[1], layout.Geometry.b[2] );
+			this.Peak = new PositionVector( layout.Geometry.Position[0], layout.Geometry.Position[1], layout.Geometry.Position[2] );
+			this.Levels = new AngleVector( layout.Geometry.Direction[0], layout.Geometry.Direction[1], layout.Geometry.Direction[2] );
 
 			this.Count = boxCount;
 
@@ -727,8 +756,8 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 
 			this.sourceLayout = layout;
 
-			this.Peak = new PositionVector( layout.Geometry.a[0], layout.Geometry.a[1], layout.Geometry.a[2] );
-			this.Levels = new AngleVector( layout.Geometry.b[0], layout.Geometry.b[1], layout.Geometry.b[2] );
+			this.Peak = new PositionVector( layout.Geometry.Position[0], layout.Geometry.Position[1], layout.Geometry.Position[2] );
+			this.Levels = new AngleVector( layout.Geometry.Direction[0], layout.Geometry.Direction[1], layout.Geometry.Direction[2] );
 
 			this.Count = boxCount;
 			this.component.d( this.speakerConfig, newBoxType );
@@ -801,7 +830,7 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 	{
 		// Only a nonzero move changes the position; the threshold is a tiny denormal, so
 		// effectively any difference counts.
-		double distance = ( this.position - newPosition ).b;
+		double distance = ( this.position - newPosition ).Length;
 		double threshold = 4.94065645841247E-322;
 		if( distance > threshold )
 		{
@@ -815,7 +844,7 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 		{
 			// The squared orientation difference is summed over the three axes of the d() form of
 			// each vector.
-			squaredDifference += Math.Pow( newOrientation.d()[axis] - this.orientation.d()[axis], 2.0 );
+			squaredDifference += Math.Pow( newOrientation.Components()[axis] - this.orientation.Components()[axis], 2.0 );
 		}
 		if( squaredDifference > 4.94065645841247E-322 )
 		{

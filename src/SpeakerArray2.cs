@@ -208,7 +208,7 @@ namespace BrivaTia
         int upper_index = (int)Math.Round(upper);
         // total is the band width in grid position units. If both edges map to the same position
         // this is zero and the weights become infinite or NaN.
-        double total = grid.PositionAt(upper) - grid.PositionAt(lower);
+        double total = grid.FrequencyAt(upper) - grid.FrequencyAt(lower);
         double sum = 0d;
         double band_level = 0d;
         double band_phase = 0d;
@@ -222,14 +222,14 @@ namespace BrivaTia
                 double to = grid.UpperEdge(i);
                 if (i == lower_index)
                 {
-                    from = grid.PositionAt(lower);
+                    from = grid.FrequencyAt(lower);
                 }
                 if (i == upper_index)
                 {
-                    to = grid.PositionAt(upper);
+                    to = grid.FrequencyAt(upper);
                 }
                 double weight = (to - from) / total;
-                double frequency = grid.FrequencyAt(i);
+                double frequency = grid.CenterFrequency(i);
                 // The return value is ignored; on failure band_level stays at -200 dB and adds
                 // about 1e-20 to the power sum.
                 EvaluateDirection(frequency, azimuth, polar, out band_level, out band_phase);
@@ -530,7 +530,7 @@ namespace BrivaTia
             {
                 for (int p = 0; p < polar_count; p++)
                 {
-                    double value = responses[a, p].Value(grid.FrequencyAt(f));
+                    double value = responses[a, p].Value(grid.CenterFrequency(f));
                     levels[p] = value * 0.1 * ln10;
                     linear[p] = Math.Exp(levels[p]);
                     if (p != 0)
@@ -622,7 +622,7 @@ namespace BrivaTia
                 }
                 if (angles[f] == (float)max_angle)
                 {
-                    response.GetCentered(spectrum.FrequencyAt(f), bandwidth, out level, out phase);
+                    response.GetCentered(spectrum.CenterFrequency(f), bandwidth, out level, out phase);
                     if (from_back)
                     {
                         if (level > threshold)

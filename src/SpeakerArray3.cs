@@ -90,14 +90,14 @@ namespace BrivaTia
 
 		public void UpdateFromRequest(SpeakerItem item)
 		{
-			int presetCount = item.Set.Presets.Count;
+			int presetCount = item.Set.AdditionalDataFiles.Count;
 			if (presetCount > 0)
 			{
 				string message = "";
 				// If the first preset validates, it is applied inside ValidateConfiguration and
 				// nothing else happens. Only when it fails, or when there are no presets, does the
 				// array fall back to a default layout for its kind.
-				if (ValidateConfiguration(item, item.Set.Presets[0].Configuration, out message))
+				if (ValidateConfiguration(item, item.Set.AdditionalDataFiles[0].Configuration, out message))
 				{
 					return;
 				}
@@ -130,10 +130,10 @@ namespace BrivaTia
 			int index;
 			for (index = 0; index < candidate.Frames.Count; index++)
 			{
-				string boxTypeName = candidate.Frames[index].GetBoxTypeName();
+				string boxTypeName = candidate.Frames[index].GetName();
 				if (item.Set.BoxTypes.IndexOf(boxTypeName) < 0)
 				{
-					message = "The configuration refers to an unknown Box Type: " + candidate.Frames[index].GetBoxTypeName();
+					message = "The configuration refers to an unknown Box Type: " + candidate.Frames[index].GetName();
 					return false;
 				}
 			}
@@ -143,7 +143,7 @@ namespace BrivaTia
 					if (!candidate.HasChild)
 					{
 						string setupName = candidate.GetParentName();
-						int setupIndex = item.Set.ClusterSetups.IndexOf(setupName);
+						int setupIndex = item.Set.Presets.IndexOf(setupName);
 						if (setupIndex < 0)
 						{
 							message = "The configuration refers to an unknown Cluster Setup: " + setupName;
@@ -166,13 +166,13 @@ namespace BrivaTia
 					break;
 				case SpeakerItem.SpeakerKind.LineArray:
 					string frameName = candidate.GetBoxName();
-					int frameIndex = item.Set.Frames.IndexOf(frameName);
+					int frameIndex = item.Set.FilterGroups.IndexOf(frameName);
 					if (frameIndex < 0)
 					{
 						message = "The configuration refers to an unknown Frame: " + frameName;
 						return false;
 					}
-					int maximumIndex = item.Set.Limits.FindIndex(frameName, FrameLimits.EntryKind.MaximumCabinets);
+					int maximumIndex = item.Set.Limits.IndexOfEntry(frameName, FrameLimits.EntryKind.MaximumCabinets);
 					// A frame without its own limit entry falls back to the library default. The
 					// count is compared as a double, so a fractional limit such as 4.5 allows up
 					// to 4 cabinets.
@@ -182,7 +182,7 @@ namespace BrivaTia
 						message = "The configuration contains more loudspeaker cabinets than allowed.";
 						return false;
 					}
-					int minimumIndex = item.Set.Limits.FindIndex(frameName, FrameLimits.EntryKind.MinimumCabinets);
+					int minimumIndex = item.Set.Limits.IndexOfEntry(frameName, FrameLimits.EntryKind.MinimumCabinets);
 					double minimum = (minimumIndex < 0) ? FrameLimits.DefaultMinimum(FrameLimits.EntryKind.MinimumCabinets) : item.Set.Limits[minimumIndex].Value;
 					if (candidate.Frames.Count < minimum)
 					{
@@ -191,15 +191,15 @@ namespace BrivaTia
 					}
 					string connectionFrame = candidate.GetBoxName();
 					string upperName = candidate.GetBoxName();
-					string lowerName = candidate.Frames[0].GetBoxTypeName();
+					string lowerName = candidate.Frames[0].GetName();
 					bool reversed = false;
 					// A frame with Enabled set stacks cabinets in the opposite direction, so each
 					// pair is looked up with upper and lower swapped. Recalculate uses the same
 					// flag to subtract the angles instead of adding them.
-					if (!item.Set.Frames.Find(connectionFrame).Enabled)
+					if (!item.Set.FilterGroups.Find(connectionFrame).Enabled)
 					{
 						reversed = true;
-						upperName = candidate.Frames[0].GetBoxTypeName();
+						upperName = candidate.Frames[0].GetName();
 						lowerName = candidate.GetBoxName();
 					}
 					// Each pass checks the pair prepared by the previous pass. The first pass
@@ -209,7 +209,7 @@ namespace BrivaTia
 					// times.
 					for (int pair = 0; pair < candidate.Frames.Count - 1; pair++)
 					{
-						int combination = item.Set.Combinations.FindIndex(upperName, lowerName, connectionFrame);
+						int combination = item.Set.Connectors.FindIndex(upperName, lowerName, connectionFrame);
 						if (combination < 0)
 						{
 							message = "The configuration contains a combination of Box Types that is not allowed.";
@@ -217,13 +217,13 @@ namespace BrivaTia
 						}
 						if (!reversed)
 						{
-							upperName = candidate.Frames[pair].GetBoxTypeName();
-							lowerName = candidate.Frames[(pair + 1)].GetBoxTypeName();
+							upperName = candidate.Frames[pair].GetName();
+							lowerName = candidate.Frames[(pair + 1)].GetName();
 						}
 						else
 						{
-							upperName = candidate.Frames[(pair + 1)].GetBoxTypeName();
-							lowerName = candidate.Frames[pair].GetBoxTypeName();
+							upperName = candidate.Frames[(pair + 1)].GetName();
+							lowerName = candidate.Frames[pair].GetName();
 						}
 					}
 					break;
@@ -249,13 +249,13 @@ namespace BrivaTia
 					}
 					else
 					{
-						int setupIndex = item.Set.ClusterSetups.IndexOf(source.GetParentName());
+						int setupIndex = item.Set.Presets.IndexOf(source.GetParentName());
 						Configuration.SetBox(setupIndex, item.Set);
 					}
 					break;
 				case SpeakerItem.SpeakerKind.LineArray:
 					Configuration.Initialize(item);
-					int frameIndex = item.Set.Frames.IndexOf(source.GetBoxName());
+					int frameIndex = item.Set.FilterGroups.IndexOf(source.GetBoxName());
 					Configuration.ApplyConnections(item.Set, frameIndex);
 					break;
 			}
@@ -283,11 +283,11 @@ namespace BrivaTia
 			switch (kind)
 			{
 				case SpeakerItem.SpeakerKind.LineArray:
-					for (index = 0; index < item.Set.Frames.Count; index++)
+					for (index = 0; index < item.Set.FilterGroups.Count; index++)
 					{
-						if (configuration.GetBoxName() == item.Set.Frames[index].Name)
+						if (configuration.GetBoxName() == item.Set.FilterGroups[index].Name)
 						{
-							settings = item.Set.Frames[index];
+							settings = item.Set.FilterGroups[index];
 							break;
 						}
 					}
@@ -298,7 +298,7 @@ namespace BrivaTia
 						entry = new CabinetEntry();
 						for (index = 0; index < item.Set.BoxTypes.Count; index++)
 						{
-							if (configuration.Frames[cabinet].GetBoxTypeName() == item.Set.BoxTypes[index].Name)
+							if (configuration.Frames[cabinet].GetName() == item.Set.BoxTypes[index].Name)
 							{
 								entry.Loudspeaker = item.Set.BoxTypes[index];
 							}
@@ -314,11 +314,11 @@ namespace BrivaTia
 					{
 						if (!settings.Enabled)
 						{
-							angle += configuration.Frames[cabinet].Angle;
+							angle += configuration.Frames[cabinet].Frequency;
 						}
 						else
 						{
-							angle -= configuration.Frames[cabinet].Angle;
+							angle -= configuration.Frames[cabinet].Frequency;
 						}
 						rotation.SetAngles(0.0, angle, 0.0);
 						// In the normal direction, the position is moved back by the rotated Start
@@ -389,13 +389,13 @@ namespace BrivaTia
 				rotation.SetFrom(cabinets[cabinet].Placement.Direction.ToRotation());
 				cabinets[cabinet].Geometry.Joints.Clear();
 				cabinets[cabinet].Geometry.Segments.Clear();
-				cabinets[cabinet].Geometry.Materials.Primary = geometry.Materials.Primary;
-				cabinets[cabinet].Geometry.Materials.Secondary = geometry.Materials.Secondary;
+				cabinets[cabinet].Geometry.Materials.Enabled = geometry.Materials.Enabled;
+				cabinets[cabinet].Geometry.Materials.Value = geometry.Materials.Value;
 				for (index = 0; index < geometry.Joints.Count; index++)
 				{
 					offset = geometry.Joints[index].Position.Clone();
 					rotation.Transform(offset.Components(), false);
-					cabinets[cabinet].Geometry.Joints.Append(geometry.Joints[index].Clone());
+					cabinets[cabinet].Geometry.Joints.Add(geometry.Joints[index].Clone());
 					// Joints are first rotated by the cabinet's aim and then shifted by its
 					// position, so the geometry is expressed in array coordinates. Segments are
 					// copied unchanged because they refer to joints by index.
@@ -419,63 +419,63 @@ namespace BrivaTia
 			for (cabinet = 0; cabinet < count; cabinet++)
 			{
 				assigned = new bool[cabinets[cabinet].Loudspeaker.Sections.Count];
-				layerIndex = cabinets[cabinet].Loudspeaker.Layers.IndexOf(configuration.Frames[cabinet].LayerName);
+				layerIndex = cabinets[cabinet].Loudspeaker.Layers.IndexOf(configuration.Frames[cabinet].Label);
 				if (layerIndex >= 0)
 				{
-					for (assignment = 0; assignment < cabinets[cabinet].Loudspeaker.Layers[layerIndex].Assignments.Count; assignment++)
+					for (assignment = 0; assignment < cabinets[cabinet].Loudspeaker.Layers[layerIndex].Items.Count; assignment++)
 					{
 						string sectionName;
-						cabinets[cabinet].Loudspeaker.Layers[layerIndex].Assignments[assignment].GetNames(out sectionName, out linkedName);
+						cabinets[cabinet].Loudspeaker.Layers[layerIndex].Items[assignment].GetNames(out sectionName, out linkedName);
 						section = cabinets[cabinet].Loudspeaker.Sections.IndexOf(sectionName);
-						groupIndex = item.Set.SourceGroups.IndexOf(linkedName);
+						groupIndex = item.Set.ClusterSetups.IndexOf(linkedName);
 						// This relies on every assignment naming an existing section. An index of
 						// -1 would throw here.
 						assigned[section] = true;
 						if (groupIndex >= 0)
 						{
-							sourceName = configuration.Frames[cabinet].GetSourceName(section);
-							sourceIndex = item.Set.SourceGroups[groupIndex].Entries.IndexOf(sourceName);
+							sourceName = configuration.Frames[cabinet].GetNameAt(section);
+							sourceIndex = item.Set.ClusterSetups[groupIndex].Options.IndexOf(sourceName);
 							if (sourceIndex >= 0)
 							{
-								source = item.Set.SourceGroups[groupIndex].Entries[sourceIndex];
-								if (!configuration.Frames[cabinet].HasOverride(section))
+								source = item.Set.ClusterSetups[groupIndex].Options[sourceIndex];
+								if (!configuration.Frames[cabinet].GetFlag(section))
 								{
-									configuration.Frames[cabinet].SetSource(section, source.Data.Clone());
+									configuration.Frames[cabinet].SetPrimary(section, source.Data.Clone());
 								}
 								else
 								{
-									configuration.Frames[cabinet].SetSource(section, configuration.Frames[cabinet].GetOverride(section).Clone());
+									configuration.Frames[cabinet].SetPrimary(section, configuration.Frames[cabinet].GetTertiary(section).Clone());
 								}
 							}
 						}
 						for (other = 0; other < cabinets[cabinet].Loudspeaker.Sections.Count; other++)
 						{
-							if (other != section && cabinets[cabinet].Loudspeaker.Layers[layerIndex].Assignments[assignment].TryGetLink(cabinets[cabinet].Loudspeaker.Sections[other].Name, out linkedName))
+							if (other != section && cabinets[cabinet].Loudspeaker.Layers[layerIndex].Items[assignment].TryGetLink(cabinets[cabinet].Loudspeaker.Sections[other].Name, out linkedName))
 							{
 								// If the primary section found no source, its linked sections are
 								// cleared rather than left with stale data.
 								if (groupIndex < 0 || sourceIndex < 0)
 								{
-									configuration.Frames[cabinet].GetSource(other).Reset();
+									configuration.Frames[cabinet].GetPrimary(other).Reset();
 								}
 								else
 								{
-									linkedGroupIndex = item.Set.SourceGroups.IndexOf(linkedName);
+									linkedGroupIndex = item.Set.ClusterSetups.IndexOf(linkedName);
 									// This assumes the linked group exists and contains the same
 									// source name as the primary section. Otherwise the indexing
 									// throws.
-									linkedSourceIndex = item.Set.SourceGroups[linkedGroupIndex].Entries.IndexOf(sourceName);
-									source = item.Set.SourceGroups[linkedGroupIndex].Entries[linkedSourceIndex];
-									if (!configuration.Frames[cabinet].HasOverride(other))
+									linkedSourceIndex = item.Set.ClusterSetups[linkedGroupIndex].Options.IndexOf(sourceName);
+									source = item.Set.ClusterSetups[linkedGroupIndex].Options[linkedSourceIndex];
+									if (!configuration.Frames[cabinet].GetFlag(other))
 									{
-										configuration.Frames[cabinet].SetSource(other, source.Data.Clone());
+										configuration.Frames[cabinet].SetPrimary(other, source.Data.Clone());
 									}
 									else
 									{
-										configuration.Frames[cabinet].SetSource(other, configuration.Frames[cabinet].GetOverride(other).Clone());
+										configuration.Frames[cabinet].SetPrimary(other, configuration.Frames[cabinet].GetTertiary(other).Clone());
 									}
 								}
-								configuration.Frames[cabinet].SetLink(other, configuration.Frames[cabinet].GetLink(section).Clone());
+								configuration.Frames[cabinet].SetSecondary(other, configuration.Frames[cabinet].GetSecondary(section).Clone());
 								assigned[other] = true;
 							}
 						}
@@ -487,11 +487,11 @@ namespace BrivaTia
 				{
 					if (!assigned[other])
 					{
-						configuration.Frames[cabinet].GetSource(other).Reset();
-						configuration.Frames[cabinet].GetLink(other).Reset();
+						configuration.Frames[cabinet].GetPrimary(other).Reset();
+						configuration.Frames[cabinet].GetSecondary(other).Reset();
 					}
 				}
-				configuration.Frames[cabinet].Refresh();
+				configuration.Frames[cabinet].ClearEnvironment();
 			}
 		}
 

@@ -13,7 +13,7 @@ namespace BrivaTia
 			string text = path + " - file does not exist or is empty";
 			error = text;
 			byte[] array;
-			if (!FileStore2.r(path, out array))
+			if (!FileStore2.TryReadAllBytes(path, out array))
 			{
 				return false;
 			}
@@ -22,17 +22,17 @@ namespace BrivaTia
 				return false;
 			}
 			ByteBuffer buffer = new ByteBuffer();
-			buffer.b(array);
-			buffer.eb(0L);
+			buffer.Load(array);
+			buffer.SeekInt64(0L);
 			FileHeader fileHeader = new FileHeader();
-			fileHeader.bn(buffer);
+			fileHeader.Process(buffer);
 			// A negative count, or a header whose i is not 31, is rejected as an unknown format.
-			if (fileHeader.g < 0 || fileHeader.i != 31)
+			if (fileHeader.Count < 0 || fileHeader.Format != 31)
 			{
 				error = "Unknown file format.";
 				return false;
 			}
-			switch (fileHeader.e)
+			switch (fileHeader.Version)
 			{
 			case 0:
 			{
@@ -40,11 +40,11 @@ namespace BrivaTia
 				// The first block after the header is read and discarded; the g shapes follow it.
 				// Save writes a blank shape in the same place to match.
 				block = new SpeakerBlock();
-				block.bn(buffer);
-				for (int i = 0; i < fileHeader.g; i++)
+				block.Process(buffer);
+				for (int i = 0; i < fileHeader.Count; i++)
 				{
 					block = new SpeakerBlock();
-					block.bn(buffer);
+					block.Process(buffer);
 					ShapeFile item = new ShapeFile();
 					// Version 0 blocks hold only two values per shape.
 					item.Values[0] = block.b[0];
@@ -58,7 +58,7 @@ namespace BrivaTia
 				ShapeFile shape;
 				shape = new ShapeFile();
 				shape.Process(buffer);
-				for (int j = 0; j < fileHeader.g; j++)
+				for (int j = 0; j < fileHeader.Count; j++)
 				{
 					shape = new ShapeFile();
 					shape.Process(buffer);
@@ -79,16 +79,16 @@ namespace BrivaTia
 		{
 			ByteBuffer buffer = new ByteBuffer();
 			FileHeader fileHeader = new FileHeader();
-			fileHeader.a = "EASE\u0003\0";
-			fileHeader.b = 1;
-			fileHeader.c = 20;
-			fileHeader.d = "ed";
-			fileHeader.e = 1;
-			fileHeader.f = 1;
-			fileHeader.g = shapes.Count;
-			fileHeader.h = 44;
-			fileHeader.i = 31;
-			fileHeader.bo(buffer);
+			fileHeader.Signature = "EASE\u0003\0";
+			fileHeader.Revision = 1;
+			fileHeader.Mode = 20;
+			fileHeader.Kind = "ed";
+			fileHeader.Version = 1;
+			fileHeader.Flags = 1;
+			fileHeader.Count = shapes.Count;
+			fileHeader.Stride = 44;
+			fileHeader.Format = 31;
+			fileHeader.Write(buffer);
 			ShapeFile shape;
 			shape = new ShapeFile();
 			shape.Write(buffer);
@@ -96,8 +96,8 @@ namespace BrivaTia
 			{
 				shapes[i].Write(buffer);
 			}
-			byte[] value = buffer.a();
-			FileStore2.s(path, value);
+			byte[] value = buffer.ToArray();
+			FileStore2.WriteAllBytes(path, value);
 		}
 
 		public static void SaveWithSuffix()

@@ -226,9 +226,9 @@ namespace BrivaTia
 		{
 			if (!(this.Sections.AnyMatchesFlags(licenseKind, this.Category)))
 			{
-				for (int i = 0; i < this.specification.BoxTypes.av; i++)
+				for (int i = 0; i < this.specification.BoxTypes.Count; i++)
 				{
-					if (!this.Sections.AnyMatchesNamed(licenseKind, this.specification.BoxTypes[i].a, this.specification.BoxTypes[i].@as))
+					if (!this.Sections.AnyMatchesNamed(licenseKind, this.specification.BoxTypes[i].Name3, this.specification.BoxTypes[i].Name))
 					{
 						return false;
 					}
@@ -249,10 +249,10 @@ namespace BrivaTia
 				if (this.sections == null)
 				{
 					this.sections = new EntryList();
-					for (int i = 0; i < this.specification.FrameSetups.av; i++)
+					for (int i = 0; i < this.specification.FrameSetups.Count; i++)
 					{
 						LicenseVerifier item = new LicenseVerifier();
-						if (item.VerifyChain(this.specification.FrameSetups[i].a))
+						if (item.VerifyChain(this.specification.FrameSetups[i].Data))
 						{
 							this.sections.Add(item);
 						}
@@ -395,7 +395,7 @@ namespace BrivaTia
 		public void Write(IIntegerWriter writer)
 		{
 			ByteWriterScope scope = new ByteWriterScope(writer);
-			scope.a();
+			scope.Begin();
 			short marker = 0;
 			writer.WriteInt16(marker);
 			short value = 1;
@@ -431,7 +431,7 @@ namespace BrivaTia
 				flags = 1;
 			}
 			writer.WriteInt32(flags);
-			scope.b();
+			scope.End();
 		}
 
 		object IBoxed.GetValue()

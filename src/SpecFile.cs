@@ -21,7 +21,7 @@ namespace BrivaTia
 			}
 			// Path swaps to the "lob" companion file; the next swap starts from this path.
 			path = FileStore2.l(path, "lob");
-			oo[] boxes;
+			PatchData[] boxes;
 			if (FileStore2.k(path))
 			{
 				if (!nf.b(path, out boxes, out error))
@@ -33,7 +33,7 @@ namespace BrivaTia
 			{
 				return false;
 			}
-			ns[] phases = null;
+			PatchData[] phases = null;
 			path = FileStore2.l(path, "phs");
 			if (FileStore2.k(path))
 			{
@@ -48,10 +48,10 @@ namespace BrivaTia
 			{
 				// Twenty-one entries, the same count the constructor allocates for boxes and
 				// phases.
-				phases = new ns[21];
+				phases = new PatchData[21];
 				for (var i = 0; i < 21; i++)
 				{
-					phases[i] = new ns();
+					phases[i] = new PatchData();
 				}
 			}
 			file.header = header;
@@ -90,20 +90,20 @@ namespace BrivaTia
 		public SpecFile()
 		{
 			this.header = new MotionClip();
-			this.boxes = new oo[21];
-			this.phases = new ns[21];
+			this.boxes = new PatchData[21];
+			this.phases = new PatchData[21];
 			for (var i = 0; i < 21; i++)
 			{
-				this.boxes[i] = new oo();
-				this.phases[i] = new ns();
+				this.boxes[i] = new PatchData();
+				this.phases[i] = new PatchData();
 			}
 		}
 
 		private MotionClip header;
 
-		private oo[] boxes;
+		private PatchData[] boxes;
 
-		private ns[] phases;
+		private PatchData[] phases;
 
 		public MotionClip Header
 		{
@@ -113,7 +113,7 @@ namespace BrivaTia
 			}
 		}
 
-		public oo[] Boxes
+		public PatchData[] Boxes
 		{
 			get
 			{
@@ -121,7 +121,7 @@ namespace BrivaTia
 			}
 		}
 
-		public ns[] Phases
+		public PatchData[] Phases
 		{
 			get
 			{

@@ -20,11 +20,11 @@ namespace BrivaTia
 			copy.limits = limits.Duplicate();
 			copy.sources = sources.Clone();
 			copy.frames = frames.Duplicate();
-			copy.warnings = warnings.a();
+			copy.warnings = warnings.Clone();
 			copy.clusterSetups = clusterSetups.Clone();
-			copy.presets = presets.a();
-			copy.additionalDataFiles = additionalDataFiles.a();
-			copy.authorizationFiles = authorizationFiles.a();
+			copy.presets = presets.Clone();
+			copy.additionalDataFiles = additionalDataFiles.Clone();
+			copy.authorizationFiles = authorizationFiles.Clone();
 			copy.frameSetups = frameSetups.Duplicate();
 			copy.transformers = transformers.Duplicate();
 			return copy;
@@ -332,7 +332,7 @@ namespace BrivaTia
 		public void Write(IIntegerWriter writer)
 		{
 			var scope = new ByteWriterScope(writer);
-			scope.a();
+			scope.Begin();
 			// Marker 0 is the value Process requires.
 			writer.WriteInt16(0);
 			short version = (short)3;
@@ -350,7 +350,7 @@ namespace BrivaTia
 			this.authorizationFiles.Write(writer);
 			this.frameSetups.Write(writer);
 			this.transformers.Write(writer);
-			scope.b();
+			scope.End();
 		}
 
 		object IBoxed.GetValue()
@@ -366,7 +366,7 @@ namespace BrivaTia
 		public void RenameBoxTypeReferences(string oldName, string newName)
 		{
 			// A negative index means the name was not found.
-			var index = this.boxTypes.dz(oldName);
+			var index = this.boxTypes.IndexOf(oldName);
 			if (index < 0)
 			{
 				return;
@@ -374,13 +374,13 @@ namespace BrivaTia
 			this.boxTypes[index].Name = newName;
 			for (var i = 0; i < this.connectors.Count; i++)
 			{
-				if (this.connectors[i].a == oldName)
+				if (this.connectors[i].Identifier == oldName)
 				{
-					this.connectors[i].a = newName;
+					this.connectors[i].Identifier = newName;
 				}
-				if (this.connectors[i].b == oldName)
+				if (this.connectors[i].Category == oldName)
 				{
-					this.connectors[i].b = newName;
+					this.connectors[i].Category = newName;
 				}
 			}
 			for (var i = 0; i < this.limits.Count; i++)
@@ -392,11 +392,11 @@ namespace BrivaTia
 			}
 			for (var i = 0; i < this.presets.Count; i++)
 			{
-				for (var j = 0; j < this.presets[i].b.b.Count; j++)
+				for (var j = 0; j < this.presets[i].Details.Items.Count; j++)
 				{
-					if (this.presets[i].b.b[j].b == oldName)
+					if (this.presets[i].Details.Items[j].BoxName == oldName)
 					{
-						this.presets[i].b.b[j].b = newName;
+						this.presets[i].Details.Items[j].BoxName = newName;
 					}
 				}
 			}
@@ -407,7 +407,7 @@ namespace BrivaTia
 		/// </summary>
 		public void RenameFilterGroupReferences(string oldName, string newName)
 		{
-			var index = this.filterGroups.dz(oldName);
+			var index = this.filterGroups.IndexOf(oldName);
 			if (index < 0)
 			{
 				return;
@@ -415,17 +415,17 @@ namespace BrivaTia
 			this.filterGroups[index].Name = newName;
 			for (var i = 0; i < this.connectors.Count; i++)
 			{
-				if (this.connectors[i].a == oldName)
+				if (this.connectors[i].Identifier == oldName)
 				{
-					this.connectors[i].a = newName;
+					this.connectors[i].Identifier = newName;
 				}
-				if (this.connectors[i].b == oldName)
+				if (this.connectors[i].Category == oldName)
 				{
-					this.connectors[i].b = newName;
+					this.connectors[i].Category = newName;
 				}
-				if (this.connectors[i].c == oldName)
+				if (this.connectors[i].Description == oldName)
 				{
-					this.connectors[i].c = newName;
+					this.connectors[i].Description = newName;
 				}
 			}
 			for (var i = 0; i < this.limits.Count; i++)
@@ -449,7 +449,7 @@ namespace BrivaTia
 		/// </summary>
 		public void RenameSourceReferences(string oldName, string newName)
 		{
-			var index = this.sources.dz(oldName);
+			var index = this.sources.IndexOf(oldName);
 			if (index < 0)
 			{
 				return;
@@ -472,7 +472,7 @@ namespace BrivaTia
 		/// </summary>
 		public void RenameFrameReferences(string oldName, string newName)
 		{
-			var index = this.clusterSetups.dz(oldName);
+			var index = this.clusterSetups.IndexOf(oldName);
 			if (index < 0)
 			{
 				return;
@@ -489,7 +489,7 @@ namespace BrivaTia
 
 		public void SetPresetName(string oldName, string newName)
 		{
-			var index = this.additionalDataFiles.dz(oldName);
+			var index = this.additionalDataFiles.IndexOf(oldName);
 			if (index >= 0)
 			{
 				this.additionalDataFiles[index].Name = newName;
@@ -498,7 +498,7 @@ namespace BrivaTia
 
 		public void SetAdditionalDataFileName(string oldName, string newName)
 		{
-			var index = this.authorizationFiles.dz(oldName);
+			var index = this.authorizationFiles.IndexOf(oldName);
 			if (index >= 0)
 			{
 				this.authorizationFiles[index].Name = newName;
@@ -507,7 +507,7 @@ namespace BrivaTia
 
 		public void SetTransformerName(string oldName, string newName)
 		{
-			var index = this.transformers.dz(oldName);
+			var index = this.transformers.IndexOf(oldName);
 			if (index >= 0)
 			{
 				this.transformers[index].Name = newName;
@@ -522,12 +522,12 @@ namespace BrivaTia
 		{
 			for (var i = 0; i < this.connectors.Count; i++)
 			{
-				if (this.connectors[i].a == name)
+				if (this.connectors[i].Identifier == name)
 				{
 					message = "Box Type " + name + " still refered to by Connector #" + (i + 1).ToString();
 					return false;
 				}
-				if (this.connectors[i].b == name)
+				if (this.connectors[i].Category == name)
 				{
 					message = "Box Type " + name + " still refered to by Connector #" + (i + 1).ToString();
 					return false;
@@ -543,9 +543,9 @@ namespace BrivaTia
 			}
 			for (var i = 0; i < this.presets.Count; i++)
 			{
-				for (var j = 0; j < this.presets[i].b.b.Count; j++)
+				for (var j = 0; j < this.presets[i].Details.Items.Count; j++)
 				{
-					if (this.presets[i].b.b[j].b == name)
+					if (this.presets[i].Details.Items[j].BoxName == name)
 					{
 						message = "Box Type " + name + " still refered to by Cluster Setup " + this.presets[i].Name;
 						return false;
@@ -564,17 +564,17 @@ namespace BrivaTia
 		{
 			for (var i = 0; i < this.connectors.Count; i++)
 			{
-				if (this.connectors[i].a == name)
+				if (this.connectors[i].Identifier == name)
 				{
 					message = "Frame " + name + " still refered to by Connector #" + (i + 1).ToString();
 					return false;
 				}
-				if (this.connectors[i].b == name)
+				if (this.connectors[i].Category == name)
 				{
 					message = "Frame " + name + " still refered to by Connector #" + (i + 1).ToString();
 					return false;
 				}
-				if (this.connectors[i].c == name)
+				if (this.connectors[i].Description == name)
 				{
 					message = "Frame " + name + " still refered to by Connector #" + (i + 1).ToString();
 					return false;
@@ -670,7 +670,7 @@ namespace BrivaTia
 				for (var j = 0; j < box.Sections.Count; j++)
 				{
 					var section = box.Sections[j];
-					section.Auxiliary = this.sources.a(box.Sections[j].Comment);
+					section.Auxiliary = this.sources.Find(box.Sections[j].Comment);
 				}
 			}
 		}
@@ -707,7 +707,7 @@ namespace BrivaTia
 		/// </summary>
 		public void LoadConnector(JobConfig job)
 		{
-			var box = this.BoxTypes.a(job.GetName());
+			var box = this.BoxTypes.Find(job.GetName());
 			int index = 0;
 			if (box.Layers.Count == 0)
 			{
@@ -721,7 +721,7 @@ namespace BrivaTia
 		/// </summary>
 		public void ApplyConnector(JobConfig job, int index)
 		{
-			var box = this.BoxTypes.a(job.GetName());
+			var box = this.BoxTypes.Find(job.GetName());
 			if (index < 0 || index >= box.Layers.Count)
 			{
 				job.Label = "";
@@ -732,21 +732,21 @@ namespace BrivaTia
 			{
 				string sectionName;
 				string setupName;
-				box.Layers[index].Items[i].e(out sectionName, out setupName);
-				var sectionIndex = box.Sections.dz(sectionName);
+				box.Layers[index].Items[i].GetNames(out sectionName, out setupName);
+				var sectionIndex = box.Sections.IndexOf(sectionName);
 				// Each item's section is reset before the cluster setup's first option name is
 				// set, so an item without a matching setup leaves the name empty.
 				job.SetNameAt(sectionIndex, "");
-				job.GetPrimary(sectionIndex).c();
-				job.GetSecondary(sectionIndex).c();
+				job.GetPrimary(sectionIndex).Reset();
+				job.GetSecondary(sectionIndex).Reset();
 				var names = box.Layers[index].Items[i].d();
 				for (var j = 0; j < names.Length; j++)
 				{
-					var entryIndex = box.Sections.dz(names[j]);
+					var entryIndex = box.Sections.IndexOf(names[j]);
 					job.ClearEntry(entryIndex);
 				}
 				// A setup with no options leaves the section name empty.
-				var setupIndex = this.ClusterSetups.dz(setupName);
+				var setupIndex = this.ClusterSetups.IndexOf(setupName);
 				if (setupIndex >= 0 && this.ClusterSetups[setupIndex].Options.Count > 0)
 				{
 					job.SetNameAt(sectionIndex, this.ClusterSetups[setupIndex].Options[0].Name);
@@ -760,7 +760,7 @@ namespace BrivaTia
 		/// </summary>
 		public int ChooseOrder(string first, string second, string groupName)
 		{
-			var index = this.FilterGroups.dz(groupName);
+			var index = this.FilterGroups.IndexOf(groupName);
 			if (this.FilterGroups[index].Enabled)
 			{
 				return this.Connectors.FindIndex(first, second, groupName);

@@ -40,7 +40,7 @@ namespace BrivaTia
                 array[i] = position[i];
             }
             // The rotation built from center is applied to the copy before normalising.
-            rotation.g(array, true);
+            rotation.Transform(array, true);
             for (int i = 0; i <= 2; i++)
             {
                 array[i] /= num;
@@ -533,7 +533,7 @@ namespace BrivaTia
                 ByteWriterScope scope = new ByteWriterScope(writer);
                 // The scope wraps the record, presumably with the offset and length header that
                 // Process reads.
-                scope.a();
+                scope.Begin();
                 writer.WriteInt16((short)0);
                 writer.WriteInt16((short)0);
                 int kind = -1;
@@ -561,7 +561,7 @@ namespace BrivaTia
                 writer.WriteInt32(flags);
                 writer.WriteDouble(this.angularStep);
                 writer.WriteDouble(this.radialStep);
-                scope.b();
+                scope.End();
             }
 
 

@@ -28,7 +28,7 @@ namespace BrivaTia
         {
             get { return false; }
         }
-        public void Activate()
+        public void Apply()
         {
             // Assigns the tuple itself; Tuple is immutable, so later changes cannot reach it.
             _soundSource.Summary = _timeClock;

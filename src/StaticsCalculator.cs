@@ -97,12 +97,12 @@ namespace BrivaTia
             _enclosure.PropertyChanged += _enclosure_PropertyChanged;
 
             // Abonniere Pin-Point Änderungen
-            _pinPointsPosition = _mainGUI.bj.y<IStreamSource>();
+            _pinPointsPosition = _mainGUI.StateManager.CreateSubscription<IStreamSource>();
             _pinPointsPosition.PropertyChanged += _pinPointsPosition_Subscriber;
             _pinPointsPosition.Initialize();
 
             // Abonniere Frame Änderungen
-            _framePosition = _mainGUI.bj.y<IStreamState>();
+            _framePosition = _mainGUI.StateManager.CreateSubscription<IStreamState>();
             _framePosition.PropertyChanged += _framePosition_Subscriber;
             _framePosition.Initialize();
 
@@ -191,7 +191,7 @@ namespace BrivaTia
 
                 // This assumes check_DIN_18800_2 has one entry per current cabinet, which holds
                 // only if the last Recalc reached CheckMetricsOnEachBox.
-                for (int i = 0; i < _mainGUI.dy.Buffer.Count; i++)
+                for (int i = 0; i < _mainGUI.Layout.Buffer.Count; i++)
                 {
                     if (check_DIN_18800_2[i].Level == StatusLevel.Warning || check_DIN_18800_2[i].Level == StatusLevel.Critical)
                     {
@@ -204,10 +204,10 @@ namespace BrivaTia
             else
             {
                 // Hinweis zur Sicherung gegen Kippen
-                if (!_mainGUI.dy.Buffer.Sink.Snapshot.cv)
+                if (!_mainGUI.Layout.Buffer.Sink.Snapshot.IsValid)
                 {
                     mes.Type = MessageType.Warning;
-                    if (_mainGUI.dy.Buffer.Sink.Snapshot.ct == "SFrame1" || _mainGUI.dy.Buffer.Sink.Snapshot.ct == "SFrame3")
+                    if (_mainGUI.Layout.Buffer.Sink.Snapshot.Name == "SFrame1" || _mainGUI.Layout.Buffer.Sink.Snapshot.Name == "SFrame3")
                     {
                         mes.Text = LocalizedText.SecureAgainstTippingWarning;
                     }
@@ -218,7 +218,7 @@ namespace BrivaTia
                     message.Add(mes);
                 }
 
-                if (_mainGUI.dy.Buffer.Sink.Snapshot.ct == "SFrame4")
+                if (_mainGUI.Layout.Buffer.Sink.Snapshot.Name == "SFrame4")
                 {
                     mes.Type = MessageType.Warning;
                     mes.Text = LocalizedText.AlignStandAdapterHint;
@@ -520,21 +520,21 @@ namespace BrivaTia
                 List<double> absNh = new List<double>();
                 // The absolute values are gathered only for logging; the maximum of an empty list
                 // throws, which is caught and logged as undefined.
-                if (_mainGUI.dy.Buffer.Sink.Snapshot.ct == "FFrame")
+                if (_mainGUI.Layout.Buffer.Sink.Snapshot.Name == "FFrame")
                 {
                     for (int i = 0; i < _NhVector.Count; i++)
                     {
-                        if (PinPointController.IsTenWattKey(_mainGUI.dy.Buffer.Results[i].Bands.bi))
+                        if (PinPointController.IsTenWattKey(_mainGUI.Layout.Buffer.Results[i].Bands.Name))
                         {
                             absNh.Add(Math.Abs(_NhVector[i]));
                         }
                     }
                 }
-                else if (_mainGUI.dy.Buffer.Sink.Snapshot.ct == "FFrame1")
+                else if (_mainGUI.Layout.Buffer.Sink.Snapshot.Name == "FFrame1")
                 {
                     for (int i = 0; i < _NhVector.Count; i++)
                     {
-                        if (PinPointController.IsFiveWattKey(_mainGUI.dy.Buffer.Results[i].Bands.bi) || PinPointController.IsFiveBKey(_mainGUI.dy.Buffer.Results[i].Bands.bi))
+                        if (PinPointController.IsFiveWattKey(_mainGUI.Layout.Buffer.Results[i].Bands.Name) || PinPointController.IsFiveBKey(_mainGUI.Layout.Buffer.Results[i].Bands.Name))
                         {
                             absNh.Add(Math.Abs(_NhVector[i]));
                         }
@@ -551,11 +551,11 @@ namespace BrivaTia
 
                 Logger.Instance.Write("Nv: " + this.PrintVector(_NvVector), Step.Second);
                 List<double> absNv = new List<double>();
-                if (_mainGUI.dy.Buffer.Sink.Snapshot.ct == "FFrame1")
+                if (_mainGUI.Layout.Buffer.Sink.Snapshot.Name == "FFrame1")
                 {
                     for (int i = 0; i < _NvVector.Count; i++)
                     {
-                        if (PinPointController.IsFiveWattKey(_mainGUI.dy.Buffer.Results[i].Bands.bi) || PinPointController.IsFiveBKey(_mainGUI.dy.Buffer.Results[i].Bands.bi))
+                        if (PinPointController.IsFiveWattKey(_mainGUI.Layout.Buffer.Results[i].Bands.Name) || PinPointController.IsFiveBKey(_mainGUI.Layout.Buffer.Results[i].Bands.Name))
                         {
                             absNv.Add(Math.Abs(_NvVector[i]));
                         }
@@ -572,11 +572,11 @@ namespace BrivaTia
 
                 Logger.Instance.Write("Vv: " + this.PrintVector(_VvVector), Step.Second);
                 List<double> absVv = new List<double>();
-                if (_mainGUI.dy.Buffer.Sink.Snapshot.ct == "FFrame1")
+                if (_mainGUI.Layout.Buffer.Sink.Snapshot.Name == "FFrame1")
                 {
                     for (int i = 0; i < _VvVector.Count; i++)
                     {
-                        if (PinPointController.IsFiveWattKey(_mainGUI.dy.Buffer.Results[i].Bands.bi) || PinPointController.IsFiveBKey(_mainGUI.dy.Buffer.Results[i].Bands.bi))
+                        if (PinPointController.IsFiveWattKey(_mainGUI.Layout.Buffer.Results[i].Bands.Name) || PinPointController.IsFiveBKey(_mainGUI.Layout.Buffer.Results[i].Bands.Name))
                         {
                             absVv.Add(Math.Abs(_VvVector[i]));
                         }
@@ -593,7 +593,7 @@ namespace BrivaTia
 
                 // Support forces exist only for FFrame. For other frames the vectors stay empty,
                 // and the per-box check never indexes them.
-                if (_mainGUI.dy.Buffer.Sink.Snapshot.ct == "FFrame")
+                if (_mainGUI.Layout.Buffer.Sink.Snapshot.Name == "FFrame")
                 {
                     CalcSupportForces(_NhVector, _NvVector, _VvVector, out _Fv1Vector, out _Fv2Vector, out _sigmaTVector, out _FfbVector, out _FbbVector, out _sigmaBvVector, out _sigmaBhVector);
                     Logger.Instance.Write("maxFv1: " + _Fv1Vector.Max(), Step.Second);
@@ -648,9 +648,9 @@ namespace BrivaTia
         /// <summary>Winkel, Hebelarme und Kräfte Nh, Nv, Vv je Box</summary>
         private void CalcNormalForces(out List<double> _NhVector, out List<double> _NvVector, out List<double> _VvVector)
         {
-            int no = _mainGUI.dy.Buffer.Count;
-            IList<IAnalysisResult> boxGeometries = _mainGUI.dy.Buffer.Results;
-            IObservable selectedFrame = _mainGUI.dy.Buffer.Sink;
+            int no = _mainGUI.Layout.Buffer.Count;
+            IList<IAnalysisResult> boxGeometries = _mainGUI.Layout.Buffer.Results;
+            IObservable selectedFrame = _mainGUI.Layout.Buffer.Sink;
 
             check_Nh = new List<StatusMessage>(new StatusMessage[no]);
             check_Nv = new List<StatusMessage>(new StatusMessage[no]);
@@ -661,17 +661,17 @@ namespace BrivaTia
             // Cabinet angles build up down the array. The first is the frame angle (sign reversed)
             // plus the first cabinet's splay, and each later one adds its own splay to the
             // previous angle.
-            alpha[0] = -_mainGUI.dy.Response[1] + boxGeometries[0].Summary.Item2;
+            alpha[0] = -_mainGUI.Layout.Response[1] + boxGeometries[0].Summary.Item2;
             for (int i = 1; i < no; i++)
             {
                 double buffer = boxGeometries[i].Summary.Item2;
                 // A DF adapter adds no splay of its own. The cabinet below it gets its splay plus
                 // 0.061086523819801536 rad, which is 3.5°.
-                if (boxGeometries[i].Bands.bi == "key_DF_Adapter")
+                if (boxGeometries[i].Bands.Name == "key_DF_Adapter")
                 {
                     buffer = 0;
                 }
-                if (boxGeometries[i - 1].Bands.bi == "key_DF_Adapter")
+                if (boxGeometries[i - 1].Bands.Name == "key_DF_Adapter")
                 {
                     buffer = boxGeometries[i].Summary.Item2 + 0.061086523819801536;
                 }
@@ -690,12 +690,12 @@ namespace BrivaTia
             {
                 // Each hinge sits one end length below the previous hinge, along the previous
                 // cabinet's angle. The top hinge is the origin (0, 0).
-                _hingeX[i] = i > 0 ? _hingeX[i - 1] + _endLength[boxGeometries[i - 1].Bands.bi] * Math.Sin(alpha[i - 1]) : 0;
-                _hingeY[i] = i > 0 ? _hingeY[i - 1] + _endLength[boxGeometries[i - 1].Bands.bi] * Math.Cos(alpha[i - 1]) : 0;
+                _hingeX[i] = i > 0 ? _hingeX[i - 1] + _endLength[boxGeometries[i - 1].Bands.Name] * Math.Sin(alpha[i - 1]) : 0;
+                _hingeY[i] = i > 0 ? _hingeY[i - 1] + _endLength[boxGeometries[i - 1].Bands.Name] * Math.Cos(alpha[i - 1]) : 0;
 
                 // Below a DF adapter the hinge is shifted by a fixed extra offset of 0.0892 in x
                 // and 0.002 in y.
-                if (i > 0 && boxGeometries[i - 1].Bands.bi == "key_DF_Adapter")
+                if (i > 0 && boxGeometries[i - 1].Bands.Name == "key_DF_Adapter")
                 {
                     _hingeX[i] += 0.0892;
                     _hingeY[i] += 0.002;
@@ -704,8 +704,8 @@ namespace BrivaTia
                 // The centre of gravity is the cabinet's local offset (_xAnsatz, _yAnsatz) rotated
                 // by alpha and added to its hinge. These lookups throw KeyNotFoundException for
                 // unknown types, which Recalc turns into Failed.
-                _centerX[i] = _xAnsatz[boxGeometries[i].Bands.bi] * Math.Cos(alpha[i]) + _yAnsatz[boxGeometries[i].Bands.bi] * Math.Sin(alpha[i]) + _hingeX[i];
-                _centerY[i] = _yAnsatz[boxGeometries[i].Bands.bi] * Math.Cos(alpha[i]) - _xAnsatz[boxGeometries[i].Bands.bi] * Math.Sin(alpha[i]) + _hingeY[i];
+                _centerX[i] = _xAnsatz[boxGeometries[i].Bands.Name] * Math.Cos(alpha[i]) + _yAnsatz[boxGeometries[i].Bands.Name] * Math.Sin(alpha[i]) + _hingeX[i];
+                _centerY[i] = _yAnsatz[boxGeometries[i].Bands.Name] * Math.Cos(alpha[i]) - _xAnsatz[boxGeometries[i].Bands.Name] * Math.Sin(alpha[i]) + _hingeY[i];
             }
 
             // Summierte Gewichte aller darunter hängenden Boxen
@@ -713,10 +713,10 @@ namespace BrivaTia
             // Weights are divided by 100, so 12.5 becomes 0.125 in the force units. Each entry
             // holds the total weight hanging at or below that cabinet. This indexing assumes at
             // least one cabinet; an empty array throws here.
-            summedWeights[no - 1] = boxGeometries[no - 1].Bands.bt / 100d;
+            summedWeights[no - 1] = boxGeometries[no - 1].Bands.Width / 100d;
             for (int i = no - 2; i >= 0; i--)
             {
-                summedWeights[i] = summedWeights[i + 1] + boxGeometries[i].Bands.bt / 100d;
+                summedWeights[i] = summedWeights[i + 1] + boxGeometries[i].Bands.Width / 100d;
             }
 
             // Hebelarm des gemeinsamen Schwerpunkts bezogen auf das Gelenk
@@ -726,7 +726,7 @@ namespace BrivaTia
                 double nominator = 0;
                 for (int j = i; j < no; j++)
                 {
-                    nominator += _centerX[j] * boxGeometries[j].Bands.bt / 100d;
+                    nominator += _centerX[j] * boxGeometries[j].Bands.Width / 100d;
                 }
                 // Lever arm is the x of the combined centre of gravity below this hinge minus the
                 // hinge x. Example: two cabinets of weight 0.1 with centres at x 0.2 and 0.4,
@@ -744,15 +744,15 @@ namespace BrivaTia
             {
                 // Forces are worked out only for cabinet types that match the selected frame
                 // family. All other cabinets get NaN, which the later checks treat as not flagged.
-                if (((selectedFrame.Snapshot.ct == "FFrame1") && (boxGeometries[i].Bands.bi == "key_5N" || boxGeometries[i].Bands.bi == "key_5W" || boxGeometries[i].Bands.bi == "key_5B"))
-                       || ((selectedFrame.Snapshot.ct == "FFrame") && (boxGeometries[i].Bands.bi == "key_10N" || boxGeometries[i].Bands.bi == "key_10W" || boxGeometries[i].Bands.bi == "key_10B_Front" || boxGeometries[i].Bands.bi == "key_10B_Rear")))
+                if (((selectedFrame.Snapshot.Name == "FFrame1") && (boxGeometries[i].Bands.Name == "key_5N" || boxGeometries[i].Bands.Name == "key_5W" || boxGeometries[i].Bands.Name == "key_5B"))
+                       || ((selectedFrame.Snapshot.Name == "FFrame") && (boxGeometries[i].Bands.Name == "key_10N" || boxGeometries[i].Bands.Name == "key_10W" || boxGeometries[i].Bands.Name == "key_10B_Front" || boxGeometries[i].Bands.Name == "key_10B_Rear")))
                 {
                     _momentVector[i] = summedWeights[i] * leverArm[i];
 
                     // Für die erste Box ist der Vorgänger der Frame
-                    string _agb_cp_ct = i == 0 ? _mainGUI.dy.Buffer.Sink.Snapshot.ct : boxGeometries[i - 1].Bands.bi;
+                    string _agb_cp_ct = i == 0 ? _mainGUI.Layout.Buffer.Sink.Snapshot.Name : boxGeometries[i - 1].Bands.Name;
 
-                    string _k = boxGeometries[i].Bands.bi;
+                    string _k = boxGeometries[i].Bands.Name;
                     // GetHinge is called twice with the same arguments; both calls must match the
                     // same table entry.
                     double rot_hinge = GetHinge(_k, _agb_cp_ct, boxGeometries[i].Summary.Item1).Item2;
@@ -783,9 +783,9 @@ namespace BrivaTia
         /// <summary>Auflagerkräfte und Spannungen der 10er Boxen</summary>
         private void CalcSupportForces(List<double> _NhVector, List<double> _NvVector, List<double> _VvVector, out List<double> _Fv1Vector, out List<double> _Fv2Vector, out List<double> _sigmaTVector, out List<double> _FfbVector, out List<double> _FbbVector, out List<double> _sigmaBvVector, out List<double> _sigmaBhVector)
         {
-            int no = _mainGUI.dy.Buffer.Count;
-            IList<IAnalysisResult> boxGeometries = _mainGUI.dy.Buffer.Results;
-            IObservable _ef = _mainGUI.dy.Buffer.Sink;
+            int no = _mainGUI.Layout.Buffer.Count;
+            IList<IAnalysisResult> boxGeometries = _mainGUI.Layout.Buffer.Results;
+            IObservable _ef = _mainGUI.Layout.Buffer.Sink;
 
             // Rückgabewerte vorbereiten
             _Fv1Vector = new List<double>();
@@ -800,7 +800,7 @@ namespace BrivaTia
             {
                 // As written, a 10W cabinet satisfies this test under any frame, because the frame
                 // check binds only to 10N.
-                if ((_ef.Snapshot.ct == "FFrame" && boxGeometries[i].Bands.bi == "key_10N") || boxGeometries[i].Bands.bi == "key_10W")
+                if ((_ef.Snapshot.Name == "FFrame" && boxGeometries[i].Bands.Name == "key_10N") || boxGeometries[i].Bands.Name == "key_10W")
                 {
                     // Fv1 and Fv2 combine Nv with Vv scaled by 1.03 and 2.03 when Nv has the
                     // matching sign; otherwise they take only the scaled Vv. Each result is halved
@@ -814,7 +814,7 @@ namespace BrivaTia
                     _sigmaBvVector.Add(double.NaN);
                     _sigmaBhVector.Add(double.NaN);
                 }
-                else if (_ef.Snapshot.ct == "FFrame" && (boxGeometries[i].Bands.bi == "key_10B_Front" || boxGeometries[i].Bands.bi == "key_10B_Rear"))
+                else if (_ef.Snapshot.Name == "FFrame" && (boxGeometries[i].Bands.Name == "key_10B_Front" || boxGeometries[i].Bands.Name == "key_10B_Rear"))
                 {
                     _Fv1Vector.Add(double.NaN);
                     _Fv2Vector.Add(double.NaN);
@@ -846,25 +846,25 @@ namespace BrivaTia
         {
             check_Promt_48 = new StatusMessage(StatusLevel.NotChecked, "");
 
-            if (_mainGUI.dy.Buffer.Sink.Snapshot.ct == "FFrame")
+            if (_mainGUI.Layout.Buffer.Sink.Snapshot.Name == "FFrame")
             {
                 // The limit family depends only on the first cabinet's type.
-                bool tenWatt = PinPointController.IsTenWattKey(_mainGUI.dy.Buffer.Results[0].Bands.bi);
-                bool tenB = PinPointController.IsTenBKey(_mainGUI.dy.Buffer.Results[0].Bands.bi);
+                bool tenWatt = PinPointController.IsTenWattKey(_mainGUI.Layout.Buffer.Results[0].Bands.Name);
+                bool tenB = PinPointController.IsTenBKey(_mainGUI.Layout.Buffer.Results[0].Bands.Name);
 
                 // Single-point modes compare the total Scale with the limit for the primary pin's
                 // range and return. Other modes fall through, and only BoxDirectivity carries on
                 // to the two-pin split.
-                if (_enclosure.PinPointMode == PinPointMode.SinglePointTilted || _enclosure.PinPointMode == PinPointMode.SinglePoint)
+                if (_enclosure.PinPointMode == PinPointMode.Primary || _enclosure.PinPointMode == PinPointMode.Secondary)
                 {
                     if (tenWatt)
                     {
-                        if (_enclosure.PrimaryPinPointIndex >= 43 && _mainGUI.dy.Buffer.Scale > 625)
+                        if (_enclosure.PrimaryPinPointIndex >= 43 && _mainGUI.Layout.Buffer.Scale > 625)
                         {
                             check_Promt_48 = new StatusMessage(StatusLevel.Warning, string.Concat(LocalizedText.WeightPinpointLabel, " > 625kg"));
                             return;
                         }
-                        if (_enclosure.PrimaryPinPointIndex < 43 && _mainGUI.dy.Buffer.Scale > 1000)
+                        if (_enclosure.PrimaryPinPointIndex < 43 && _mainGUI.Layout.Buffer.Scale > 1000)
                         {
                             check_Promt_48 = new StatusMessage(StatusLevel.Warning, string.Concat(LocalizedText.WeightPinpointLabel, " > 1000kg"));
                             return;
@@ -872,12 +872,12 @@ namespace BrivaTia
                     }
                     else if (tenB)
                     {
-                        if (_enclosure.PrimaryPinPointIndex >= 43 && _mainGUI.dy.Buffer.Scale > 825)
+                        if (_enclosure.PrimaryPinPointIndex >= 43 && _mainGUI.Layout.Buffer.Scale > 825)
                         {
                             check_Promt_48 = new StatusMessage(StatusLevel.Warning, string.Concat(LocalizedText.WeightPinpointLabel, " > 825kg"));
                             return;
                         }
-                        if (_enclosure.PrimaryPinPointIndex < 43 && _mainGUI.dy.Buffer.Scale > 1000)
+                        if (_enclosure.PrimaryPinPointIndex < 43 && _mainGUI.Layout.Buffer.Scale > 1000)
                         {
                             check_Promt_48 = new StatusMessage(StatusLevel.Warning, string.Concat(LocalizedText.WeightPinpointLabel, " > 1000kg"));
                             return;
@@ -885,7 +885,7 @@ namespace BrivaTia
                     }
                 }
 
-                if (_enclosure.PinPointMode != PinPointMode.BoxDirectivity)
+                if (_enclosure.PinPointMode != PinPointMode.Both)
                 {
                     return;
                 }
@@ -893,9 +893,9 @@ namespace BrivaTia
                 // Weight-centre and pin-point positions are projected onto the frame axis using
                 // the frame angle. The load check runs only if the centre lies between the two
                 // pins; otherwise it is critical.
-                double buffer = -_mainGUI.dy.Buffer.Peak[1] * Math.Cos(_mainGUI.dy.Response[1]) - _mainGUI.dy.Buffer.Peak[2] * Math.Sin(_mainGUI.dy.Response[1]);
-                double buffer1 = -_mainGUI.dy.Buffer.Sink.Snapshot.cw.ToList()[_enclosure.PrimaryPinPointIndex].c[1] * Math.Cos(_mainGUI.dy.Response[1]) - _mainGUI.dy.Buffer.Sink.Snapshot.cw.ToList()[_enclosure.PrimaryPinPointIndex].c[2] * Math.Sin(_mainGUI.dy.Response[1]);
-                double buffer2 = -_mainGUI.dy.Buffer.Sink.Snapshot.cw.ToList()[_enclosure.SecondaryPinPointIndex].c[1] * Math.Cos(_mainGUI.dy.Response[1]) - _mainGUI.dy.Buffer.Sink.Snapshot.cw.ToList()[_enclosure.SecondaryPinPointIndex].c[2] * Math.Sin(_mainGUI.dy.Response[1]);
+                double buffer = -_mainGUI.Layout.Buffer.Peak[1] * Math.Cos(_mainGUI.Layout.Response[1]) - _mainGUI.Layout.Buffer.Peak[2] * Math.Sin(_mainGUI.Layout.Response[1]);
+                double buffer1 = -_mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.PrimaryPinPointIndex].c[1] * Math.Cos(_mainGUI.Layout.Response[1]) - _mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.PrimaryPinPointIndex].c[2] * Math.Sin(_mainGUI.Layout.Response[1]);
+                double buffer2 = -_mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.SecondaryPinPointIndex].c[1] * Math.Cos(_mainGUI.Layout.Response[1]) - _mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.SecondaryPinPointIndex].c[2] * Math.Sin(_mainGUI.Layout.Response[1]);
                 if (buffer < Math.Min(buffer1, buffer2) || buffer > Math.Max(buffer1, buffer2))
                 {
                     check_Promt_48 = new StatusMessage(StatusLevel.Critical, LocalizedText.CenterOfMassOutsideSuspensionWarning);
@@ -906,8 +906,8 @@ namespace BrivaTia
                 // the centre at 0.25 between pins at 0 and 1 gives ii = 800 × 0.75 = 600 and jj =
                 // 800 × 0.25 = 200. The divisions assume the two pins project to different
                 // positions.
-                double ii = _mainGUI.dy.Buffer.Scale * (buffer - buffer2) / (buffer1 - buffer2);
-                double jj = _mainGUI.dy.Buffer.Scale * (buffer - buffer1) / (buffer2 - buffer1);
+                double ii = _mainGUI.Layout.Buffer.Scale * (buffer - buffer2) / (buffer1 - buffer2);
+                double jj = _mainGUI.Layout.Buffer.Scale * (buffer - buffer1) / (buffer2 - buffer1);
                 if (tenWatt)
                 {
                     if ((_enclosure.PrimaryPinPointIndex >= 43 && ii > 625) || (_enclosure.SecondaryPinPointIndex >= 43 && jj > 625))
@@ -933,11 +933,11 @@ namespace BrivaTia
                     }
                 }
             }
-            else if ((_mainGUI.dy.Buffer.Sink.Snapshot.ct == "FFrame1") && (_enclosure.PinPointMode == PinPointMode.BoxDirectivity))
+            else if ((_mainGUI.Layout.Buffer.Sink.Snapshot.Name == "FFrame1") && (_enclosure.PinPointMode == PinPointMode.Both))
             {
-                double buffer = -_mainGUI.dy.Buffer.Peak[1] * Math.Cos(_mainGUI.dy.Response[1]) - _mainGUI.dy.Buffer.Peak[2] * Math.Sin(_mainGUI.dy.Response[1]);
-                double buffer1 = -_mainGUI.dy.Buffer.Sink.Snapshot.cw.ToList()[_enclosure.PrimaryPinPointIndex].c[1] * Math.Cos(_mainGUI.dy.Response[1]) - _mainGUI.dy.Buffer.Sink.Snapshot.cw.ToList()[_enclosure.PrimaryPinPointIndex].c[2] * Math.Sin(_mainGUI.dy.Response[1]);
-                double buffer2 = -_mainGUI.dy.Buffer.Sink.Snapshot.cw.ToList()[_enclosure.SecondaryPinPointIndex].c[1] * Math.Cos(_mainGUI.dy.Response[1]) - _mainGUI.dy.Buffer.Sink.Snapshot.cw.ToList()[_enclosure.SecondaryPinPointIndex].c[2] * Math.Sin(_mainGUI.dy.Response[1]);
+                double buffer = -_mainGUI.Layout.Buffer.Peak[1] * Math.Cos(_mainGUI.Layout.Response[1]) - _mainGUI.Layout.Buffer.Peak[2] * Math.Sin(_mainGUI.Layout.Response[1]);
+                double buffer1 = -_mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.PrimaryPinPointIndex].c[1] * Math.Cos(_mainGUI.Layout.Response[1]) - _mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.PrimaryPinPointIndex].c[2] * Math.Sin(_mainGUI.Layout.Response[1]);
+                double buffer2 = -_mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.SecondaryPinPointIndex].c[1] * Math.Cos(_mainGUI.Layout.Response[1]) - _mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.SecondaryPinPointIndex].c[2] * Math.Sin(_mainGUI.Layout.Response[1]);
                 if (buffer < Math.Min(buffer1, buffer2) || buffer > Math.Max(buffer1, buffer2))
                 {
                     check_Promt_48 = new StatusMessage(StatusLevel.Critical, LocalizedText.CenterOfMassOutsideSuspensionWarning);
@@ -950,7 +950,7 @@ namespace BrivaTia
         {
             check_Promt_171 = new StatusMessage(StatusLevel.NotChecked, "");
 
-            if (_mainGUI.dy.Buffer.Sink.Snapshot.ct == "FFrame1")
+            if (_mainGUI.Layout.Buffer.Sink.Snapshot.Name == "FFrame1")
             {
                 // A weighted cabinet count in FFrame1: each channel counted by
                 // CountNonFiveBChannels counts 1.5. Example: 4 of those plus 8 others gives 6 + 8
@@ -965,7 +965,7 @@ namespace BrivaTia
                 return;
             }
 
-            if (_mainGUI.dy.Buffer.Sink.Snapshot.ct == "FFrame" && _enclosure.CountNonFiveWChannels() == 0)
+            if (_mainGUI.Layout.Buffer.Sink.Snapshot.Name == "FFrame" && _enclosure.CountNonFiveWChannels() == 0)
             {
                 if (2 * _enclosure.CountNonTenBChannels() + _enclosure.CountNonTenWChannels() > 24)
                 {
@@ -974,7 +974,7 @@ namespace BrivaTia
                 return;
             }
 
-            if (_mainGUI.dy.Buffer.Sink.Snapshot.ct == "FFrame" && _enclosure.CountNonFiveWChannels() > 0)
+            if (_mainGUI.Layout.Buffer.Sink.Snapshot.Name == "FFrame" && _enclosure.CountNonFiveWChannels() > 0)
             {
                 if (2 * (_enclosure.CountNonTenBChannels() + 1) + _enclosure.CountNonTenWChannels() > 24 || _enclosure.CountNonFiveWChannels() > 3)
                 {
@@ -986,11 +986,11 @@ namespace BrivaTia
                 // user.
                 double alpha = 0;
                 int kx = 0;
-                for (int i = 0; i < _mainGUI.dy.Buffer.Results.Count; i++)
+                for (int i = 0; i < _mainGUI.Layout.Buffer.Results.Count; i++)
                 {
-                    if (PinPointController.IsTenWattKey(_mainGUI.dy.Buffer.Results[i].Bands.bi))
+                    if (PinPointController.IsTenWattKey(_mainGUI.Layout.Buffer.Results[i].Bands.Name))
                     {
-                        alpha = (-_mainGUI.dy.Buffer.Results[i].Levels[1] - _mainGUI.dy.Response[1]) / Math.PI * 180;
+                        alpha = (-_mainGUI.Layout.Buffer.Results[i].Levels[1] - _mainGUI.Layout.Response[1]) / Math.PI * 180;
                         kx = i;
                     }
                 }
@@ -1008,7 +1008,7 @@ namespace BrivaTia
                 return;
             }
 
-            if (_mainGUI.dy.Buffer.Sink.Snapshot.ct == "SFrame" || _mainGUI.dy.Buffer.Sink.Snapshot.ct == "SFrame2")
+            if (_mainGUI.Layout.Buffer.Sink.Snapshot.Name == "SFrame" || _mainGUI.Layout.Buffer.Sink.Snapshot.Name == "SFrame2")
             {
                 if (_enclosure.CountNonTenWChannels() > 7 || _enclosure.CountNonTenBChannels() > 6)
                 {
@@ -1017,7 +1017,7 @@ namespace BrivaTia
                 return;
             }
 
-            if (_mainGUI.dy.Buffer.Sink.Snapshot.ct != "SFrame1" && _mainGUI.dy.Buffer.Sink.Snapshot.ct != "SFrame3")
+            if (_mainGUI.Layout.Buffer.Sink.Snapshot.Name != "SFrame1" && _mainGUI.Layout.Buffer.Sink.Snapshot.Name != "SFrame3")
             {
                 return;
             }
@@ -1033,7 +1033,7 @@ namespace BrivaTia
                     level = StatusLevel.Critical;
                     text += LocalizedText.ReduceCabinetCountWarning;
                 }
-                if (_mainGUI.dy.Buffer.Results[0].Summary.Item1 != "0°")
+                if (_mainGUI.Layout.Buffer.Results[0].Summary.Item1 != "0°")
                 {
                     level = StatusLevel.Critical;
                     text += LocalizedText.ReduceAlphaWarning;
@@ -1046,7 +1046,7 @@ namespace BrivaTia
             {
                 // The stored angle is in radians; this converts to degrees before the -5.8 to 3.4
                 // range check, which applies only when the count is exactly 7.
-                double firstAngle = _mainGUI.dy.Buffer.Results[0].Summary.Item2 / Math.PI * 180;
+                double firstAngle = _mainGUI.Layout.Buffer.Results[0].Summary.Item2 / Math.PI * 180;
                 if (_enclosure.CountNonFiveWChannels() == 7 && (firstAngle < -5.8 || firstAngle > 3.4))
                 {
                     check_Promt_171 = new StatusMessage(StatusLevel.Critical, LocalizedText.ReduceSplayAngleWarning);
@@ -1054,7 +1054,7 @@ namespace BrivaTia
                 return;
             }
 
-            if (_mainGUI.dy.Buffer.Results[0].Summary.Item1 == "0°")
+            if (_mainGUI.Layout.Buffer.Results[0].Summary.Item1 == "0°")
             {
                 if (_enclosure.CountNonFiveBChannels() + _enclosure.CountNonFiveWChannels() > 6 || _enclosure.CountNonFiveBChannels() > 3)
                 {
@@ -1063,7 +1063,7 @@ namespace BrivaTia
                 return;
             }
 
-            if (_mainGUI.dy.Buffer.Results[0].Summary.Item1 == "-5°")
+            if (_mainGUI.Layout.Buffer.Results[0].Summary.Item1 == "-5°")
             {
                 if (_enclosure.CountNonFiveBChannels() + _enclosure.CountNonFiveWChannels() > 6 || _enclosure.CountNonFiveBChannels() > 2)
                 {
@@ -1092,9 +1092,9 @@ namespace BrivaTia
             List<double> _sigmaBhVector
             )
         {
-            int no = _mainGUI.dy.Buffer.Count;
-            IList<IAnalysisResult> boxGeometries = _mainGUI.dy.Buffer.Results;
-            string _enclosure_bf = _mainGUI.dy.Buffer.Sink.Snapshot.ct;
+            int no = _mainGUI.Layout.Buffer.Count;
+            IList<IAnalysisResult> boxGeometries = _mainGUI.Layout.Buffer.Results;
+            string _enclosure_bf = _mainGUI.Layout.Buffer.Sink.Snapshot.Name;
 
             // The result lists are rebuilt on every run with one entry per cabinet, so GetMessages
             // can index check_DIN_18800_2 by the current cabinet count.
@@ -1133,7 +1133,7 @@ namespace BrivaTia
             {
                 for (int jx = 0; jx < no; jx++)
                 {
-                    if (boxGeometries[jx].Bands.bi == "key_10N" || boxGeometries[jx].Bands.bi == "key_10W")
+                    if (boxGeometries[jx].Bands.Name == "key_10N" || boxGeometries[jx].Bands.Name == "key_10W")
                     {
                         // Every quantity uses the same two-tier rule: below the limit, or NaN, it
                         // is not flagged; up to twice the limit it is a warning (BGV C1); at twice
@@ -1180,11 +1180,11 @@ namespace BrivaTia
 
                         // GetNhLimit throws for any type not in its table; it is reached here only
                         // for 10N/10W cabinets, which it covers.
-                        if (Math.Abs(_NhVector[jx]) < GetNhLimit(boxGeometries[jx].Bands.bi) || double.IsNaN(_NhVector[jx]))
+                        if (Math.Abs(_NhVector[jx]) < GetNhLimit(boxGeometries[jx].Bands.Name) || double.IsNaN(_NhVector[jx]))
                         {
                             check_Nh[jx] = new StatusMessage(StatusLevel.NotChecked, "");
                         }
-                        else if (Math.Abs(_NhVector[jx]) < 2 * GetNhLimit(boxGeometries[jx].Bands.bi))
+                        else if (Math.Abs(_NhVector[jx]) < 2 * GetNhLimit(boxGeometries[jx].Bands.Name))
                         {
                             check_Nh[jx] = new StatusMessage(StatusLevel.Warning, "Nh " + LocalizedText.FailedLabel + " BGV C1. ");
                         }
@@ -1200,7 +1200,7 @@ namespace BrivaTia
                         check_SigmaBv[jx] = new StatusMessage(StatusLevel.Ok, "");
                         check_SigmaBh[jx] = new StatusMessage(StatusLevel.Ok, "");
                     }
-                    else if (boxGeometries[jx].Bands.bi == "key_10B_Front" || boxGeometries[jx].Bands.bi == "key_10B_Rear")
+                    else if (boxGeometries[jx].Bands.Name == "key_10B_Front" || boxGeometries[jx].Bands.Name == "key_10B_Rear")
                     {
                         // Ffb and Fbb may be negative, so they are checked against a two-sided
                         // band: inside (-9.2, 6) is not flagged, inside (-18.4, 12) is a warning,
@@ -1286,11 +1286,11 @@ namespace BrivaTia
                     // In FFrame1 every cabinet goes through GetNhLimit, including adapters. An
                     // unknown type throws a plain Exception, which Recalc does not catch, so it
                     // escapes the calculation.
-                    if (Math.Abs(_NhVector[jx]) < GetNhLimit(boxGeometries[jx].Bands.bi) || double.IsNaN(_NhVector[jx]))
+                    if (Math.Abs(_NhVector[jx]) < GetNhLimit(boxGeometries[jx].Bands.Name) || double.IsNaN(_NhVector[jx]))
                     {
                         check_Nh[jx] = new StatusMessage(StatusLevel.NotChecked, "");
                     }
-                    else if (Math.Abs(_NhVector[jx]) < 2 * GetNhLimit(boxGeometries[jx].Bands.bi))
+                    else if (Math.Abs(_NhVector[jx]) < 2 * GetNhLimit(boxGeometries[jx].Bands.Name))
                     {
                         check_Nh[jx] = new StatusMessage(StatusLevel.Warning, "Nh " + LocalizedText.FailedLabel + " BGV C1. ");
                     }
@@ -1412,7 +1412,7 @@ namespace BrivaTia
             check_Promt_195 = new StatusMessage(StatusLevel.Ok, "");
             // A tilted single-point setup with a non-zero orientation offset on a frame flagged cv
             // is always Critical, overriding whatever the force checks produced.
-            if (_enclosure.Session.dy.Buffer.Sink.Snapshot.cv && _enclosure.Session.dy.Buffer.Sink.Snapshot.ct != "FFrame2" && _enclosure.PinPointMode == PinPointMode.SinglePointTilted && _enclosure.OrientationOffset != 0)
+            if (_enclosure.Session.Layout.Buffer.Sink.Snapshot.IsValid && _enclosure.Session.Layout.Buffer.Sink.Snapshot.Name != "FFrame2" && _enclosure.PinPointMode == PinPointMode.Primary && _enclosure.OrientationOffset != 0)
             {
                 _check_Error.Level = StatusLevel.Critical;
                 check_Promt_195.Level = StatusLevel.Critical;

@@ -5,13 +5,13 @@ namespace BrivaTia
 		public SymmetryCollection2 Clone()
 		{
 			SymmetryCollection2 collection = new SymmetryCollection2();
-			this.b(collection);
+			this.CopyTo(collection);
 			return collection;
 		}
 
 		public int FindIndex(Node node)
 		{
-			return this.c(node);
+			return this.Add(node);
 		}
 
 		/// <summary>
@@ -29,7 +29,7 @@ namespace BrivaTia
 			}
 			if (index < 0)
 			{
-				item = item.a();
+				item = item.Clone();
 				item[0] = 2.0 * constraint.Value - item[0];
 				return item;
 			}

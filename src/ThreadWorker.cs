@@ -9,10 +9,10 @@ namespace BrivaTia
         public Thread WorkerThread { get; private set; }
 
         /// <summary>
-        /// Queue and Start do nothing, so this worker never runs work, never raises Completed and
+        /// Both Start overloads do nothing, so this worker never runs work, never raises Completed and
         /// never sets IsFinished.
         /// </summary>
-        public void Queue(Action action)
+        public void Start(Action action)
         {
         }
 

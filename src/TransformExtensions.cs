@@ -8,17 +8,17 @@ namespace BrivaTia
     /// </summary>
     public static Point3D TransformVector(this IChannelReader aTransform, Point3D aVector)
     {
-      return aTransform.ReadChannel(aVector) - aTransform.ReadChannel(Point3D.d());
+      return aTransform.ReadChannel(aVector) - aTransform.ReadChannel(Point3D.Zero());
     }
 
     public static Point3D TransformNormal(this IChannelReader aTransform, Point3D aNormal)
     {
-      return aTransform.ReadAll(aNormal) - aTransform.ReadAll(Point3D.d());
+      return aTransform.ReadAll(aNormal) - aTransform.ReadAll(Point3D.Zero());
     }
 
     public static PlaneWithCoordinateSystem MapFrame(this IChannelReader aTransform, PlaneWithCoordinateSystem aFrame)
     {
-      Point2D localOrigin = Point2D.c();
+      Point2D localOrigin = Point2D.Zero();
       Point2D localY = new Point2D(0.0, 1.0);
       Point2D localX = new Point2D(1.0, 0.0);
       // The local origin and unit axes are mapped separately so that the new frame follows any
@@ -32,7 +32,7 @@ namespace BrivaTia
 
     public static PlaneWithCoordinateSystem WithOrigin(this PlaneWithCoordinateSystem aFrame, Point3D aOrigin)
     {
-      Point2D localOrigin = Point2D.c();
+      Point2D localOrigin = Point2D.Zero();
       Point2D localY = new Point2D(0.0, 1.0);
       Point2D localX = new Point2D(1.0, 0.0);
       Point3D origin = aFrame.MapToWorld(localOrigin);
@@ -45,7 +45,7 @@ namespace BrivaTia
 
     public static LineSegment2D ProjectSegment(this PlaneWithCoordinateSystem aFrame, LineSegment aSegment)
     {
-      return new LineSegment2D(aFrame.ProjectPoint(aSegment.a), aFrame.ProjectPoint(aSegment.b));
+      return new LineSegment2D(aFrame.ProjectPoint(aSegment.Start), aFrame.ProjectPoint(aSegment.End));
     }
   }
 }

@@ -53,12 +53,12 @@ namespace BrivaTia
     {
       set
       {
-        double num1 = this.thisField.b;
-        double x = value.b;
+        double num1 = this.thisField.X;
+        double x = value.X;
         if (num1 == x)
         {
-          double num2 = this.thisField.c;
-          double y = value.c;
+          double num2 = this.thisField.Y;
+          double y = value.Y;
           if (num2 == y)
             return;
         }
@@ -75,17 +75,17 @@ namespace BrivaTia
     {
       set
       {
-        double num1 = this.thisField.b;
+        double num1 = this.thisField.X;
         double num2 = value;
         if (num1 == num2)
           return;
         // Replaces only the X component and keeps Y.
-        this.thisField = this.thisField.a(value);
+        this.thisField = this.thisField.WithX(value);
         this.InvokeTranslation2DChanged();
       }
       get
       {
-        return this.thisField.b;
+        return this.thisField.X;
       }
     }
 
@@ -93,16 +93,16 @@ namespace BrivaTia
     {
       set
       {
-        double num1 = this.thisField.c;
+        double num1 = this.thisField.Y;
         double num2 = value;
         if (num1 == num2)
           return;
-        this.thisField = this.thisField.b(value);
+        this.thisField = this.thisField.WithY(value);
         this.InvokeTranslation2DChanged();
       }
       get
       {
-        return this.thisField.c;
+        return this.thisField.Y;
       }
     }
     #endregion
@@ -157,12 +157,12 @@ namespace BrivaTia
     public void Apply(IArchive archive, ConfigKey prefix, ILoadContext context)
     {
       // Loading replaces the offset without raising Changed.
-      Serializer.a(archive, prefix + Translation2D.TranslationNames.ShortName, out this.thisField);
+      Serializer.ReadPoint(archive, prefix + Translation2D.TranslationNames.ShortName, out this.thisField);
     }
 
     public void Attach(IArchive archive, ConfigKey prefix, ISaveContext context)
     {
-      Serializer.j(archive, prefix + Translation2D.TranslationNames.ShortName, this.thisField);
+      Serializer.WritePoint(archive, prefix + Translation2D.TranslationNames.ShortName, this.thisField);
     }
     #endregion
     private static IDeserializable Create()

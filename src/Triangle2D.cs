@@ -50,8 +50,8 @@ namespace BrivaTia
         // Shoelace formula; the absolute value makes the result independent of winding order.
         // Example: (0,0), (2,0), (0,2) gives 2.
         return 0.5 * 
-          Math.Abs(-points[1].c * points[2].b + points[0].c * (-points[1].b + points[2].b) + 
-          points[0].b * (points[1].c - points[2].c) + points[1].b * points[2].c);
+          Math.Abs(-points[1].Y * points[2].X + points[0].Y * (-points[1].X + points[2].X) + 
+          points[0].X * (points[1].Y - points[2].Y) + points[1].X * points[2].Y);
       }
     }
 
@@ -66,7 +66,7 @@ namespace BrivaTia
           throw new Exception("A Triangle2D must have three points.");
         points = array;
         // This raises Changed even when the new points equal the old ones, unlike the indexer.
-        ChangeNotifier.d(TriangleChanged);
+        ChangeNotifier.UseAction(TriangleChanged);
       }
       get
       {
@@ -83,10 +83,10 @@ namespace BrivaTia
           throw new ArgumentOutOfRangeException();
         // No notification is raised when the coordinates are unchanged, which keeps redundant
         // Changed events out of listeners.
-        if (value.b != points[i].b || value.c != points[i].c)
+        if (value.X != points[i].X || value.Y != points[i].Y)
         {
           points[i] = value;
-          ChangeNotifier.d(TriangleChanged);
+          ChangeNotifier.UseAction(TriangleChanged);
         }
       }
       get
@@ -116,12 +116,12 @@ namespace BrivaTia
     public void Apply(IArchive archive, ConfigKey prefix, ILoadContext context)
     {
       // This writes directly into the points array without raising Changed.
-      Serializer.c(archive, prefix + TriangleNames.ShortName, this.points);
+      Serializer.ReadPoints(archive, prefix + TriangleNames.ShortName, this.points);
     }
 
     public void Attach(IArchive archive, ConfigKey prefix, ISaveContext context)
     {
-      Serializer.k(archive, prefix + TriangleNames.ShortName, points);
+      Serializer.WritePoints(archive, prefix + TriangleNames.ShortName, points);
     }
     #endregion
 

@@ -40,7 +40,7 @@ namespace BrivaTia
         }
 
         public Waveform(SourceData source)
-            : base(channelKind, magnitudeSettings, phaseSettings, source.a)
+            : base(channelKind, magnitudeSettings, phaseSettings, source.Settings)
         {
             Spectrum spectrum;
             double[] phaseSpectrum;
@@ -49,7 +49,7 @@ namespace BrivaTia
 
             // The spectrum, phases, magnitudes and frequency increment are taken from the source
             // and restored into the quantized form.
-            source.b(out spectrum, out phaseSpectrum, out magnitudeSpectrum, out frequencyIncrement);
+            source.Unpack(out spectrum, out phaseSpectrum, out magnitudeSpectrum, out frequencyIncrement);
 
             this.Restore(spectrum, phaseSpectrum, magnitudeSpectrum, frequencyIncrement);
         }
@@ -81,7 +81,7 @@ namespace BrivaTia
         {
             // The result starts from this waveform's settings and is filled by a forward Propagate
             // using value.
-            Waveform result = new Waveform(base.Settings.b());
+            Waveform result = new Waveform(base.Settings.Clone());
 
             Propagate(ChannelModel.Pass.Forward, value, result);
 
@@ -118,15 +118,15 @@ namespace BrivaTia
             double[] sourceMagnitudes;
             double sourceIncrement;
 
-            source.b(out sourceSpectrum, out sourcePhases, out sourceMagnitudes, out sourceIncrement);
+            source.Unpack(out sourceSpectrum, out sourcePhases, out sourceMagnitudes, out sourceIncrement);
 
-            for (int i = 0; i < sourceSpectrum.a; ++i)
+            for (int i = 0; i < sourceSpectrum.Count; ++i)
             {
                 double sourceMagnitude, sourcePhase;
-                source.j(sourceSpectrum.p(i), out sourceMagnitude, out sourcePhase);
+                source.Project(sourceSpectrum.CenterFrequency(i), out sourceMagnitude, out sourcePhase);
 
                 double magnitude, phase;
-                waveform.Project(spectrum.p(i), out magnitude, out phase);
+                waveform.Project(spectrum.CenterFrequency(i), out magnitude, out phase);
             }
 
             return true;
@@ -140,16 +140,16 @@ namespace BrivaTia
         {
             // Each operation below is applied to a Waveform and to a SourceData in the same order,
             // so their states can be checked against each other.
-            Spectrum spectrum = Catalog.a(Catalog.CatalogKind.Hann);
+            Spectrum spectrum = Catalog.Get(Catalog.CatalogKind.Hann);
 
-            Waveform waveform = new Waveform(spectrum.b());
-            SourceData source = new SourceData(spectrum.b());
+            Waveform waveform = new Waveform(spectrum.Clone());
+            SourceData source = new SourceData(spectrum.Clone());
 
             // array filling for test case only:
-            double[] indices = new double[spectrum.a];
-            double[] scaledIndices = new double[spectrum.a];
+            double[] indices = new double[spectrum.Count];
+            double[] scaledIndices = new double[spectrum.Count];
 
-            for (int index = 0; index < spectrum.a; ++index)
+            for (int index = 0; index < spectrum.Count; ++index)
             {
                 indices[index] = index;
                 // Synthetic data: the phase at index k is k and the magnitude is 0.1 * k, well
@@ -159,64 +159,64 @@ namespace BrivaTia
 
             double frequencyIncrement = 0.5;
 
-            waveform.Restore(spectrum.b(), indices, scaledIndices, frequencyIncrement);
-            source.c(spectrum.b(), indices, scaledIndices, frequencyIncrement);
+            waveform.Restore(spectrum.Clone(), indices, scaledIndices, frequencyIncrement);
+            source.Store(spectrum.Clone(), indices, scaledIndices, frequencyIncrement);
 
             // The clone made here is discarded.
             waveform.Clone();
-            source.s();
+            source.Clone();
 
             waveform.SetValue(-95.0);
-            source.n(-95.0);
+            source.SetValue(-95.0);
 
             waveform.Accumulate(0.01);
-            source.r(0.01);
+            source.Accumulate(0.01);
 
             Waveform waveformCopy = waveform.Clone2();
-            SourceData sourceCopy = source.i();
+            SourceData sourceCopy = source.Clone2();
 
-            Waveform waveformPart = waveformCopy.FromSamples(Catalog.a(Catalog.CatalogKind.b));
-            SourceData sourcePart = sourceCopy.x(Catalog.a(Catalog.CatalogKind.b));
+            Waveform waveformPart = waveformCopy.FromSamples(Catalog.Get(Catalog.CatalogKind.b));
+            SourceData sourcePart = sourceCopy.FromSamples(Catalog.Get(Catalog.CatalogKind.b));
 
             waveformPart.Accumulate(0.01);
-            sourcePart.r(0.01);
+            sourcePart.Accumulate(0.01);
 
             waveformCopy.AttachFirst(waveformPart);
-            sourceCopy.u(sourcePart);
+            sourceCopy.AttachFirst(sourcePart);
 
             waveformCopy = waveform.Clone2();
-            sourceCopy = source.i();
+            sourceCopy = source.Clone2();
 
-            Waveform waveformOffset = waveform.FromSamples(Catalog.a(Catalog.CatalogKind.c));
-            SourceData sourceOffset = source.aa(Catalog.a(Catalog.CatalogKind.c));
+            Waveform waveformOffset = waveform.FromSamples(Catalog.Get(Catalog.CatalogKind.c));
+            SourceData sourceOffset = source.FromSamples(Catalog.Get(Catalog.CatalogKind.c));
 
             waveformOffset.Accumulate(0.01);
-            sourceOffset.r(0.01);
+            sourceOffset.Accumulate(0.01);
 
             waveformOffset.SetValue(-0.5);
-            sourceOffset.n(-0.5);
+            sourceOffset.SetValue(-0.5);
 
             waveformCopy.AttachThird(waveformOffset);
-            sourceCopy.w(sourceOffset);
+            sourceCopy.AttachThird(sourceOffset);
 
             ByteBuffer waveformBuffer = new ByteBuffer();
             ByteBuffer sourceBuffer = new ByteBuffer();
 
             waveform.Write(waveformBuffer);
-            source.bo(sourceBuffer);
+            source.Write(sourceBuffer);
 
             // The buffer is rewound to 0 before reading, so Process starts at the block Write
             // produced.
             waveformBuffer.SeekInt64(0L);
 
             // The reader is built on a different catalog spectrum than the writer.
-            Waveform waveformLoaded = new Waveform(Catalog.a(Catalog.CatalogKind.c));
+            Waveform waveformLoaded = new Waveform(Catalog.Get(Catalog.CatalogKind.c));
             waveformLoaded.Process(waveformBuffer);
 
             sourceBuffer.SeekInt64(0L);
 
-            SourceData sourceLoaded = new SourceData(Catalog.a(Catalog.CatalogKind.c));
-            sourceLoaded.bn(sourceBuffer);
+            SourceData sourceLoaded = new SourceData(Catalog.Get(Catalog.CatalogKind.c));
+            sourceLoaded.Process(sourceBuffer);
         }
 
         /// <summary>
@@ -244,7 +244,7 @@ namespace BrivaTia
 
             SpectrumReader reader = (SpectrumReader)loaded;
 
-            source = new SourceData(Catalog.a(Catalog.CatalogKind.Hann));
+            source = new SourceData(Catalog.Get(Catalog.CatalogKind.Hann));
             if (SeriesLoader.a(ref reader, out details) == Direction.Down)
             {
                 return;
@@ -260,18 +260,18 @@ namespace BrivaTia
             // give 24000 / 1024 = 23.4375. When n is 1, this divides by zero and yields infinity.
             double increment = reader.d / 2.0 / (n - 1);
 
-            VectorOps.ag(magnitudes, frequencyFactor);
+            VectorOps.MultiplyScalar(magnitudes, frequencyFactor);
 
             for (int index = 0; index < phases.Length; ++index)
             {
-                phases[index] = TrigHelpers.c(phases[index] + index * increment * 2 * Math.PI * delay, Math.PI);
+                phases[index] = TrigHelpers.WrapAngle(phases[index] + index * increment * 2 * Math.PI * delay, Math.PI);
             }
 
             // Clones are passed so the source and the waveform each receive their own arrays.
-            source.g((double[])magnitudes.Clone(), (double[])phases.Clone(), increment);
+            source.ProcessSpectrum((double[])magnitudes.Clone(), (double[])phases.Clone(), increment);
 
-            Waveform waveform = new Waveform(source.a.b());
-            waveform.ProcessSpectrum((double[])magnitudes.Clone(), (double[])phases.Clone(), increment, true, Catalog.a(Catalog.CatalogKind.Hann));
+            Waveform waveform = new Waveform(source.Settings.Clone());
+            waveform.ProcessSpectrum((double[])magnitudes.Clone(), (double[])phases.Clone(), increment, true, Catalog.Get(Catalog.CatalogKind.Hann));
         }
 
         /// <summary>
@@ -298,7 +298,7 @@ namespace BrivaTia
 
             SpectrumReader reader = (SpectrumReader)loaded;
 
-            source = new SourceData(Catalog.a(Catalog.CatalogKind.Hann));
+            source = new SourceData(Catalog.Get(Catalog.CatalogKind.Hann));
             if (SeriesLoader.a(ref reader, out details) == Direction.Down)
             {
                 return null;
@@ -312,17 +312,17 @@ namespace BrivaTia
             int n = magnitudes.Length;
             double increment = reader.d / 2.0 / (n - 1);
 
-            VectorOps.ag(magnitudes, frequencyFactor);
+            VectorOps.MultiplyScalar(magnitudes, frequencyFactor);
 
             for (int index = 0; index < phases.Length; ++index)
             {
-                phases[index] = TrigHelpers.c(phases[index] + index * increment * 2 * Math.PI * delay, Math.PI);
+                phases[index] = TrigHelpers.WrapAngle(phases[index] + index * increment * 2 * Math.PI * delay, Math.PI);
             }
 
-            source.g((double[])magnitudes.Clone(), (double[])phases.Clone(), increment);
+            source.ProcessSpectrum((double[])magnitudes.Clone(), (double[])phases.Clone(), increment);
 
-            Waveform waveform = new Waveform(source.a.b());
-            waveform.ProcessSpectrum((double[])magnitudes.Clone(), (double[])phases.Clone(), increment, true, Catalog.a(Catalog.CatalogKind.Hann));
+            Waveform waveform = new Waveform(source.Settings.Clone());
+            waveform.ProcessSpectrum((double[])magnitudes.Clone(), (double[])phases.Clone(), increment, true, Catalog.Get(Catalog.CatalogKind.Hann));
 
             return waveform;
         }
@@ -336,8 +336,8 @@ namespace BrivaTia
             // compared for repeatability.
             Waveform loaded = LoadSeries();
 
-            Waveform first = loaded.FromSamples(Catalog.a(Catalog.CatalogKind.b));
-            Waveform second = loaded.FromSamples(Catalog.a(Catalog.CatalogKind.b));
+            Waveform first = loaded.FromSamples(Catalog.Get(Catalog.CatalogKind.b));
+            Waveform second = loaded.FromSamples(Catalog.Get(Catalog.CatalogKind.b));
 
             Spectrum firstSpectrum;
             double[] firstPhases;
@@ -363,9 +363,9 @@ namespace BrivaTia
 
             // The two Hann results come from one intermediate waveform, so any difference between
             // them comes from the second step alone.
-            Waveform derived = loaded.FromSamples(Catalog.a(Catalog.CatalogKind.b));
-            Waveform first = derived.FromSamples(Catalog.a(Catalog.CatalogKind.Hann));
-            Waveform second = derived.FromSamples(Catalog.a(Catalog.CatalogKind.Hann));
+            Waveform derived = loaded.FromSamples(Catalog.Get(Catalog.CatalogKind.b));
+            Waveform first = derived.FromSamples(Catalog.Get(Catalog.CatalogKind.Hann));
+            Waveform second = derived.FromSamples(Catalog.Get(Catalog.CatalogKind.Hann));
 
             Spectrum firstSpectrum;
             double[] firstPhases;

@@ -127,7 +127,7 @@ namespace BrivaTia
 
     // looks up the library and the channel for the given id
     // returns true on success 
-    public bool TryGetChannel(int copy_file_index, out Workspace project, out Channel channel)
+    public bool TryGetChannel(int copy_file_index, out Workspace project, out LoudspeakerChannel channel)
     {
         project = null;
         channel = null;
@@ -222,7 +222,7 @@ namespace BrivaTia
     }
   }
 
-  public class ChannelList : List<Channel>
+  public class ChannelList : List<LoudspeakerChannel>
   {
     public ChannelList()
     {

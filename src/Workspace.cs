@@ -6,16 +6,16 @@ namespace BrivaTia {
 		
 		private const int MaxChannels = 10000;
 		private int index;
-		private ChannelCollection items;
-		private Channel selected;
+		private ChannelList items;
+		private LoudspeakerChannel selected;
 		private SpeakerItem loaded;
 		private Environment2 engine;
 		private int revision;
 		private string label = "";
 		
 		public Workspace() {
-			items = new ChannelCollection();
-			Spectrum spectrum = Catalog.Create(Catalog.CatalogKind.Hann);
+			items = new ChannelList();
+			Spectrum spectrum = Catalog.Get(Catalog.CatalogKind.Hann);
 			engine = new Environment2(new BaseEnvironment(), spectrum);
 		}
 		
@@ -29,7 +29,7 @@ namespace BrivaTia {
 			}
 		}
 		
-		public ChannelCollection Items {
+		public ChannelList Items {
 			get {
 				return items;
 			}
@@ -39,7 +39,7 @@ namespace BrivaTia {
 			}
 		}
 		
-		public Channel Selected {
+		public LoudspeakerChannel Selected {
 			get {
 				return selected;
 			}
@@ -101,11 +101,11 @@ namespace BrivaTia {
 			if (!SpeakerItemLoader.TryLoad(fileName, out item))
 				return -1;
 			loaded = item;
-			loaded.Set.Reset();
+			loaded.Set.LinkFilterGroups();
 			return 0;
 		}
 		
-		private byte[] SerializeChannel(Channel channel) {
+		private byte[] SerializeChannel(LoudspeakerChannel channel) {
 			ByteBuffer buffer = new ByteBuffer(true);
 			buffer.WriteInt16(0);
 			buffer.WriteInt16(0);
@@ -121,7 +121,7 @@ namespace BrivaTia {
 		/// Size in 4-byte words, rounded up, plus one word for the 4-byte prefix that CopyPayload
 		/// leaves before the payload. For example, 10 bytes gives 3 words plus 1, which is 4.
 		/// </summary>
-		public int GetSize(Channel channel) {
+		public int GetSize(LoudspeakerChannel channel) {
 			int size = this.SerializeChannel(channel).Length;
 			int remainder = size % 4;
 			if (remainder == 0)
@@ -135,7 +135,7 @@ namespace BrivaTia {
 		/// The target must hold at least 4 plus the payload length bytes. Bytes 0 to 3 are left
 		/// untouched.
 		/// </summary>
-		public void CopyPayload(Channel channel, byte[] target) {
+		public void CopyPayload(LoudspeakerChannel channel, byte[] target) {
 			byte[] payload = this.SerializeChannel(channel);
 			for (int offset = 0; offset < payload.Length; offset++) {
 				target[4 + offset] = payload[offset];
@@ -147,7 +147,7 @@ namespace BrivaTia {
 		/// or a failed read or validation, resets the channel to defaults. It returns 0 in every
 		/// case.
 		/// </summary>
-		public int Restore(Channel channel, byte[] data) {
+		public int Restore(LoudspeakerChannel channel, byte[] data) {
 			ByteBuffer buffer = new ByteBuffer(true);
 			buffer.Load(data);
 			buffer.SeekInt64(4L);
@@ -198,14 +198,14 @@ namespace BrivaTia {
 			return 0;
 		}
 		
-		private int ResetChannel(Channel channel) {
+		private int ResetChannel(LoudspeakerChannel channel) {
 			SpeakerArray3 array = channel.Presenter.SpeakerArray;
 			array.UpdateFromRequest(loaded);
 			channel.Presenter.SpeakerArray.Recalculate(loaded);
 			return 0;
 		}
 		
-		public int Confirm(Channel channel) {
+		public int Confirm(LoudspeakerChannel channel) {
 			System.Windows.Forms.MessageBox.Show("Dialog");
 			channel.Presenter.SpeakerArray.Recalculate(loaded);
 			return 0;
@@ -226,7 +226,7 @@ namespace BrivaTia {
 				id++;
 			}
 			
-			Channel channel = new Channel();
+			LoudspeakerChannel channel = new LoudspeakerChannel();
 			channel.Id = id;
 			items.Add(channel);
 			this.ResetChannel(channel);

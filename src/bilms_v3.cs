@@ -53,6 +53,12 @@ namespace BrivaTia
 
     	private ModelData data;
     	
+		// sets or clears the bits of mask in flags
+		private static int SetFlag(int flags, int mask, bool value)
+		{
+			return value ? (flags | mask) : (flags & ~mask);
+		}
+    	
     	// default constructor
     	public ModelFile()
     	{
@@ -121,35 +127,35 @@ namespace BrivaTia
 		public bool IsLocked
 		{
 			get { return (data.Flags & (1)) != 0; }
-			set { data.Flags = SourceData.a(data.Flags, 1, value); }
+			set { data.Flags = SetFlag(data.Flags, 1, value); }
 		}
 		
 		// representation invariant property
 		public bool IsVisible
 		{
 			get { return (data.Flags & (2)) != 0; }
-			set { data.Flags = SourceData.a(data.Flags, 2, value); }
+			set { data.Flags = SetFlag(data.Flags, 2, value); }
 		}
 		
 		// representation invariant property
 		public bool IsSelected
 		{
 			get { return (data.Flags & (4)) != 0; }
-			set { data.Flags = SourceData.a(data.Flags, 4, value); }
+			set { data.Flags = SetFlag(data.Flags, 4, value); }
 		}
 		
 		// representation invariant property
 		public bool IsEnabled
 		{
 			get { return (data.Flags & (8)) != 0; }
-			set { data.Flags = SourceData.a(data.Flags, 8, value); }
+			set { data.Flags = SetFlag(data.Flags, 8, value); }
 		}
 
 		// representation invariant property
 		public bool IsMarked
 		{
 			get { return (data.Flags & (16)) != 0; }
-			set { data.Flags = SourceData.a(data.Flags, 16, value); }
+			set { data.Flags = SetFlag(data.Flags, 16, value); }
 		}
 		
 
@@ -316,19 +322,19 @@ namespace BrivaTia
 			string path = "u:/EASE40Data/Amphitheatre-Arraytest/amphitheatre-arraytest.ffc";
 
 			byte[] buf;
-			FileStore2.r(path, out buf);
+			FileStore2.TryReadAllBytes(path, out buf);
 
 			ByteBuffer hsb = new ByteBuffer();
-			hsb.b(buf);
-			hsb.eb(0);
+			hsb.Load(buf);
+			hsb.SeekInt64(0);
 
 			FileHeader og = new FileHeader();
-			og.bn(hsb);
+			og.Process(hsb);
 
 			ModelFile iq = new ModelFile();
 			iq.Process(hsb);
 
-			for (int i = 0; i < og.g; i++)
+			for (int i = 0; i < og.Count; i++)
 			{
 				iq.Process(hsb);
 			}
@@ -460,8 +466,8 @@ namespace BrivaTia
 			// dummy structure
 			FrameRecord sdr1 = new FrameRecord();
 
-			sdr1.a = "WALL";
-			sdr1.b = "WALL";
+			sdr1.Name = "WALL";
+			sdr1.Type = "WALL";
 			FrameListFile.SaveList(str1, 1, lis1, str2, "tp", sdr1);
     	}
     	

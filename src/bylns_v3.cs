@@ -17,7 +17,7 @@ namespace BrivaTia
 			// create a deep copy
 			NamedItemList poi = new NamedItemList();
 			// copy into it
-			b(poi);
+			CopyTo(poi);
 			// return new deep copy
 			return poi;
 		}
@@ -31,7 +31,7 @@ namespace BrivaTia
 		public int FindIndex(string str1, string str2, string str3)
 		{
 			int i = 0;
-			while (i < av)
+			while (i < Count)
 			{
 				if (((this[i].Description == str3) || (this[i].Description == ""))
 					 && (this[i].Identifier == str1)
@@ -71,7 +71,7 @@ namespace BrivaTia
     		name = "";
 
     		name = msg2;
-    		position.b(val1, val2, val3);
+    		position.Set(val1, val2, val3);
     	}
     	
 
@@ -81,7 +81,7 @@ namespace BrivaTia
 			Bone poi = new Bone();
 			// The position is copied through a(), so the clone keeps its own vector rather than
 			// sharing this one.
-			poi.Transform = position.a();
+			poi.Transform = position.Clone();
 			poi.Name = name;
 			return poi;
 		}
@@ -140,7 +140,7 @@ namespace BrivaTia
 			      hnp.ReadInt32();
 			    }
 
-			    if(position.bn(hnp) != 0)
+			    if(position.Process(hnp) != 0)
 			    {
 			    // inconsistent read
 			         hnp.SeekInt64(k + len);
@@ -161,7 +161,7 @@ namespace BrivaTia
 		public void Write(IIntegerWriter hsd)
 		{
 			ByteWriterScope h1 = new ByteWriterScope(hsd);
-			h1.a();
+			h1.Begin();
 			{
 				// save version block data
 				{
@@ -172,9 +172,9 @@ namespace BrivaTia
 				}
 		        hsd.WriteString(name);
 
-		        position.bo(hsd);
+		        position.Write(hsd);
 			}
-			h1.b();
+			h1.End();
 		}
 		
 	
@@ -264,7 +264,7 @@ namespace BrivaTia
 				return;
 
 			int i;
-			int av1 = joints.av;
+			int av1 = joints.Count;
 
 			// The map is sized count + 1 because ids count from 1; map[0] is never set by the
 			// loop.
@@ -275,24 +275,24 @@ namespace BrivaTia
 			{
 				map[i] = 0;
 
-				if(joints[i - 1].e == true)
+				if(joints[i - 1].IsMirrored == true)
 				{
 					joints.FindIndex(joints.GetMirrored(-i, materials));
-					map[i] = joints.av;
+					map[i] = joints.Count;
 				}
 			}
 
 			// move and assign beam centres
-			for(i = 0, av1 = segments.av; i < av1; i++)
+			for(i = 0, av1 = segments.Count; i < av1; i++)
 			{
 				if(segments[i].e == true)
 				{
-					segments.c(segments.b(-(i + 1), materials, joints));
+					segments.Add(segments.b(-(i + 1), materials, joints));
 				}
 			}
 
 			// assign tie points ids
-			for(i = 0; i < segments.av; i++)
+			for(i = 0; i < segments.Count; i++)
 			{
 				// update point id
 				int f1 = segments[i].b(0);
@@ -311,16 +311,16 @@ namespace BrivaTia
 			}
 			
 			// move and assign face points
-			for(i = 0, av1 = faces.av; i < av1; i++)
+			for(i = 0, av1 = faces.Count; i < av1; i++)
 			{
 				if(faces[i].d == true)
 				{
-					faces.c(faces.GetSymmetric(-(i + 1), materials, joints));
+					faces.Add(faces.GetSymmetric(-(i + 1), materials, joints));
 				}
 			}
 
 			// assign beam ids
-			for(int k = 0; k < faces.av; k++)
+			for(int k = 0; k < faces.Count; k++)
 			{
 				for(int j = 0; j < faces[k].a.Length; j++)
 				{
@@ -376,14 +376,14 @@ namespace BrivaTia
 		public void Render(AngleVector hsf, bool bol1)
 		{
 			// wrap with symmetry extractor
-			Rotation3D h1 = new Rotation3D(hsf.c());
+			Rotation3D h1 = new Rotation3D(hsf.Components());
 
-	    	int av1 = this.Joints.av;
+	    	int av1 = this.Joints.Count;
 	    	int i;
 
 	    	for(i = 0; i < av1; i++)
 	    	{
-	      		h1.g(this.Joints[i].b.d(), bol1);
+	      		h1.Transform(this.Joints[i].Position.Components(), bol1);
 	    	}
 		}
 		
@@ -391,11 +391,11 @@ namespace BrivaTia
 		public void Translate(PositionVector x2)
 		{
 			int i;
-			int av1 = this.Joints.av;
+			int av1 = this.Joints.Count;
 			
 			for(i = 0; i < av1; i++)
 			{
-				this.Joints[i].b += x2;
+				this.Joints[i].Position += x2;
 			}
 		}
 		
@@ -405,18 +405,18 @@ namespace BrivaTia
 		/// </summary>
 		public void ApplyDeformation(Surface v1, IGraphics g1)
 		{
-	    	for(int i = 0; i < this.Joints.av; i++)
+	    	for(int i = 0; i < this.Joints.Count; i++)
 	    	{
-	      		g1.DrawPoint(v1, this.Joints[i].b[0], this.Joints[i].b[2]);
+	      		g1.DrawPoint(v1, this.Joints[i].Position[0], this.Joints[i].Position[2]);
 	    	}
 	
 	    	// loudspeaker lines
-	    	for(int j = 0; j < this.Segments.av; j++)
+	    	for(int j = 0; j < this.Segments.Count; j++)
 	    	{
 	      		PositionVector[] v2 = new PositionVector[2];
 	
-	      		v2[0] = this.Joints.GetMirrored(this.Segments[j].b(0), materials).b;
-	      		v2[1] = this.Joints.GetMirrored(this.Segments[j].b(1), materials).b;
+	      		v2[0] = this.Joints.GetMirrored(this.Segments[j].b(0), materials).Position;
+	      		v2[1] = this.Joints.GetMirrored(this.Segments[j].b(1), materials).Position;
 	
 	      		g1.DrawRect(v1, v2[0][0], v2[0][2], v2[1][0], v2[1][2]);
 	    	}
@@ -451,21 +451,21 @@ namespace BrivaTia
 				    materials.Enabled = !(hnq.ReadInt32() == 0);
 				    materials.Value = hnq.ReadDouble();
 
-				    if(joints.bn(hnq) != 0)
+				    if(joints.Process(hnq) != 0)
 				    {
 				    // inconsistent read
 				         hnq.SeekInt64(k + len);
 				         return -1;
 				    }
 
-				    if(segments.bn(hnq) != 0)
+				    if(segments.Process(hnq) != 0)
 				    {
 				    // inconsistent read
 				         hnq.SeekInt64(k + len);
 				         return -1;
 				    }
 
-				    if ((miv >= 1) && faces.bn(hnq) != 0)
+				    if ((miv >= 1) && faces.Process(hnq) != 0)
 				    {
 				    // inconsistent read
 				         hnq.SeekInt64(k + len);
@@ -485,7 +485,7 @@ namespace BrivaTia
 			public void Write(IIntegerWriter hse)
 			{
 				ByteWriterScope h1 = new ByteWriterScope(hse);
-				h1.a();
+				h1.Begin();
 				{
 					// save version block data
 					{
@@ -497,11 +497,11 @@ namespace BrivaTia
 			        hse.WriteInt32(materials.Enabled ? 1 : 0);
 			        hse.WriteDouble(materials.Value);
 			        
-			        joints.bo(hse);
-			        segments.bo(hse);
-			        faces.bo(hse);
+			        joints.Write(hse);
+			        segments.Write(hse);
+			        faces.Write(hse);
 				}
-				h1.b();
+				h1.End();
 			}
 			
 
@@ -518,12 +518,12 @@ namespace BrivaTia
 			{
 				VertexBuffer p1 = new VertexBuffer();
 		
-				for(int i = 0; i < joints.av; i++)
+				for(int i = 0; i < joints.Count; i++)
 				{
 					if(i == 0)
-						p1.a(joints[i].b);
+						p1.a(joints[i].Position);
 					else
-						p1.e(joints[i].b);
+						p1.e(joints[i].Position);
 				}
 		
 				return p1;
@@ -561,7 +561,7 @@ namespace BrivaTia
 			base.Materials.Enabled = k.a.a;
 			base.Materials.Value = k.a.b;
 
-      		base.Joints.dx();
+      		base.Joints.Clear();
 
 			for(int i = 0; i < k.b.Count; i++)
 			{
@@ -569,13 +569,13 @@ namespace BrivaTia
 			}
 
 			// copy beam data
-			base.Segments.dx();
+			base.Segments.Clear();
 			
 			for(int i = 0; i < k.c.Count; i++)
-			    base.Segments.c(new VertexEntry("", k.c[i].a[0], k.c[i].a[1]));
+			    base.Segments.Add(new VertexEntry("", k.c[i].a[0], k.c[i].a[1]));
 			    
 			// copy lspk data
-			base.Faces.dx();
+			base.Faces.Clear();
 
 			for(int i = 0; i < k.d.Count; i++)
 			{
@@ -585,12 +585,12 @@ namespace BrivaTia
 					ids[j - 1] = k.d[i].a[j];
 				}
 
-				base.Faces.c(new FaceEntry("", ids));
+				base.Faces.Add(new FaceEntry("", ids));
 				base.Faces[i].b = k.d[i].b;
 			}
 
 			// copy hor_ba helper data
-			this.nodes.dx();
+			this.nodes.Clear();
 			
 			for(int i = 0; i < k.e.Count; i++)
 			{
@@ -598,7 +598,7 @@ namespace BrivaTia
 			}
 			
 			// copy hor_ted helper data
-			this.labels.dx();
+			this.labels.Clear();
 			
 			for(int i = 0; i < k.g.Count; i++)
 			{
@@ -606,7 +606,7 @@ namespace BrivaTia
 			}
 			
 			// copy hor_mba helper data
-			this.regions.dx();
+			this.regions.Clear();
 			
 			for(int i = 0; i < k.f.Count; i++)
 			{
@@ -614,7 +614,7 @@ namespace BrivaTia
 			}
 			
 			// copy ver_su helper data
-			this.planes.dx();
+			this.planes.Clear();
 			
 			for(int i = 0; i < k.h.Count; i++)
 			{
@@ -622,7 +622,7 @@ namespace BrivaTia
 			}
 			
 			// copy ver_cm helper data
-			this.bounds.dx();
+			this.bounds.Clear();
 			
 			for(int i = 0; i < k.i.Count; i++)
 			{
@@ -730,7 +730,7 @@ namespace BrivaTia
 		public void Write(IIntegerWriter hse)
 		{
 			ByteWriterScope h1 = new ByteWriterScope(hse);
-			h1.a();
+			h1.Begin();
 			{
 				// save version block data
 				{
@@ -741,12 +741,60 @@ namespace BrivaTia
 				}
 				base.Write(hse);
 			}
-			h1.b();
+			h1.End();
 		}
 		
 		object IBoxed.GetValue()
 		{
 			return Clone();
+		}
+		
+		/// <summary>
+		/// The legacy array data set the copy constructor reads: symmetry (a: flag a, value b),
+		/// joints (b), beams over joints (c), loudspeaker faces (d: the first id is no corner, b is
+		/// the face number), and the named helper points and regions (e, f, g, h, i). Inside
+		/// DetailedSkeleton this name stands for the data set, not for the response type.
+		/// </summary>
+		public class SourceData
+		{
+			public SymmetryData a = new SymmetryData();
+			public List<double[]> b = new List<double[]>();
+			public List<IdList> c = new List<IdList>();
+			public List<IdList> d = new List<IdList>();
+			public List<NamedPoint> e = new List<NamedPoint>();
+			public List<NamedText> f = new List<NamedText>();
+			public List<NamedPoint> g = new List<NamedPoint>();
+			public List<NamedPoint> h = new List<NamedPoint>();
+			public List<NamedPoint> i = new List<NamedPoint>();
+
+			public class SymmetryData
+			{
+				public bool a;
+				public double b;
+			}
+
+			public class IdList
+			{
+				public int[] a = new int[0];
+				public int b;
+			}
+
+			public class NamedPoint
+			{
+				private double[] coordinates = new double[3];
+				public string f = "";
+
+				public double this[int iCoord]
+				{
+					get { return coordinates[iCoord]; }
+					set { coordinates[iCoord] = value; }
+				}
+			}
+
+			public class NamedText
+			{
+				public string c = "";
+			}
 		}
 		
 	}
@@ -760,13 +808,13 @@ namespace BrivaTia
   		public PlaneList Clone()
   		{
     		PlaneList poi = new PlaneList();
-    		this.b(poi);
+    		this.CopyTo(poi);
     		return poi;
   		}
 		
 		public int AddItem(SegmentEntry p1)
 		{
-			return c(p1);
+			return Add(p1);
 		}
 	}
 	#endregion
@@ -779,13 +827,13 @@ namespace BrivaTia
   		public BoundList Clone()
   		{
     		BoundList poi = new BoundList();
-    		this.b(poi);
+    		this.CopyTo(poi);
     		return poi;
   		}
 		
 		public int AddItem(Point p1)
 		{
-			return c(p1);
+			return Add(p1);
 		}
 	}
 	#endregion

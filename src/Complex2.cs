@@ -1,0 +1,54 @@
+using System;
+
+namespace BrivaTia
+{
+    /// <summary>
+    /// A complex value given as real and imaginary part, read back in polar form: d is the
+    /// magnitude, e the phase in -pi..pi and f the level 20*log10(magnitude) in dB.
+    /// </summary>
+    public class Complex2
+    {
+        private readonly double real;
+        private readonly double imaginary;
+
+        public Complex2(double real, double imaginary)
+        {
+            this.real = real;
+            this.imaginary = imaginary;
+        }
+
+        public double Real
+        {
+            get { return this.real; }
+        }
+
+        public double Imaginary
+        {
+            get { return this.imaginary; }
+        }
+
+        /// <summary>
+        /// Magnitude.
+        /// </summary>
+        public double d
+        {
+            get { return Math.Sqrt(this.real * this.real + this.imaginary * this.imaginary); }
+        }
+
+        /// <summary>
+        /// Phase in radians; a negative real value gives pi.
+        /// </summary>
+        public double e
+        {
+            get { return Math.Atan2(this.imaginary, this.real); }
+        }
+
+        /// <summary>
+        /// Level in dB; a zero value gives negative infinity.
+        /// </summary>
+        public double f
+        {
+            get { return 20.0 * Math.Log10(this.d); }
+        }
+    }
+}

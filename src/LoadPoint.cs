@@ -1,0 +1,20 @@
+namespace BrivaTia
+{
+    /// <summary>
+    /// One pin point of a frame: a is its index in the frame's pin point list (-1 marks a pin
+    /// point that is not set), b its label and c its position in frame coordinates.
+    /// </summary>
+    public class LoadPoint
+    {
+        public readonly int a;
+        public readonly string b;
+        public readonly PositionVector c;
+
+        public LoadPoint(int index, string label, PositionVector position)
+        {
+            this.a = index;
+            this.b = label;
+            this.c = position;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace BrivaTia
+{
+	/// <summary>
+	/// The source definitions of the library, found by name from the sections that use them.
+	/// </summary>
+	public class ProfileSnapshot : CopyableList<pm>
+	{
+		public ProfileSnapshot Clone()
+		{
+			ProfileSnapshot copy = new ProfileSnapshot();
+			this.CopyTo(copy);
+			return copy;
+		}
+	}
+}

@@ -1,0 +1,67 @@
+namespace BrivaTia
+{
+	/// <summary>
+	/// The angle table of a connector: the splay angles (a, in radians) the connector allows.
+	/// </summary>
+	public class pb : ItemCollection<pb.Item>
+	{
+		public class Item : ISampleProcessor, ISampleWriter, IBoxed
+		{
+			public double a;
+
+			public Item()
+			{
+			}
+
+			public Item(double angle)
+			{
+				this.a = angle;
+			}
+
+			public int Process(IIntegerReader reader)
+			{
+				long start = reader.ReadInt64();
+				int length = reader.ReadInt32();
+				if (length <= 0)
+				{
+					return -1;
+				}
+				short marker = reader.ReadInt16();
+				if (marker != 0)
+				{
+					reader.SeekInt64(start + length);
+					return -1;
+				}
+				short version = reader.ReadInt16();
+				if (version >= 0)
+				{
+					this.a = reader.ReadDouble();
+				}
+				reader.SeekInt64(start + length);
+				return 0;
+			}
+
+			public void Write(IIntegerWriter writer)
+			{
+				ByteWriterScope scope = new ByteWriterScope(writer);
+				scope.Begin();
+				writer.WriteInt16(0);
+				writer.WriteInt16(0);
+				writer.WriteDouble(this.a);
+				scope.End();
+			}
+
+			object IBoxed.GetValue()
+			{
+				return new Item(this.a);
+			}
+		}
+
+		public pb Clone()
+		{
+			pb copy = new pb();
+			this.CopyTo(copy);
+			return copy;
+		}
+	}
+}
