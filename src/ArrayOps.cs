@@ -142,26 +142,19 @@ namespace BrivaTia
         }
 
         /// <summary>
-        /// Converts count Int16 values, starting at source, to doubles starting at destination,
-        /// scaled by 2^-scaleExponent; bits is the source word width and must be 16. Both
-        /// references must be elements of arrays with at least count elements from there on.
+        /// Converts the first count Int16 values to doubles, scaled by 2^-scaleExponent; bits is
+        /// the source word width and must be 16. A count beyond either array throws.
         /// </summary>
-        public static unsafe void i(ref short source, ref double destination, int count, int bits, int scaleExponent)
+        public static void i(short[] source, double[] destination, int count, int bits, int scaleExponent)
         {
             if (bits != 16)
             {
                 throw new ArgumentOutOfRangeException("bits");
             }
             double factor = Math.Pow(2.0, -scaleExponent);
-            fixed (short* from = &source)
+            for (int k = 0; k < count; k++)
             {
-                fixed (double* to = &destination)
-                {
-                    for (int k = 0; k < count; k++)
-                    {
-                        to[k] = factor * from[k];
-                    }
-                }
+                destination[k] = factor * source[k];
             }
         }
     }

@@ -33,18 +33,6 @@ namespace BrivaTia
 			return copy;
 		}
 
-		public string Name
-		{
-			get
-			{
-				return this.name;
-			}
-			set
-			{
-				this.name = value;
-			}
-		}
-
 		public int Process(IIntegerReader reader)
 		{
 			long start = reader.ReadInt64();

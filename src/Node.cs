@@ -27,7 +27,7 @@ namespace BrivaTia
 		{
 			Node copy = new Node();
 			copy.Position = this.position.Clone();
-			copy.Name = this.name;
+			copy.name = this.name;
 			copy.IsMirrored = this.mirrored;
 			return copy;
 		}
@@ -53,18 +53,6 @@ namespace BrivaTia
 			set
 			{
 				this.position = value;
-			}
-		}
-
-		public string Name
-		{
-			get
-			{
-				return this.name;
-			}
-			set
-			{
-				this.name = value;
 			}
 		}
 

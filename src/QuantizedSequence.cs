@@ -256,9 +256,9 @@ namespace BrivaTia
 							}
 							break;
 						}
-						// Indexing element 0 of both arrays throws when the sequence is empty, and
-						// the call uses values.Length rather than Count as its length.
-						ArrayOps.i(ref this.int16Values[0], ref values[0], values.Length, 16, 0);
+						// The call uses values.Length rather than Count as its length, so a longer values
+						// array throws.
+						ArrayOps.i(this.int16Values, values, values.Length, 16, 0);
 						break;
 					}
 				case StorageKind.Int32:

@@ -43,18 +43,6 @@ namespace BrivaTia
 			}
 		}
 
-		public string Name
-		{
-			get
-			{
-				return this.name;
-			}
-			set
-			{
-				this.name = value;
-			}
-		}
-
 		public int b(int end)
 		{
 			return this.ids[end];

@@ -16,18 +16,14 @@ namespace BrivaTia
 		{
 		}
 
-		public pm(string name, string path)
-		{
-			this.name = name;
-			this.a = path;
-		}
-
 		/// <summary>
 		/// The source data is shared with the copy, not duplicated.
 		/// </summary>
 		public pm Clone()
 		{
-			pm copy = new pm(this.name, this.a);
+			pm copy = new pm();
+			copy.name = this.name;
+			copy.a = this.a;
 			copy.balloon = this.balloon;
 			return copy;
 		}
