@@ -617,7 +617,7 @@ namespace BrivaTia
 			firstAxis = firstAxis.Normalized();
 			// Cross product with the normal yields a right-handed in-plane basis (first, second,
 			// normal).
-			secondAxis = normal.Cross(firstAxis);
+			secondAxis = normal.CrossProduct(firstAxis);
 			secondAxis = secondAxis.Normalized();
 			// Flips the second axis toward secondDirection, which makes the basis left-handed; the
 			// Normal property then points opposite to plane.Normal.
@@ -640,7 +640,7 @@ namespace BrivaTia
 				// Recomputed from the basis, so it equals the plane's normal only for a
 				// right-handed basis; after the flip in the four-argument constructor it is
 				// reversed.
-				return firstAxis.Cross(secondAxis);
+				return firstAxis.CrossProduct(secondAxis);
 			}
 		}
 
@@ -662,7 +662,7 @@ namespace BrivaTia
 		{
 			get
 			{
-				double distance = Origin.Dot(Normal);
+				double distance = Origin.DotProduct(Normal);
 				// Rebuilds a plane with a non-negative distance by flipping the normal when the
 				// origin lies on its negative side; a zero distance keeps the normal flipped.
 				return new Plane(Normal * (distance > 0 ? 1 : -1), Math.Abs(distance));
@@ -681,7 +681,7 @@ namespace BrivaTia
 			offset = plane.Normal * plane.Distance;
 			firstAxis = direction - normal * (normal * direction);
 			firstAxis = firstAxis.Normalized();
-			secondAxis = normal.Cross(firstAxis);
+			secondAxis = normal.CrossProduct(firstAxis);
 			secondAxis = secondAxis.Normalized();
 			Point2D shift = new Point2D(origin * firstAxis, origin * secondAxis);
 			originShift = new Translation2D(-shift);

@@ -388,7 +388,7 @@ namespace BrivaTia {
 				var b = _points[ 2 ] - _points[ 0 ];
 				// Half the length of the cross product of two edges from corner 0. Example:
 				// (0,0,0), (2,0,0), (0,3,0) give cross (0,0,6), area 3. Collinear points give 0.
-				return 0.5 * a.Cross( b ).Length;
+				return 0.5 * a.CrossProduct( b ).Length;
 			}
 		}
 
@@ -824,7 +824,7 @@ namespace BrivaTia {
 		public Plane( Point3D normal, Point3D spanVecA, Point3D spanVecB ) {
 			_metadata = new CloneContext();
 
-			var cross = spanVecA.Cross( spanVecB );
+			var cross = spanVecA.CrossProduct( spanVecB );
 			// Collinear or zero span vectors give a zero cross product, which has no direction to
 			// normalize.
 			if( cross.Length == 0 )
@@ -832,7 +832,7 @@ namespace BrivaTia {
 			// The normal is flipped so that it points toward the side of the given point; a point
 			// exactly on the origin-facing boundary (dot product zero) takes the negated cross
 			// product.
-			if( normal.Dot( cross ) > 0 )
+			if( normal.DotProduct( cross ) > 0 )
 				_normalVector = cross.Normalized();
 			else
 				_normalVector = -cross.Normalized();
@@ -840,7 +840,7 @@ namespace BrivaTia {
 			// when the point lies on the far side of the origin, unlike the other constructor
 			// which throws on negative distances. Example: normal (0,0,1) and point (0,0,-2) give
 			// -2.
-			_distanceFromOrigin = _normalVector.Dot( normal );
+			_distanceFromOrigin = _normalVector.DotProduct( normal );
 		}
 
 		Point3D _normalVector;
@@ -896,7 +896,7 @@ namespace BrivaTia {
 			// Signed distance along the unit normal, made non-negative. Example: normal (0,0,1),
 			// distance 2, point (0,0,5) gives |2 - 5| = 3. This holds only while the normal is
 			// unit length, which the constructors and the Normal setter keep by normalizing.
-			return Math.Abs( _distanceFromOrigin - _normalVector.Dot( point ) );
+			return Math.Abs( _distanceFromOrigin - _normalVector.DotProduct( point ) );
 		}
 
 		Action<PlaneChange> _changed;

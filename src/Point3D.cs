@@ -77,7 +77,7 @@ namespace BrivaTia
 			return new Point3D(_x / length, _y / length, _z / length);
 		}
 
-		public Point3D Cross(Point3D other)
+		public Point3D CrossProduct(Point3D other)
 		{
 			return new Point3D(
 				_y * other._z - _z * other._y,
@@ -85,7 +85,7 @@ namespace BrivaTia
 				_x * other._y - _y * other._x);
 		}
 
-		public double Dot(Point3D other)
+		public double DotProduct(Point3D other)
 		{
 			return _x * other._x + _y * other._y + _z * other._z;
 		}
@@ -107,7 +107,7 @@ namespace BrivaTia
 
 		public static double operator *(Point3D a, Point3D b)
 		{
-			return a.Dot(b);
+			return a.DotProduct(b);
 		}
 
 		public static Point3D operator *(Point3D a, double factor)

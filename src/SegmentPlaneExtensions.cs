@@ -4,8 +4,8 @@ namespace BrivaTia
   {
     public static Point3D IntersectSegment(this LineSegment aSegment, Plane aPlane, out Slope aResult)
     {
-      double startDistance = aPlane.Normal.Dot(aSegment.Start) - aPlane.Distance;
-      double endDistance = aPlane.Normal.Dot(aSegment.End) - aPlane.Distance;
+      double startDistance = aPlane.Normal.DotProduct(aSegment.Start) - aPlane.Distance;
+      double endDistance = aPlane.Normal.DotProduct(aSegment.End) - aPlane.Distance;
       // Both ends lying in the plane is reported as Gentle with the zero point.
       if (startDistance == 0.0 && endDistance == 0.0)
       {
@@ -32,8 +32,8 @@ namespace BrivaTia
 
     public static bool CrossesPlane(this Plane aPlane, Point3D aFirst, Point3D aSecond)
     {
-      double firstDistance = aPlane.Normal.Dot(aFirst) - aPlane.Distance;
-      double secondDistance = aPlane.Normal.Dot(aSecond) - aPlane.Distance;
+      double firstDistance = aPlane.Normal.DotProduct(aFirst) - aPlane.Distance;
+      double secondDistance = aPlane.Normal.DotProduct(aSecond) - aPlane.Distance;
       // Touching counts as crossing, since a zero product returns true.
       return firstDistance * secondDistance <= 0.0;
     }
