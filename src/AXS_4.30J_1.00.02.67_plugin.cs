@@ -404,7 +404,7 @@ namespace BrivaTia
         }
 
         /// <summary>
-        /// New data always resets the pin point state to Alternate with both indices 0.
+        /// New data always resets the pin point state to Primary with both indices 0.
         /// </summary>
         public void LoadGllData(byte[] data)
         {
@@ -569,7 +569,7 @@ namespace BrivaTia
             var wc = Gll.Session.Layout.AddLevel(new AngleVector(horRadians, verRadians, rotRadians));
             Gll.CommandChannel.ExecuteChange(wc);
             
-            // A vertical change resets the pin point state to Alternate with both indices 0, the
+            // A vertical change resets the pin point state to Primary with both indices 0, the
             // same state LoadGllData sets after applying new data.
             if (wb)
             {

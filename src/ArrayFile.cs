@@ -22,7 +22,7 @@ namespace BrivaTia
 			fileReader.SeekInt64(0L);
 			FileHeader fileHeader = new FileHeader();
 			fileHeader.Process(fileReader);
-			// Header field i must equal 31, the value Save writes, and the count g must not be
+			// Header field Format must equal 31, the value Save writes, and Count must not be
 			// negative.
 			if (fileHeader.Count < 0 || fileHeader.Format != 31)
 			{

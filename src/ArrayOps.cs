@@ -44,18 +44,6 @@ namespace BrivaTia
         }
 
         /// <summary>
-        /// destination[i] *= source[i].
-        /// </summary>
-        public static void Compose(double[] source, double[] destination)
-        {
-            int count = Math.Min(source.Length, destination.Length);
-            for (int i = 0; i < count; i++)
-            {
-                destination[i] = destination[i] * source[i];
-            }
-        }
-
-        /// <summary>
         /// Vector sum of two polar arrays: (magnitudes, phases) becomes the sum of itself and
         /// (otherMagnitudes, otherPhases), still in polar form with phases in -pi..pi.
         /// </summary>

@@ -1013,7 +1013,8 @@ namespace BrivaTia
                             if (absoluteLevels)
                             {
                                 // With absolute levels, the first cell is used as the band's
-                                // sensitivity and the sign of the levels is flipped.
+                                // sensitivity, the levels are taken relative to it and their sign
+                                // is flipped.
                                 positiveLevels = false;
                                 sensitivity[band] = (float)levelValues[0, 0];
                             }
@@ -1047,7 +1048,7 @@ namespace BrivaTia
                                 for (int column = 0; column < columns; column++)
                                 {
                                     int target = MapHorizontalIndex(format, row, rows, grid.Symmetry);
-                                    levels[target, column, band] = (float)levelValues[row, column] * (positiveLevels ? 1 : -1);
+                                    levels[target, column, band] = (float)(levelValues[row, column] - (absoluteLevels ? sensitivity[band] : 0)) * (positiveLevels ? 1 : -1);
                                     if (format == BalloonData.FileFormat.EaseXhn)
                                     {
                                         // XHN phases are read in degrees and converted to radians.

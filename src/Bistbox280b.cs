@@ -148,7 +148,7 @@ namespace BrivaTia
         
         /// <summary>
         /// error starts as the not-found message, so a missing or empty file returns false with
-        /// that text. Only e of 0 or 1 is accepted. With 0, no records are read and the method
+        /// that text. Only Version 0 or 1 is accepted. With 0, no records are read and the method
         /// returns true with an empty list.
         /// </summary>
         public static bool Load(string path, out System.Collections.Generic.List<ShoeboxRecord> records, out string error)
@@ -169,8 +169,8 @@ namespace BrivaTia
                     header.Process(buffer);
                     if ((header.Version == 1 || header.Version == 0))
                     {
-                        // g must not be negative and i must be 31. Save writes records.Count into
-                        // g and 31 into i, so its own files pass this check.
+                        // Count must not be negative and Format must be 31. Save writes records.Count into
+                        // Count and 31 into Format, so its own files pass this check.
                         if ((header.Count >= 0 && header.Format == 31))
                         {
                             switch (header.Version)
@@ -222,7 +222,7 @@ namespace BrivaTia
         }
         
         /// <summary>
-        /// Writes e = 1, so files from here always take the record-reading branch of Load. The
+        /// Writes Version = 1, so files from here always take the record-reading branch of Load. The
         /// remaining header values are fixed and written as they stand.
         /// </summary>
         public static void Save(string path, System.Collections.Generic.List<ShoeboxRecord> records)

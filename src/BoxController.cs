@@ -15,7 +15,7 @@ namespace BrivaTia
     internal class BoxController
     {
         /// <summary>
-        /// Each control raises changes through its b event; the controller writes them back to the
+        /// Each control raises changes through its change event; the controller writes them back to the
         /// model and records an undo checkpoint.
         /// </summary>
         private readonly BoxTypeControl boxTypeControl;
@@ -277,7 +277,7 @@ namespace BrivaTia
                 case "SplayAngleRad":
                     IMergeable change = this.controller.Session.Layout.Buffer.Results[this.boxIndex].AddSummary(this.splayAngleControl.SelectedSplayAngle);
                     this.controller.CommandChannel.ExecuteChange(change);
-                    // After a splay change the pin point state is reset to Balloon with both
+                    // After a splay change the pin point state is reset to Primary with both
                     // indices set to 0.
                     this.controller.SetPinPointState(PinPointMode.Primary, 0, 0);
                     this.undoStack.CreateCheckpoint();

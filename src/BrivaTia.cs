@@ -306,7 +306,7 @@ namespace BrivaTia
                 error = "Unknown file version.";
                 return false;
             }
-            // The load requires field i to be exactly 31; Save writes that same value.
+            // The load requires field Format to be exactly 31; Save writes that same value.
             if (header.Count < 0 || header.Format != 31)
             {
                 error = "Unknown file format.";
@@ -358,7 +358,7 @@ namespace BrivaTia
             FrameSet empty = new FrameSet();
             empty.Write(buffer);
 
-            // g is 1 here, so exactly one real set follows the placeholder.
+            // Count is 1 here, so exactly one real set follows the placeholder.
             for (short num = 1; num <= header.Count; num += 1)
             {
                 frameSet.Write(buffer);
@@ -413,7 +413,7 @@ namespace BrivaTia
             buffer.SeekInt64(0L);
             FileHeader header = new FileHeader();
             header.Process(buffer);
-            // Unlike FrameFile, this check accepts any i of 31 or more.
+            // Unlike FrameFile, this check accepts any Format of 31 or more.
             if (header.Count < 0 || header.Format < 31)
             {
                 error = "Unknown file format.";
@@ -498,7 +498,7 @@ namespace BrivaTia
                 buffer.WriteString(names[j]);
             }
             // Takes the current 64-bit position and adds 1, then rewinds to offset 0 and rewrites
-            // the header with i set. It then seeks back to i - 1, which is the end of the name
+            // the header with Format set. It then seeks back to Format - 1, which is the end of the name
             // table, so the records follow there.
             header.Format = (int)(buffer.ReadInt64() + 1L);
             buffer.WriteInt64(0L);

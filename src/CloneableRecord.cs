@@ -3,7 +3,7 @@ namespace BrivaTia
 	public class CloneableRecord : ItemCollection<InputItem>
 	{
 		/// <summary>
-		/// Copies this collection's items into a new instance via b.
+		/// Copies this collection's items into a new instance via CopyTo.
 		/// </summary>
 		public CloneableRecord Clone()
 		{

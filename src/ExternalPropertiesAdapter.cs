@@ -13,7 +13,7 @@ namespace BrivaTia
 
         public object WinFormsGui
         {
-            // Returns the member named a of whatever GetGuiHost() yields, read fresh on every
+            // Returns the viewport of whatever GetGuiHost() yields, read fresh on every
             // access.
             get { return soundSource.GetGuiHost().Viewport; }
         }

@@ -25,7 +25,7 @@ namespace BrivaTia {
                 message = "Unknown file version.";
                 return false;
             }
-            // g is the item count and must not be negative. i must equal 31, the value Save
+            // Count is the item count and must not be negative. Format must equal 31, the value Save
             // writes.
             if (header.Count < 0 || header.Format != 31) {
                 message = "Unknown file format.";
@@ -37,7 +37,7 @@ namespace BrivaTia {
                     break;
                 case 1:
                     // The first record after the header is read and discarded. Save writes a blank
-                    // leading record to match, so the item count g does not include it.
+                    // leading record to match, so Count does not include it.
                     ro item= new ro();
                     item.Process(buffer);
                     for (var index = 0; index < header.Count; index++) {
@@ -60,7 +60,7 @@ namespace BrivaTia {
             header.Kind = "by";
             header.Version = 1;
             header.Flags = 1;
-            // TryLoad reads back exactly g records after the leading one.
+            // TryLoad reads back exactly Count records after the leading one.
             header.Count = items.Count;
             header.Revision = 1;
             header.Mode = 20;

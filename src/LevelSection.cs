@@ -25,7 +25,8 @@ namespace BrivaTia
         { ApplyDecibelsTo(segment); }
 
         /// <summary>
-        /// Adds the other section, whereas AppendLast subtracts and AppendMiddle multiplies.
+        /// Sums the other section as amplitudes, whereas AppendLast adds and AppendMiddle subtracts
+        /// the dB levels.
         /// </summary>
         public void AppendFromFirst(LevelSection section)
         { Combine(section, ResponseModel.CombineOperation.Add); }

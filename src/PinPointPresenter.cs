@@ -296,8 +296,8 @@ namespace BrivaTia
                     break;
                 case "OrientationHor":
                 case "OrientationVer":
-                    // A vertical change made while in Vertical mode switches the controller to
-                    // Both.
+                    // A vertical change made while in Secondary mode switches the controller to
+                    // Primary.
                     if (this.controller.PinPointMode == PinPointMode.Secondary
                         && e.PropertyName == "OrientationVer")
                     {

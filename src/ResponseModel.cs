@@ -395,8 +395,8 @@ namespace BrivaTia {
       target.Store(spectrum, values, phases, delay);
     }
     /// <summary>
-    /// Export gives dB. Add sums in the linear amplitude domain, while Subtract and Multiply work
-    /// on the dB arrays directly. The result is stored back on this spectrum.
+    /// Export gives dB. Add sums in the linear amplitude domain, while Subtract adds and Multiply
+    /// subtracts the dB arrays directly. The result is stored back on this spectrum.
     /// </summary>
     protected void Combine(ResponseModel other, ResponseModel.CombineOperation operation) {
       Spectrum spectrum;
@@ -422,7 +422,7 @@ namespace BrivaTia {
           ArrayOps.Add(otherValues, values);
           break;
         case ResponseModel.CombineOperation.Multiply:
-          ArrayOps.Compose(otherValues, values);
+          ArrayOps.Subtract(otherValues, values);
           break;
       }
       this.Import(this.spectrum, values);

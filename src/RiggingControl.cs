@@ -570,7 +570,7 @@ namespace BrivaTia {
                     this.comboBoxPrimaryPinPointLabels.Visible = !this.userSpecifiedSetup;
                     this.comboBoxSecondaryPinPointLabels.Enabled = false;
                     this.comboBoxSecondaryPinPointLabels.Visible = false;
-                    // In AllSpeakersActive the delta label is always shown, even for a
+                    // In Primary the delta label is always shown, even for a
                     // user-specified setup, while the delta box itself stays read-only and
                     // disabled.
                     this.labelDelta.Visible = true;
@@ -621,8 +621,8 @@ namespace BrivaTia {
             }
 
             this.pinPointChecked = this.checkBoxPinPoint.Checked;
-            // Checking moves AllSpeakersActive to Primary, and an existing Primary or Secondary
-            // choice is kept. Unchecking falls back to AllSpeakersActive, except that NoPinPoint
+            // Checking moves Primary to Secondary, and an existing Secondary or Both
+            // choice is kept. Unchecking falls back to Primary, except that None
             // is never left from here.
             if (this.checkBoxPinPoint.Checked) {
                 if (this.pinPointMode == PinPointMode.Primary) {

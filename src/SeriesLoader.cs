@@ -29,9 +29,9 @@ namespace BrivaTia
         }
 
         /// <summary>
-        /// Samples a band response onto count linearly spaced points. For frequency data the
-        /// points run from initialValue Hz to the upper edge of the last band and hold real and
-        /// imaginary parts; for time data initialValue is the sample rate and the result is the
+        /// Samples a band response onto count linearly spaced points; initialValue is the sample
+        /// rate. For frequency data the points run from 0 Hz to half the sample rate and hold real
+        /// and imaginary parts (points outside the bands are 0); for time data the result is the
         /// impulse response of count samples.
         /// </summary>
         public static Direction c(Waveform response, bool timeDomain, int count, double initialValue, out SpectrumReader result, out LoadDetails details)
@@ -42,7 +42,7 @@ namespace BrivaTia
                 details = LoadDetails.Failure("At least two data points are required.");
                 return details.a;
             }
-            if (timeDomain && !(initialValue > 0))
+            if (!(initialValue > 0))
             {
                 details = LoadDetails.Failure("The sample rate must be positive.");
                 return details.a;
@@ -51,8 +51,8 @@ namespace BrivaTia
             double lowest = bands.LowerEdge(0);
             double highest = bands.UpperEdge(bands.Count - 1);
             int points = timeDomain ? count / 2 + 1 : count;
-            double start = timeDomain ? 0 : initialValue;
-            double step = timeDomain ? initialValue / count : (highest - start) / (count - 1);
+            double start = 0;
+            double step = timeDomain ? initialValue / count : 0.5 * initialValue / (count - 1);
             double[] real = new double[points];
             double[] imaginary = new double[points];
             for (int k = 0; k < points; k++)
@@ -73,7 +73,7 @@ namespace BrivaTia
             if (!timeDomain)
             {
                 result = new SpectrumReader(SpectrumReader.SampleLayout.Paired, false, real, imaginary, true);
-                result.d = 2 * (start + (count - 1) * step);
+                result.d = initialValue;
                 details = LoadDetails.b();
                 return details.a;
             }

@@ -26,7 +26,7 @@ namespace BrivaTia
 			buffer.SeekInt64(0L);
 			FileHeader fileHeader = new FileHeader();
 			fileHeader.Process(buffer);
-			// A negative count, or a header whose i is not 31, is rejected as an unknown format.
+			// A negative count, or a header whose Format is not 31, is rejected as an unknown format.
 			if (fileHeader.Count < 0 || fileHeader.Format != 31)
 			{
 				error = "Unknown file format.";
@@ -37,7 +37,7 @@ namespace BrivaTia
 			case 0:
 			{
 				SpeakerBlock block;
-				// The first block after the header is read and discarded; the g shapes follow it.
+				// The first block after the header is read and discarded; the Count shapes follow it.
 				// Save writes a blank shape in the same place to match.
 				block = new SpeakerBlock();
 				block.Process(buffer);

@@ -1,14 +1,13 @@
 namespace BrivaTia
 {
 	/// <summary>
-	/// Reads and writes loudspeaker library files (.gll, .dat). The file is the 4-character
-	/// "EASE" header, a reserved Int32 0, the signature string "EASE_GLL", then a record framed
-	/// like every other (Int32 length, Int16 version, Int16 revision) holding the SpeakerItem
-	/// record. The same container as the source definition (.gss) files.
+	/// Reads and writes loudspeaker library files (.gll, .dat). The file is the signature string
+	/// "SpeakerItem" that tells its kind, then a record framed like every other (Int32 length,
+	/// Int16 version, Int16 revision) holding the SpeakerItem record.
 	/// </summary>
 	public static class SpeakerItemLoader
 	{
-		private const string Signature = "EASE_GLL";
+		private const string Signature = "SpeakerItem";
 
 		private const short FileVersion = 1;
 
@@ -38,10 +37,6 @@ namespace BrivaTia
 			}
 			ByteBuffer buffer = new ByteBuffer(true);
 			buffer.Load(data);
-			if (buffer.ReadStringLength(4) != "EASE" || buffer.ReadInt32() != 0)
-			{
-				return false;
-			}
 			if (buffer.ReadString() != Signature)
 			{
 				return false;
@@ -71,8 +66,6 @@ namespace BrivaTia
 		private static byte[] ToBytes(SpeakerItem item)
 		{
 			ByteBuffer buffer = new ByteBuffer(true);
-			buffer.WriteTextCount("EASE", 4);
-			buffer.WriteInt32(0);
 			buffer.WriteString(Signature);
 			ByteWriterScope scope = new ByteWriterScope(buffer);
 			scope.Begin();

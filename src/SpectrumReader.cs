@@ -5,7 +5,9 @@ namespace BrivaTia
     /// <summary>
     /// Linearly spaced measurement data as loaded from a file: either a time signal or a one-sided
     /// spectrum whose n points run from 0 Hz to d / 2 (d is the sample rate). Paired data holds
-    /// real and imaginary parts, RealOnly data real values alone.
+    /// real and imaginary parts, RealOnly data real values alone. RealOnly data are always time
+    /// samples (AudioFileIo hands a file's real data on as RealOnly and its complex spectrum as
+    /// Paired, with timeDomain false for both).
     /// </summary>
     public class SpectrumReader : ISampleProcessor, ISampleWriter, IHasArea
     {
@@ -37,12 +39,13 @@ namespace BrivaTia
 
         /// <summary>
         /// evenLength tells whether the time signal behind a one-sided spectrum has an even number
-        /// of samples. The arrays are taken by reference.
+        /// of samples; timeDomain marks Paired data as complex time samples. The arrays are taken
+        /// by reference.
         /// </summary>
         public SpectrumReader(SampleLayout layout, bool timeDomain, double[] first, double[] second, bool evenLength)
         {
             this.layout = layout;
-            this.timeDomain = timeDomain;
+            this.timeDomain = timeDomain || layout == SampleLayout.RealOnly;
             this.first = first ?? new double[0];
             this.second = layout == SampleLayout.Paired ? (second ?? new double[this.first.Length]) : null;
             this.evenLength = evenLength;
@@ -69,9 +72,13 @@ namespace BrivaTia
             get { return this.first.Length; }
         }
 
+        /// <summary>
+        /// Left: linear-spaced data. The band responses (Waveform and the level curves) report
+        /// Mono, which is how AudioFileIo.LoadSpectrumWithMode tells the two apart.
+        /// </summary>
         public Channel2 Area
         {
-            get { return Channel2.Mono; }
+            get { return Channel2.Left; }
         }
 
         public SpectrumReader a()
@@ -121,7 +128,7 @@ namespace BrivaTia
             }
             int n = this.first.Length;
             double[] re = (double[])this.first.Clone();
-            double[] im = new double[n];
+            double[] im = this.second == null ? new double[n] : (double[])this.second.Clone();
             Transform(re, im, false);
             int bins = n / 2 + 1;
             real = new double[bins];

@@ -853,7 +853,7 @@ namespace BrivaTia
                 bool tenB = PinPointController.IsTenBKey(_mainGUI.Layout.Buffer.Results[0].Bands.Name);
 
                 // Single-point modes compare the total Scale with the limit for the primary pin's
-                // range and return. Other modes fall through, and only BoxDirectivity carries on
+                // range and return. Other modes fall through, and only Both carries on
                 // to the two-pin split.
                 if (_enclosure.PinPointMode == PinPointMode.Primary || _enclosure.PinPointMode == PinPointMode.Secondary)
                 {

@@ -1,5 +1,5 @@
 // Stands in for the host maker's loudspeaker balloon library (namespace S3.Acoustic.LoudspeakerBalloon).
-// ChannelState, MainSection, Panel2 and SolarArray import the namespace but call none of its members (the balloon
+// BalloonData, ChannelState, MainSection, Panel2 and SolarArray import the namespace but call none of its members (the balloon
 // data types they work with are the plug-in's own, in src), so this stand-in only makes the namespace exist.
 namespace S3.Acoustic.LoudspeakerBalloon
 {
