@@ -626,7 +626,7 @@ namespace BrivaTia
 			
 			for(int i = 0; i < k.i.Count; i++)
 			{
-				this.bounds.AddItem(new Point(k.i[i].f, k.i[i][0], k.i[i][1], k.i[i][2]));
+				this.bounds.AddItem(new PositionedLabel(k.i[i].f, k.i[i][0], k.i[i][1], k.i[i][2]));
 			}
 			
 			// post copy processing
@@ -820,7 +820,7 @@ namespace BrivaTia
 	#endregion
 
 	#region Type LSs_Update_MultiDXF
-	public class BoundList : ItemCollection<Point>
+	public class BoundList : ItemCollection<PositionedLabel>
 	{
    		public BoundList()  {;} 
    		
@@ -831,7 +831,7 @@ namespace BrivaTia
     		return poi;
   		}
 		
-		public int AddItem(Point p1)
+		public int AddItem(PositionedLabel p1)
 		{
 			return Add(p1);
 		}

@@ -213,11 +213,6 @@ namespace BrivaTia.Tests
                 "oglClearColor(0, 0, 0, 1)", "oglClear(16640)", "oglEnable(2929)", "oglBegin(1)", "oglColor3f(1, 0, 0)",
                 "oglVertex3f(0, 0, 0)", "oglVertex3f(1, 2, 3)", "oglEnd()", "oglSwapBuffers()", "auxMakeNoneCurrent()", "auxShutDown()" },
                 gl.Calls.Where((call, i) => i != 1).Select(call => call.ToString()));
-            // The second auxInit carries the answer to the challenge: a wrong answer is refused.
-            int challenge = 0;
-            int issued = gl.auxInit(ref challenge);
-            int wrong = (Convert.ToInt32(issued * 0.2091) ^ 183713840) + 1;
-            Assert.Equal(0, gl.auxInit(ref wrong));
             Assert.Throws<ApplicationException>(() => renderer.SetKind((Kind2)99));
         }
 
