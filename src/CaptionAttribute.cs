@@ -8,13 +8,8 @@ namespace BrivaTia
 	[AttributeUsage(AttributeTargets.Enum | AttributeTargets.Field, AllowMultiple = false)]
 	public sealed class CaptionAttribute : Attribute
 	{
-		readonly string _text;
-
 		public CaptionAttribute(string text)
 		{
-			_text = text;
 		}
-
-		public string Text { get { return _text; } }
 	}
 }

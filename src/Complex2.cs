@@ -17,16 +17,6 @@ namespace BrivaTia
             this.imaginary = imaginary;
         }
 
-        public double Real
-        {
-            get { return this.real; }
-        }
-
-        public double Imaginary
-        {
-            get { return this.imaginary; }
-        }
-
         /// <summary>
         /// Magnitude.
         /// </summary>

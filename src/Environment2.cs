@@ -20,11 +20,6 @@ namespace BrivaTia
             this.spectrum = spectrum;
         }
 
-        public Spectrum Spectrum
-        {
-            get { return this.spectrum; }
-        }
-
         public double LowGain
         {
             get { return this.atmosphere.Temperature; }

@@ -95,19 +95,9 @@ namespace BrivaTia
             this.axialSpectrum = (double[])values.Clone();
         }
 
-        public void GetAxialSpectrum(ref double[] values)
-        {
-            values = (double[])this.axialSpectrum.Clone();
-        }
-
         public void SetMeasInputVoltage(double[] values)
         {
             this.measInputVoltage = (double[])values.Clone();
-        }
-
-        public void GetMeasInputVoltage(ref double[] values)
-        {
-            values = (double[])this.measInputVoltage.Clone();
         }
 
         /// <summary>

@@ -15,25 +15,9 @@ namespace BrivaTia
             _gain = gain;
             _soundSource = soundSource;
         }
-        public string ToSSC
-        {
-            get { throw new NotImplementedException(); }
-        }
-        public bool CanBeajor
-        {
-            get { return true; }
-        }
-        public bool CanBeIgnored
-        {
-            get { return false; }
-        }
         public void Apply()
         {
             _soundSource.Average = _gain;
-        }
-        public void Deactivate()
-        {
-            throw new NotImplementedException();
         }
         public IMergeable Merge(IMergeable s)
         {

@@ -8,13 +8,8 @@ namespace BrivaTia
 	[AttributeUsage(AttributeTargets.Enum | AttributeTargets.Field, AllowMultiple = false)]
 	public sealed class LabelAttribute : Attribute
 	{
-		readonly string _text;
-
 		public LabelAttribute(string text)
 		{
-			_text = text;
 		}
-
-		public string Text { get { return _text; } }
 	}
 }

@@ -43,14 +43,6 @@ namespace BrivaTia
             }
         }
 
-        internal SettingsEntry Frame
-        {
-            get
-            {
-                return this.frame;
-            }
-        }
-
         public Skeleton Data
         {
             get

@@ -16,10 +16,6 @@ namespace BrivaTia
 
 			public double Level;
 
-			public Band()
-			{
-			}
-
 			public Band(double frequency, double level)
 			{
 				this.Frequency = frequency;
@@ -48,30 +44,6 @@ namespace BrivaTia
 			set
 			{
 				this.gain = value;
-			}
-		}
-
-		public double Delay
-		{
-			get
-			{
-				return this.delay;
-			}
-			set
-			{
-				this.delay = value;
-			}
-		}
-
-		public bool Inverted
-		{
-			get
-			{
-				return this.inverted;
-			}
-			set
-			{
-				this.inverted = value;
 			}
 		}
 

@@ -101,11 +101,6 @@ namespace BrivaTia
 			return new Point2D(a._x * factor, a._y * factor);
 		}
 
-		public static Point2D operator *(double factor, Point2D a)
-		{
-			return new Point2D(a._x * factor, a._y * factor);
-		}
-
 		public override string ToString()
 		{
 			return "(" + _x + ", " + _y + ")";

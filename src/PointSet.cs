@@ -10,16 +10,6 @@ namespace BrivaTia
     {
         private readonly List<Point3> points = new List<Point3>();
 
-        public int Count
-        {
-            get { return this.points.Count; }
-        }
-
-        public Point3 this[int index]
-        {
-            get { return this.points[index]; }
-        }
-
         public void Add(Point3 point)
         {
             this.points.Add(point);

@@ -49,10 +49,5 @@ namespace BrivaTia
 		{
 			return new PositionVector(a[0] * factor, a[1] * factor, a[2] * factor);
 		}
-
-		public static PositionVector operator *(double factor, PositionVector a)
-		{
-			return new PositionVector(a[0] * factor, a[1] * factor, a[2] * factor);
-		}
 	}
 }

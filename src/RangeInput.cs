@@ -15,25 +15,9 @@ namespace BrivaTia
             _deviation = deviation;
             _soundSource = soundSource;
         }
-        public string ToSSC
-        {
-            get { throw new NotImplementedException(); }
-        }
-        public bool CanBeajor
-        {
-            get { return true; }
-        }
-        public bool CanBeIgnored
-        {
-            get { return false; }
-        }
         public void Apply()
         {
             _soundSource.Deviation = _deviation;
-        }
-        public void Deactivate()
-        {
-            throw new NotImplementedException();
         }
         public IMergeable Merge(IMergeable s)
         {

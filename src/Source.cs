@@ -9,17 +9,7 @@ namespace BrivaTia {
     private static Channel.ChannelKind dataKind = BrivaTia.Channel.ChannelKind.Primary;
     private static QuantizedSequence.SequenceSettings magnitudeSettings = new QuantizedSequence.SequenceSettings(QuantizedSequence.StorageKind.Single, 1.0, 0.0, 3.4028234663852886E+38);
     private static QuantizedSequence.SequenceSettings phaseSettings = new QuantizedSequence.SequenceSettings(QuantizedSequence.StorageKind.Single, 1.0, Math.PI, true);
-    private Source() {
-    }
     public Source(Spectrum spectrum) : base(BrivaTia.Source.dataKind, BrivaTia.Source.magnitudeSettings, BrivaTia.Source.phaseSettings, spectrum) {
-    }
-    public void CopyFrom(Source target) {
-      base.CopyInto(target);
-    }
-    public new Source Clone2() {
-      Source copy = new Source();
-      this.CopyFrom(copy);
-      return copy;
     }
   }
 }

@@ -4,8 +4,8 @@ namespace BrivaTia
 {
     /// <summary>
     /// Spectral weighting of a source's input level: an optional level curve (Source, in dB; none
-    /// means flat 0 dB) and an optional band range in Hz, used only when 0 &lt; Minimum &lt;
-    /// Maximum. ComputeForMode gives the weighting on a band layout plus a level, with bands whose
+    /// means flat 0 dB) and an optional band range in Hz, used only when 0 &lt; minimum &lt;
+    /// maximum. ComputeForMode gives the weighting on a band layout plus a level, with bands whose
     /// centre lies outside the range at -200 dB.
     /// </summary>
     public class SpeakerArray : ISampleProcessor, ISampleWriter
@@ -28,16 +28,6 @@ namespace BrivaTia
         {
             get { return this.source; }
             set { this.source = value; }
-        }
-
-        public double Minimum
-        {
-            get { return this.minimum; }
-        }
-
-        public double Maximum
-        {
-            get { return this.maximum; }
         }
 
         public SpeakerArray Clone()

@@ -7,12 +7,6 @@ namespace BrivaTia
     {
         private Payload geometry;
 
-        internal SpeakerLayout(Payload geometry, string notes)
-        {
-            this.geometry = geometry;
-            this.Notes = notes;
-        }
-
         internal Payload Geometry
         {
             get

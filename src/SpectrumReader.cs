@@ -52,21 +52,6 @@ namespace BrivaTia
             this.d = 48000;
         }
 
-        public SampleLayout Layout
-        {
-            get { return this.layout; }
-        }
-
-        public bool IsTimeDomain
-        {
-            get { return this.timeDomain; }
-        }
-
-        public bool IsEvenLength
-        {
-            get { return this.evenLength; }
-        }
-
         public int Count
         {
             get { return this.first.Length; }

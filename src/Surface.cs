@@ -6,8 +6,5 @@ namespace BrivaTia
 	/// </summary>
 	public class Surface
 	{
-		public Surface()
-		{
-		}
 	}
 }

@@ -21,18 +21,6 @@ namespace BrivaTia
 				this.b = frame ?? "";
 			}
 
-			public string Text
-			{
-				get
-				{
-					return this.text;
-				}
-				set
-				{
-					this.text = value;
-				}
-			}
-
 			public Warning Clone()
 			{
 				return new Warning(this.text, this.b);

@@ -14,17 +14,5 @@ namespace BrivaTia
         public string d = "";
         public string e = "";
         public string f = "";
-
-        public lf Clone()
-        {
-            lf copy = new lf();
-            copy.a = this.a;
-            copy.b = this.b;
-            copy.c = this.c;
-            copy.d = this.d;
-            copy.e = this.e;
-            copy.f = this.f;
-            return copy;
-        }
     }
 }
