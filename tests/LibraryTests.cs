@@ -164,7 +164,7 @@ namespace BrivaTia.Tests
         {
             SessionLoader loader = SessionFactory.c(new FileInfo(ShippedFile()));
 
-            Assert.Equal(new[] { "key_10N", "key_10W" }, loader.SoundSources.Keys.OrderBy(k => k));
+            Assert.Equal(new[] { "key_10N", "key_10W", "key_5B", "key_5W" }, loader.SoundSources.Keys.OrderBy(k => k));
             IBand wide = loader.SoundSources["key_10W"];
             Assert.Equal("key_10W", wide.Name);
             Assert.True(wide.IsActive);
@@ -178,7 +178,7 @@ namespace BrivaTia.Tests
             // Sections are linked to their source definition on opening.
             Assert.Equal("Point", loader.Gll.Set.BoxTypes[0].Sections[0].Auxiliary.Name);
 
-            Assert.Equal(new[] { "FFrame", "SFrame" }, loader.Configuration.Keys.OrderBy(k => k));
+            Assert.Equal(new[] { "FFrame", "FFrame1", "SFrame", "SFrame1" }, loader.Configuration.Keys.OrderBy(k => k));
             LabelEntry flown = loader.Configuration["FFrame"];
             Assert.True(flown.IsValid);
             Assert.Equal(8, flown.Entries.Count());
@@ -226,9 +226,9 @@ namespace BrivaTia.Tests
             Assert.Equal("SFrame", array.Configuration.GetBoxName());
 
             TrackSequence unknown = layout.Duplicate();
-            unknown.Frames[1].Reinitialize("key_5W", 2);
+            unknown.Frames[1].Reinitialize("key_5N", 2);
             Assert.False(array.ValidateConfiguration(item, unknown, out message));
-            Assert.Equal("The configuration refers to an unknown Box Type: key_5W", message);
+            Assert.Equal("The configuration refers to an unknown Box Type: key_5N", message);
 
             // A library preset that keeps the rules is laid out instead of the default; one that
             // breaks them gives way to the default.
@@ -286,7 +286,7 @@ namespace BrivaTia.Tests
             Assert.Equal(3, item.Set.AdditionalDataFiles[0].Configuration.Frames.Count);
 
             // A connector naming a box type the library does not have.
-            item.Set.Connectors.Add(new LookupTable("key_10W", "key_5W", ""));
+            item.Set.Connectors.Add(new LookupTable("key_10W", "key_5N", ""));
             Assert.Equal(SetupValidator.ValidationResult.Failure, new SetupValidator(item).ValidateAll(ref warnings, ref errors));
             Assert.Contains("refers to unknown lower box or frame", errors);
         }

@@ -248,17 +248,45 @@ namespace BrivaTia.Tests
         }
 
         [Fact]
-        public void ReportChoosesNoRiggingPictureForTheShippedFramesAndBoxes()
+        public void ReportChoosesTheRiggingPicturesOfTheShippedFramesAndBoxes()
         {
-            // The branches choose pictures only for key_5W/key_5B boxes, for the FFrame1, SFrame1
-            // and SFrame2 frames, and for a stacking frame whose first splay names a bracket
-            // ("A"/"B"). The shipped data has key_10N/key_10W boxes on FFrame and SFrame with
-            // plain splay angles.
+            // The pictures are blank placeholders, so each is told by its description.
             var source = new GllSoundSource();
-            Assert.Empty(source.AdditionalRiggingInfo);
+            var gll = GllOf(source);
+            var boxes = gll.Session.Layout.Buffer;
+            Func<string[]> descriptions = () => source.AdditionalRiggingInfo.Select(graphic => graphic.Description).ToArray();
+            Action<string> firstBoxType = key => gll.CommandChannel.ExecuteChange(boxes.Results[0].AddBand(boxes.Results[0].BandMap[key]));
+            var linkWithWarning = LocalizedText.LinkToFrameLabel + "/" + LocalizedText.UseSequenza5FrameLinkWarning;
+            var bassAndBassToTop = new[] { LocalizedText.LinkToFrameLabel, LocalizedText.LinkBassToTopLabel };
+
+            // The ten boxes on their flown and stacked frames: no picture.
+            Assert.Empty(descriptions());
             UseFrame(source, "SFrame");
-            Assert.Equal("key_10W", GllOf(source).Session.Layout.Buffer.Results[0].Bands.Name);
-            Assert.Empty(source.AdditionalRiggingInfo);
+            Assert.Equal("key_10W", boxes.Results[0].Bands.Name);
+            Assert.Empty(descriptions());
+
+            // Flown five frame: top boxes give the top box's link with its warning (a); a bass box
+            // above them gives its own link (k) and the flown bass-to-top link (h).
+            UseFrame(source, "FFrame1");
+            Assert.All(boxes.Results, box => Assert.Equal("key_5W", box.Bands.Name));
+            Assert.Equal(new[] { linkWithWarning }, descriptions());
+            firstBoxType("key_5B");
+            Assert.True(boxes.Sink.Snapshot.IsValid);
+            Assert.Equal(bassAndBassToTop, descriptions());
+
+            // Stacked five frame: the bass box on the frame gives its link at each of its angles
+            // (l, m, j) and the stacked bass-to-top link (i); top boxes only give the top box's link
+            // with its warning (c).
+            UseFrame(source, "SFrame1");
+            Assert.False(boxes.Sink.Snapshot.IsValid);
+            Assert.Equal(new[] { "0°", "-5°", "-10°" }, boxes.Results[0].Series.Select(splay => splay.Item1));
+            foreach (var splay in boxes.Results[0].Series.ToList())
+            {
+                gll.CommandChannel.ExecuteChange(boxes.Results[0].AddSummary(splay));
+                Assert.Equal(bassAndBassToTop, descriptions());
+            }
+            firstBoxType("key_5W");
+            Assert.Equal(new[] { linkWithWarning }, descriptions());
         }
     }
 }
