@@ -297,7 +297,7 @@ namespace BrivaTia
                 // between cabinets.
                 pvt_Speaker_je.Accumulate(pvt_Speaker_time);
                 // The first cabinet replaces the placeholder. Later ones are combined into it with
-                // e.
+                // AttachFirst.
                 if (pvt_Speaker == 0) pvv_je = pvt_Speaker_je;
                 else pvv_je.AttachFirst(pvt_Speaker_je);
             }

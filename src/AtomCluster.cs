@@ -25,7 +25,7 @@ namespace BrivaTia
                     cycleLoudness.Add(noise);
 
                     // Input-state sources take levels from the job configuration; every other
-                    // state reads the activation's own Areawise table.
+                    // state reads the activation's own Slots table.
                     switch (sourceActivations[sourceActivationIndex].Footer.Input)
                     {
                         case Side.Input:

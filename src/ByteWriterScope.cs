@@ -8,7 +8,7 @@ namespace BrivaTia
 	public class ByteWriterScope
 	{
 		private readonly IIntegerWriter writer;
-		private long start = -1;
+		private long start;
 
 		public ByteWriterScope(IIntegerWriter writer)
 		{
@@ -23,15 +23,10 @@ namespace BrivaTia
 
 		public void End()
 		{
-			if (this.start < 0)
-			{
-				throw new System.InvalidOperationException("End without Begin.");
-			}
 			long end = this.writer.ReadInt64();
 			this.writer.WriteInt64(this.start);
 			this.writer.WriteInt32((int)(end - this.start));
 			this.writer.WriteInt64(end);
-			this.start = -1;
 		}
 	}
 }

@@ -565,7 +565,7 @@ namespace BrivaTia
             {
                 if (FrmCabinetlayout.GetCabinet(cii).Spectrum.Header.Short != Lptr[cii].Short)
                 {
-                    // UpdateAllButId keeps each cabinet's identity and takes everything else from
+                    // AddLabel keeps each cabinet's identity and takes everything else from
                     // the new configuration.
                     allUpdatedCabinets.Add(FrmCabinetlayout.GetCabinet(cii).Spectrum.AddLabel(Lptr[cii]));
                 }

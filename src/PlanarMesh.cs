@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using S3.Base;
+using S3.Base.Extensions;
 
 namespace BrivaTia
 {

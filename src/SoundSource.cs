@@ -842,7 +842,7 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
         double squaredDifference = 0.0;
 		for( int axis = 0; axis < 3; axis++ )
 		{
-			// The squared orientation difference is summed over the three axes of the d() form of
+			// The squared orientation difference is summed over the three axes of the Components() of
 			// each vector.
 			squaredDifference += Math.Pow( newOrientation.Components()[axis] - this.orientation.Components()[axis], 2.0 );
 		}

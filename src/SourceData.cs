@@ -12,6 +12,12 @@ namespace BrivaTia {
     private static QuantizedSequence.SequenceSettings phaseSettings = new QuantizedSequence.SequenceSettings(QuantizedSequence.StorageKind.Single, 1.0, Math.PI, true);
     private SourceData() {
     }
+    /// <summary>
+    /// The flags with the bits of mask set or cleared.
+    /// </summary>
+    public static int a(int flags, int mask, bool value) {
+      return value ? (flags | mask) : (flags & ~mask);
+    }
     public SourceData(Spectrum spectrum) : base(BrivaTia.SourceData.dataKind, BrivaTia.SourceData.levelSettings, BrivaTia.SourceData.phaseSettings, spectrum) {
     }
     public void CopyFrom(SourceData target) {

@@ -53,12 +53,6 @@ namespace BrivaTia
 
     	private ModelData data;
     	
-		// sets or clears the bits of mask in flags
-		private static int SetFlag(int flags, int mask, bool value)
-		{
-			return value ? (flags | mask) : (flags & ~mask);
-		}
-    	
     	// default constructor
     	public ModelFile()
     	{
@@ -127,35 +121,35 @@ namespace BrivaTia
 		public bool IsLocked
 		{
 			get { return (data.Flags & (1)) != 0; }
-			set { data.Flags = SetFlag(data.Flags, 1, value); }
+			set { data.Flags = SourceData.a(data.Flags, 1, value); }
 		}
 		
 		// representation invariant property
 		public bool IsVisible
 		{
 			get { return (data.Flags & (2)) != 0; }
-			set { data.Flags = SetFlag(data.Flags, 2, value); }
+			set { data.Flags = SourceData.a(data.Flags, 2, value); }
 		}
 		
 		// representation invariant property
 		public bool IsSelected
 		{
 			get { return (data.Flags & (4)) != 0; }
-			set { data.Flags = SetFlag(data.Flags, 4, value); }
+			set { data.Flags = SourceData.a(data.Flags, 4, value); }
 		}
 		
 		// representation invariant property
 		public bool IsEnabled
 		{
 			get { return (data.Flags & (8)) != 0; }
-			set { data.Flags = SetFlag(data.Flags, 8, value); }
+			set { data.Flags = SourceData.a(data.Flags, 8, value); }
 		}
 
 		// representation invariant property
 		public bool IsMarked
 		{
 			get { return (data.Flags & (16)) != 0; }
-			set { data.Flags = SetFlag(data.Flags, 16, value); }
+			set { data.Flags = SourceData.a(data.Flags, 16, value); }
 		}
 		
 

@@ -1,12 +1,23 @@
-// Stands in for the host maker's base library (namespace S3). ArrayFile2, FbyFile, NamedValueList, SpeakerArray3 and
-// Waveform import the namespace but call none of its members, so this stand-in only makes the namespace exist.
+// Stands in for the host maker's base library (namespaces S3, S3.Base and S3.Base.Extensions). ArrayFile2, FbyFile,
+// NamedValueList, SpeakerArray3, Waveform and PlanarMesh import these namespaces but call none of their members; a
+// namespace only exists in an assembly through a type, so each holds one empty marker.
 namespace S3
 {
-    /// <summary>
-    /// Names the stand-in; the plug-in uses nothing from this namespace.
-    /// </summary>
     public static class LibraryInfo
     {
-        public const string Name = "S3 stand-in";
+    }
+}
+
+namespace S3.Base
+{
+    public static class LibraryInfo
+    {
+    }
+}
+
+namespace S3.Base.Extensions
+{
+    public static class LibraryInfo
+    {
     }
 }

@@ -21,8 +21,13 @@ namespace S4.SoundSources.DllInterfaceTypes
     }
 
     /// <summary>
-    /// How a line array hangs from its frame: no pin point, one pin point with a free tilt, one pin
-    /// point with the tilt snapped onto it, or two pin points.
+    /// How a line array hangs from its frame, as PinPointController uses the values: no pin point,
+    /// one pin point with a free tilt, one pin point with the tilt snapped onto it, or two pin
+    /// points. The first commit names the same values in other files as: RiggingControl
+    /// NoPinPoint / AllSpeakersActive / Primary / Secondary; StaticsCalculator - /
+    /// SinglePointTilted / SinglePoint / BoxDirectivity; Primary also as Alternate (plug-in),
+    /// Balloon (BoxController) and Both (PinPointPresenter), Secondary also as Vertical
+    /// (PinPointPresenter).
     /// </summary>
     public enum PinPointMode
     {
