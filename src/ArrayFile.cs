@@ -22,14 +22,14 @@ namespace BrivaTia
 			fileReader.SeekInt64(0L);
 			FileHeader fileHeader = new FileHeader();
 			fileHeader.Process(fileReader);
-			// Header field Format must equal 31, the value Save writes, and Count must not be
+			// Header field TotalSize must equal 31, the value Save writes, and Entries must not be
 			// negative.
-			if (fileHeader.Count < 0 || fileHeader.Format != 31)
+			if (fileHeader.Entries < 0 || fileHeader.TotalSize != 31)
 			{
 				errStr = "Unknown file format.";
 				return false;
 			}
-			switch (fileHeader.Version)
+			switch (fileHeader.Code)
 			{
 			// Versions 0 and 1 are rejected; only version 2 is read.
 			case 0:
@@ -42,7 +42,7 @@ namespace BrivaTia
 				// empty model so counts line up.
 				ModelFile model = new ModelFile();
 				model.Process(fileReader);
-				for (int i = 0; i < fileHeader.Count; i++)
+				for (int i = 0; i < fileHeader.Entries; i++)
 				{
 					model = new ModelFile();
 					model.Process(fileReader);
@@ -64,12 +64,12 @@ namespace BrivaTia
 			fileHeader.Signature = "EASE\u0003\0";
 			fileHeader.Revision = 1;
 			fileHeader.Mode = 20;
-			fileHeader.Kind = "fc";
-			fileHeader.Version = 2;
-			fileHeader.Flags = 1;
-			fileHeader.Count = toneList.Count;
+			fileHeader.Label = "fc";
+			fileHeader.Code = 2;
+			fileHeader.Width = 1;
+			fileHeader.Entries = toneList.Count;
 			fileHeader.Stride = 220;
-			fileHeader.Format = 31;
+			fileHeader.TotalSize = 31;
 			fileHeader.Write(fileWriter);
 			// Placeholder model written before the list to mirror the one TryLoad skips.
 			ModelFile model = new ModelFile();

@@ -148,7 +148,7 @@ namespace BrivaTia
         
         /// <summary>
         /// error starts as the not-found message, so a missing or empty file returns false with
-        /// that text. Only Version 0 or 1 is accepted. With 0, no records are read and the method
+        /// that text. Only header Code 0 or 1 is accepted. With 0, no records are read and the method
         /// returns true with an empty list.
         /// </summary>
         public static bool Load(string path, out System.Collections.Generic.List<ShoeboxRecord> records, out string error)
@@ -167,13 +167,13 @@ namespace BrivaTia
                     buffer.SeekInt64(0L);
                     FileHeader header = new FileHeader();
                     header.Process(buffer);
-                    if ((header.Version == 1 || header.Version == 0))
+                    if ((header.Code == 1 || header.Code == 0))
                     {
-                        // Count must not be negative and Format must be 31. Save writes records.Count into
-                        // Count and 31 into Format, so its own files pass this check.
-                        if ((header.Count >= 0 && header.Format == 31))
+                        // Entries must not be negative and TotalSize must be 31. Save writes records.Count into
+                        // Entries and 31 into TotalSize, so its own files pass this check.
+                        if ((header.Entries >= 0 && header.TotalSize == 31))
                         {
-                            switch (header.Version)
+                            switch (header.Code)
                             {
                                 case 0:
                                 {
@@ -187,7 +187,7 @@ namespace BrivaTia
                                     ShoeboxRecord record = new ShoeboxRecord();
                                     record.Process(buffer);
                                     int index = 0;
-                                    for (; (index < header.Count); ++index)
+                                    for (; (index < header.Entries); ++index)
                                     {
                                         record = new ShoeboxRecord();
                                         record.Process(buffer);
@@ -222,19 +222,19 @@ namespace BrivaTia
         }
         
         /// <summary>
-        /// Writes Version = 1, so files from here always take the record-reading branch of Load. The
+        /// Writes Code = 1, so files from here always take the record-reading branch of Load. The
         /// remaining header values are fixed and written as they stand.
         /// </summary>
         public static void Save(string path, System.Collections.Generic.List<ShoeboxRecord> records)
         {
             ByteBuffer buffer = new ByteBuffer();
             FileHeader header = new FileHeader();
-            header.Kind = "st";
-            header.Version = 1;
-            header.Flags = 1;
-            header.Count = records.Count;
+            header.Label = "st";
+            header.Code = 1;
+            header.Width = 1;
+            header.Entries = records.Count;
             header.Stride = 304;
-            header.Format = 31;
+            header.TotalSize = 31;
             header.Mode = 20;
             header.Revision = 1;
             header.Signature = "EASE\u0003\0";
@@ -297,11 +297,11 @@ namespace BrivaTia
                     buffer.SeekInt64(0L);
                     FileHeader header = new FileHeader();
                     header.Process(buffer);
-                    if ((header.Version == 1 || header.Version == 0))
+                    if ((header.Code == 1 || header.Code == 0))
                     {
-                        if ((header.Count >= 0 && header.Format == 31))
+                        if ((header.Entries >= 0 && header.TotalSize == 31))
                         {
-                            switch (header.Version)
+                            switch (header.Code)
                             {
                                 case 0:
                                 {
@@ -314,7 +314,7 @@ namespace BrivaTia
                                     FlmRecord record = new FlmRecord();
                                     record.Process(buffer);
                                     int index = 0;
-                                    for (; (index < header.Count); ++index)
+                                    for (; (index < header.Entries); ++index)
                                     {
                                         record = new FlmRecord();
                                         record.Process(buffer);
@@ -352,12 +352,12 @@ namespace BrivaTia
         {
             ByteBuffer buffer = new ByteBuffer();
             FileHeader header = new FileHeader();
-            header.Kind = "lm";
-            header.Version = 1;
-            header.Flags = 1;
-            header.Count = records.Count;
+            header.Label = "lm";
+            header.Code = 1;
+            header.Width = 1;
+            header.Entries = records.Count;
             header.Stride = 286;
-            header.Format = 31;
+            header.TotalSize = 31;
             header.Mode = 20;
             header.Revision = 1;
             header.Signature = "EASE\u0003\0";

@@ -301,18 +301,18 @@ namespace BrivaTia
             header.Process(buffer);
 
             // Only header versions 0 and 1 are accepted; each has its own body layout below.
-            if (header.Version != 1 && header.Version != 0)
+            if (header.Code != 1 && header.Code != 0)
             {
                 error = "Unknown file version.";
                 return false;
             }
-            // The load requires field Format to be exactly 31; Save writes that same value.
-            if (header.Count < 0 || header.Format != 31)
+            // The load requires field TotalSize to be exactly 31; Save writes that same value.
+            if (header.Entries < 0 || header.TotalSize != 31)
             {
                 error = "Unknown file format.";
                 return false;
             }
-            switch (header.Version)
+            switch (header.Code)
             {
                 case 0:
                     {
@@ -345,21 +345,21 @@ namespace BrivaTia
             header.Signature = "EASE\u0003\0";
             header.Revision = 1;
             header.Mode = 20;
-            header.Kind = "rd";
-            header.Version = 1;
-            header.Flags = 3;
-            header.Count = 1;
+            header.Label = "rd";
+            header.Code = 1;
+            header.Width = 3;
+            header.Entries = 1;
             // 20 + 864 = 884.
             header.Stride = 20 + 864;
-            header.Format = 31;
+            header.TotalSize = 31;
             header.Write(buffer);
 
             // A default-valued set fills the leading slot that TryLoad reads and then discards.
             FrameSet empty = new FrameSet();
             empty.Write(buffer);
 
-            // Count is 1 here, so exactly one real set follows the placeholder.
-            for (short num = 1; num <= header.Count; num += 1)
+            // Entries is 1 here, so exactly one real set follows the placeholder.
+            for (short num = 1; num <= header.Entries; num += 1)
             {
                 frameSet.Write(buffer);
             }
@@ -391,8 +391,8 @@ namespace BrivaTia
     public class FrameListFile
     {
         /// <summary>
-        /// A frame list is a header, a name table, a leading record and then header.Count records.
-        /// version must equal the header's version field.
+        /// A frame list is a header, a name table, a leading record and then header.Entries records.
+        /// version must equal the header's Code field.
         /// </summary>
         public static bool TryLoadList(string path, int version, out List<FrameRecord> records, out string[] names, out string error)
         {
@@ -413,13 +413,13 @@ namespace BrivaTia
             buffer.SeekInt64(0L);
             FileHeader header = new FileHeader();
             header.Process(buffer);
-            // Unlike FrameFile, this check accepts any Format of 31 or more.
-            if (header.Count < 0 || header.Format < 31)
+            // Unlike FrameFile, this check accepts any TotalSize of 31 or more.
+            if (header.Entries < 0 || header.TotalSize < 31)
             {
                 error = "Unknown file format.";
                 return false;
             }
-            if (header.Version != (short)version)
+            if (header.Code != (short)version)
             {
                 error = "Unknown file version.";
                 return false;
@@ -448,7 +448,7 @@ namespace BrivaTia
             // is not returned.
             FrameRecord record = new FrameRecord();
             record.Process(buffer);
-            for (int j = 0; j < (int)header.Count; j++)
+            for (int j = 0; j < (int)header.Entries; j++)
             {
                 record = new FrameRecord();
                 record.Process(buffer);
@@ -466,12 +466,12 @@ namespace BrivaTia
             header.Signature = "EASE\u0003\0";
             header.Revision = 2;
             header.Mode = 20;
-            header.Kind = title;
-            header.Version = (short)version;
-            header.Flags = 1;
-            header.Count = records.Count;
+            header.Label = title;
+            header.Code = (short)version;
+            header.Width = 1;
+            header.Entries = records.Count;
             header.Stride = 154;
-            header.Format = 0;
+            header.TotalSize = 0;
             header.Write(buffer);
 
             // 16 plus, for each name, its length + 2; for example names "ab" and "c" give 16 + 4 +
@@ -498,12 +498,12 @@ namespace BrivaTia
                 buffer.WriteString(names[j]);
             }
             // Takes the current 64-bit position and adds 1, then rewinds to offset 0 and rewrites
-            // the header with Format set. It then seeks back to Format - 1, which is the end of the name
-            // table, so the records follow there.
-            header.Format = (int)(buffer.ReadInt64() + 1L);
+            // the header with TotalSize set. It then seeks back to TotalSize - 1, which is the end of the
+            // name table, so the records follow there.
+            header.TotalSize = (int)(buffer.ReadInt64() + 1L);
             buffer.WriteInt64(0L);
             header.Write(buffer);
-            buffer.WriteInt64(header.Format - 1L);
+            buffer.WriteInt64(header.TotalSize - 1L);
             firstRecord.Write(buffer);
 
             for (int k = 0; k < records.Count; k++)

@@ -29,24 +29,24 @@ namespace BrivaTia {
 			buffer.SeekInt64(0L);
 			FileHeader header = new FileHeader();
 			header.Process(buffer);
-			if (header.Version != 1 && header.Version != 0) {
+			if (header.Code != 1 && header.Code != 0) {
 				message = "Unknown file version.";
 				return false;
 			}
 			
-			if (header.Count < 0 || header.Format != 31) {
+			if (header.Entries < 0 || header.TotalSize != 31) {
 				message = "Unknown file format.";
 				return false;
 			}
 			
-			if (header.Version != 1)
+			if (header.Code != 1)
 				return true;
 			
 			// The first room record after the header is read and discarded. WriteFile writes a
-			// matching placeholder there, so header.Count rooms follow it.
+			// matching placeholder there, so header.Entries rooms follow it.
 			RoomData room = new RoomData();
 			room.Process(buffer);
-			for (int index = 0; index < header.Count; index++) {
+			for (int index = 0; index < header.Entries; index++) {
 				room = new RoomData();
 				room.Process(buffer);
 				rooms.Add(room);
@@ -61,13 +61,13 @@ namespace BrivaTia {
 			header.Signature = "EASE\u0003\0";
 			header.Revision = 1;
 			header.Mode = 20;
-			header.Kind = "ar";
-			header.Version = 1;
-			header.Flags = 1;
-			// Count excludes the placeholder room written below.
-			header.Count = rooms.Count;
+			header.Label = "ar";
+			header.Code = 1;
+			header.Width = 1;
+			// Entries excludes the placeholder room written below.
+			header.Entries = rooms.Count;
 			header.Stride = 100;
-			header.Format = 31;
+			header.TotalSize = 31;
 			header.Write(buffer);
 			RoomData placeholder = new RoomData();
 			placeholder.Write(buffer);

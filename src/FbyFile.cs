@@ -21,26 +21,26 @@ namespace BrivaTia {
             var header=new FileHeader();
             header.Process(buffer);
             // Only header versions 0 and 1 are understood.
-            if (header.Version != 1 && header.Version != 0) {
+            if (header.Code != 1 && header.Code != 0) {
                 message = "Unknown file version.";
                 return false;
             }
-            // Count is the item count and must not be negative. Format must equal 31, the value Save
-            // writes.
-            if (header.Count < 0 || header.Format != 31) {
+            // Entries is the item count and must not be negative. TotalSize must equal 31, the value
+            // Save writes.
+            if (header.Entries < 0 || header.TotalSize != 31) {
                 message = "Unknown file format.";
                 return false;
             }
-            switch (header.Version) {
+            switch (header.Code) {
                 // Version 0 carries no items, so the list stays empty and the load still succeeds.
                 case 0:
                     break;
                 case 1:
                     // The first record after the header is read and discarded. Save writes a blank
-                    // leading record to match, so Count does not include it.
+                    // leading record to match, so Entries does not include it.
                     ro item= new ro();
                     item.Process(buffer);
-                    for (var index = 0; index < header.Count; index++) {
+                    for (var index = 0; index < header.Entries; index++) {
                         item = new ro();
                         item.Process(buffer);
                         items.Add(item);
@@ -57,15 +57,15 @@ namespace BrivaTia {
             var buffer = new ByteBuffer();
             var header = new FileHeader();
             header.Signature = "EASE\u0003\0";
-            header.Kind = "by";
-            header.Version = 1;
-            header.Flags = 1;
-            // TryLoad reads back exactly Count records after the leading one.
-            header.Count = items.Count;
+            header.Label = "by";
+            header.Code = 1;
+            header.Width = 1;
+            // TryLoad reads back exactly Entries records after the leading one.
+            header.Entries = items.Count;
             header.Revision = 1;
             header.Mode = 20;
             header.Stride = 232;
-            header.Format = 31;
+            header.TotalSize = 31;
             header.Write(buffer);
             var leading= new ro();
             leading.Write(buffer);

@@ -1,22 +1,23 @@
 namespace BrivaTia
 {
 	/// <summary>
-	/// The 30-byte header in front of the host's binary files: 6-char signature, Int16 revision,
-	/// Int16 mode, 2-char kind, Int16 version, Int32 flags, Int32 record count, Int32 stride and
-	/// Int32 format (the 1-based offset of the first record, 31 right after the header). Same
-	/// order as HeaderReader.Read.
+	/// The 30-byte header in front of the host's binary files, with the field names of
+	/// HeaderReader.Header and read in the same order as HeaderReader.Read: 6-char Signature,
+	/// Int16 Revision, Int16 Mode, 2-char Label (the file kind, e.g. "rd"), Int16 Code (the file
+	/// version), Int32 Width, Int32 Entries (the record count), Int32 Stride and Int32 TotalSize
+	/// (the 1-based offset of the first record, 31 right after the header).
 	/// </summary>
 	public class FileHeader : ISampleProcessor, ISampleWriter
 	{
 		public string Signature = "";
 		public int Revision;
 		public int Mode;
-		public string Kind = "";
-		public int Version;
-		public int Flags;
-		public int Count;
+		public string Label = "";
+		public int Code;
+		public int Width;
+		public int Entries;
 		public int Stride;
-		public int Format;
+		public int TotalSize;
 
 		public FileHeader()
 		{
@@ -27,12 +28,12 @@ namespace BrivaTia
 			this.Signature = reader.ReadStringLength(6);
 			this.Revision = reader.ReadInt16();
 			this.Mode = reader.ReadInt16();
-			this.Kind = reader.ReadStringLength(2);
-			this.Version = reader.ReadInt16();
-			this.Flags = reader.ReadInt32();
-			this.Count = reader.ReadInt32();
+			this.Label = reader.ReadStringLength(2);
+			this.Code = reader.ReadInt16();
+			this.Width = reader.ReadInt32();
+			this.Entries = reader.ReadInt32();
 			this.Stride = reader.ReadInt32();
-			this.Format = reader.ReadInt32();
+			this.TotalSize = reader.ReadInt32();
 			return 0;
 		}
 
@@ -41,12 +42,12 @@ namespace BrivaTia
 			writer.WriteTextCount(this.Signature, 6);
 			writer.WriteInt16((short)this.Revision);
 			writer.WriteInt16((short)this.Mode);
-			writer.WriteTextCount(this.Kind, 2);
-			writer.WriteInt16((short)this.Version);
-			writer.WriteInt32(this.Flags);
-			writer.WriteInt32(this.Count);
+			writer.WriteTextCount(this.Label, 2);
+			writer.WriteInt16((short)this.Code);
+			writer.WriteInt32(this.Width);
+			writer.WriteInt32(this.Entries);
 			writer.WriteInt32(this.Stride);
-			writer.WriteInt32(this.Format);
+			writer.WriteInt32(this.TotalSize);
 		}
 	}
 }

@@ -512,7 +512,7 @@ header.Process(buffer);
 RoomData room = new RoomData();
 room.Process(buffer);
 // Each Process call overwrites the same RoomData, so after the loop it holds the last record read.
-for (int index = 0; index < header.Count; index++) {
+for (int index = 0; index < header.Entries; index++) {
 	room.Process(buffer);
 	}
 }

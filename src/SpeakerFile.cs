@@ -26,22 +26,22 @@ namespace BrivaTia
 			buffer.SeekInt64(0L);
 			FileHeader fileHeader = new FileHeader();
 			fileHeader.Process(buffer);
-			// A negative count, or a header whose Format is not 31, is rejected as an unknown format.
-			if (fileHeader.Count < 0 || fileHeader.Format != 31)
+			// A negative count, or a header whose TotalSize is not 31, is rejected as an unknown format.
+			if (fileHeader.Entries < 0 || fileHeader.TotalSize != 31)
 			{
 				error = "Unknown file format.";
 				return false;
 			}
-			switch (fileHeader.Version)
+			switch (fileHeader.Code)
 			{
 			case 0:
 			{
 				SpeakerBlock block;
-				// The first block after the header is read and discarded; the Count shapes follow it.
+				// The first block after the header is read and discarded; the Entries shapes follow it.
 				// Save writes a blank shape in the same place to match.
 				block = new SpeakerBlock();
 				block.Process(buffer);
-				for (int i = 0; i < fileHeader.Count; i++)
+				for (int i = 0; i < fileHeader.Entries; i++)
 				{
 					block = new SpeakerBlock();
 					block.Process(buffer);
@@ -58,7 +58,7 @@ namespace BrivaTia
 				ShapeFile shape;
 				shape = new ShapeFile();
 				shape.Process(buffer);
-				for (int j = 0; j < fileHeader.Count; j++)
+				for (int j = 0; j < fileHeader.Entries; j++)
 				{
 					shape = new ShapeFile();
 					shape.Process(buffer);
@@ -82,12 +82,12 @@ namespace BrivaTia
 			fileHeader.Signature = "EASE\u0003\0";
 			fileHeader.Revision = 1;
 			fileHeader.Mode = 20;
-			fileHeader.Kind = "ed";
-			fileHeader.Version = 1;
-			fileHeader.Flags = 1;
-			fileHeader.Count = shapes.Count;
+			fileHeader.Label = "ed";
+			fileHeader.Code = 1;
+			fileHeader.Width = 1;
+			fileHeader.Entries = shapes.Count;
 			fileHeader.Stride = 44;
-			fileHeader.Format = 31;
+			fileHeader.TotalSize = 31;
 			fileHeader.Write(buffer);
 			ShapeFile shape;
 			shape = new ShapeFile();

@@ -328,7 +328,7 @@ namespace BrivaTia
 			ModelFile iq = new ModelFile();
 			iq.Process(hsb);
 
-			for (int i = 0; i < og.Count; i++)
+			for (int i = 0; i < og.Entries; i++)
 			{
 				iq.Process(hsb);
 			}

@@ -41,22 +41,22 @@ namespace BrivaTia
 			buffer.SeekInt64(0L);
 			FileHeader header = new FileHeader();
 			header.Process(buffer);
-			if (header.Version != 1)
+			if (header.Code != 1)
 			{
 				error = "Unknown file version.";
 				return false;
 			}
 			// The placeholder and every record are Stride bytes long; a count the file cannot hold
 			// is refused before anything is allocated.
-			if (header.Kind != kind || header.Count < 0 || header.Format != 31 || header.Stride <= 0
-				|| (long)(header.Count + 1) * header.Stride > array.Length - (header.Format - 1))
+			if (header.Label != kind || header.Entries < 0 || header.TotalSize != 31 || header.Stride <= 0
+				|| (long)(header.Entries + 1) * header.Stride > array.Length - (header.TotalSize - 1))
 			{
 				error = "Unknown file format.";
 				return false;
 			}
 			PatchData record = new PatchData();
 			record.Process(buffer);
-			records = new PatchData[header.Count];
+			records = new PatchData[header.Entries];
 			for (int i = 0; i < records.Length; i++)
 			{
 				records[i] = new PatchData();
@@ -83,12 +83,12 @@ namespace BrivaTia
 			header.Signature = "EASE\u0003\0";
 			header.Revision = 1;
 			header.Mode = 20;
-			header.Kind = kind;
-			header.Version = 1;
-			header.Flags = 1;
-			header.Count = records.Length;
+			header.Label = kind;
+			header.Code = 1;
+			header.Width = 1;
+			header.Entries = records.Length;
 			header.Stride = record.ToArray().Length;
-			header.Format = 31;
+			header.TotalSize = 31;
 			header.Write(buffer);
 			placeholder.Write(buffer);
 			for (int i = 0; i < records.Length; i++)

@@ -30,12 +30,12 @@ namespace BrivaTia
 			buffer.SeekInt64(0L);
 			FileHeader fileHeader = new FileHeader();
 			fileHeader.Process(buffer);
-			if (fileHeader.Version != 1)
+			if (fileHeader.Code != 1)
 			{
 				error = "Unknown file version.";
 				return false;
 			}
-			if (fileHeader.Kind != og.Kind || fileHeader.Count != 1 || fileHeader.Format != 31)
+			if (fileHeader.Label != og.Kind || fileHeader.Entries != 1 || fileHeader.TotalSize != 31)
 			{
 				error = "Unknown file format.";
 				return false;
@@ -68,12 +68,12 @@ namespace BrivaTia
 			fileHeader.Signature = "EASE\u0003\0";
 			fileHeader.Revision = 1;
 			fileHeader.Mode = 20;
-			fileHeader.Kind = og.Kind;
-			fileHeader.Version = 1;
-			fileHeader.Flags = 1;
-			fileHeader.Count = 1;
+			fileHeader.Label = og.Kind;
+			fileHeader.Code = 1;
+			fileHeader.Width = 1;
+			fileHeader.Entries = 1;
 			fileHeader.Stride = record.ToArray().Length;
-			fileHeader.Format = 31;
+			fileHeader.TotalSize = 31;
 			fileHeader.Write(buffer);
 			placeholder.Write(buffer);
 			header.Write(buffer);

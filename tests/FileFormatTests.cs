@@ -49,10 +49,10 @@ namespace BrivaTia.Tests
             header.Signature = "EASE\u0003\0";
             header.Revision = revision;
             header.Mode = 20;
-            header.Kind = kind;
-            header.Version = version;
-            header.Flags = 1;
-            header.Format = format;
+            header.Label = kind;
+            header.Code = version;
+            header.Width = 1;
+            header.TotalSize = format;
             string path = this.PathOf(name);
             File.WriteAllBytes(path, Bytes(header));
             return path;
@@ -179,9 +179,9 @@ namespace BrivaTia.Tests
             // flag sits at byte 90 and its sensitivity at byte 92.
             FileHeader header = new FileHeader();
             header.Signature = "EASE\u0003\0";
-            header.Kind = "rd";
-            header.Count = 1;
-            header.Format = 31;
+            header.Label = "rd";
+            header.Entries = 1;
+            header.TotalSize = 31;
             byte[] file = new byte[30 + 2 * 604];
             Array.Copy(Bytes(header), file, 30);
             Array.Copy(BitConverter.GetBytes((short)-1), 0, file, 30 + 604 + 90, 2);
@@ -253,9 +253,9 @@ namespace BrivaTia.Tests
             // Version 0 holds two Int32 per shape behind a placeholder pair.
             FileHeader header = new FileHeader();
             header.Signature = "EASE\u0003\0";
-            header.Kind = "ed";
-            header.Count = 1;
-            header.Format = 31;
+            header.Label = "ed";
+            header.Entries = 1;
+            header.TotalSize = 31;
             ByteBuffer buffer = new ByteBuffer();
             header.Write(buffer);
             buffer.WriteInt32(0);
