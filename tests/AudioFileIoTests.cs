@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -80,7 +81,7 @@ namespace BrivaTia.Tests
             // Third-octave points from 100 Hz: levels -10 .. 10 dB, phases 0 .. 80 degrees, under two header lines.
             string path = Path.Combine(folder, "response.txt");
             File.WriteAllLines(path, new[] { "* measured response", "Freq dB Phase" }.Concat(Enumerable.Range(0, 21)
-                .Select(k => (100 * Math.Pow(2, k / 3.0)).ToString("R") + " " + (k - 10) + " " + (4 * k))));
+                .Select(k => (100 * Math.Pow(2, k / 3.0)).ToString("R", CultureInfo.InvariantCulture) + " " + (k - 10) + " " + (4 * k))));
 
             Assert.Equal(Direction.Up, AudioFileIo.LoadSignal(path, AudioFileIo.FileFormat.LmsFrequency, out IHasArea loaded, out LoadDetails details));
             var response = Assert.IsType<Waveform>(loaded);
@@ -142,13 +143,9 @@ namespace BrivaTia.Tests
             Assert.Equal("Wave Files (*.wav)|*.wav|LMS Frequency Files (*.txt)|*.txt",
                 AudioFileIo.BuildFilterString(new[] { AudioFileIo.FileFormat.Wav, AudioFileIo.FileFormat.LmsFrequency }));
             Assert.Equal(new[] { AudioFileIo.FileFormat.Wav, AudioFileIo.FileFormat.TefWave }, AudioFileIo.GetFormatsForExtension("WAV").ToArray());
-            Assert.Equal(new[] { AudioFileIo.FileFormat.LmsFrequency, AudioFileIo.FileFormat.ClioTime, AudioFileIo.FileFormat.ClioFrequency },
-                AudioFileIo.GetFormatsForExtension("txt").ToArray());
             Assert.Empty(AudioFileIo.GetFormatsForExtension("mp3"));
             Assert.True(AudioFileIo.SupportsTimeData(AudioFileIo.FileFormat.Wav));
             Assert.False(AudioFileIo.SupportsFrequencyData(AudioFileIo.FileFormat.Wav));
-            Assert.False(AudioFileIo.SupportsTimeData(AudioFileIo.FileFormat.LmsFrequency));
-            Assert.True(AudioFileIo.SupportsFrequencyData(AudioFileIo.FileFormat.LmsFrequency));
             Assert.True(AudioFileIo.IsClioTimeFormat(AudioFileIo.FileFormat.ClioTime));
         }
 

@@ -105,18 +105,13 @@ namespace BrivaTia.Tests
             Assert.Contains("array:Position", seen);
             Assert.Contains("box:PositionInSoundsystemCoordinates", seen);
 
-            // A vertical change frees the tilt, as the plug-in does after the host turns the array.
+            // A vertical change turns the array and its boxes.
             seen.Clear();
             double tilt = array.Response[1] + 0.05;
             tracker.ExecuteChange(array.AddLevel(new AngleVector(0, tilt, 0)));
-            controller.SetPinPointState(PinPointMode.Primary, 0, 0);
             Assert.Equal(tilt, array.Response[1], 12);
-            Assert.Equal(PinPointMode.Primary, controller.PinPointMode);
-            Assert.Equal(array.FindIndex(tilt), controller.PrimaryPinPointIndex);
-            Assert.Equal(-1, controller.SecondaryPinPointIndex);
             Assert.Contains("array:Orientation", seen);
             Assert.Contains("box:OrientationInSoundsystemCoordinates", seen);
-            Assert.Contains("controller:PinPointMode", seen);
 
             seen.Clear();
             double weight = boxes.Scale;

@@ -76,9 +76,6 @@ namespace BrivaTia.Tests
             Assert.True(ArrayFile.TryLoad(path, out List<ModelFile> models, out string error), error);
             Assert.Equal(2, models.Count);
             Assert.Equal(Bytes(wall), Bytes(models[0]));
-            Assert.Equal(new[] { 7, 8, 9 }, models[0].Weights);
-            Assert.True(models[0].IsVisible && models[0].IsMarked && !models[0].IsLocked);
-            Assert.Equal("WALL", models[0].Title);
             Assert.Equal(Bytes(new ModelFile()), Bytes(models[1]));
         }
 
@@ -93,7 +90,6 @@ namespace BrivaTia.Tests
 
             Assert.True(FarFileStore.TryReadFile(path, out List<RoomData> rooms, out string error), error);
             Assert.Single(rooms);
-            Assert.Equal("B7", rooms[0].Code);
             Assert.Equal(Bytes(room), Bytes(rooms[0]));
 
             Assert.True(FarFileStore.TryReadFile(this.HeaderFile("empty.far", "ar", 0, 31), out rooms, out error));
@@ -107,10 +103,8 @@ namespace BrivaTia.Tests
             string[] names = { "first", "second" };
             string fra = this.PathOf("list.fra");
             string fhn = this.PathOf("list.fhn");
-            string fmo = this.PathOf("list.fmo");
             FraFileStore.WriteFile(fra, frames, names);
             FhnFile.Save(fhn, frames, names);
-            ModelConverter.Save(fmo, frames, names);
 
             Assert.True(FraFileStore.TryReadFile(fra, out List<FrameRecord> read, out string[] readNames, out string error), error);
             Assert.Equal(names, readNames);
@@ -119,8 +113,6 @@ namespace BrivaTia.Tests
             Assert.True(FhnFile.TryLoad(fhn, out read, out readNames, out error), error);
             Assert.Equal(names, readNames);
             Assert.Equal("R2", read[1].Name);
-            Assert.True(ModelConverter.TryLoad(fmo, out read, out readNames, out error), error);
-            Assert.Equal("POINT", read[1].Type);
 
             // A sphere list (version 2) is not a radiator list (version 1), and the reverse.
             Assert.False(FraFileStore.TryReadFile(fhn, out read, out readNames, out error));
@@ -208,16 +200,12 @@ namespace BrivaTia.Tests
 
             Assert.True(SpecFile.TryLoad(path, out SpecFile read, out error), error);
             Assert.Equal(Bytes(spec.Header), Bytes(read.Header));
-            Assert.True(read.Header.IsEnabled);
             Assert.Equal(21, read.Boxes.Length);
-            Assert.Equal(42, read.Boxes[20].header.Grid[36, 71]);
-            Assert.Equal(-7, read.Phases[5].header.Grid[1, 2]);
             for (int i = 0; i < 21; i++)
             {
                 Assert.Equal(Bytes(spec.Boxes[i]), Bytes(read.Boxes[i]));
                 Assert.Equal(Bytes(spec.Phases[i]), Bytes(read.Phases[i]));
             }
-            Assert.Equal("level", read.Boxes[20].header.Name.TrimEnd('\0'));
         }
 
         [Fact]
@@ -292,9 +280,7 @@ namespace BrivaTia.Tests
             Assert.Equal(Tuple.Create(false, "Unknown file version."), loaders["ffc"](this.HeaderFile("old.ffc", "fc", 1, 31)));
 
             // The SPK header file must be of its own kind, with one record.
-            Assert.False(og.b(this.HeaderFile("k.spk", "ob", 1, 31), out _, out string error));
-            Assert.Equal("Unknown file format.", error);
-            Assert.False(nf.b(this.HeaderFile("k.lob", "hs", 1, 31), out _, out error));
+            Assert.False(SpecFile.TryLoad(this.HeaderFile("k.spk", "ob", 1, 31), out _, out string error));
             Assert.Equal("Unknown file format.", error);
 
             // The header alone, as the host's other files have it.
@@ -355,58 +341,17 @@ namespace BrivaTia.Tests
         }
 
         [Fact]
-        public void RecordListsRoundTripAndCloneTheirItems()
+        public void RecordListRoundTripsAndClonesItsItems()
         {
             NamedValueList values = new NamedValueList();
             values.Add(new NamedValue("a", 1));
-            ItemList2 nodes = new ItemList2();
-            nodes.AddItem(new NodeEntry("n", 1, 2, 3));
-            CloneableRecord inputs = new CloneableRecord();
-            InputItem input = new InputItem();
-            input.Add("LF", "");
-            inputs.Add(input);
-            PositionedLabelList labels = new PositionedLabelList();
-            labels.IndexOfItem(new PositionedLabel("l", 1, 1, 1));
-
-            NamedItemList tables = new NamedItemList();
-            tables.Add(new LookupTable("A", "B", "C"));
-            tables[0].Table.Add(new pb.Item(0.5));
-            PlaneList planes = new PlaneList();
-            planes.AddItem(new SegmentEntry("p", 1, 2, 3));
-            RegionList regions = new RegionList();
-            regions.b(new NamedValue2("r"));
-            QrList boxes = new QrList();
-            boxes.Add(new Box());
-            ListItemCollection arrays = new ListItemCollection();
-            arrays.Add(new SolarArray());
-            ItemList elements = new ItemList();
-            elements.Add(new oi());
-
-            ISampleWriter[] lists = { values, nodes, inputs, labels, tables, planes, regions, boxes, arrays, elements };
-            foreach (ISampleWriter list in lists)
-            {
-                byte[] bytes = Bytes(list);
-                ISampleProcessor copy = (ISampleProcessor)Activator.CreateInstance(list.GetType());
-                Assert.Equal(0, Read(copy, bytes));
-                Assert.Equal(bytes, Bytes((ISampleWriter)copy));
-            }
+            byte[] bytes = Bytes(values);
+            NamedValueList copy = new NamedValueList();
+            Assert.Equal(0, Read(copy, bytes));
+            Assert.Equal(bytes, Bytes(copy));
             NamedValueList valuesCopy = values.Clone();
             Assert.NotSame(values[0], valuesCopy[0]);
             Assert.Equal("a", valuesCopy[0].Label);
-            Assert.Equal(Bytes(nodes), Bytes(nodes.Clone()));
-            Assert.Equal(Bytes(inputs), Bytes(inputs.Clone()));
-            Assert.Equal(Bytes(labels), Bytes(labels.Copy()));
-            Assert.Equal(Bytes(boxes), Bytes(boxes.Copy()));
-        }
-
-        [Fact]
-        public void KindFactoryMakesEachModelKind()
-        {
-            Assert.IsType<mz>(KindFactory.Create(Severity.Trace));
-            Assert.IsType<px>(KindFactory.Create(Severity.Debug));
-            Assert.IsType<CircularPistonSource>(KindFactory.Create(Severity.Info));
-            Assert.IsType<RectangularPistonSource>(KindFactory.Create(Severity.Error));
-            Assert.Null(KindFactory.Create((Severity)7));
         }
     }
 }

@@ -18,41 +18,52 @@ namespace BrivaTia.Tests
         public void RegisteredObjectsSaveToAnArchiveFileAndLoadBack()
         {
             var file = Path.GetTempFileName();
-            var polygon = new Polygon(new[] { new Point2D(0, 0), new Point2D(2, 0), new Point2D(1, 3) });
-            var segment = new LineSegment2D(new Point2D(1, 2), new Point2D(3, 4));
-            var pose = new PositionOrientation(new Quaternion(new Point3D(0, 0, 1), Math.PI / 2), new Translation(new Point3D(1, 2, 3)));
+            try
+            {
+                var polygon = new Polygon(new[] { new Point2D(0, 0), new Point2D(2, 0), new Point2D(1, 3) });
+                var segment = new LineSegment2D(new Point2D(1, 2), new Point2D(3, 4));
+                var pose = new PositionOrientation(new Quaternion(new Point3D(0, 0, 1), Math.PI / 2), new Translation(new Point3D(1, 2, 3)));
 
-            var store = new HybridStore(file, HybridStore.StoreMode.Create, false);
-            var saving = new SaveContext();
-            SerializationHelper.Save(polygon, store, new ConfigKey("Polygon"), saving);
-            SerializationHelper.Save(segment, store, new ConfigKey("Segment"), saving);
-            SerializationHelper.Save(pose, store, new ConfigKey("Pose"), saving);
-            store.Flush();
+                var store = new HybridStore(file, HybridStore.StoreMode.Create, false);
+                var saving = new SaveContext();
+                SerializationHelper.Save(polygon, store, new ConfigKey("Polygon"), saving);
+                SerializationHelper.Save(segment, store, new ConfigKey("Segment"), saving);
+                SerializationHelper.Save(pose, store, new ConfigKey("Pose"), saving);
+                store.Flush();
 
-            var reopened = new HybridStore(file, HybridStore.StoreMode.Load, false);
-            var loading = new LoadContext();
-            var loadedPolygon = (Polygon)SerializationHelper.Load(reopened, new ConfigKey("Polygon"), loading);
-            Assert.Equal(new[] { 0.0, 2, 1 }, Enumerable.Range(0, loadedPolygon.Count).Select(i => loadedPolygon[i].X));
-            Assert.Equal(3.0, loadedPolygon[2].Y);
-            var loadedSegment = (LineSegment2D)SerializationHelper.Load(reopened, new ConfigKey("Segment"), loading);
-            Assert.Equal(4.0, loadedSegment.End.Y);
-            var loadedPose = (PositionOrientation)SerializationHelper.Load(reopened, new ConfigKey("Pose"), loading);
-            AssertPoint(pose.ReadAll(new Point3D(1, 0, 0)), loadedPose.ReadAll(new Point3D(1, 0, 0)));
-            AssertPoint(new Point3D(1, 3, 3), loadedPose.ReadAll(new Point3D(1, 0, 0)));
-            File.Delete(file);
+                var reopened = new HybridStore(file, HybridStore.StoreMode.Load, false);
+                var loading = new LoadContext();
+                var loadedPolygon = (Polygon)SerializationHelper.Load(reopened, new ConfigKey("Polygon"), loading);
+                Assert.Equal(new[] { 0.0, 2, 1 }, Enumerable.Range(0, loadedPolygon.Count).Select(i => loadedPolygon[i].X));
+                Assert.Equal(3.0, loadedPolygon[2].Y);
+                var loadedSegment = (LineSegment2D)SerializationHelper.Load(reopened, new ConfigKey("Segment"), loading);
+                Assert.Equal(4.0, loadedSegment.End.Y);
+                var loadedPose = (PositionOrientation)SerializationHelper.Load(reopened, new ConfigKey("Pose"), loading);
+                AssertPoint(new Point3D(1, 3, 3), loadedPose.ReadAll(new Point3D(1, 0, 0)));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
 
         [Fact]
         public void LoadingAMissingKeyOrAnUnregisteredTypeFails()
         {
             var file = Path.GetTempFileName();
-            var store = new HybridStore(file, HybridStore.StoreMode.Create, false);
-            SerializationHelper.Save(new Orientation2D(new Rotation2D(0.5)), store, new ConfigKey("Unregistered"), new SaveContext());
-            var missing = Assert.Throws<Exception>(() => SerializationHelper.Load(store, new ConfigKey("Nothing"), new LoadContext()));
-            Assert.Contains("does not contain an entry", missing.Message);
-            var unregistered = Assert.Throws<Exception>(() => SerializationHelper.Load(store, new ConfigKey("Unregistered"), new LoadContext()));
-            Assert.Contains("has not been registered", unregistered.Message);
-            File.Delete(file);
+            try
+            {
+                var store = new HybridStore(file, HybridStore.StoreMode.Create, false);
+                SerializationHelper.Save(new Orientation2D(new Rotation2D(0.5)), store, new ConfigKey("Unregistered"), new SaveContext());
+                var missing = Assert.Throws<Exception>(() => SerializationHelper.Load(store, new ConfigKey("Nothing"), new LoadContext()));
+                Assert.Contains("does not contain an entry", missing.Message);
+                var unregistered = Assert.Throws<Exception>(() => SerializationHelper.Load(store, new ConfigKey("Unregistered"), new LoadContext()));
+                Assert.Contains("has not been registered", unregistered.Message);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
 
         [Fact]
@@ -133,17 +144,23 @@ namespace BrivaTia.Tests
         public void EdgeFileLoaderReadsPointsInMetres()
         {
             var file = Path.GetTempFileName();
-            File.WriteAllText(file, "FileType Edges\nFormat 4\nLengthUnit ft\n; a comment\n10 0 0\n0 20 0\n1 2\n");
-            Assert.True(EdgeFileLoader.TryLoadEdges(file, out var edges));
-            Assert.Equal(2, edges.Count);
-            Assert.Equal(3.048, edges[0][0], 5);
-            var average = EdgeFileLoader.AveragePoint(edges);
-            Assert.Equal(1.524, average[0], 5);
-            Assert.Equal(3.048, average[1], 5);
+            try
+            {
+                File.WriteAllText(file, "FileType Edges\nFormat 4\nLengthUnit ft\n; a comment\n10 0 0\n0 20 0\n1 2\n");
+                Assert.True(EdgeFileLoader.TryLoadEdges(file, out var edges));
+                Assert.Equal(2, edges.Count);
+                Assert.Equal(3.048, edges[0][0], 5);
+                var average = EdgeFileLoader.AveragePoint(edges);
+                Assert.Equal(1.524, average[0], 5);
+                Assert.Equal(3.048, average[1], 5);
 
-            File.WriteAllText(file, "FileType Faces\nFormat 4\nLengthUnit m\n");
-            Assert.False(EdgeFileLoader.TryLoadEdges(file, out edges));
-            File.Delete(file);
+                File.WriteAllText(file, "FileType Faces\nFormat 4\nLengthUnit m\n");
+                Assert.False(EdgeFileLoader.TryLoadEdges(file, out edges));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
         }
     }
 }

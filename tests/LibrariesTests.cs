@@ -60,71 +60,78 @@ namespace BrivaTia.Tests
         [Fact]
         public void LossModelFitSolvesItsNormalEquationsAndDrivesAJob()
         {
+            // The fit writes its coefficients to this name in the working directory.
             string coefficientFile = "C:\\RemoteCoeffs.dat";
-            CoefficientFitter.FitCoefficients();
-            var table = CoefficientFitter.BuildMeasurementTable();
-            var reader = new ByteBuffer();
-            reader.Load(File.ReadAllBytes(coefficientFile));
-            double[] coefficients = Enumerable.Range(0, 7).Select(i => reader.ReadDouble()).ToArray();
-            // Weighted least squares: the residuals, weighted by 1 / cost, are orthogonal to every basis term.
-            for (int term = 0; term < 7; term++)
-            {
-                double residual = 0, scale = 0;
-                foreach (var point in table)
-                {
-                    double[] basis;
-                    CoefficientFitter.ComputeBasis(point, out basis);
-                    double predicted = basis.Zip(coefficients, (b, c) => b * c).Sum();
-                    residual += basis[term] * (predicted - point.Cost) / point.Cost;
-                    scale += Math.Abs(basis[term]);
-                }
-                Assert.True(Math.Abs(residual) < 1e-6 * scale, "term " + term);
-            }
-
-            // A job made here: the first reference case (60 x 362, depth 103, 5000 at speed 57.4).
-            var job = new ByteBuffer();
-            job.WriteInt32(0);
-            job.WriteInt32(0);
-            job.WriteInt32(204);
-            job.WriteInt32(60);
-            for (int i = 0; i < 60; i++)
-            {
-                job.WriteInt32(i);
-                job.WriteInt32(100);
-                job.WriteString("L" + i);
-            }
-            job.WriteInt32(362);
-            job.WriteInt32(103000);
-            job.WriteInt32(5000);
-            job.WriteDouble(57.4 * 340 / 4);
-            job.WriteDouble(1000);
-            job.WriteString("first");
-            job.WriteString("second");
             string jobFile = Path.GetTempFileName();
-            File.WriteAllBytes(jobFile, job.ToArray());
-            List<CoefficientFitter.ResultRow> rows;
-            string first, second;
-            CoefficientFitter.ReadJobConfig(jobFile, coefficientFile, out rows, out first, out second);
-            File.Delete(jobFile);
-            File.Delete(coefficientFile);
-            Assert.Equal(new[] { "first", "second" }, new[] { first, second });
-            Assert.Equal(8, rows.Count);
-            double[] reference;
-            CoefficientFitter.ComputeBasis(table[0], out reference);
-            double model = reference.Zip(coefficients, (b, c) => b * c).Sum();
-            Assert.InRange(model, 0.8 * table[0].Cost, 1.2 * table[0].Cost);
-            Assert.Equal(4.0 * model / 2 * 1.1, rows[1].Value, 6);
+            string brokenFile = Path.GetTempFileName();
+            try
+            {
+                CoefficientFitter.FitCoefficients();
+                var table = CoefficientFitter.BuildMeasurementTable();
+                var reader = new ByteBuffer();
+                reader.Load(File.ReadAllBytes(coefficientFile));
+                double[] coefficients = Enumerable.Range(0, 7).Select(i => reader.ReadDouble()).ToArray();
+                // Weighted least squares: the residuals, weighted by 1 / cost, are orthogonal to every basis term.
+                for (int term = 0; term < 7; term++)
+                {
+                    double residual = 0, scale = 0;
+                    foreach (var point in table)
+                    {
+                        double[] basis;
+                        CoefficientFitter.ComputeBasis(point, out basis);
+                        double predicted = basis.Zip(coefficients, (b, c) => b * c).Sum();
+                        residual += basis[term] * (predicted - point.Cost) / point.Cost;
+                        scale += Math.Abs(basis[term]);
+                    }
+                    Assert.True(Math.Abs(residual) < 1e-6 * scale, "term " + term);
+                }
 
-            // A count the file cannot hold is refused.
-            var broken = new ByteBuffer();
-            broken.WriteInt32(0);
-            broken.WriteInt32(0);
-            broken.WriteInt32(204);
-            broken.WriteInt32(1000000);
-            jobFile = Path.GetTempFileName();
-            File.WriteAllBytes(jobFile, broken.ToArray());
-            Assert.Throws<FormatException>(() => CoefficientFitter.ReadJobConfig(jobFile, coefficientFile, out rows, out first, out second));
-            File.Delete(jobFile);
+                // A job made here: the first reference case (60 x 362, depth 103, 5000 at speed 57.4).
+                var job = new ByteBuffer();
+                job.WriteInt32(0);
+                job.WriteInt32(0);
+                job.WriteInt32(204);
+                job.WriteInt32(60);
+                for (int i = 0; i < 60; i++)
+                {
+                    job.WriteInt32(i);
+                    job.WriteInt32(100);
+                    job.WriteString("L" + i);
+                }
+                job.WriteInt32(362);
+                job.WriteInt32(103000);
+                job.WriteInt32(5000);
+                job.WriteDouble(57.4 * 340 / 4);
+                job.WriteDouble(1000);
+                job.WriteString("first");
+                job.WriteString("second");
+                File.WriteAllBytes(jobFile, job.ToArray());
+                List<CoefficientFitter.ResultRow> rows;
+                string first, second;
+                CoefficientFitter.ReadJobConfig(jobFile, coefficientFile, out rows, out first, out second);
+                Assert.Equal(new[] { "first", "second" }, new[] { first, second });
+                Assert.Equal(8, rows.Count);
+                double[] reference;
+                CoefficientFitter.ComputeBasis(table[0], out reference);
+                double model = reference.Zip(coefficients, (b, c) => b * c).Sum();
+                Assert.InRange(model, 0.8 * table[0].Cost, 1.2 * table[0].Cost);
+                Assert.Equal(4.0 * model / 2 * 1.1, rows[1].Value, 6);
+
+                // A count the file cannot hold is refused.
+                var broken = new ByteBuffer();
+                broken.WriteInt32(0);
+                broken.WriteInt32(0);
+                broken.WriteInt32(204);
+                broken.WriteInt32(1000000);
+                File.WriteAllBytes(brokenFile, broken.ToArray());
+                Assert.Throws<FormatException>(() => CoefficientFitter.ReadJobConfig(brokenFile, coefficientFile, out rows, out first, out second));
+            }
+            finally
+            {
+                File.Delete(jobFile);
+                File.Delete(brokenFile);
+                File.Delete(coefficientFile);
+            }
         }
 
         class Polynomial : IScalar
@@ -272,12 +279,6 @@ namespace BrivaTia.Tests
         }
     }
 
-    [CollectionDefinition("Working directory", DisableParallelization = true)]
-    public class WorkingDirectoryCollection
-    {
-    }
-
-    [Collection("Working directory")]
     public class LoggerTests
     {
         // Runs in a fresh application domain, where the logger reads its settings file on first use.
@@ -292,24 +293,30 @@ namespace BrivaTia.Tests
         {
             string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            string log = Path.Combine(folder, "run.log");
-            File.WriteAllLines(Path.Combine(folder, "sequenza.cfg"), new[] { "logfile = " + log, "loglevel = Warning", "logappend = false" });
-            string previous = Environment.CurrentDirectory;
-            AppDomain domain = AppDomain.CreateDomain("logger", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
-                Environment.CurrentDirectory = folder;
-                domain.DoCallBack(WriteAtEveryLevel);
+                string log = Path.Combine(folder, "run.log");
+                File.WriteAllLines(Path.Combine(folder, "sequenza.cfg"), new[] { "logfile = " + log, "loglevel = Warning", "logappend = false" });
+                string previous = Environment.CurrentDirectory;
+                AppDomain domain = AppDomain.CreateDomain("logger", null, AppDomain.CurrentDomain.SetupInformation);
+                try
+                {
+                    Environment.CurrentDirectory = folder;
+                    domain.DoCallBack(WriteAtEveryLevel);
+                }
+                finally
+                {
+                    Environment.CurrentDirectory = previous;
+                    AppDomain.Unload(domain);
+                }
+                string[] lines = File.ReadAllLines(log);
+                Assert.Equal(new[] { "WARNING : message Third", "ERROR : message Fourth", "FATAL : message Fifth" },
+                    lines.Select(line => line.Substring(line.IndexOf(" : ") + 3)));
             }
             finally
             {
-                Environment.CurrentDirectory = previous;
-                AppDomain.Unload(domain);
+                Directory.Delete(folder, true);
             }
-            string[] lines = File.ReadAllLines(log);
-            Assert.Equal(new[] { "WARNING : message Third", "ERROR : message Fourth", "FATAL : message Fifth" },
-                lines.Select(line => line.Substring(line.IndexOf(" : ") + 3)));
-            Directory.Delete(folder, true);
         }
     }
 }

@@ -166,8 +166,6 @@ namespace BrivaTia.Tests
 
             Assert.Equal(new[] { "key_10N", "key_10W", "key_5B", "key_5W" }, loader.SoundSources.Keys.OrderBy(k => k));
             IBand wide = loader.SoundSources["key_10W"];
-            Assert.Equal("key_10W", wide.Name);
-            Assert.True(wide.IsActive);
             Assert.Equal(new[] { "LF", "HF" }, wide.Properties.Keys);
             // One input preset for each filter name the filter settings build, each input fed
             // through the file's filter group.

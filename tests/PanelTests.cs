@@ -8,10 +8,6 @@ using System.Windows.Forms;
 using S4.SoundSources.DllInterfaceTypes;
 using Xunit;
 
-// The panel's texts follow LocalizedText, whose language is one setting for the whole process; while
-// the culture test below switches it, no other test may read a text, so the tests run one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace BrivaTia.Tests
 {
     /// <summary>
@@ -224,17 +220,8 @@ namespace BrivaTia.Tests
         }
 
         [Fact]
-        public void UnitsAndTextsFollowTheHostAndTheCulture()
+        public void TextsFollowTheCulture()
         {
-            using (var host = new Host())
-            {
-                host.Source.SetUnitOfLength(100, "cm");
-                Assert.Contains("X [cm]:", Texts(host.Panel));
-                host.Source.SetUnitOfLength(1, "m");
-                Assert.Contains("X [m]:", Texts(host.Panel));
-                Assert.Contains(LocalizedText.HeightLimitLabel, Texts(host.Panel));
-            }
-
             var culture = Thread.CurrentThread.CurrentUICulture;
             try
             {

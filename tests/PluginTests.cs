@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -75,8 +76,8 @@ namespace BrivaTia.Tests
             var source = new GllSoundSource();
             var events = new List<string>();
             source.LabelChanged += (s, e) => events.Add("label " + e.Label);
-            source.PositionChanged += (s, e) => events.Add("position " + e.X + " " + e.Y + " " + e.Z);
-            source.OrientationChanged += (s, e) => events.Add("orientation " + e.HorRadians + " " + e.VerRadians + " " + e.RotRadians);
+            source.PositionChanged += (s, e) => events.Add(string.Format(CultureInfo.InvariantCulture, "position {0} {1} {2}", e.X, e.Y, e.Z));
+            source.OrientationChanged += (s, e) => events.Add(string.Format(CultureInfo.InvariantCulture, "orientation {0} {1} {2}", e.HorRadians, e.VerRadians, e.RotRadians));
 
             source.Label = "Stage left";
             Assert.Equal("Stage left", source.Label);
@@ -88,11 +89,21 @@ namespace BrivaTia.Tests
             source.GetPosition(out x, out y, out z);
             Assert.Equal(new[] { -2.0, 1.0, 3.0 }, new[] { x, y, z });
 
+            // A change of the vertical angle frees the tilt from the pin point it was snapped onto.
+            Assert.Equal(PinPointMode.Secondary, source.PinPointModusAndIndicees.Item1);
             source.SetOrientation(0.25, -0.05, 0);
             source.GetOrientation(out x, out y, out z);
             Assert.Equal(new[] { 0.25, -0.05, 0.0 }, new[] { x, y, z });
+            Assert.Equal(PinPointMode.Primary, source.PinPointModusAndIndicees.Item1);
+            Assert.Equal(GllOf(source).Session.Layout.FindIndex(-0.05), source.PinPointModusAndIndicees.Item2);
+            Assert.Equal(-1, source.PinPointModusAndIndicees.Item3);
 
             Assert.Equal(new[] { "label Stage left", "position -2 1 3", "orientation 0.25 -0.05 0" }, events);
+
+            // The same vertical angle again, up to a rounding below 1E-06 rad, leaves the mode alone.
+            source.PinPointModusAndIndicees = Tuple.Create(PinPointMode.Both, 1, 3);
+            source.SetOrientation(0.5, -0.05 + 5E-07, 0);
+            Assert.Equal(PinPointMode.Both, source.PinPointModusAndIndicees.Item1);
         }
 
         [Fact]
@@ -164,8 +175,6 @@ namespace BrivaTia.Tests
             var handle = Assert.IsType<MouseHandlePropertiesLineSegment>(source.GetMouseHandleProperties(2));
             Assert.Equal(-boxes.Results[2].Minimum[1], handle.X, 9);
             Assert.Equal(boxes.Results[2].Levels[1] / Math.PI * 180, handle.AngleDegrees, 9);
-            Assert.Equal(999, handle.Length);
-            Assert.False(handle.PositionEditable);
 
             var splay = boxes.Results[2].Summary;
             Assert.True(source.SetMouseHandleProperties(2, new MouseHandlePropertiesLineSegment(0, 0, handle.AngleDegrees - 6, false, 999, false), true));

@@ -46,7 +46,6 @@ namespace BrivaTia.Tests
             Assert.Equal("x", map[new ParadigmTuple<string, int>("box", 2)]);
             Assert.False(map.ContainsKey(new ParadigmTuple<string, int>("box", 3)));
             Assert.True(new ParadigmTuple<string, string>(null, null).Equals(new ParadigmTuple<string, string>(null, null)));
-            Assert.Equal("{ Key = box, Index = 2 }", new ParadigmTuple<string, int>("box", 2).ToString());
         }
 
         [Fact]

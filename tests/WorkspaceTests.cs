@@ -107,21 +107,28 @@ namespace BrivaTia.Tests
             // another library file, resets an instance of this library to its default.
             var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
-            var copy = Path.Combine(folder, "Other.gll");
-            SpeakerItem library;
-            Assert.True(SpeakerItemLoader.TryLoad(ShippedLibrary(), out library));
-            library.FilePath = copy;
-            SpeakerItemLoader.Save(copy, library);
-            var other = new MultipleLoudspeakerCollectionSerializer();
-            int otherId = other.OpenProject(copy);
-            Assert.True(other.TryGetChannel(otherId, out project, out channel));
-            candidate = channel.Presenter.SpeakerArray.Configuration.Duplicate();
-            candidate.TrimFrames(project.Loaded.Set, candidate.Frames.Count + 1);
-            Assert.True(channel.Presenter.SpeakerArray.ValidateConfiguration(project.Loaded, candidate, out message), message);
-            var blob = Save(project, channel);
-            File.Delete(copy);
-            Assert.Equal(-1, new MultipleLoudspeakerCollectionSerializer().OpenProject(copy));
-            Directory.Delete(folder);
+            byte[] blob;
+            try
+            {
+                var copy = Path.Combine(folder, "Other.gll");
+                SpeakerItem library;
+                Assert.True(SpeakerItemLoader.TryLoad(ShippedLibrary(), out library));
+                library.FilePath = copy;
+                SpeakerItemLoader.Save(copy, library);
+                var other = new MultipleLoudspeakerCollectionSerializer();
+                int otherId = other.OpenProject(copy);
+                Assert.True(other.TryGetChannel(otherId, out project, out channel));
+                candidate = channel.Presenter.SpeakerArray.Configuration.Duplicate();
+                candidate.TrimFrames(project.Loaded.Set, candidate.Frames.Count + 1);
+                Assert.True(channel.Presenter.SpeakerArray.ValidateConfiguration(project.Loaded, candidate, out message), message);
+                blob = Save(project, channel);
+                File.Delete(copy);
+                Assert.Equal(-1, new MultipleLoudspeakerCollectionSerializer().OpenProject(copy));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
 
             Assert.True(fresh.TryGetChannel(ids[1], out project, out channel));
             Assert.Equal(0, project.Restore(channel, blob));
