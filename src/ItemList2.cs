@@ -1,6 +1,6 @@
 namespace BrivaTia
 {
-	public class ItemList2 : ItemCollection<NodeEntry>
+	public class ItemList2 : ItemCollection<PositionedLabel>
 	{
 		/// <summary>
 		/// Copies items through the base class into a new list.
@@ -15,7 +15,7 @@ namespace BrivaTia
 			}
 		}
 
-		public int AddItem(NodeEntry item)
+		public int AddItem(PositionedLabel item)
 		{
 			return this.Add(item);
 		}

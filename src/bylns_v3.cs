@@ -594,7 +594,7 @@ namespace BrivaTia
 			
 			for(int i = 0; i < k.e.Count; i++)
 			{
-				this.nodes.AddItem(new NodeEntry(k.e[i].f, k.e[i][0], k.e[i][1], k.e[i][2]));
+				this.nodes.AddItem(new PositionedLabel(k.e[i].f, k.e[i][0], k.e[i][1], k.e[i][2]));
 			}
 			
 			// copy hor_ted helper data
@@ -618,7 +618,7 @@ namespace BrivaTia
 			
 			for(int i = 0; i < k.h.Count; i++)
 			{
-				this.planes.AddItem(new SegmentEntry(k.h[i].f, k.h[i][0], k.h[i][1], k.h[i][2]));
+				this.planes.AddItem(new PositionedLabel(k.h[i].f, k.h[i][0], k.h[i][1], k.h[i][2]));
 			}
 			
 			// copy ver_cm helper data
@@ -801,7 +801,7 @@ namespace BrivaTia
 	#endregion
 
 	#region Type LSs_Update
-	public class PlaneList : ItemCollection<SegmentEntry>
+	public class PlaneList : ItemCollection<PositionedLabel>
 	{
    		public PlaneList()  {;} 
    		
@@ -812,7 +812,7 @@ namespace BrivaTia
     		return poi;
   		}
 		
-		public int AddItem(SegmentEntry p1)
+		public int AddItem(PositionedLabel p1)
 		{
 			return Add(p1);
 		}
