@@ -74,7 +74,7 @@ namespace BrivaTia
 		
 		public double Length
 		{
-			get{return (start - end).Length;}
+			get{return (start - end).LengthXYZ;}
 		}
 		
 		public event Action Changed

@@ -388,7 +388,7 @@ namespace BrivaTia {
 				var b = _points[ 2 ] - _points[ 0 ];
 				// Half the length of the cross product of two edges from corner 0. Example:
 				// (0,0,0), (2,0,0), (0,3,0) give cross (0,0,6), area 3. Collinear points give 0.
-				return 0.5 * a.CrossProduct( b ).Length;
+				return 0.5 * a.CrossProduct( b ).LengthXYZ;
 			}
 		}
 
@@ -502,9 +502,9 @@ namespace BrivaTia {
 		/// to points[2].
 		/// </summary>
 		LineSegment EdgeAfterShortest( IList<Point3D> points ) {
-			var first = (points[ 0 ] - points[ 1 ]).Length;
-			var second = (points[ 1 ] - points[ 2 ]).Length;
-			var third = (points[ 2 ] - points[ 0 ]).Length;
+			var first = (points[ 0 ] - points[ 1 ]).LengthXYZ;
+			var second = (points[ 1 ] - points[ 2 ]).LengthXYZ;
+			var third = (points[ 2 ] - points[ 0 ]).LengthXYZ;
 			if( first <= second && first <= third )
 				return new LineSegment( points[ 1 ], points[ 2 ] );
 			if( second <= third && second <= first )
@@ -827,7 +827,7 @@ namespace BrivaTia {
 			var cross = spanVecA.CrossProduct( spanVecB );
 			// Collinear or zero span vectors give a zero cross product, which has no direction to
 			// normalize.
-			if( cross.Length == 0 )
+			if( cross.LengthXYZ == 0 )
 				throw new Exception( "The two span vectors must not be collinear." );
 			// The normal is flipped so that it points toward the side of the given point; a point
 			// exactly on the origin-facing boundary (dot product zero) takes the negated cross
@@ -856,11 +856,11 @@ namespace BrivaTia {
 			}
 			set {
 				// A zero vector cannot be normalized, so it is rejected instead of being stored.
-				if( value.Length != 0 ) {
+				if( value.LengthXYZ != 0 ) {
 					var toAssign = value.Normalized();
 					// Double.Epsilon is the smallest positive double, so any nonzero difference
 					// raises the event; only an exactly equal normal is ignored.
-					if( (toAssign - _normalVector).Length >= Double.Epsilon ) {
+					if( (toAssign - _normalVector).LengthXYZ >= Double.Epsilon ) {
 						_normalVector = toAssign;
 						RaiseChanged( PlaneChange.Normal );
 					}

@@ -44,7 +44,7 @@ namespace BrivaTia
 			}
 		}
 
-		public double Length { get { return Math.Sqrt(_x * _x + _y * _y + _z * _z); } }
+		public double LengthXYZ { get { return Math.Sqrt(_x * _x + _y * _y + _z * _z); } }
 
 		public static Point3D Zero()
 		{
@@ -71,7 +71,7 @@ namespace BrivaTia
 		/// </summary>
 		public Point3D Normalized()
 		{
-			double length = this.Length;
+			double length = this.LengthXYZ;
 			if (length == 0.0)
 				return this;
 			return new Point3D(_x / length, _y / length, _z / length);

@@ -58,7 +58,7 @@ namespace BrivaTia
 		/// </summary>
 		public Quaternion(Point3D axis, double angle)
 		{
-			double length = axis.Length;
+			double length = axis.LengthXYZ;
 			if (length == 0.0)
 			{
 				_w = 1.0;
@@ -111,7 +111,7 @@ namespace BrivaTia
 			get
 			{
 				Point3D vector = new Point3D(_x, _y, _z);
-				if (vector.Length == 0.0)
+				if (vector.LengthXYZ == 0.0)
 					return new Point3D(0.0, 0.0, 1.0);
 				return vector.Normalized();
 			}
