@@ -454,7 +454,7 @@ namespace BrivaTia
 
         /// <summary>
         /// Box types that the library connects below (or above) the box or frame before the given
-        /// box. The box's own type is always kept.
+        /// box.
         /// </summary>
         private IDictionary<string, IBand> AllowedBoxTypes(TrackSequence configuration, int index)
         {
@@ -466,7 +466,7 @@ namespace BrivaTia
             Dictionary<string, IBand> allowed = new Dictionary<string, IBand>();
             foreach (KeyValuePair<string, IBand> boxType in this.loader.SoundSources)
             {
-                if (boxType.Key == current || specification.ChooseOrder(previous, boxType.Key, frameName) >= 0)
+                if (specification.ChooseOrder(previous, boxType.Key, frameName) >= 0)
                 {
                     allowed.Add(boxType.Key, boxType.Value);
                 }

@@ -300,8 +300,8 @@ namespace BrivaTia
                     {
                         // Closed form for the spectrum of an exponential tail that begins at the
                         // start time with rate decayRate, so no numerical integration is needed.
-                        spectrum[0, index] += reverbSum * decayRate * (decayRate * cosine + omega * sine) / (decayRate * decayRate + omega * omega);
-                        spectrum[1, index] += reverbSum * decayRate * (decayRate * sine - omega * cosine) / (decayRate * decayRate + omega * omega);
+                        spectrum[0, index] += reverbSum * decayRate * (decayRate * cosine - omega * sine) / (decayRate * decayRate + omega * omega);
+                        spectrum[1, index] += reverbSum * decayRate * (decayRate * sine + omega * cosine) / (decayRate * decayRate + omega * omega);
                     }
                     for (int source = 0; source < intensities.Length; source++)
                     {

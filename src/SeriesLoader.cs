@@ -163,7 +163,9 @@ namespace BrivaTia
                 return false;
             }
             reader.g(out powers, out phases);
-            step = reader.d / 2.0 / (powers.Length - 1);
+            // A stored spectrum runs up to half the rate; n time samples give n / 2 + 1 bins at
+            // multiples of rate / n.
+            step = powers.Length == reader.Count ? reader.d / 2.0 / (powers.Length - 1) : reader.d / reader.Count;
             details = LoadDetails.b();
             return true;
         }

@@ -204,16 +204,18 @@ namespace BrivaTia
 					}
 					// Each pass checks the pair prepared by the previous pass. The first pass
 					// checks the frame name against the first box type, in the order set by
-					// `reversed`. Later passes check adjacent cabinets. The pair of the last two
-					// cabinets is prepared but never checked, because the loop runs Count - 1
-					// times.
-					for (int pair = 0; pair < candidate.Frames.Count - 1; pair++)
+					// `reversed`. Later passes check adjacent cabinets, the last pass the last two.
+					for (int pair = 0; pair < candidate.Frames.Count; pair++)
 					{
 						int combination = item.Set.Connectors.FindIndex(upperName, lowerName, connectionFrame);
 						if (combination < 0)
 						{
 							message = "The configuration contains a combination of Box Types that is not allowed.";
 							return false;
+						}
+						if (pair + 1 == candidate.Frames.Count)
+						{
+							break;
 						}
 						if (!reversed)
 						{

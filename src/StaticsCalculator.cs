@@ -332,9 +332,7 @@ namespace BrivaTia
                             return new Tuple<double, double>(-.27262042916151424, .2054);
                         case "-5°":
                             return new Tuple<double, double>(-.23736477827122882, .2087);
-                        // This key has no degree sign, unlike the others, so "-10°" does not match
-                        // it.
-                        case "-10":
+                        case "-10°":
                             return new Tuple<double, double>(-.2350958502436362, .2089);
                     }
                 }

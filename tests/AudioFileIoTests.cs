@@ -73,6 +73,13 @@ namespace BrivaTia.Tests
             Assert.True(response.Settings.Count > 10);
             foreach (double level in Levels(response))
                 Assert.Equal(-6.02, level, 0.1);
+
+            // One period of a sine in an odd number of samples peaks in the band of its own frequency.
+            string odd = WriteWav("odd.wav", 48000, Enumerable.Range(0, 49).Select(t => (short)(16384 * Math.Sin(2 * Math.PI * t / 49))).ToArray());
+            Assert.Equal(Direction.Up, AudioFileIo.LoadSpectrum(odd, AudioFileIo.FileFormat.Wav, 100, 10000, out response, out details));
+            response.Unpack(out Spectrum bands, out double[] levels, out double[] phases, out double delay);
+            int own = Enumerable.Range(0, bands.Count).OrderBy(band => Math.Abs(Math.Log(bands.h(band) * 49 / 48000))).First();
+            Assert.Equal(own, Array.IndexOf(levels, levels.Max()));
         }
 
         [Fact]

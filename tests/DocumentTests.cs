@@ -156,6 +156,13 @@ namespace BrivaTia.Tests
             Assert.Contains("boxes:Frame", seen);
             Assert.Contains("controller:PinPointMode", seen);
 
+            // A box that may not follow the new type above it takes the first type that may.
+            tracker.ExecuteChange(boxes.Sink.Observe(controller.SessionLoader.Configuration["FFrame1"]));
+            tracker.ExecuteChange(boxes.Results[0].AddBand(boxes.Results[0].BandMap["key_5B"]));
+            tracker.ExecuteChange(boxes.Results[1].AddBand(boxes.Results[1].BandMap["key_5B"]));
+            tracker.ExecuteChange(boxes.Results[0].AddBand(boxes.Results[0].BandMap["key_5W"]));
+            Assert.Equal("key_5W", boxes.Results[1].Bands.Name);
+
             // The configuration read at loading, applied again, gives back the loaded layout.
             controller.ApplyPinPointData(loaded);
             Assert.True(boxes.Sink.Snapshot.IsValid);
@@ -254,6 +261,16 @@ namespace BrivaTia.Tests
             Assert.Contains(messages, message => message.Type == MessageType.Error && message.Text == LocalizedText.BgvC1FailedMessage);
             Assert.Contains(messages, message => message.Type == MessageType.Error && message.Text == LocalizedText.Din18800FailedMessage);
             Assert.Contains(messages, message => message.Type == MessageType.Warning && message.Text == LocalizedText.CenterOfMassOutsideSuspensionWarning);
+
+            // A bass box hung at -10° from the flown five frame is calculated too.
+            PinPointController flown = Open();
+            IStreamState boxes = flown.Session.Layout.Buffer;
+            flown.CommandChannel.ExecuteChange(boxes.Sink.Observe(flown.SessionLoader.Configuration["FFrame1"]));
+            flown.CommandChannel.ExecuteChange(boxes.Results[0].AddBand(boxes.Results[0].BandMap["key_5B"]));
+            flown.CommandChannel.ExecuteChange(boxes.Results[0].AddSummary(boxes.Results[0].Series.Single(splay => splay.Item1 == "-10°")));
+            messages = flown.AllMessages;
+            Assert.Contains(messages, message => message.Category == "Statics-Calculation" && message.Text == LocalizedText.BgvC1PassedMessage);
+            Assert.Contains(messages, message => message.Category == "Statics-Calculation" && message.Text == LocalizedText.Din18800PassedMessage);
         }
 
         [Fact]

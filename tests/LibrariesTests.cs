@@ -55,6 +55,25 @@ namespace BrivaTia.Tests
             Assert.Equal(Math.Exp((0.9482 - sti) / 0.1845), LinkBudget.ComputeSuccessPercent(sti), 9);
             Assert.Equal(1, LinkBudget.ComputeSuccessPercent(0.99));
             Assert.Equal(100, LinkBudget.ComputeSuccessPercent(0));
+
+            // A direct sound at 10 ms and a tail of the same energy from 15 ms (T = 0.8 s, V = 400):
+            // the index of the impulse response, integrated numerically.
+            time = 0.8;
+            volume = 400;
+            sti = LinkBudget.ComputeEffectiveError(delays, Row(Bands(0)), Row(Bands(0.163 * volume / (0.5 * time * 4))), Bands(time), Bands(0.5),
+                volume, area, Bands(-100), LinkBudget.ErrorModel.CorrelatedErrors);
+            double rate = 13.8 / time, step = 1e-5;
+            index = (frequencies.Select(f => 2 * Math.PI * f).Select(omega =>
+            {
+                double real = Math.Cos(omega * 0.01), imaginary = Math.Sin(omega * 0.01);
+                for (double t = 0.015 + step / 2; t < 3; t += step)
+                {
+                    real += rate * Math.Exp(-rate * (t - 0.015)) * Math.Cos(omega * t) * step;
+                    imaginary += rate * Math.Exp(-rate * (t - 0.015)) * Math.Sin(omega * t) * step;
+                }
+                return Math.Sqrt(real * real + imaginary * imaginary) / 2;
+            }).Select(m => Math.Max(-15, Math.Min(15, 10 * Math.Log10(m / (1 - m))))).Average() + 15) / 30;
+            Assert.Equal(index, sti, 4);
         }
 
         [Fact]

@@ -223,6 +223,22 @@ namespace BrivaTia.Tests
             Assert.True(array.ValidateConfiguration(item, stacked, out message));
             Assert.Equal("SFrame", array.Configuration.GetBoxName());
 
+            // Every pair counts: the frame with a single cabinet, and the last two cabinets.
+            TrackSequence single = stacked.Duplicate();
+            single.TrimFrames(item.Set, 1);
+            single.Frames[0].Reinitialize("key_10N", 2);
+            Assert.False(array.ValidateConfiguration(item, single, out message));
+            TrackSequence flown = layout.Duplicate();
+            flown.ApplyConnections(item.Set, item.Set.FilterGroups.IndexOf("FFrame1"));
+            flown.TrimFrames(item.Set, 3);
+            flown.Frames[0].Reinitialize("key_5W", 2);
+            flown.Frames[1].Reinitialize("key_5W", 2);
+            flown.Frames[2].Reinitialize("key_5B", 2);
+            Assert.False(array.ValidateConfiguration(item, flown, out message));
+            Assert.Equal("The configuration contains a combination of Box Types that is not allowed.", message);
+            flown.Frames[2].Reinitialize("key_5W", 2);
+            Assert.True(array.ValidateConfiguration(item, flown, out message));
+
             TrackSequence unknown = layout.Duplicate();
             unknown.Frames[1].Reinitialize("key_5N", 2);
             Assert.False(array.ValidateConfiguration(item, unknown, out message));

@@ -159,14 +159,13 @@ namespace BrivaTia
 			}
 
 			// The five boxes, at the angles of the statics' hinge table. Flown: the frame takes the
-			// top box at -9,6° to 7,4° and the bass box at 0° or -5° (the table's third bass entry,
-			// "-10", has no degree sign, so no angle label reaches it); a top box hangs below a top
+			// top box at -9,6° to 7,4° and the bass box at 0°, -5° or -10°; a top box hangs below a top
 			// box at 0° to 15° and below a bass box at 0° to 7°, a bass box below a bass box at 0°.
 			// Stacked: the top box stands on the frame at the same angles as flown, the bass box at
 			// 0°, -5° or -10°; above a box the angles are the flown ones turned negative.
 			double[] topOnFrame = { -9.6, -7.7, -6.5, -5.7, -4.5, -3.3, -2.5, -1.3, 0, 0.8, 2, 3.3, 4, 5.3, 6.6, 7.4 };
 			set.Connectors.Add(Connector("FFrame1", "key_5W", "FFrame1", topOnFrame));
-			set.Connectors.Add(Connector("FFrame1", "key_5B", "FFrame1", 0, -5));
+			set.Connectors.Add(Connector("FFrame1", "key_5B", "FFrame1", 0, -5, -10));
 			set.Connectors.Add(Connector("key_5W", "key_5W", "FFrame1", 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15));
 			set.Connectors.Add(Connector("key_5B", "key_5W", "FFrame1", 0, 1, 2, 3, 4, 5, 6, 7));
 			set.Connectors.Add(Connector("key_5B", "key_5B", "FFrame1", 0));
