@@ -459,8 +459,7 @@ namespace BrivaTia
         private IDictionary<string, IBand> AllowedBoxTypes(TrackSequence configuration, int index)
         {
             string previous;
-            string current;
-            configuration.GetNeighbourNames(index, out previous, out current);
+            configuration.GetNeighbourNames(index, out previous, out _);
             string frameName = configuration.GetBoxName();
             Specification specification = this.loader.Gll.Set;
             Dictionary<string, IBand> allowed = new Dictionary<string, IBand>();
