@@ -241,6 +241,7 @@ namespace BrivaTia
                     
                     case "XglcConfig":
                         wa = true;
+                        ConfigurationDirty = true;
                         break;
                 }
             }

@@ -143,7 +143,7 @@ namespace BrivaTia.Tests
             Assert.True(source.GetGllConfigurationChanged(true));
             Assert.False(source.GetGllConfigurationChanged(false));
 
-            // A raw change (a splay edit) sends the new configuration.
+            // A raw change (a splay edit) sends the new configuration and sets the flag again.
             var sent = new List<byte[]>();
             source.GllConfigurationChanged += (s, e) => { Assert.True(e.Changed); Assert.Equal(0, e.Encoding); sent.Add(e.Data); };
             source.SetMouseHandleProperties(1, new MouseHandlePropertiesLineSegment(0, 0, -20, false, 999, false), true);
@@ -151,6 +151,7 @@ namespace BrivaTia.Tests
             source.GetGllConfiguration(out changed, out encoding);
             Assert.Equal(new[] { changed }, sent);
             Assert.NotEqual(original, changed);
+            Assert.True(source.GetGllConfigurationChanged(false));
 
             // Loading data applies it and resets the pin points to one free pin point.
             source.PinPointModusAndIndicees = Tuple.Create(PinPointMode.Both, 1, 3);
