@@ -9,7 +9,7 @@ namespace BrivaTia
 		{
 			// The angle is undefined when either vector has zero length, because the division then
 			// yields NaN.
-			var cosAlpha = Math.Acos(vector * other / (vector.Length() * other.Length()));
+			var cosAlpha = Math.Acos(Math.Max(-1.0, Math.Min(1.0, vector * other / (vector.Length() * other.Length()))));
 			
 			//are we above or below?
 			var xpr = vector.X*other.Y-vector.Y*other.X;

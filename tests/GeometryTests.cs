@@ -111,6 +111,8 @@ namespace BrivaTia.Tests
             Assert.Single(polygons);
             Assert.True(polygons[0].IsPointInside(new Point2D(2, 1.5)));
             Assert.False(polygons[0].IsPointInside(new Point2D(5, 4)));
+            // Opposite directions are half a turn apart, also where their cosine rounds past -1.
+            Assert.Equal(Math.PI, new Point2D(1, 5).AngleTo(new Point2D(-1, -5)).Angle, 9);
         }
 
         [Fact]
