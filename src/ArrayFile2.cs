@@ -1003,6 +1003,7 @@ namespace BrivaTia {
                     return -1;
                 }
             }
+            this.InvalidateCache();
             reader.SeekInt64(start + size);
             return 0;
         }
