@@ -624,6 +624,14 @@ namespace BrivaTia
             }
             finally
             {
+                if (this.depth == 1)
+                {
+                    this.changedTypes = null;
+                    this.changedObjects = null;
+                    this.changedProperties = null;
+                    this.addedObjects = null;
+                    this.removedObjects = null;
+                }
                 this.depth--;
                 Monitor.Exit(this.LockToken);
             }
@@ -657,6 +665,14 @@ namespace BrivaTia
             }
             finally
             {
+                if (this.depth == 1)
+                {
+                    this.changedTypes = null;
+                    this.changedObjects = null;
+                    this.changedProperties = null;
+                    this.addedObjects = null;
+                    this.removedObjects = null;
+                }
                 this.depth--;
                 Monitor.Exit(this.LockToken);
             }
@@ -694,13 +710,21 @@ namespace BrivaTia
 
         /// <summary>
         /// Takes the lock and keeps it until OnReleased, so the model cannot change while it is
-        /// being cloned. Every tracked object must be IToggleable, or this throws while the lock is
-        /// still held. Open is called once per type entry and once more through the reference
+        /// being cloned. Every tracked object must be IToggleable, or this releases the lock and
+        /// throws before any object is opened. Open is called once per type entry and once more through the reference
         /// counts, so objects get several calls.
         /// </summary>
         protected override void OnAcquired()
         {
             Monitor.Enter(this.LockToken);
+            foreach (IDescribable item in this.referenceCounts.Keys)
+            {
+                if (!(item is IToggleable))
+                {
+                    Monitor.Exit(this.LockToken);
+                    throw new Exception("Tried to clone a collection with an object that does not implement the IDeepCloneable interface: " + item);
+                }
+            }
             foreach (HashSet<IDescribable> set in this.objectsByType.Values)
             {
                 foreach (IDescribable item in set)

@@ -117,6 +117,8 @@ namespace BrivaTia.Tests
             double weight = boxes.Scale;
             double lastWeight = boxes.Results[boxes.Count - 1].Bands.Width;
             int count = boxes.Count - 1;
+            // A refused step leaves the tracker ready for the next one.
+            Assert.Throws<ArgumentOutOfRangeException>(() => tracker.ExecuteChange(boxes.Advance(0)));
             tracker.ExecuteChange(boxes.Advance(count));
             Assert.Equal(count, boxes.Count);
             Assert.Equal(weight - lastWeight, boxes.Scale, 9);
