@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Threading;
 
 namespace BrivaTia
 {
@@ -522,8 +523,8 @@ namespace BrivaTia
 
         /// <summary>
         /// Versions come from a static counter shared by every VersionedState, so each new object
-        /// gets a number larger than any earlier one in any data object. The ++ is not atomic, but
-        /// it always runs under the owning object's lock.
+        /// gets a number larger than any earlier one in any data object. The counter is advanced
+        /// atomically, since different data objects hold different locks.
         /// </summary>
         private class VersionedState : DataObjectState
         {
@@ -532,7 +533,7 @@ namespace BrivaTia
 
             public VersionedState()
             {
-                _version = _nextVersion++;
+                _version = Interlocked.Increment(ref _nextVersion) - 1L;
             }
 
             public override DataObjectState Clone()
@@ -701,7 +702,7 @@ namespace BrivaTia
 
             public CompletedState()
             {
-                _version = _nextVersion++;
+                _version = Interlocked.Increment(ref _nextVersion) - 1L;
             }
 
             public override Kind Status()
