@@ -37,11 +37,16 @@ return result;
 // The clipboard takes ownership of the handle it is given, so a memory copy is handed over (a null
 // file name makes CopyEnhMetaFile copy into memory) rather than the metafile's own handle.
 nint copyHandle = CopyEnhMetaFile(metafileHandle, IntPtr.Zero);
-if (!copyHandle.Equals(IntPtr.Zero) && OpenClipboard(windowHandle) && EmptyClipboard()) {
+if (!copyHandle.Equals(IntPtr.Zero) && OpenClipboard(windowHandle)) {
+if (EmptyClipboard()) {
 // Format 14 is the standard CF_ENHMETAFILE clipboard format. The call succeeds only when the
 // returned handle is the copy itself, and from then on the clipboard owns that copy.
 result = SetClipboardData(14, copyHandle).Equals(copyHandle);
+}
 CloseClipboard();
+}
+if (!result && !copyHandle.Equals(IntPtr.Zero)) {
+DeleteEnhMetaFile(copyHandle);
 }
 // GetHenhmetafile hands its handle to the caller, so it is released here on every path past the
 // zero check. The Metafile object should not be drawn after this call.
