@@ -334,11 +334,13 @@ namespace BrivaTia
 		/// </summary>
 		public void Apply(IArchive archive, ConfigKey key, ILoadContext context)
 		{
-			// Apply replaces both parts with newly loaded objects but does not subscribe to them,
-			// so after loading, changes to the translation or rotation no longer raise Changed on
-			// this object, and the old parts keep their handlers.
+			// Apply replaces both parts with newly loaded objects and moves the subscription from
+			// the old parts to the new ones, so changes keep raising Changed on this object.
+			translation.Changed -= OnPartChanged;
+			rotation.Changed -= OnPartChanged;
 			translation = (Translation2D)SerializationHelper.Load(archive, key + "Translation2D", context);
 			rotation = (Rotation2D)SerializationHelper.Load(archive, key + "Rotation2D", context);
+			SubscribeToParts();
 		}
 
 		/// <summary>
@@ -514,9 +516,9 @@ namespace BrivaTia
 		/// </summary>
 		public void Attach(IArchive archive, ConfigKey key, ISaveContext context)
 		{
-			// Writes the rotation's own keys under the "Rotation" prefix, the same key that Apply
-			// loads through SerializationHelper.
-			rotation.Attach(archive, key + "Rotation", context);
+			// Saves the rotation through SerializationHelper under the "Rotation" key, the same key
+			// that Apply loads through SerializationHelper.
+			SerializationHelper.Save(rotation, archive, key + "Rotation", context);
 		}
 
 		private static IDeserializable Create()
@@ -567,10 +569,9 @@ namespace BrivaTia
 
 			//take the first (cartesian) coordinate vector that is not parallel to the normal vector and makes the largest angle with the normal vector
 			Point3D direction;
-			// The dot products here are signed, so a normal such as (-1, 0, 0) yields -1 for unitX
-			// and unitX is chosen even though it is parallel to the normal. The comparison picks
-			// the axis with the smaller signed component, not the smaller absolute one.
-			if (plane.Normal * unitX < plane.Normal * unitY)
+			// The absolute dot products are compared, so the axis with the smaller component along
+			// the normal is chosen, whatever the sign of the normal.
+			if (Math.Abs(plane.Normal * unitX) < Math.Abs(plane.Normal * unitY))
 			{
 				direction = unitX;
 			}
@@ -783,9 +784,10 @@ namespace BrivaTia
 		/// <param name="initialTransform">The value with which the position should be initialized</param>
 		public Position2D(Translation2D initialTransform)
 		{
-			// This constructor does not subscribe to the transform, so Changed is raised only for
-			// instances built with the parameterless constructor.
+			// Like the parameterless constructor, this one forwards changes of the transform to
+			// Changed.
 			transform = new Translation2D(initialTransform);
+			transform.Changed += OnTransformChanged;
 		}
 
 		private readonly Translation2D transform;
