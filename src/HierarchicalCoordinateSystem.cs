@@ -69,9 +69,14 @@ namespace BrivaTia
 
 		public void Apply(IArchive node, ConfigKey instanceName, ILoadContext context)
 		{
-			// Loaded children are not subscribed to Changed, unlike children added through
+			// Loaded children are subscribed to Changed, like children added through
 			// AddChild.
 			SerializationHelper.LoadCollection<IFrameOwner>(transformations, node, instanceName + "Systems", context);
+			foreach (var operator_ in transformations)
+			{
+				operator_.Changed -= OnOperatorChanged;
+				operator_.Changed += OnOperatorChanged;
+			}
 		}
 
 		public void Attach(IArchive node, ConfigKey instanceName, ISaveContext context)
