@@ -121,9 +121,8 @@ namespace BrivaTia
                     busySyncRootsAll.Remove(key);
             }
 
-            // OnReleased runs once until the last nested Close resets released, so inner Closes do
-            // not repeat it.
-            if (!released)
+            // OnReleased runs only at the last nested Close, so inner Closes do not run it.
+            if (removed && !released)
             {
                 released = true;
                 this.OnReleased();
