@@ -8,15 +8,15 @@ namespace BrivaTia
     public sealed class ContextBinding<T0> : LockableResource where T0 : class
     {
         public void Initialize() {
+            // Initialize runs its work only once. The flag is set before registering, so a
+            // reentrant call returns early.
+            if (this.initialized)
+                return;
+            this.initialized = true;
+            // Registration and the first Inserted notice both happen between the tracker's
+            // Enter and Exit.
+            this.changeTracker.Enter();
             try {
-                // Initialize runs its work only once. The flag is set before registering, so a
-                // reentrant call returns early.
-                if (this.initialized)
-                    return;
-                this.initialized = true;
-                // Registration and the first Inserted notice both happen between the tracker's
-                // Enter and Exit.
-                this.changeTracker.Enter();
                 this.changeTracker.RegisterObjectHandler(typeof (T0), objectHandler);
                 this.changeTracker.RegisterObjectBatchHandler(typeof (T0), objectBatchHandler);
                 this.changeTracker.RegisterPropertyBatchHandler(typeof (T0), propertyBatchHandler);
@@ -120,16 +120,16 @@ namespace BrivaTia
         private static readonly System.Func<System.Tuple<object, PropertyChangedEventArgs>, System.Tuple<T0, PropertyChangedEventArgs>> castPropertyChange = change => new Tuple<T0, PropertyChangedEventArgs>((T0)change.Item1, change.Item2);
         internal ContextBinding(ChangeTracker changeTracker) {
             this.objectHandler = new ValueHolder<Signal>(this.RaiseIsEnabled);
-            this.objectBatchHandler = new ValueHolder<ItemsHandler<object>>(this.RaiseDeleted);
+            this.objectBatchHandler = new ValueHolder<ItemsHandler<object>>(this.RaiseUpdated);
             this.addedHandler = new ValueHolder<ItemsHandler<object>>(this.RaiseInserted);
-            this.removedHandler = new ValueHolder<ItemsHandler<object>>(this.RaiseUpdated);
+            this.removedHandler = new ValueHolder<ItemsHandler<object>>(this.RaiseDeleted);
             this.propertyBatchHandler = new ValueHolder<PropertyChangedBatchHandler<object>>(this.RaisePropertyChanged);
             this.changeTracker = changeTracker;
         }
         /// <summary>
         /// Used only by CreateValue. The tracker is assigned later in InitializeValue.
         /// </summary>
-        private ContextBinding() {
+        private ContextBinding() : this(null) {
         }
     }
     /// <summary>

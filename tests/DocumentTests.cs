@@ -27,6 +27,8 @@ namespace BrivaTia.Tests
             ContextBinding<T> binding = tracker.CreateSubscription<T>();
             binding.PropertyChanged += changes => seen.AddRange(changes.Select(change => prefix + change.Item2.PropertyName));
             binding.Initialize();
+            // A second call changes nothing.
+            binding.Initialize();
             return binding;
         }
 
