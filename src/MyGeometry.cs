@@ -623,9 +623,11 @@ namespace BrivaTia {
 		/// <param name="context">Context</param>
 		public void Apply( IArchive archive, ConfigKey key, ILoadContext context ) {
 
-			// Loading replaces the quaternion object without subscribing DirectionChanged to the
-			// new one, so changes made through Frame after a load do not raise Changed.
+			// Loading replaces the quaternion object; DirectionChanged is moved to the new one, so
+			// changes made through Frame after a load still raise Changed.
+			_dataOrientation.Changed -= DirectionChanged;
 			_dataOrientation = (Quaternion)SerializationHelper.Load( archive, key + OrientationDescriptor.ShortName, context );
+			_dataOrientation.Changed += DirectionChanged;
 
 		}
 
