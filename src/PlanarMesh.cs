@@ -412,6 +412,7 @@ namespace BrivaTia
 				// means L > t/2. With t = 0.1, a segment of length 0.04 is skipped.
 				if (4d * segment.LengthSquared > toleranceSquared)
 				{
+					if (edgeBySegment.ContainsKey(segment)) continue;
 					Vertex start = GetOrCreateVertex(segment.Start);
 					Vertex end = GetOrCreateVertex(segment.End);
 					// Both ends snapped to the same existing vertex; an Edge there would throw.
@@ -532,7 +533,7 @@ namespace BrivaTia
 					{
 						IEnumerable<Edge> allowed = candidates.Where<Edge>(delegate(Edge candidate)
 						{
-							return !visitCounts.ContainsKey(incoming.GetOpposite(this)) || !(visitCounts[incoming.GetOpposite(this)] > depth);
+							return !visitCounts.ContainsKey(candidate.GetOpposite(this)) || !(visitCounts[candidate.GetOpposite(this)] > depth);
 						});
 						if (allowed.Count<Edge>() > 0)
 						{

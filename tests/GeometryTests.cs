@@ -107,7 +107,8 @@ namespace BrivaTia.Tests
                 new LineSegment2D(new Point2D(0, 3), new Point2D(0, 0)),
                 new LineSegment2D(new Point2D(4, 3), new Point2D(6, 5)),   // dangling, pruned
             };
-            var polygons = new PlanarMesh(segments, 1e-6).GetPolygons().ToList();
+            // A segment given twice counts once.
+            var polygons = new PlanarMesh(segments.Concat(new[] { segments[0] }), 1e-6).GetPolygons().ToList();
             Assert.Single(polygons);
             Assert.True(polygons[0].IsPointInside(new Point2D(2, 1.5)));
             Assert.False(polygons[0].IsPointInside(new Point2D(5, 4)));
