@@ -60,8 +60,10 @@ namespace BrivaTia
 
 		public void Apply(IArchive node, ConfigKey instanceName, ILoadContext context)
 		{
-			// The loaded translation is not subscribed, so its later changes do not raise Changed.
+			// The loaded translation is subscribed, so its later changes raise Changed.
+			position.Changed -= OnPositionChanged;
 			position        = (Translation)SerializationHelper.Load(node, instanceName + "Position", context);
+			position.Changed += OnPositionChanged;
 		}
 
 		public void Attach(IArchive node, ConfigKey instanceName, ISaveContext context)
