@@ -70,10 +70,13 @@ namespace BrivaTia
 
 		public void Apply(IArchive node, ConfigKey instanceName, ILoadContext context)
 		{
-			// Load replaces the parts without subscribing to them, so changes to the loaded parts
-			// do not raise Changed.
+			// Load replaces the parts and subscribes to the new ones, so changes to the loaded parts
+			// raise Changed.
+			position.Changed -= ChangeChannel;
+			orientation.Changed -= ChangeChannel;
 			position		= (Translation)SerializationHelper.Load(node, instanceName + "Translation"	, context);
 			orientation	= (Quaternion)SerializationHelper.Load(node, instanceName + "Rotation", context);
+			SubscribeParts();
 		}
 
 		public void Attach(IArchive node, ConfigKey instanceName, ISaveContext context)

@@ -40,6 +40,11 @@ namespace BrivaTia.Tests
                 Assert.Equal(4.0, loadedSegment.End.Y);
                 var loadedPose = (PositionOrientation)SerializationHelper.Load(reopened, new ConfigKey("Pose"), loading);
                 AssertPoint(new Point3D(1, 3, 3), loadedPose.ReadAll(new Point3D(1, 0, 0)));
+                // The loaded parts report their changes through the pose.
+                int changes = 0;
+                loadedPose.Changed += () => changes++;
+                loadedPose.Translation.Add(new Translation(new Point3D(1, 0, 0)));
+                Assert.Equal(1, changes);
             }
             finally
             {
