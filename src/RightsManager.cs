@@ -37,9 +37,9 @@ namespace BrivaTia
             var identity = WindowsIdentity.GetCurrent();
             foreach (FileSystemAccessRule rule in rules)
             {
-                // Only rules whose identity is among the user's groups are checked; the first
+                // Only rules whose identity is the user or among the user's groups are checked; the first
                 // matching Allow rule wins.
-                if (identity.Groups.Contains(rule.IdentityReference))
+                if (identity.Groups.Contains(rule.IdentityReference) || rule.IdentityReference.Equals(identity.User))
                     if ((WriteFolder & (UInt32)rule.FileSystemRights) == WriteFolder && rule.AccessControlType == AccessControlType.Allow)
                     {
                         return true;
