@@ -734,6 +734,7 @@ namespace BrivaTia
             return 0;
         }
         m_resps = new Waveform[count];
+        m_invalid = true;
         for (int i = 0; i < count; i++)
         {
             // Version 0 stored source data that is converted into a Waveform; version 1 stores
