@@ -8,7 +8,7 @@ namespace BrivaTia
         /// Rational fit for |x| &lt; 8 and the asymptotic form beyond. The argument and z are
         /// narrowed to float, which limits precision.
         /// </summary>
-        public static double BesselJ0(double values)
+        public static double BesselJ1(double values)
         {
             float absolute = (float)Math.Abs(values);
             double result;
@@ -34,8 +34,6 @@ namespace BrivaTia
                 tail = square * (8.449199096E-06 + (square * (-8.8228987E-07 + (square * 1.05787412E-07))));
                 denominator = 0.04687499995 + (square * (-0.0002002690873 + tail));
                 result = Math.Sqrt(0.636619772 / absolute) * ((Math.Cos(shifted) * numerator) - (z * Math.Sin(shifted) * denominator));
-                // J0 is even, yet this branch negates the result for negative inputs, and the
-                // first branch multiplies its numerator by x.
                 if (values < 0.0)
                 {
                     result = -result;

@@ -51,7 +51,7 @@ namespace BrivaTia
                 {
                     // Wave number k = 2πf/c. At 1000 Hz, k = 6283.19/340 ≈ 18.48 rad/m.
                     double waveNumber = ((6.283185307179586 * frequencies[index]) / speedOfSound);
-                    Complex2 value = new Complex2((2 * (BesselFunctions.BesselJ0((projected * waveNumber)) / (projected * waveNumber))), 0);
+                    Complex2 value = new Complex2((2 * (BesselFunctions.BesselJ1((projected * waveNumber)) / (projected * waveNumber))), 0);
                     levels[index] = value.f;
                     phases[index] = value.e;
                 }

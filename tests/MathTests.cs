@@ -9,11 +9,11 @@ namespace BrivaTia.Tests
         public void BesselFunctionGivesTheCircularPistonDirectivity()
         {
             // Difst409b uses 2 J(x) / x as the circular piston's directivity: 1 on axis, first null at 3.8317.
-            Func<double, double> piston = x => 2 * BesselFunctions.BesselJ0(x) / x;
+            Func<double, double> piston = x => 2 * BesselFunctions.BesselJ1(x) / x;
             Assert.Equal(1.0, piston(1e-4), 4);
             Assert.Equal(0.0, piston(3.8317), 4);
-            Assert.Equal(0.0434727, BesselFunctions.BesselJ0(10.0), 5);   // asymptotic branch
-            Assert.Equal(-BesselFunctions.BesselJ0(10.0), BesselFunctions.BesselJ0(-10.0), 12);
+            Assert.Equal(0.0434727, BesselFunctions.BesselJ1(10.0), 5);   // asymptotic branch
+            Assert.Equal(-BesselFunctions.BesselJ1(10.0), BesselFunctions.BesselJ1(-10.0), 12);
         }
 
         [Fact]
