@@ -99,7 +99,7 @@ namespace BrivaTia
             get
             {
                 EnsureNoErrorInThread();
-                if (!_executor.IsFinished)
+                if (!_executor.IsStarted)
                 {
                     return AgentStatus.Idle;
                 }

@@ -13,7 +13,7 @@ namespace BrivaTia
         void Start (System.Action action);
         void Stop ();
         bool StopRequested { get; }
-        bool IsFinished { get; }
+        bool IsStarted { get; }
         event System.Action Completed;
     }
     public interface IMergeable

@@ -18,7 +18,7 @@ namespace BrivaTia
         private Action work;
 
         public bool StopRequested { get; private set; }
-        public bool IsFinished { get; private set; }
+        public bool IsStarted { get; private set; }
 
         public event Action Completed;
 
@@ -34,8 +34,7 @@ namespace BrivaTia
             this.thread = new Thread(new ThreadStart(this.Run));
             this.thread.Priority = priority;
             this.thread.Start();
-            // IsFinished is set as soon as the thread starts, not when the work ends.
-            this.IsFinished = true;
+            this.IsStarted = true;
         }
 
         private void Run()

@@ -9,7 +9,7 @@ namespace BrivaTia
         private Action work;
         private readonly AutoResetEvent signal;
         public bool StopRequested { get; private set; }
-        public bool IsFinished { get; private set; }
+        public bool IsStarted { get; private set; }
 
         public event Action Completed;
 
@@ -26,8 +26,8 @@ namespace BrivaTia
             // One-shot registration: the callback fires once, on a signal or after the one-second
             // timeout, and must re-register itself.
             ThreadPool.RegisterWaitForSingleObject(this.signal, new WaitOrTimerCallback(this.OnSignaled), null, SignalWorker.TimeoutMilliseconds, true);
-            // IsFinished becomes true as soon as the wait is registered, not when the work ends.
-            this.IsFinished = true;
+            // IsStarted becomes true as soon as the wait is registered.
+            this.IsStarted = true;
         }
 
         private void OnSignaled(object state, bool timedOut)

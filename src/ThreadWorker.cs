@@ -10,7 +10,7 @@ namespace BrivaTia
 
         /// <summary>
         /// Both Start overloads do nothing, so this worker never runs work, never raises Completed and
-        /// never sets IsFinished.
+        /// never sets IsStarted.
         /// </summary>
         public void Start(Action action)
         {
@@ -27,7 +27,7 @@ namespace BrivaTia
 
         public bool StopRequested { get; private set; }
 
-        public bool IsFinished { get; private set; }
+        public bool IsStarted { get; private set; }
 
         public uint IntervalTicks { get; set; }
 
