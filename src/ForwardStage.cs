@@ -13,12 +13,12 @@ namespace BrivaTia {
     }
     public ForwardStage(Spectrum spectrum) : base(BrivaTia.ForwardStage.stageKind, BrivaTia.ForwardStage.lowerSettings, BrivaTia.ForwardStage.upperSettings, spectrum) {
     }
-    public void CopyFrom(ForwardStage target) {
+    public void CopyInto(ForwardStage target) {
       base.CopyInto(target);
     }
     public ForwardStage Clone2() {
       ForwardStage copy = new ForwardStage();
-      this.CopyFrom(copy);
+      this.CopyInto(copy);
       return copy;
     }
     /// <summary>

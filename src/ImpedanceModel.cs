@@ -24,12 +24,12 @@ namespace BrivaTia {
       source.UnpackAlt(out spectrum, out magnitudes, out phases, out delay);
       this.Assign(spectrum, magnitudes, phases, delay);
     }
-    public void CopyFrom(ImpedanceModel target) {
+    public void CopyInto(ImpedanceModel target) {
       base.CopyInto(target);
     }
     public new ImpedanceModel Clone2() {
       ImpedanceModel copy = new ImpedanceModel();
-      this.CopyFrom(copy);
+      this.CopyInto(copy);
       return copy;
     }
     public Channel2 Area {

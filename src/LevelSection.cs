@@ -10,14 +10,14 @@ namespace BrivaTia
         public LevelSection(ChannelState.ChannelKind kind, QuantizedSequence.SequenceSettings settings, Spectrum spectrum) : base(kind, settings, spectrum)
         { }
 
-        public void CopyFrom(LevelSection target)
+        public void CopyInto(LevelSection target)
         { CopyTo(target); }
 
         public LevelSection Clone4()
         {
             var copy = new LevelSection();
             // The new copy is passed as the target, so it receives this section's state.
-            CopyFrom(copy);
+            CopyInto(copy);
             return copy;
         }
 

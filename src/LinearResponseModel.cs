@@ -25,12 +25,12 @@ namespace BrivaTia {
       source.Unpack(out spectrum, out levels, out phases, out delay);
       base.Store(spectrum, levels);
     }
-    public void CopyFrom(LinearResponseModel target) {
-      base.CopyFrom(target);
+    public void CopyInto(LinearResponseModel target) {
+      base.CopyInto(target);
     }
     public LinearResponseModel Clone3() {
       LinearResponseModel copy = new LinearResponseModel();
-      this.CopyFrom(copy);
+      this.CopyInto(copy);
       return copy;
     }
     /// <summary>

@@ -23,12 +23,12 @@ namespace BrivaTia {
       source.Unpack(out spectrum, out levels, out phases, out delay);
       base.Store(spectrum, levels);
     }
-    public void CopyFrom(LogResponseModel target) {
-      base.CopyFrom(target);
+    public void CopyInto(LogResponseModel target) {
+      base.CopyInto(target);
     }
     public LogResponseModel Clone3() {
       LogResponseModel copy = new LogResponseModel();
-      this.CopyFrom(copy);
+      this.CopyInto(copy);
       return copy;
     }
     /// <summary>

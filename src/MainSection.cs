@@ -22,13 +22,13 @@ namespace BrivaTia
             Store(spectrum, levels);
         }
 
-        public void CopyFrom(MainSection target)
-        { base.CopyFrom(target); }
+        public void CopyInto(MainSection target)
+        { base.CopyInto(target); }
 
         public MainSection Clone4()
         {
             var copy = new MainSection();
-            CopyFrom(copy);
+            CopyInto(copy);
             return copy;
         }
 

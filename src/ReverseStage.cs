@@ -12,12 +12,12 @@ namespace BrivaTia {
     }
     public ReverseStage(Spectrum spectrum) : base(BrivaTia.ReverseStage.stageKind, BrivaTia.ReverseStage.lowerSettings, BrivaTia.ReverseStage.upperSettings, spectrum) {
     }
-    public void CopyFrom(ReverseStage target) {
+    public void CopyInto(ReverseStage target) {
       base.CopyInto(target);
     }
     public ReverseStage Clone2() {
       ReverseStage copy = new ReverseStage();
-      this.CopyFrom(copy);
+      this.CopyInto(copy);
       return copy;
     }
     public Channel2 Area {

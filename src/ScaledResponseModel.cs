@@ -11,12 +11,12 @@ namespace BrivaTia {
     }
     public ScaledResponseModel(ChannelState.ChannelKind kind, QuantizedSequence.SequenceSettings settings, BrivaTia.Spectrum spectrum) : base(kind, settings, spectrum) {
     }
-    public void CopyFrom(ScaledResponseModel target) {
+    public void CopyInto(ScaledResponseModel target) {
       this.CopyTo(target);
     }
     public ScaledResponseModel Clone3() {
       ScaledResponseModel copy = new ScaledResponseModel();
-      this.CopyFrom(copy);
+      this.CopyInto(copy);
       return copy;
     }
     /// <summary>

@@ -20,12 +20,12 @@ namespace BrivaTia {
     }
     public SourceData(Spectrum spectrum) : base(BrivaTia.SourceData.dataKind, BrivaTia.SourceData.levelSettings, BrivaTia.SourceData.phaseSettings, spectrum) {
     }
-    public void CopyFrom(SourceData target) {
+    public void CopyInto(SourceData target) {
       base.CopyInto(target);
     }
     public new SourceData Clone2() {
       SourceData copy = new SourceData();
-      this.CopyFrom(copy);
+      this.CopyInto(copy);
       return copy;
     }
     /// <summary>
