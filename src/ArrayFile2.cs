@@ -38,7 +38,7 @@ namespace BrivaTia {
         private double spacing;
         private SpectrumReader correction;
         private ImpedanceModel band;
-        private pw level;
+        private VoltageRating level;
         private SpeakerArray weighting2;
         private Waveform cachedCurve;
         private ReverseStage cachedReverse;
@@ -67,7 +67,7 @@ namespace BrivaTia {
             }
         }
         public ArrayFile2() {
-            analysis = new mz();
+            analysis = new NullSource();
             bandwidth = 2.828427;
             scale = 1;
             weighting = true;
@@ -84,7 +84,7 @@ namespace BrivaTia {
             this.Initialize("", "", ResolutionMode.ThirdOctave);
         }
         public ArrayFile2 (string titleText, string operatorText,  ResolutionMode mode) {
-            analysis = new mz();
+            analysis = new NullSource();
             bandwidth = 2.828427;
             scale = 1;
             weighting = true;
@@ -207,7 +207,7 @@ namespace BrivaTia {
             spacing = 8;
             correction = null;
             band = new ImpedanceModel(baseSpectrum.Clone());
-            level = new pw();
+            level = new VoltageRating();
             weighting2 = new SpeakerArray();
             weighting2.Source = new MainSection(baseSpectrum.Clone());
             timestamp = DateTime.Now;
@@ -410,7 +410,7 @@ namespace BrivaTia {
                 band = value;
             }
         }
-        public pw Level {
+        public VoltageRating Level {
             get {
                 return level;
             }
@@ -642,8 +642,8 @@ namespace BrivaTia {
             var curve = BuildSpectrum().FromSamples(Catalog.Get(Catalog.CatalogKind.b));
             return curve;
         }
-        public hd GetRange() {
-            return new hd(lowFrequency, highFrequency);
+        public FrequencyRange GetRange() {
+            return new FrequencyRange(lowFrequency, highFrequency);
         }
         public MainSection GetCorrection(Spectrum conditions) {
             // level.b is converted to dB with 20*log10, so it must be positive.
@@ -864,7 +864,7 @@ namespace BrivaTia {
                 reader.ReadInt32();
                 var layerCount = reader.ReadInt32();
                 for (var index = 0; index < layerCount; index++) {
-                    var layer = new oj();
+                    var layer = new LegacyLayerRecord();
                     if (layer.Process(reader) != 0) {
                         reader.SeekInt64(start + size);
                         return -1;
@@ -872,13 +872,13 @@ namespace BrivaTia {
                 }
                 var markerCount = reader.ReadInt32();
                 for (var index = 0; index < markerCount; index++) {
-                    var marker = new na();
+                    var marker = new LegacyMarkerRecord();
                     if (marker.Process(reader) != 0) {
                         reader.SeekInt64(start + size);
                         return -1;
                     }
                 }
-                level = new pw();
+                level = new VoltageRating();
             }
             else {
                 if (level.Process(reader) != 0) {
@@ -972,17 +972,17 @@ namespace BrivaTia {
             // The analysis defaults to none before version 5. The stored code picks both the type
             // and the concrete model, which then reads its own data.
             filterType = Severity.Trace;
-            analysis = new mz();
+            analysis = new NullSource();
             if (version >= 5) {
                 var analysisCode = reader.ReadInt32();
                 switch (analysisCode) {
                     case 0:
                         filterType = Severity.Trace;
-                        analysis = new mz();
+                        analysis = new NullSource();
                         break;
                     case 1:
                         filterType = Severity.Debug;
-                        analysis = new px();
+                        analysis = new OmnidirectionalSource();
                         break;
                     case 2:
                         filterType = Severity.Info;

@@ -148,7 +148,7 @@ namespace BrivaTia
             set { this.notes = value; }
         }
 
-        public lf Specs
+        public CabinetSpecs Specs
         {
             get { return this.specs; }
             set { this.specs = value; }
@@ -399,7 +399,7 @@ namespace BrivaTia
         /// <summary>
         /// Converts an exported speaker model into a balloon data object.
         /// </summary>
-        public static void FromExport(ArrayFile2 export, lf specs, SphericalMath.SymmetryGrid grid, Spectrum frequencies, out BalloonData balloon)
+        public static void FromExport(ArrayFile2 export, CabinetSpecs specs, SphericalMath.SymmetryGrid grid, Spectrum frequencies, out BalloonData balloon)
         {
             Spectrum catalogFrequencies = Catalog.Get(Catalog.CatalogKind.Hann);
             Spectrum resultFrequencies = null;
@@ -907,7 +907,7 @@ namespace BrivaTia
             string version = "";
             string importSource = "";
             DateTime importDate = DateTime.Now;
-            lf specs = new lf();
+            CabinetSpecs specs = new CabinetSpecs();
             Spectrum frequencies = null;
             SphericalMath.SymmetryGrid grid = new SphericalMath.SymmetryGrid();
 
@@ -1339,7 +1339,7 @@ namespace BrivaTia
         private string designer = "";
         private string origin = "";
         private string notes = "";
-        private lf specs = new lf();
+        private CabinetSpecs specs = new CabinetSpecs();
         private string manufacturer = "";
         private string copyright = "";
         private string distributor = "";

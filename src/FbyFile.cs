@@ -7,8 +7,8 @@ namespace BrivaTia {
         /// On failure, message explains why. items is always non-null, and stays empty when the
         /// load fails.
         /// </summary>
-        public static bool TryLoad(string path, out List<ro> items, out string message) {
-            items = new List<ro>();
+        public static bool TryLoad(string path, out List<FbyRecord> items, out string message) {
+            items = new List<FbyRecord>();
             message = path+" - file does not exist or is empty";
             byte[] content;
             if(FileStore2.TryReadAllBytes(path, out content)==false) return false;
@@ -38,10 +38,10 @@ namespace BrivaTia {
                 case 1:
                     // The first record after the header is read and discarded. Save writes a blank
                     // leading record to match, so Entries does not include it.
-                    ro item= new ro();
+                    FbyRecord item= new FbyRecord();
                     item.Process(buffer);
                     for (var index = 0; index < header.Entries; index++) {
-                        item = new ro();
+                        item = new FbyRecord();
                         item.Process(buffer);
                         items.Add(item);
                     }
@@ -53,7 +53,7 @@ namespace BrivaTia {
         /// Layout: header, one blank leading record, then each item. This matches what TryLoad
         /// expects for version 1.
         /// </summary>
-        public static void Save(string path, List<ro> items) {
+        public static void Save(string path, List<FbyRecord> items) {
             var buffer = new ByteBuffer();
             var header = new FileHeader();
             header.Signature = "EASE\u0003\0";
@@ -67,7 +67,7 @@ namespace BrivaTia {
             header.Stride = 232;
             header.TotalSize = 31;
             header.Write(buffer);
-            var leading= new ro();
+            var leading= new FbyRecord();
             leading.Write(buffer);
             for (var index=0; index<items.Count; index++) {
                 items[index].Write(buffer);
@@ -80,7 +80,7 @@ namespace BrivaTia {
         /// </summary>
         public static void ConvertGreenpoint() {
             var path = "u:/EASE40Data/GREENPOINT KOMPLETT KONV+LA/greenpoint komplett konv+la la anpass.fby";
-            List<ro> items;
+            List<FbyRecord> items;
             string message;
             var loaded = FbyFile.TryLoad(path, out items, out message);
             if (loaded == false) return;

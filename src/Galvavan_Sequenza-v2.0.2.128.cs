@@ -168,9 +168,9 @@ return this.Copy();
 		public static IComposite Create(Severity kind) {
 switch (kind) {
 case Severity.Trace:
-return new mz();
+return new NullSource();
 case Severity.Debug:
-return new px();
+return new OmnidirectionalSource();
 case Severity.Info:
 return new CircularPistonSource();
 case Severity.Error:
@@ -714,7 +714,7 @@ speaker.Process(buffer);
 		public SpeakerData() {
 		}
 	}
-	public class ItemList : CopyableList<oi> {
+	public class ItemList : CopyableList<TransformerTap> {
 		public ItemList Copy() {
 ItemList copy = new ItemList();
 this.CopyTo(copy);

@@ -10,7 +10,7 @@ namespace BrivaTia
 
 		private string description = "";
 
-		private pb table = new pb();
+		private SplayAngleList table = new SplayAngleList();
 
 		public LookupTable()
 		{
@@ -70,7 +70,7 @@ namespace BrivaTia
 			}
 		}
 
-		public pb Table
+		public SplayAngleList Table
 		{
 			get
 			{

@@ -8,7 +8,7 @@ namespace BrivaTia
 	/// </summary>
 	public class Panel2 : ISampleProcessor, ISampleWriter, IBoxed, IEditable, INamedValue, IDisplayable
 	{
-		private pm auxiliary;
+		private SourceDefinition auxiliary;
 
 		private Payload placement = new Payload();
 
@@ -94,7 +94,7 @@ namespace BrivaTia
 			}
 		}
 
-		public pm Auxiliary
+		public SourceDefinition Auxiliary
 		{
 			get
 			{

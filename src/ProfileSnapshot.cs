@@ -3,7 +3,7 @@ namespace BrivaTia
 	/// <summary>
 	/// The source definitions of the library, found by name from the sections that use them.
 	/// </summary>
-	public class ProfileSnapshot : CopyableList<pm>
+	public class ProfileSnapshot : CopyableList<SourceDefinition>
 	{
 		public ProfileSnapshot Clone()
 		{

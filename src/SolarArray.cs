@@ -124,7 +124,7 @@ namespace BrivaTia
 		/// power = b * depth / divisor * (value / length)^2 * width; with b=1, depth=8, divisor=1,
 		/// value=70.7, length=70.7, width=4, power is 32.
 		/// </summary>
-		public bool TryComputePower(oi element, double value, double divisor, double limit, out double root, out double power)
+		public bool TryComputePower(TransformerTap element, double value, double divisor, double limit, out double root, out double power)
 		{
 			double num = element.b * this.depth / divisor * (value * value / (this.length * this.length));
 			double num2 = num * this.width;
@@ -158,7 +158,7 @@ namespace BrivaTia
 			return list;
 		}
 
-		public string DescribePower(oi element, double value, double divisor)
+		public string DescribePower(TransformerTap element, double value, double divisor)
 		{
 			// The result of the check is ignored; only the computed power is used for the text.
 			this.TryComputePower(element, value, divisor, 1.01, out var _, out var power);

@@ -97,13 +97,13 @@ namespace BrivaTia.Tests
             Assert.Equal(0.2, ((CircularPistonSource)loaded.Analysis).Radius);
 
             // The library's record of the source definition carries the same data.
-            pm record = new pm { Name = "Top", Balloon = definition };
+            SourceDefinition record = new SourceDefinition { Name = "Top", Balloon = definition };
             record.a = path;
             ByteBuffer buffer = new ByteBuffer();
             record.Write(buffer);
             ByteBuffer input = new ByteBuffer();
             input.Load(buffer.ToArray());
-            pm back = new pm();
+            SourceDefinition back = new SourceDefinition();
             Assert.Equal(0, back.Process(input));
             Assert.Equal("Top", back.Name);
             Assert.Equal(path, back.a);
@@ -302,13 +302,13 @@ namespace BrivaTia.Tests
         }
 
         // A source definition with a uniform balloon and a flat sensitivity.
-        private static pm Definition(string name, double sensitivity)
+        private static SourceDefinition Definition(string name, double sensitivity)
         {
             Spectrum thirds = Catalog.Get(Catalog.CatalogKind.b);
             ArrayFile2 data = new ArrayFile2(name, "", ArrayFile2.ResolutionMode.ThirdOctave);
             data.Filter = new SpeakerArray2(new SphericalMath.SymmetryGrid(SphericalMath.SymmetryKind.Axial, false, 10, 10), thirds.Clone());
             data.SetSpectrum(Flat(thirds, sensitivity, 0));
-            pm definition = new pm { Name = name, Balloon = data };
+            SourceDefinition definition = new SourceDefinition { Name = name, Balloon = data };
             return definition;
         }
 
@@ -366,7 +366,7 @@ namespace BrivaTia.Tests
             // SPK holds a full sphere in 5 degree steps.
             SphericalMath.SymmetryGrid grid = new SphericalMath.SymmetryGrid(SphericalMath.SymmetryKind.None, false, 5, 5);
             BalloonData balloon;
-            BalloonData.FromExport(definition, new lf(), grid, Catalog.Get(Catalog.CatalogKind.c), out balloon);
+            BalloonData.FromExport(definition, new CabinetSpecs(), grid, Catalog.Get(Catalog.CatalogKind.c), out balloon);
             int band = balloon.Frequencies.d(1000);
             Assert.Equal(3.0, balloon.Balloons[band].Real[0, 6], 1);
             Assert.Equal(96.0, balloon.Sensitivity[band], 1);

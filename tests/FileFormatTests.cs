@@ -127,12 +127,12 @@ namespace BrivaTia.Tests
         [Fact]
         public void FbyFstAndFlmFilesKeepTheirRecords()
         {
-            ro item = new ro();
+            FbyRecord item = new FbyRecord();
             item.Data[0] = 1;
             item.Data[231] = 2;
             string fby = this.PathOf("a.fby");
-            FbyFile.Save(fby, new List<ro> { item });
-            Assert.True(FbyFile.TryLoad(fby, out List<ro> items, out string error), error);
+            FbyFile.Save(fby, new List<FbyRecord> { item });
+            Assert.True(FbyFile.TryLoad(fby, out List<FbyRecord> items, out string error), error);
             Assert.Equal(item.Data, Assert.Single(items).Data);
 
             byte[] shoebox = new byte[ShoeboxRecord.Size];

@@ -195,9 +195,9 @@ namespace BrivaTia.Tests
         {
             // A 70.7 V line into an 8 ohm loudspeaker of four units: full tap 32 W, half tap 16 W.
             var array = new SolarArray("Line", "L1", 4.0, 70.7, 8.0);
-            array.Elements.Add(new oi("full", 1.0));
-            array.Elements.Add(new oi("half", 0.5));
-            array.Elements.Add(new oi("double", 2.0));
+            array.Elements.Add(new TransformerTap("full", 1.0));
+            array.Elements.Add(new TransformerTap("half", 0.5));
+            array.Elements.Add(new TransformerTap("double", 2.0));
             double root, power;
             Assert.True(array.TryComputePower(array.Elements[1], 70.7, 1.0, 5.0, out root, out power));
             Assert.Equal(16.0, power, 9);

@@ -55,7 +55,7 @@ namespace BrivaTia.Tests
             item.Name = "Test array";
             item.Category = SpeakerItem.SpeakerKind.LineArray;
             Specification set = item.Set;
-            pm point = new pm();
+            SourceDefinition point = new SourceDefinition();
             point.Name = "Point";
             point.a = "<SPHERE>";
             set.Sources.Add(point);
@@ -68,11 +68,11 @@ namespace BrivaTia.Tests
             frame.Children.Add(new Bone("2", 0, 0.1, 0.1));
             set.FilterGroups.Add(frame);
             LookupTable hang = new LookupTable("F", "A", "F");
-            hang.Table.Add(new pb.Item(0.0));
-            hang.Table.Add(new pb.Item(-0.05));
+            hang.Table.Add(new SplayAngleList.Item(0.0));
+            hang.Table.Add(new SplayAngleList.Item(-0.05));
             set.Connectors.Add(hang);
             LookupTable link = new LookupTable("A", "B", "");
-            link.Table.Add(new pb.Item(0.1));
+            link.Table.Add(new SplayAngleList.Item(0.1));
             set.Connectors.Add(link);
             FrameLimits limit = new FrameLimits();
             limit.a = FrameLimits.EntryKind.MaximumCabinets;

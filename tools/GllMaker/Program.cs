@@ -18,7 +18,7 @@ namespace BrivaTia
 			LookupTable table = new LookupTable(upper, lower, frame);
 			foreach (double degree in degrees)
 			{
-				table.Table.Add(new pb.Item(degree * Math.PI / 180.0));
+				table.Table.Add(new SplayAngleList.Item(degree * Math.PI / 180.0));
 			}
 			return table;
 		}
@@ -122,7 +122,7 @@ namespace BrivaTia
 			item.Category = SpeakerItem.SpeakerKind.LineArray;
 			Specification set = item.Set;
 
-			pm point = new pm();
+			SourceDefinition point = new SourceDefinition();
 			point.Name = "Point";
 			point.a = "<SPHERE>";
 			set.Sources.Add(point);

@@ -4,7 +4,7 @@ namespace BrivaTia
 	/// A source definition of the library: its name, the path of its ".gss" file ("&lt;SPHERE&gt;"
 	/// needs none) and the loaded source data (Balloon). Sections link to it by name.
 	/// </summary>
-	public class pm : ISampleProcessor, ISampleWriter, IBoxed, IEditable, INamedValue, IDisplayable
+	public class SourceDefinition : ISampleProcessor, ISampleWriter, IBoxed, IEditable, INamedValue, IDisplayable
 	{
 		private string name = "";
 
@@ -12,16 +12,16 @@ namespace BrivaTia
 
 		private ArrayFile2 balloon;
 
-		public pm()
+		public SourceDefinition()
 		{
 		}
 
 		/// <summary>
 		/// The source data is shared with the copy, not duplicated.
 		/// </summary>
-		public pm Clone()
+		public SourceDefinition Clone()
 		{
-			pm copy = new pm();
+			SourceDefinition copy = new SourceDefinition();
 			copy.name = this.name;
 			copy.a = this.a;
 			copy.balloon = this.balloon;

@@ -5,13 +5,13 @@ namespace BrivaTia
 	/// size into the header, so an item is kept as a fixed block of 232 bytes that is read and
 	/// written back unchanged. A new item is all zero.
 	/// </summary>
-	public class ro : ISampleProcessor, ISampleWriter
+	public class FbyRecord : ISampleProcessor, ISampleWriter
 	{
 		private const int Size = 232;
 
-		private byte[] data = new byte[ro.Size];
+		private byte[] data = new byte[FbyRecord.Size];
 
-		public ro()
+		public FbyRecord()
 		{
 		}
 
@@ -25,18 +25,18 @@ namespace BrivaTia
 
 		public int Process(IIntegerReader reader)
 		{
-			byte[] bytes = reader.ReadBytes(ro.Size);
-			this.data = new byte[ro.Size];
+			byte[] bytes = reader.ReadBytes(FbyRecord.Size);
+			this.data = new byte[FbyRecord.Size];
 			if (bytes != null)
 			{
-				System.Array.Copy(bytes, this.data, System.Math.Min(bytes.Length, ro.Size));
+				System.Array.Copy(bytes, this.data, System.Math.Min(bytes.Length, FbyRecord.Size));
 			}
 			return 0;
 		}
 
 		public void Write(IIntegerWriter writer)
 		{
-			for (int i = 0; i < ro.Size; i++)
+			for (int i = 0; i < FbyRecord.Size; i++)
 			{
 				writer.WriteByte(this.data[i]);
 			}

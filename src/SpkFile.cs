@@ -5,7 +5,7 @@ namespace BrivaTia
 	/// handles): a FileHeader of kind "pk", a placeholder MotionClip and the MotionClip itself, the
 	/// same single-record layout FrameFile uses for frd files.
 	/// </summary>
-	public static class og
+	public static class SpkFile
 	{
 		private const string Kind = "pk";
 
@@ -35,7 +35,7 @@ namespace BrivaTia
 				error = "Unknown file version.";
 				return false;
 			}
-			if (fileHeader.Label != og.Kind || fileHeader.Entries != 1 || fileHeader.TotalSize != 31)
+			if (fileHeader.Label != SpkFile.Kind || fileHeader.Entries != 1 || fileHeader.TotalSize != 31)
 			{
 				error = "Unknown file format.";
 				return false;
@@ -68,7 +68,7 @@ namespace BrivaTia
 			fileHeader.Signature = "EASE\u0003\0";
 			fileHeader.Revision = 1;
 			fileHeader.Mode = 20;
-			fileHeader.Label = og.Kind;
+			fileHeader.Label = SpkFile.Kind;
 			fileHeader.Code = 1;
 			fileHeader.Width = 1;
 			fileHeader.Entries = 1;

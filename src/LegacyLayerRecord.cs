@@ -3,10 +3,10 @@ using System;
 namespace BrivaTia
 {
     /// <summary>
-    /// A marker entry of the version-0 source-definition record. Its content is no longer used: Process only
+    /// A layer entry of the version-0 source-definition record. Its content is no longer used: Process only
     /// checks the block header and steps over the block, so the records that follow stay aligned.
     /// </summary>
-    public class na : ISampleProcessor
+    public class LegacyLayerRecord : ISampleProcessor
     {
         public int Process(IIntegerReader reader)
         {

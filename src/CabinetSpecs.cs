@@ -6,7 +6,7 @@ namespace BrivaTia
     /// Cabinet details of a balloon, kept as entered text: a height, b width, c depth, d volume,
     /// e cabinet (enclosure type) and f weight.
     /// </summary>
-    public class lf
+    public class CabinetSpecs
     {
         public string a = "";
         public string b = "";

@@ -4,25 +4,25 @@ namespace BrivaTia
 	/// One tap of a line transformer: its label (a, e.g. "30 W") and its power factor (b), the
 	/// share of the transformer's rated power taken at this tap.
 	/// </summary>
-	public class oi : ISampleProcessor, ISampleWriter, IBoxed, IEditable, IDisplayable
+	public class TransformerTap : ISampleProcessor, ISampleWriter, IBoxed, IEditable, IDisplayable
 	{
 		public string a = "";
 
 		public double b = 1.0;
 
-		public oi()
+		public TransformerTap()
 		{
 		}
 
-		public oi(string label, double factor)
+		public TransformerTap(string label, double factor)
 		{
 			this.a = label;
 			this.b = factor;
 		}
 
-		public oi Clone()
+		public TransformerTap Clone()
 		{
-			return new oi(this.a, this.b);
+			return new TransformerTap(this.a, this.b);
 		}
 
 		public int Process(IIntegerReader reader)

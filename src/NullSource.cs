@@ -4,9 +4,9 @@ namespace BrivaTia
 	/// The "no model" directivity (analysis code 0): it adds nothing, so Compose returns null.
 	/// Its record holds no data beyond the frame.
 	/// </summary>
-	public class mz : ISampleProcessor, ISampleWriter, IEditable, IBoxed, IComposite
+	public class NullSource : ISampleProcessor, ISampleWriter, IEditable, IBoxed, IComposite
 	{
-		public mz()
+		public NullSource()
 		{
 		}
 
@@ -39,7 +39,7 @@ namespace BrivaTia
 
 		object IBoxed.GetValue()
 		{
-			return new mz();
+			return new NullSource();
 		}
 	}
 }

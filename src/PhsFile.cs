@@ -2,16 +2,16 @@ namespace BrivaTia
 {
 	/// <summary>
 	/// Reads and writes the phase file of an SPK loudspeaker (the "phs" file of the trio SpecFile
-	/// handles): the layout of the level file (nf) under the kind "hs", one PatchData phase grid
+	/// handles): the layout of the level file (LobFile) under the kind "hs", one PatchData phase grid
 	/// per band.
 	/// </summary>
-	public static class pj
+	public static class PhsFile
 	{
 		private const string Kind = "hs";
 
 		public static bool b(string path, out PatchData[] phases, out string error)
 		{
-			return nf.TryLoad(path, pj.Kind, out phases, out error);
+			return LobFile.TryLoad(path, PhsFile.Kind, out phases, out error);
 		}
 
 		/// <summary>
@@ -20,7 +20,7 @@ namespace BrivaTia
 		/// </summary>
 		public static bool c(string path, PatchData[] phases, bool failIfExists, out string error)
 		{
-			return nf.TrySave(path, pj.Kind, phases, failIfExists, out error);
+			return LobFile.TrySave(path, PhsFile.Kind, phases, failIfExists, out error);
 		}
 	}
 }

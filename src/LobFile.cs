@@ -3,15 +3,15 @@ namespace BrivaTia
 	/// <summary>
 	/// Reads and writes the level file of an SPK loudspeaker (the "lob" file of the trio SpecFile
 	/// handles): a FileHeader of kind "ob", a placeholder PatchData and then one PatchData balloon
-	/// grid per band. The phase file (pj) has the same layout with its own kind.
+	/// grid per band. The phase file (PhsFile) has the same layout with its own kind.
 	/// </summary>
-	public static class nf
+	public static class LobFile
 	{
 		private const string Kind = "ob";
 
 		public static bool b(string path, out PatchData[] boxes, out string error)
 		{
-			return nf.TryLoad(path, nf.Kind, out boxes, out error);
+			return LobFile.TryLoad(path, LobFile.Kind, out boxes, out error);
 		}
 
 		/// <summary>
@@ -20,7 +20,7 @@ namespace BrivaTia
 		/// </summary>
 		public static bool c(string path, PatchData[] boxes, bool failIfExists, out string error)
 		{
-			return nf.TrySave(path, nf.Kind, boxes, failIfExists, out error);
+			return LobFile.TrySave(path, LobFile.Kind, boxes, failIfExists, out error);
 		}
 
 		internal static bool TryLoad(string path, string kind, out PatchData[] records, out string error)

@@ -5,9 +5,9 @@ namespace BrivaTia
 	/// so Compose gives 0 dB and zero phase in every band. Its record holds no data beyond the
 	/// frame.
 	/// </summary>
-	public class px : ISampleProcessor, ISampleWriter, IEditable, IBoxed, IComposite
+	public class OmnidirectionalSource : ISampleProcessor, ISampleWriter, IEditable, IBoxed, IComposite
 	{
-		public px()
+		public OmnidirectionalSource()
 		{
 		}
 
@@ -44,7 +44,7 @@ namespace BrivaTia
 
 		object IBoxed.GetValue()
 		{
-			return new px();
+			return new OmnidirectionalSource();
 		}
 	}
 }

@@ -3,7 +3,7 @@ namespace BrivaTia
 	/// <summary>
 	/// The angle table of a connector: the splay angles (a, in radians) the connector allows.
 	/// </summary>
-	public class pb : ItemCollection<pb.Item>
+	public class SplayAngleList : ItemCollection<SplayAngleList.Item>
 	{
 		public class Item : ISampleProcessor, ISampleWriter, IBoxed
 		{
@@ -57,9 +57,9 @@ namespace BrivaTia
 			}
 		}
 
-		public pb Clone()
+		public SplayAngleList Clone()
 		{
-			pb copy = new pb();
+			SplayAngleList copy = new SplayAngleList();
 			this.CopyTo(copy);
 			return copy;
 		}

@@ -7,7 +7,7 @@ namespace BrivaTia
     /// maximum level is computed from, so it must be positive) and c the peak voltage. All three
     /// default to 2.828427 V (1 W into 8 ohm), the reference of the sensitivity.
     /// </summary>
-    public class pw : ISampleProcessor, ISampleWriter
+    public class VoltageRating : ISampleProcessor, ISampleWriter
     {
         public const double DefaultVoltage = 2.828427;
 
@@ -15,16 +15,16 @@ namespace BrivaTia
         public double b;
         public double c;
 
-        public pw()
+        public VoltageRating()
         {
             this.a = DefaultVoltage;
             this.b = DefaultVoltage;
             this.c = DefaultVoltage;
         }
 
-        public pw Clone()
+        public VoltageRating Clone()
         {
-            pw copy = new pw();
+            VoltageRating copy = new VoltageRating();
             copy.a = this.a;
             copy.b = this.b;
             copy.c = this.c;

@@ -5,9 +5,9 @@ namespace BrivaTia
     /// <summary>
     /// A frequency range in Hz, such as the evaluation band of a source definition.
     /// </summary>
-    public class hd
+    public class FrequencyRange
     {
-        public hd(double low, double high)
+        public FrequencyRange(double low, double high)
         {
         }
     }
