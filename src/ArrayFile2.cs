@@ -647,10 +647,10 @@ namespace BrivaTia {
         }
         public MainSection GetCorrection(Spectrum conditions) {
             // level.b is converted to dB with 20*log10, so it must be positive.
-            return weighting2.ComputeForMode(20 * Math.Log10(level.b), conditions);
+            return weighting2.ComputeForMode(20 * Math.Log10(level.MaxVoltage), conditions);
         }
         public double GetPressure() {
-            return level.b;
+            return level.MaxVoltage;
         }
         /// <summary>
         /// The directivity, responses and time shift of a source definition all refer to the

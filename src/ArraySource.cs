@@ -491,7 +491,7 @@ namespace BrivaTia
                 LookupTable table = specification.Connectors[connector];
                 for (int entry = 0; entry < table.Table.Count; entry++)
                 {
-                    angles.Add(new Tuple<string, double>(SplayLabel(table.Table[entry].a), table.Table[entry].a));
+                    angles.Add(new Tuple<string, double>(SplayLabel(table.Table[entry].Angle), table.Table[entry].Angle));
                 }
             }
             if (angles.Count == 0)

@@ -445,7 +445,7 @@ namespace BrivaTia
                 // 4 ohm this adds 10*log10(4/8) ≈ -3.0 dB. A Spacing of 0 gives negative infinity.
                 balloon.Sensitivity[band] = sensitivityLevels[band] + (10 * Math.Log10(export.Spacing / 8));
                 // Power is V²/R from the rated level and impedance. 20 V into 8 ohm gives 50 W.
-                balloon.MaxPower[band] = export.Level.b * export.Level.b / export.Spacing;
+                balloon.MaxPower[band] = export.Level.MaxVoltage * export.Level.MaxVoltage / export.Spacing;
                 if (hasImpedance)
                 {
                     balloon.Impedance[band] = impedanceValues[band];
@@ -621,12 +621,12 @@ namespace BrivaTia
             if (format == BalloonData.FileFormat.ClfText || format == BalloonData.FileFormat.EaseXhn)
             {
                 fileIo.SetText(FileImEx.TextType.Manufacturer, balloon.Origin);
-                fileIo.SetText(FileImEx.TextType.Height, balloon.Specs.a);
-                fileIo.SetText(FileImEx.TextType.Width, balloon.Specs.b);
-                fileIo.SetText(FileImEx.TextType.Depth, balloon.Specs.c);
-                fileIo.SetText(FileImEx.TextType.Volume, balloon.Specs.d);
-                fileIo.SetText(FileImEx.TextType.Cabinet, balloon.Specs.e);
-                fileIo.SetText(FileImEx.TextType.Weight, balloon.Specs.f);
+                fileIo.SetText(FileImEx.TextType.Height, balloon.Specs.Height);
+                fileIo.SetText(FileImEx.TextType.Width, balloon.Specs.Width);
+                fileIo.SetText(FileImEx.TextType.Depth, balloon.Specs.Depth);
+                fileIo.SetText(FileImEx.TextType.Volume, balloon.Specs.Volume);
+                fileIo.SetText(FileImEx.TextType.Cabinet, balloon.Specs.Cabinet);
+                fileIo.SetText(FileImEx.TextType.Weight, balloon.Specs.Weight);
                 fileIo.SetText(FileImEx.TextType.DataType, balloon.Manufacturer);
                 fileIo.SetText(FileImEx.TextType.Phase, balloon.Copyright);
                 fileIo.SetText(FileImEx.TextType.Fs, balloon.RatedPower.ToString());
@@ -815,7 +815,7 @@ namespace BrivaTia
             // The voltage comes from P = V²/R. For example, 100 W at 8 ohm gives √800 ≈ 28.3 V.
             double voltageSquared = ratedPower * ratedImpedance;
             model.Level.a = Math.Sqrt(voltageSquared);
-            model.Level.b = Math.Sqrt(voltageSquared);
+            model.Level.MaxVoltage = Math.Sqrt(voltageSquared);
             model.Level.c = Math.Sqrt(voltageSquared);
             float referenceImpedance = 8f;
             for (int band = 0; band < balloon.Frequencies.Count; band++)
@@ -988,12 +988,12 @@ namespace BrivaTia
                         {
                             importDate = originalDate;
                         }
-                        specs.a = fileIo.GetText(FileImEx.TextType.Height);
-                        specs.c = fileIo.GetText(FileImEx.TextType.Depth);
-                        specs.b = fileIo.GetText(FileImEx.TextType.Width);
-                        specs.d = fileIo.GetText(FileImEx.TextType.Volume);
-                        specs.e = fileIo.GetText(FileImEx.TextType.Cabinet);
-                        specs.f = fileIo.GetText(FileImEx.TextType.Weight);
+                        specs.Height = fileIo.GetText(FileImEx.TextType.Height);
+                        specs.Depth = fileIo.GetText(FileImEx.TextType.Depth);
+                        specs.Width = fileIo.GetText(FileImEx.TextType.Width);
+                        specs.Volume = fileIo.GetText(FileImEx.TextType.Volume);
+                        specs.Cabinet = fileIo.GetText(FileImEx.TextType.Cabinet);
+                        specs.Weight = fileIo.GetText(FileImEx.TextType.Weight);
                         fileIo.GetMaxPower(ref maxPowerValues);
                         fileIo.GetSensitivity(ref sensitivityValues);
                         fileIo.GetImpedance(ref impedanceValues);

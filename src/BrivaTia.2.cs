@@ -248,7 +248,7 @@ namespace BrivaTia
                 if (num2 >= 0)
                 {
                     int key2 = specification.Connectors[num2].FindClosestIndex(this.Frames[j].Frequency);
-                    a = specification.Connectors[num2].Table[key2].a;
+                    a = specification.Connectors[num2].Table[key2].Angle;
                     this.Frames[j].Frequency = a;
                 }
                 else
@@ -268,7 +268,7 @@ namespace BrivaTia
                         this.Frames[j].Reinitialize(specification.BoxTypes[k].Name, specification.BoxTypes[k].Sections.Count);
                         specification.LoadConnector(this.Frames[j]);
                         int key3 = specification.Connectors[num2].FindClosestIndex(this.Frames[j].Frequency);
-                        a = specification.Connectors[num2].Table[key3].a;
+                        a = specification.Connectors[num2].Table[key3].Angle;
                         this.Frames[j].Frequency = a;
                     }
                     else
@@ -398,7 +398,7 @@ namespace BrivaTia
                 num6 = -1;
             }
             int key = speakerItem.Set.Connectors[num7].FindClosestIndex(0.0);
-            double a = speakerItem.Set.Connectors[num7].Table[key].a;
+            double a = speakerItem.Set.Connectors[num7].Table[key].Angle;
             this.frames.Add(new JobConfig(item.Name, item.Sections.Count, a));
             if (num6 >= 0)
             {
@@ -436,7 +436,7 @@ namespace BrivaTia
                     // The angles step by 2 degrees converted to radians (0.017453... per degree),
                     // so element n asks for 2n degrees. b selects the nearest table entry.
                     int key5 = speakerItem.Set.Connectors[num6].FindClosestIndex((double)(2.0 * num12 * 0.017453292519943295));
-                    double a2 = speakerItem.Set.Connectors[num6].Table[key5].a;
+                    double a2 = speakerItem.Set.Connectors[num6].Table[key5].Angle;
                     this.frames.Add(new JobConfig(item.Name, item.Sections.Count, a2));
                 }
             }

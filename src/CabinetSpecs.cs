@@ -3,16 +3,16 @@ using System;
 namespace BrivaTia
 {
     /// <summary>
-    /// Cabinet details of a balloon, kept as entered text: a height, b width, c depth, d volume,
-    /// e cabinet (enclosure type) and f weight.
+    /// Cabinet details of a balloon, kept as entered text: height, width, depth, volume,
+    /// cabinet (enclosure type) and weight.
     /// </summary>
     public class CabinetSpecs
     {
-        public string a = "";
-        public string b = "";
-        public string c = "";
-        public string d = "";
-        public string e = "";
-        public string f = "";
+        public string Height = "";
+        public string Width = "";
+        public string Depth = "";
+        public string Volume = "";
+        public string Cabinet = "";
+        public string Weight = "";
     }
 }

@@ -9,7 +9,7 @@ namespace BrivaTia
 	{
 		private const string Kind = "ob";
 
-		public static bool b(string path, out PatchData[] boxes, out string error)
+		public static bool TryRead(string path, out PatchData[] boxes, out string error)
 		{
 			return LobFile.TryLoad(path, LobFile.Kind, out boxes, out error);
 		}
@@ -18,7 +18,7 @@ namespace BrivaTia
 		/// With failIfExists an existing file is left alone and the save fails; otherwise it is
 		/// overwritten.
 		/// </summary>
-		public static bool c(string path, PatchData[] boxes, bool failIfExists, out string error)
+		public static bool TryWrite(string path, PatchData[] boxes, bool failIfExists, out string error)
 		{
 			return LobFile.TrySave(path, LobFile.Kind, boxes, failIfExists, out error);
 		}

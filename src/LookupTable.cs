@@ -92,7 +92,7 @@ namespace BrivaTia
 			double num2 = 0.0;
 			for (int i = 0; i < this.Table.Count; i++)
 			{
-				double num3 = Math.Abs(value - this.Table[i].a);
+				double num3 = Math.Abs(value - this.Table[i].Angle);
 				// The first entry seeds the best distance so no sentinel value is needed.
 				if (i == 0)
 				{

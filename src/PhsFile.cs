@@ -9,7 +9,7 @@ namespace BrivaTia
 	{
 		private const string Kind = "hs";
 
-		public static bool b(string path, out PatchData[] phases, out string error)
+		public static bool TryRead(string path, out PatchData[] phases, out string error)
 		{
 			return LobFile.TryLoad(path, PhsFile.Kind, out phases, out error);
 		}
@@ -18,7 +18,7 @@ namespace BrivaTia
 		/// With failIfExists an existing file is left alone and the save fails; otherwise it is
 		/// overwritten.
 		/// </summary>
-		public static bool c(string path, PatchData[] phases, bool failIfExists, out string error)
+		public static bool TryWrite(string path, PatchData[] phases, bool failIfExists, out string error)
 		{
 			return LobFile.TrySave(path, PhsFile.Kind, phases, failIfExists, out error);
 		}

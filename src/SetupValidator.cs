@@ -70,7 +70,7 @@ namespace BrivaTia
     {
       for (int index = 0; index < this.item.Set.Sources.Count; index++)
       {
-        string path = this.item.Set.Sources[index].a;
+        string path = this.item.Set.Sources[index].FilePath;
         if (path == "")
         {
           errors = errors + "Source Definition " + this.item.Set.Sources[index].Name + " : file not specified" + Environment.NewLine;

@@ -126,7 +126,7 @@ namespace BrivaTia
 		/// </summary>
 		public bool TryComputePower(TransformerTap element, double value, double divisor, double limit, out double root, out double power)
 		{
-			double num = element.b * this.depth / divisor * (value * value / (this.length * this.length));
+			double num = element.PowerFactor * this.depth / divisor * (value * value / (this.length * this.length));
 			double num2 = num * this.width;
 			power = num2;
 			// root is sqrt(power * divisor), so 32 with divisor 1 gives about 5.66.
@@ -164,7 +164,7 @@ namespace BrivaTia
 			this.TryComputePower(element, value, divisor, 1.01, out var _, out var power);
 			// Rounded to whole watts, so 31.6 displays as 32 W.
 			double num = Math.Round(power);
-			return num.ToString("0") + " W (at " + element.a + ")";
+			return num.ToString("0") + " W (at " + element.Label + ")";
 		}
 
 		public int Process(IIntegerReader reader)

@@ -8,7 +8,7 @@ namespace BrivaTia
 	{
 		private string name = "";
 
-		public string a = "";
+		public string FilePath = "";
 
 		private ArrayFile2 balloon;
 
@@ -23,7 +23,7 @@ namespace BrivaTia
 		{
 			SourceDefinition copy = new SourceDefinition();
 			copy.name = this.name;
-			copy.a = this.a;
+			copy.FilePath = this.FilePath;
 			copy.balloon = this.balloon;
 			return copy;
 		}
@@ -86,7 +86,7 @@ namespace BrivaTia
 			if (version >= 0)
 			{
 				this.name = reader.ReadString();
-				this.a = reader.ReadString();
+				this.FilePath = reader.ReadString();
 				this.balloon = null;
 				if (reader.ReadInt32() != 0)
 				{
@@ -110,7 +110,7 @@ namespace BrivaTia
 			writer.WriteInt16(0);
 			writer.WriteInt16(0);
 			writer.WriteString(this.name);
-			writer.WriteString(this.a);
+			writer.WriteString(this.FilePath);
 			writer.WriteInt32(this.balloon != null ? 1 : 0);
 			if (this.balloon != null)
 			{

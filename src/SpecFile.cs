@@ -15,7 +15,7 @@ namespace BrivaTia
 				return false;
 			}
 			MotionClip header;
-			if (!SpkFile.b(path, out header, out error))
+			if (!SpkFile.TryRead(path, out header, out error))
 			{
 				return false;
 			}
@@ -24,7 +24,7 @@ namespace BrivaTia
 			PatchData[] boxes;
 			if (FileStore2.k(path))
 			{
-				if (!LobFile.b(path, out boxes, out error))
+				if (!LobFile.TryRead(path, out boxes, out error))
 				{
 					return false;
 				}
@@ -39,7 +39,7 @@ namespace BrivaTia
 			{
 				string phaseError = "";
 				// An unreadable phase file is not fatal; defaults replace it.
-				if (!PhsFile.b(path, out phases, out phaseError))
+				if (!PhsFile.TryRead(path, out phases, out phaseError))
 				{
 					phases = null;
 				}
@@ -67,17 +67,17 @@ namespace BrivaTia
 		public static bool TrySave(string path, SpecFile file, out string error)
 		{
 			error = "";
-			if (!SpkFile.c(path, file.Header, false, out error))
+			if (!SpkFile.TryWrite(path, file.Header, false, out error))
 			{
 				return false;
 			}
 			path = FileStore2.l(path, "lob");
-			if (!LobFile.c(path, file.Boxes, false, out error))
+			if (!LobFile.TryWrite(path, file.Boxes, false, out error))
 			{
 				return false;
 			}
 			path = FileStore2.l(path, "phs");
-			if (!PhsFile.c(path, file.Phases, false, out error))
+			if (!PhsFile.TryWrite(path, file.Phases, false, out error))
 			{
 				return false;
 			}

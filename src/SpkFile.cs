@@ -12,7 +12,7 @@ namespace BrivaTia
 		/// <summary>
 		/// Loads the MotionClip from path. header is never null; on failure error says why.
 		/// </summary>
-		public static bool b(string path, out MotionClip header, out string error)
+		public static bool TryRead(string path, out MotionClip header, out string error)
 		{
 			header = new MotionClip();
 			error = path + " - file does not exist or is empty";
@@ -51,7 +51,7 @@ namespace BrivaTia
 		/// Saves header to path. With failIfExists an existing file is left alone and the save
 		/// fails; otherwise it is overwritten.
 		/// </summary>
-		public static bool c(string path, MotionClip header, bool failIfExists, out string error)
+		public static bool TryWrite(string path, MotionClip header, bool failIfExists, out string error)
 		{
 			error = "";
 			if (failIfExists && FileStore2.k(path))

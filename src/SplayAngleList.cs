@@ -1,13 +1,13 @@
 namespace BrivaTia
 {
 	/// <summary>
-	/// The angle table of a connector: the splay angles (a, in radians) the connector allows.
+	/// The angle table of a connector: the splay angles (Angle, in radians) the connector allows.
 	/// </summary>
 	public class SplayAngleList : ItemCollection<SplayAngleList.Item>
 	{
 		public class Item : ISampleProcessor, ISampleWriter, IBoxed
 		{
-			public double a;
+			public double Angle;
 
 			public Item()
 			{
@@ -15,7 +15,7 @@ namespace BrivaTia
 
 			public Item(double angle)
 			{
-				this.a = angle;
+				this.Angle = angle;
 			}
 
 			public int Process(IIntegerReader reader)
@@ -35,7 +35,7 @@ namespace BrivaTia
 				short version = reader.ReadInt16();
 				if (version >= 0)
 				{
-					this.a = reader.ReadDouble();
+					this.Angle = reader.ReadDouble();
 				}
 				reader.SeekInt64(start + length);
 				return 0;
@@ -47,13 +47,13 @@ namespace BrivaTia
 				scope.Begin();
 				writer.WriteInt16(0);
 				writer.WriteInt16(0);
-				writer.WriteDouble(this.a);
+				writer.WriteDouble(this.Angle);
 				scope.End();
 			}
 
 			object IBoxed.GetValue()
 			{
-				return new Item(this.a);
+				return new Item(this.Angle);
 			}
 		}
 

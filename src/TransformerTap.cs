@@ -1,14 +1,14 @@
 namespace BrivaTia
 {
 	/// <summary>
-	/// One tap of a line transformer: its label (a, e.g. "30 W") and its power factor (b), the
+	/// One tap of a line transformer: its label (e.g. "30 W") and its power factor, the
 	/// share of the transformer's rated power taken at this tap.
 	/// </summary>
 	public class TransformerTap : ISampleProcessor, ISampleWriter, IBoxed, IEditable, IDisplayable
 	{
-		public string a = "";
+		public string Label = "";
 
-		public double b = 1.0;
+		public double PowerFactor = 1.0;
 
 		public TransformerTap()
 		{
@@ -16,13 +16,13 @@ namespace BrivaTia
 
 		public TransformerTap(string label, double factor)
 		{
-			this.a = label;
-			this.b = factor;
+			this.Label = label;
+			this.PowerFactor = factor;
 		}
 
 		public TransformerTap Clone()
 		{
-			return new TransformerTap(this.a, this.b);
+			return new TransformerTap(this.Label, this.PowerFactor);
 		}
 
 		public int Process(IIntegerReader reader)
@@ -42,8 +42,8 @@ namespace BrivaTia
 			short flag = reader.ReadInt16();
 			if (flag >= 0)
 			{
-				this.a = reader.ReadString();
-				this.b = reader.ReadDouble();
+				this.Label = reader.ReadString();
+				this.PowerFactor = reader.ReadDouble();
 			}
 			reader.SeekInt64(start + length);
 			return 0;
@@ -55,8 +55,8 @@ namespace BrivaTia
 			scope.Begin();
 			writer.WriteInt16(0);
 			writer.WriteInt16(0);
-			writer.WriteString(this.a);
-			writer.WriteDouble(this.b);
+			writer.WriteString(this.Label);
+			writer.WriteDouble(this.PowerFactor);
 			scope.End();
 		}
 

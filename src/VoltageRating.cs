@@ -3,7 +3,7 @@ using System;
 namespace BrivaTia
 {
     /// <summary>
-    /// Input voltage ratings of a source in volts: a the continuous, b the maximum (the one the
+    /// Input voltage ratings of a source in volts: a the continuous, MaxVoltage the maximum (the one the
     /// maximum level is computed from, so it must be positive) and c the peak voltage. All three
     /// default to 2.828427 V (1 W into 8 ohm), the reference of the sensitivity.
     /// </summary>
@@ -12,13 +12,13 @@ namespace BrivaTia
         public const double DefaultVoltage = 2.828427;
 
         public double a;
-        public double b;
+        public double MaxVoltage;
         public double c;
 
         public VoltageRating()
         {
             this.a = DefaultVoltage;
-            this.b = DefaultVoltage;
+            this.MaxVoltage = DefaultVoltage;
             this.c = DefaultVoltage;
         }
 
@@ -26,13 +26,13 @@ namespace BrivaTia
         {
             VoltageRating copy = new VoltageRating();
             copy.a = this.a;
-            copy.b = this.b;
+            copy.MaxVoltage = this.MaxVoltage;
             copy.c = this.c;
             return copy;
         }
 
         /// <summary>
-        /// Block layout: version 0 and revision 0 as Int16, then a, b and c as Doubles.
+        /// Block layout: version 0 and revision 0 as Int16, then a, MaxVoltage and c as Doubles.
         /// </summary>
         public void Write(IIntegerWriter writer)
         {
@@ -41,7 +41,7 @@ namespace BrivaTia
             writer.WriteInt16((short)0);
             writer.WriteInt16((short)0);
             writer.WriteDouble(this.a);
-            writer.WriteDouble(this.b);
+            writer.WriteDouble(this.MaxVoltage);
             writer.WriteDouble(this.c);
             scope.End();
         }
@@ -64,7 +64,7 @@ namespace BrivaTia
             if (revision >= 0)
             {
                 this.a = reader.ReadDouble();
-                this.b = reader.ReadDouble();
+                this.MaxVoltage = reader.ReadDouble();
                 this.c = reader.ReadDouble();
             }
             reader.SeekInt64(start + length);

@@ -98,7 +98,7 @@ namespace BrivaTia.Tests
 
             // The library's record of the source definition carries the same data.
             SourceDefinition record = new SourceDefinition { Name = "Top", Balloon = definition };
-            record.a = path;
+            record.FilePath = path;
             ByteBuffer buffer = new ByteBuffer();
             record.Write(buffer);
             ByteBuffer input = new ByteBuffer();
@@ -106,7 +106,7 @@ namespace BrivaTia.Tests
             SourceDefinition back = new SourceDefinition();
             Assert.Equal(0, back.Process(input));
             Assert.Equal("Top", back.Name);
-            Assert.Equal(path, back.a);
+            Assert.Equal(path, back.FilePath);
             Assert.Equal(-3.0, LevelAt(back.Balloon.Filter.GetSpeaker(0, 3), 1000), 2);
 
             // A file without the signature is refused.
@@ -350,7 +350,7 @@ namespace BrivaTia.Tests
 
             // Maximum level at 1 m: 90 dB at 2.83 V driven with 28.3 V is 110 dB; a section whose
             // filter raises the level by 6 dB reaches its limit 6 dB earlier.
-            left.Auxiliary.Balloon.Level.b = 28.28427;
+            left.Auxiliary.Balloon.Level.MaxVoltage = 28.28427;
             config.GetPrimary(1).Gain = 6;
             config.ClearEnvironment();
             Assert.Equal(104.0, box.MinimumResponse(config, thirds).ValueAt(0.0), 1);

@@ -205,7 +205,7 @@ namespace BrivaTia.Tests
             Assert.Equal("32 W (at full)", array.DescribePower(array.Elements[0], 70.7, 1.0));
             // The limit is per unit: 8 W x 4 units keeps the 32 W and 16 W taps and drops the 64 W one.
             ItemList taps = array.FilterByPower(70.7, 1.0, 8.0);
-            Assert.Equal(new[] { "full", "half" }, Enumerable.Range(0, taps.Count).Select(i => taps[i].a));
+            Assert.Equal(new[] { "full", "half" }, Enumerable.Range(0, taps.Count).Select(i => taps[i].Label));
             Assert.Equal(3, array.Elements.Count);
         }
 

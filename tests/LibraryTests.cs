@@ -57,7 +57,7 @@ namespace BrivaTia.Tests
             Specification set = item.Set;
             SourceDefinition point = new SourceDefinition();
             point.Name = "Point";
-            point.a = "<SPHERE>";
+            point.FilePath = "<SPHERE>";
             set.Sources.Add(point);
             set.BoxTypes.Add(MakeBox("A", 20));
             set.BoxTypes.Add(MakeBox("B", 30));
@@ -112,14 +112,14 @@ namespace BrivaTia.Tests
 
             Assert.Equal(2, set.Connectors.Count);
             Assert.Equal(new[] { "F", "A", "F" }, new[] { set.Connectors[0].Identifier, set.Connectors[0].Category, set.Connectors[0].Description });
-            Assert.Equal(new[] { 0.0, -0.05 }, Enumerable.Range(0, set.Connectors[0].Table.Count).Select(i => set.Connectors[0].Table[i].a));
+            Assert.Equal(new[] { 0.0, -0.05 }, Enumerable.Range(0, set.Connectors[0].Table.Count).Select(i => set.Connectors[0].Table[i].Angle));
             Assert.Equal("", set.Connectors[1].Description);
             Assert.Equal(1, set.Connectors.FindIndex("A", "B", "F"));
 
             Assert.Equal(1, set.Limits.Count);
             Assert.Equal(0, set.Limits.IndexOfEntry("F", FrameLimits.EntryKind.MaximumCabinets));
             Assert.Equal(6, set.Limits[0].Value);
-            Assert.Equal("<SPHERE>", set.Sources[0].a);
+            Assert.Equal("<SPHERE>", set.Sources[0].FilePath);
 
             // Every record reads what it wrote: saved again, the library gives the same bytes.
             string again = Path.Combine(folder, "again.gll");
@@ -270,7 +270,7 @@ namespace BrivaTia.Tests
 
             // A source definition whose file is not beside the library.
             string library = Path.Combine(folder, "test.gll");
-            item.Set.Sources[0].a = "horn.gss";
+            item.Set.Sources[0].FilePath = "horn.gss";
             Assert.Equal(SetupValidator.ValidationResult.Failure, new SetupValidator(item).ValidateSources(library, ref warnings, ref errors));
             Assert.Contains("Source Definition Point", errors);
             Assert.Contains("horn.gss", errors);

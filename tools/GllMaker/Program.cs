@@ -124,7 +124,7 @@ namespace BrivaTia
 
 			SourceDefinition point = new SourceDefinition();
 			point.Name = "Point";
-			point.a = "<SPHERE>";
+			point.FilePath = "<SPHERE>";
 			set.Sources.Add(point);
 			ConfigEntry filter = new ConfigEntry("Filter");
 			filter.Options.Add(new ArraySourceEntry("Flat", "", new ParameterSet()));
