@@ -47,7 +47,7 @@ namespace BrivaTia
             oResult = atomicResult;
             bCoordinatesImageCompliant = false;
 
-            if (!FileStore2.k(FilePath))
+            if (!FileStore2.FileExists(FilePath))
             {
                 sErrorString = LoadDetails.Failure("Could not find file!");
                 return sErrorString.a;

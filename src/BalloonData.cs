@@ -573,7 +573,7 @@ namespace BrivaTia
         {
             LoadDetails details = default(LoadDetails);
             string extension = GetFileExtension(format);
-            path = FileStore2.l(path, extension);
+            path = FileStore2.ChangeExtension(path, extension);
             warnings = "";
             error = "";
             // SPK is written by its own writer, so none of the metadata, warning or symmetry
@@ -881,7 +881,7 @@ namespace BrivaTia
             double[,] phaseValues = null;
             balloon = null;
             error = "";
-            string extension = FileStore2.f(path, false).ToLower();
+            string extension = FileStore2.GetExtension(path, false).ToLower();
             if (extension != GetFileExtension(BalloonData.FileFormat.EaseSpk) && extension != GetFileExtension(BalloonData.FileFormat.EaseXhn) && extension != GetFileExtension(BalloonData.FileFormat.Cadp2Gdf) && extension != GetFileExtension(BalloonData.FileFormat.UlyssesUnf) && extension != GetFileExtension(BalloonData.FileFormat.ClfText))
             {
                 error = "Unknown file format!";

@@ -40,183 +40,183 @@ namespace BrivaTia
 		}
 
 		/// <summary> True when an array or collection is stored under the key. </summary>
-		internal bool a(ConfigKey key)
+		internal bool Contains(ConfigKey key)
 		{
 			return this.entries.ContainsKey(key.ToText());
 		}
 
 		/// <summary> Keeps <paramref name="data"/> (the memory store's bytes) and writes the file. </summary>
-		internal void b(byte[] data)
+		internal void SaveMemoryData(byte[] data)
 		{
 			this.memoryData = data;
 			this.WriteFile();
 		}
 
 		/// <summary> The memory store's bytes last written or read; null when there are none. </summary>
-		internal byte[] c()
+		internal byte[] GetMemoryData()
 		{
 			return this.memoryData;
 		}
 
 		#region arrays
-		internal void d(ConfigKey key, bool[] values)
+		internal void PutArray(ConfigKey key, bool[] values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void e(ConfigKey key, short[] values)
+		internal void PutArray(ConfigKey key, short[] values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void f(ConfigKey key, ushort[] values)
+		internal void PutArray(ConfigKey key, ushort[] values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void g(ConfigKey key, int[] values)
+		internal void PutArray(ConfigKey key, int[] values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void h(ConfigKey key, uint[] values)
+		internal void PutArray(ConfigKey key, uint[] values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void i(ConfigKey key, long[] values)
+		internal void PutArray(ConfigKey key, long[] values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void j(ConfigKey key, ulong[] values)
+		internal void PutArray(ConfigKey key, ulong[] values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void k(ConfigKey key, float[] values)
+		internal void PutArray(ConfigKey key, float[] values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void l(ConfigKey key, double[] values)
+		internal void PutArray(ConfigKey key, double[] values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void m(ConfigKey key, byte[] values)
+		internal void PutArray(ConfigKey key, byte[] values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void n(ConfigKey key, sbyte[] values)
+		internal void PutArray(ConfigKey key, sbyte[] values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void o(ConfigKey key, decimal[] values)
+		internal void PutArray(ConfigKey key, decimal[] values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void p(ConfigKey key, char[] values)
+		internal void PutArray(ConfigKey key, char[] values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void q(ConfigKey key, string[] values)
+		internal void PutArray(ConfigKey key, string[] values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void r(ConfigKey key, Complex[] values)
+		internal void PutArray(ConfigKey key, Complex[] values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void ah<T>(ConfigKey key, T[] values) where T : struct
+		internal void PutArray<T>(ConfigKey key, T[] values) where T : struct
 		{
 			this.Store(key, values);
 		}
 		#endregion
 
 		#region collections
-		internal void s(ConfigKey key, ICollection<bool> values)
+		internal void PutCollection(ConfigKey key, ICollection<bool> values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void t(ConfigKey key, ICollection<short> values)
+		internal void PutCollection(ConfigKey key, ICollection<short> values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void u(ConfigKey key, ICollection<ushort> values)
+		internal void PutCollection(ConfigKey key, ICollection<ushort> values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void v(ConfigKey key, ICollection<int> values)
+		internal void PutCollection(ConfigKey key, ICollection<int> values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void w(ConfigKey key, ICollection<uint> values)
+		internal void PutCollection(ConfigKey key, ICollection<uint> values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void x(ConfigKey key, ICollection<long> values)
+		internal void PutCollection(ConfigKey key, ICollection<long> values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void y(ConfigKey key, ICollection<ulong> values)
+		internal void PutCollection(ConfigKey key, ICollection<ulong> values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void z(ConfigKey key, ICollection<float> values)
+		internal void PutCollection(ConfigKey key, ICollection<float> values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void aa(ConfigKey key, ICollection<double> values)
+		internal void PutCollection(ConfigKey key, ICollection<double> values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void ab(ConfigKey key, ICollection<byte> values)
+		internal void PutCollection(ConfigKey key, ICollection<byte> values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void ac(ConfigKey key, ICollection<sbyte> values)
+		internal void PutCollection(ConfigKey key, ICollection<sbyte> values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void ad(ConfigKey key, ICollection<decimal> values)
+		internal void PutCollection(ConfigKey key, ICollection<decimal> values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void ae(ConfigKey key, ICollection<char> values)
+		internal void PutCollection(ConfigKey key, ICollection<char> values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void af(ConfigKey key, ICollection<string> values)
+		internal void PutCollection(ConfigKey key, ICollection<string> values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void ag(ConfigKey key, ICollection<Complex> values)
+		internal void PutCollection(ConfigKey key, ICollection<Complex> values)
 		{
 			this.Store(key, values);
 		}
 
-		internal void ai<T>(ConfigKey key, ICollection<T> values) where T : struct
+		internal void PutCollection<T>(ConfigKey key, ICollection<T> values) where T : struct
 		{
 			this.Store(key, values);
 		}
@@ -227,7 +227,7 @@ namespace BrivaTia
 		/// The array under the key. Every element is stored with its type, so the element size the
 		/// caller passes is not needed for decoding.
 		/// </summary>
-		internal T[] aj<T>(ConfigKey key, int elementSize)
+		internal T[] GetArray<T>(ConfigKey key, int elementSize)
 		{
 			object[] stored = this.Get(key);
 			T[] values = new T[stored.Length];
@@ -237,22 +237,22 @@ namespace BrivaTia
 		}
 
 		/// <summary> Clears <paramref name="target"/> and fills it with the entry under the key. </summary>
-		internal void ak<T>(ConfigKey key, ICollection<T> target, int elementSize)
+		internal void GetCollection<T>(ConfigKey key, ICollection<T> target, int elementSize)
 		{
-			T[] values = this.aj<T>(key, elementSize);
+			T[] values = this.GetArray<T>(key, elementSize);
 			target.Clear();
 			foreach (T value in values)
 				target.Add(value);
 		}
 
-		internal T[] al<T>(ConfigKey key) where T : struct
+		internal T[] GetArray<T>(ConfigKey key) where T : struct
 		{
-			return this.aj<T>(key, 0);
+			return this.GetArray<T>(key, 0);
 		}
 
-		internal void am<T>(ConfigKey key, ICollection<T> target) where T : struct
+		internal void GetCollection<T>(ConfigKey key, ICollection<T> target) where T : struct
 		{
-			this.ak<T>(key, target, 0);
+			this.GetCollection<T>(key, target, 0);
 		}
 		#endregion
 

@@ -41,7 +41,7 @@ namespace BrivaTia
 		/// <summary>
 		/// True when the file exists.
 		/// </summary>
-		public static bool k(string path)
+		public static bool FileExists(string path)
 		{
 			return !string.IsNullOrEmpty(path) && File.Exists(path);
 		}
@@ -49,7 +49,7 @@ namespace BrivaTia
 		/// <summary>
 		/// The path with its extension replaced; the extension may be given with or without dot.
 		/// </summary>
-		public static string l(string path, string extension)
+		public static string ChangeExtension(string path, string extension)
 		{
 			extension = extension ?? "";
 			if (extension.Length > 0 && !extension.StartsWith("."))
@@ -86,7 +86,7 @@ namespace BrivaTia
 		/// <summary>
 		/// The extension of the path, with the dot when withDot is true.
 		/// </summary>
-		public static string f(string path, bool withDot)
+		public static string GetExtension(string path, bool withDot)
 		{
 			string extension = Path.GetExtension(path ?? "") ?? "";
 			if (!withDot && extension.StartsWith("."))

@@ -17,7 +17,7 @@ namespace BrivaTia
 		public override void PutObject<T>(ConfigKey key, T value)
 		{
 			// call our helper to do it
-			this.memoryStore.q<T>(key, value);
+			this.memoryStore.PutValue<T>(key, value);
 		}
 		/// <summary>
 		/// A null array is recorded as a null marker in memory instead of being written to the
@@ -29,12 +29,12 @@ namespace BrivaTia
 			if (values == null)
 			{
 				// call our helper to do it
-				this.memoryStore.y(key);
+				this.memoryStore.WriteNull(key);
 			}
 			else
 			{
 				// call our helper to do it
-				this.fileStore.ah<T>(key, values);
+				this.fileStore.PutArray<T>(key, values);
 			}
 		}
 		/// <summary>
@@ -48,7 +48,7 @@ namespace BrivaTia
 			}
 
 			// call our helper to do it
-			this.fileStore.ai<T>(key, values);
+			this.fileStore.PutCollection<T>(key, values);
 		}
 		#endregion
 
@@ -60,7 +60,7 @@ namespace BrivaTia
 		public override void PutValue(ConfigKey key, bool value)
 		{
 			// call our helper to do it
-			this.memoryStore.a(key, value);
+			this.memoryStore.PutValue(key, value);
 		}
 		/// <summary>
 		/// Passing null stores a null marker in memory, so a later read returns null rather than
@@ -72,12 +72,12 @@ namespace BrivaTia
 			if (values == null)
 			{
 				// call our helper to do it
-				this.memoryStore.y(key);
+				this.memoryStore.WriteNull(key);
 			}
 			else
 			{
 				// call our helper to do it
-				this.fileStore.d(key, values);
+				this.fileStore.PutArray(key, values);
 			}
 		}
 		/// <summary>
@@ -91,7 +91,7 @@ namespace BrivaTia
 			}
 
 			// call our helper to do it
-			this.fileStore.s(key, values);
+			this.fileStore.PutCollection(key, values);
 		}
 		#endregion
 
@@ -102,7 +102,7 @@ namespace BrivaTia
 		public override void PutValue(ConfigKey key, short value)
 		{
 			// call our helper to do it
-			this.memoryStore.b(key, value);
+			this.memoryStore.PutValue(key, value);
 		}
 		/// <summary>
 		/// A null array becomes a null marker in memory; a non-null array is written to the file
@@ -114,12 +114,12 @@ namespace BrivaTia
 			if (values == null)
 			{
 				// call our helper to do it
-				this.memoryStore.y(key);
+				this.memoryStore.WriteNull(key);
 			}
 			else
 			{
 				// call our helper to do it
-				this.fileStore.e(key, values);
+				this.fileStore.PutArray(key, values);
 			}
 		}
 		/// <summary>
@@ -133,7 +133,7 @@ namespace BrivaTia
 			}
 
 			// call our helper to do it
-			this.fileStore.t(key, values);
+			this.fileStore.PutCollection(key, values);
 		}
 		#endregion
 
@@ -144,7 +144,7 @@ namespace BrivaTia
 		public override void PutValue(ConfigKey key, ushort value)
 		{
 			// call our helper to do it
-			this.memoryStore.c(key, value);
+			this.memoryStore.PutValue(key, value);
 		}
 		/// <summary>
 		/// A null array becomes a null marker in memory; a non-null array is written to the file
@@ -156,12 +156,12 @@ namespace BrivaTia
 			if (values == null)
 			{
 				// call our helper to do it
-				this.memoryStore.y(key);
+				this.memoryStore.WriteNull(key);
 			}
 			else
 			{
 				// call our helper to do it
-				this.fileStore.f(key, values);
+				this.fileStore.PutArray(key, values);
 			}
 		}
 		/// <summary>
@@ -175,7 +175,7 @@ namespace BrivaTia
 			}
 
 			// call our helper to do it
-			this.fileStore.u(key, values);
+			this.fileStore.PutCollection(key, values);
 		}
 		#endregion
 
@@ -186,7 +186,7 @@ namespace BrivaTia
 		public override void PutValue(ConfigKey key, int value)
 		{
 			// call our helper to do it
-			this.memoryStore.d(key, value);
+			this.memoryStore.PutValue(key, value);
 		}
 		/// <summary>
 		/// A null array becomes a null marker in memory; a non-null array is written to the file
@@ -198,12 +198,12 @@ namespace BrivaTia
 			if (values == null)
 			{
 				// call our helper to do it
-				this.memoryStore.y(key);
+				this.memoryStore.WriteNull(key);
 			}
 			else
 			{
 				// call our helper to do it
-				this.fileStore.g(key, values);
+				this.fileStore.PutArray(key, values);
 			}
 		}
 		/// <summary>
@@ -217,7 +217,7 @@ namespace BrivaTia
 			}
 
 			// call our helper to do it
-			this.fileStore.v(key, values);
+			this.fileStore.PutCollection(key, values);
 		}
 		#endregion
 
@@ -228,7 +228,7 @@ namespace BrivaTia
 		public override void PutValue(ConfigKey key, uint value)
 		{
 			// call our helper to do it
-			this.memoryStore.e(key, value);
+			this.memoryStore.PutValue(key, value);
 		}
 		/// <summary>
 		/// A null array becomes a null marker in memory; a non-null array is written to the file
@@ -240,12 +240,12 @@ namespace BrivaTia
 			if (values == null)
 			{
 				// call our helper to do it
-				this.memoryStore.y(key);
+				this.memoryStore.WriteNull(key);
 			}
 			else
 			{
 				// call our helper to do it
-				this.fileStore.h(key, values);
+				this.fileStore.PutArray(key, values);
 			}
 		}
 		/// <summary>
@@ -259,7 +259,7 @@ namespace BrivaTia
 			}
 
 			// call our helper to do it
-			this.fileStore.w(key, values);
+			this.fileStore.PutCollection(key, values);
 		}
 		#endregion
 
@@ -270,7 +270,7 @@ namespace BrivaTia
 		public override void PutValue(ConfigKey key, long value)
 		{
 			// call our helper to do it
-			this.memoryStore.f(key, value);
+			this.memoryStore.PutValue(key, value);
 		}
 		/// <summary>
 		/// A null array becomes a null marker in memory; a non-null array is written to the file
@@ -282,12 +282,12 @@ namespace BrivaTia
 			if (values == null)
 			{
 				// call our helper to do it
-				this.memoryStore.y(key);
+				this.memoryStore.WriteNull(key);
 			}
 			else
 			{
 				// call our helper to do it
-				this.fileStore.i(key, values);
+				this.fileStore.PutArray(key, values);
 			}
 		}
 		/// <summary>
@@ -301,7 +301,7 @@ namespace BrivaTia
 			}
 
 			// call our helper to do it
-			this.fileStore.x(key, values);
+			this.fileStore.PutCollection(key, values);
 		}
 		#endregion
 
@@ -312,7 +312,7 @@ namespace BrivaTia
 		public override void PutValue(ConfigKey key, ulong value)
 		{
 			// call our helper to do it
-			this.memoryStore.g(key, value);
+			this.memoryStore.PutValue(key, value);
 		}
 		/// <summary>
 		/// A null array becomes a null marker in memory; a non-null array is written to the file
@@ -324,12 +324,12 @@ namespace BrivaTia
 			if (values == null)
 			{
 				// call our helper to do it
-				this.memoryStore.y(key);
+				this.memoryStore.WriteNull(key);
 			}
 			else
 			{
 				// call our helper to do it
-				this.fileStore.j(key, values);
+				this.fileStore.PutArray(key, values);
 			}
 		}
 		/// <summary>
@@ -343,7 +343,7 @@ namespace BrivaTia
 			}
 
 			// call our helper to do it
-			this.fileStore.y(key, values);
+			this.fileStore.PutCollection(key, values);
 		}
 		#endregion
 
@@ -354,7 +354,7 @@ namespace BrivaTia
 		public override void PutValue(ConfigKey key, float value)
 		{
 			// call our helper to do it
-			this.memoryStore.h(key, value);
+			this.memoryStore.PutValue(key, value);
 		}
 		/// <summary>
 		/// A null array becomes a null marker in memory; a non-null array is written to the file
@@ -366,12 +366,12 @@ namespace BrivaTia
 			if (values == null)
 			{
 				// call our helper to do it
-				this.memoryStore.y(key);
+				this.memoryStore.WriteNull(key);
 			}
 			else
 			{
 				// call our helper to do it
-				this.fileStore.k(key, values);
+				this.fileStore.PutArray(key, values);
 			}
 		}
 		/// <summary>
@@ -385,7 +385,7 @@ namespace BrivaTia
 			}
 
 			// call our helper to do it
-			this.fileStore.z(key, values);
+			this.fileStore.PutCollection(key, values);
 		}
 		#endregion
 
@@ -396,7 +396,7 @@ namespace BrivaTia
 		public override void PutValue(ConfigKey key, double value)
 		{
 			// call our helper to do it
-			this.memoryStore.i(key, value);
+			this.memoryStore.PutValue(key, value);
 		}
 		/// <summary>
 		/// A null array becomes a null marker in memory; a non-null array is written to the file
@@ -408,12 +408,12 @@ namespace BrivaTia
 			if (values == null)
 			{
 				// call our helper to do it
-				this.memoryStore.y(key);
+				this.memoryStore.WriteNull(key);
 			}
 			else
 			{
 				// call our helper to do it
-				this.fileStore.l(key, values);
+				this.fileStore.PutArray(key, values);
 			}
 		}
 		/// <summary>
@@ -427,7 +427,7 @@ namespace BrivaTia
 			}
 
 			// call our helper to do it
-			this.fileStore.aa(key, values);
+			this.fileStore.PutCollection(key, values);
 		}
 		#endregion
 
@@ -438,7 +438,7 @@ namespace BrivaTia
 		public override void PutValue(ConfigKey key, byte value)
 		{
 			// call our helper to do it
-			this.memoryStore.j(key, value);
+			this.memoryStore.PutValue(key, value);
 		}
 		/// <summary>
 		/// A null array becomes a null marker in memory; a non-null array is written to the file
@@ -450,12 +450,12 @@ namespace BrivaTia
 			if (values == null)
 			{
 				// call our helper to do it
-				this.memoryStore.y(key);
+				this.memoryStore.WriteNull(key);
 			}
 			else
 			{
 				// call our helper to do it
-				this.fileStore.m(key, values);
+				this.fileStore.PutArray(key, values);
 			}
 		}
 		/// <summary>
@@ -469,7 +469,7 @@ namespace BrivaTia
 			}
 
 			// call our helper to do it
-			this.fileStore.ab(key, values);
+			this.fileStore.PutCollection(key, values);
 		}
 		#endregion
 
@@ -480,7 +480,7 @@ namespace BrivaTia
 		public override void PutValue(ConfigKey key, sbyte value)
 		{
 			// call our helper to do it
-			this.memoryStore.k(key, value);
+			this.memoryStore.PutValue(key, value);
 		}
 		/// <summary>
 		/// A null array becomes a null marker in memory; a non-null array is written to the file
@@ -492,12 +492,12 @@ namespace BrivaTia
 			if (values == null)
 			{
 				// call our helper to do it
-				this.memoryStore.y(key);
+				this.memoryStore.WriteNull(key);
 			}
 			else
 			{
 				// call our helper to do it
-				this.fileStore.n(key, values);
+				this.fileStore.PutArray(key, values);
 			}
 		}
 		/// <summary>
@@ -511,7 +511,7 @@ namespace BrivaTia
 			}
 
 			// call our helper to do it
-			this.fileStore.ac(key, values);
+			this.fileStore.PutCollection(key, values);
 		}
 		#endregion
 
@@ -522,7 +522,7 @@ namespace BrivaTia
 		public override void PutValue(ConfigKey key, decimal value)
 		{
 			// call our helper to do it
-			this.memoryStore.l(key, value);
+			this.memoryStore.PutValue(key, value);
 		}
 		/// <summary>
 		/// A null array becomes a null marker in memory; a non-null array is written to the file
@@ -534,12 +534,12 @@ namespace BrivaTia
 			if (values == null)
 			{
 				// call our helper to do it
-				this.memoryStore.y(key);
+				this.memoryStore.WriteNull(key);
 			}
 			else
 			{
 				// call our helper to do it
-				this.fileStore.o(key, values);
+				this.fileStore.PutArray(key, values);
 			}
 		}
 		/// <summary>
@@ -553,7 +553,7 @@ namespace BrivaTia
 			}
 
 			// call our helper to do it
-			this.fileStore.ad(key, values);
+			this.fileStore.PutCollection(key, values);
 		}
 		#endregion
 
@@ -564,7 +564,7 @@ namespace BrivaTia
 		public override void PutValue(ConfigKey key, char value)
 		{
 			// call our helper to do it
-			this.memoryStore.n(key, value);
+			this.memoryStore.PutValue(key, value);
 		}
 		/// <summary>
 		/// A null array becomes a null marker in memory; a non-null array is written to the file
@@ -576,12 +576,12 @@ namespace BrivaTia
 			if (values == null)
 			{
 				// call our helper to do it
-				this.memoryStore.y(key);
+				this.memoryStore.WriteNull(key);
 			}
 			else
 			{
 				// call our helper to do it
-				this.fileStore.p(key, values);
+				this.fileStore.PutArray(key, values);
 			}
 		}
 		/// <summary>
@@ -595,7 +595,7 @@ namespace BrivaTia
 			}
 
 			// call our helper to do it
-			this.fileStore.ae(key, values);
+			this.fileStore.PutCollection(key, values);
 		}
 		#endregion
 
@@ -606,7 +606,7 @@ namespace BrivaTia
 		public override void PutValue(ConfigKey key, string value)
 		{
 			// call our helper to do it
-			this.memoryStore.o(key, value);
+			this.memoryStore.PutValue(key, value);
 		}
 		/// <summary>
 		/// A null array becomes a null marker in memory; a non-null array is written to the file
@@ -618,12 +618,12 @@ namespace BrivaTia
 			if (values == null)
 			{
 				// call our helper to do it
-				this.memoryStore.y(key);
+				this.memoryStore.WriteNull(key);
 			}
 			else
 			{
 				// call our helper to do it
-				this.fileStore.q(key, values);
+				this.fileStore.PutArray(key, values);
 			}
 		}
 		/// <summary>
@@ -637,7 +637,7 @@ namespace BrivaTia
 			}
 
 			// call our helper to do it
-			this.fileStore.af(key, values);
+			this.fileStore.PutCollection(key, values);
 		}
 		#endregion
 
@@ -648,7 +648,7 @@ namespace BrivaTia
 		public override void PutValue(ConfigKey key, Complex value)
 		{
 			// call our helper to do it
-			this.memoryStore.m(key, value);
+			this.memoryStore.PutValue(key, value);
 		}
 		/// <summary>
 		/// A null array becomes a null marker in memory; a non-null array is written to the file
@@ -660,12 +660,12 @@ namespace BrivaTia
 			if (values == null)
 			{
 				// call our helper to do it
-				this.memoryStore.y(key);
+				this.memoryStore.WriteNull(key);
 			}
 			else
 			{
 				// call our helper to do it
-				this.fileStore.r(key, values);
+				this.fileStore.PutArray(key, values);
 			}
 		}
 		/// <summary>
@@ -679,7 +679,7 @@ namespace BrivaTia
 			}
 
 			// call our helper to do it
-			this.fileStore.ag(key, values);
+			this.fileStore.PutCollection(key, values);
 		}
 		#endregion
 

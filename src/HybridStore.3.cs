@@ -18,7 +18,7 @@ namespace BrivaTia
 		public override void GetObject<T>(ConfigKey key, out T value, T defaultValue)
 		{
 			// call our helper to do it
-			this.memoryStore.r<T>(key, out value, defaultValue);
+			this.memoryStore.GetValue<T>(key, out value, defaultValue);
 		}
 		/// <summary>
 		/// Lookup order is file first, then memory, then the default; a file entry wins over a
@@ -27,17 +27,17 @@ namespace BrivaTia
 		public override void GetObject<T>(ConfigKey key, out T[] values, T[] defaultValues)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				values = fileStore.al<T>(key);
+				values = fileStore.GetArray<T>(key);
 			}
 			// does it exist in memory?
-			else if (memoryStore.z(key))
+			else if (memoryStore.Contains(key))
 			{
 				// The only array entry expected in memory is the null marker left by putting a
 				// null array.
-				if (memoryStore.ag(key)) 
+				if (memoryStore.IsNullEntry(key)) 
 				{
 					values = null;
 				}
@@ -62,10 +62,10 @@ namespace BrivaTia
 		public override void GetObject<T>(ConfigKey key, ICollection<T> target, ICollection<T> defaults)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				fileStore.am<T>(key, target);
+				fileStore.GetCollection<T>(key, target);
 			}
 			else
 			{
@@ -89,7 +89,7 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out bool value, bool defaultValue)
 		{
 			// call our helper to do it
-			value = this.memoryStore.p<bool>(key, defaultValue);
+			value = this.memoryStore.GetValue<bool>(key, defaultValue);
 		}
 		/// <summary>
 		/// File first, then the memory null marker, then the default; the number passed with the
@@ -98,13 +98,13 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out bool[] values, bool[] defaultValues)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				values = fileStore.aj<bool>(key, 1);
+				values = fileStore.GetArray<bool>(key, 1);
 			}
 			// does it exist in memory?
-			else if (memoryStore.z(key))
+			else if (memoryStore.Contains(key))
 			{
 				// return the stored value
 				if (this.IsNullEntry(key))
@@ -134,10 +134,10 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, ICollection<bool> target, ICollection<bool> defaults)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				fileStore.ak<bool>(key, target, 1);
+				fileStore.GetCollection<bool>(key, target, 1);
 			}
 			else
 			{
@@ -161,7 +161,7 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out short value, short defaultValue)
 		{
 			// call our helper to do it
-			value = this.memoryStore.p<short>(key, defaultValue);
+			value = this.memoryStore.GetValue<short>(key, defaultValue);
 		}
 		/// <summary>
 		/// Element size 2 for short arrays read from the file.
@@ -169,13 +169,13 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out short[] values, short[] defaultValues)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				values = fileStore.aj<short>(key, 2);
+				values = fileStore.GetArray<short>(key, 2);
 			}
 			// does it exist in memory?
-			else if (memoryStore.z(key))
+			else if (memoryStore.Contains(key))
 			{
 				// return the stored value
 				if (this.IsNullEntry(key))
@@ -205,10 +205,10 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, ICollection<short> target, ICollection<short> defaults)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				fileStore.ak<short>(key, target, 2);
+				fileStore.GetCollection<short>(key, target, 2);
 			}
 			else
 			{
@@ -232,7 +232,7 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out ushort value, ushort defaultValue)
 		{
 			// call our helper to do it
-			value = this.memoryStore.p<ushort>(key, defaultValue);
+			value = this.memoryStore.GetValue<ushort>(key, defaultValue);
 		}
 		/// <summary>
 		/// Element size 2 for ushort arrays read from the file.
@@ -240,13 +240,13 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out ushort[] values, ushort[] defaultValues)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				values = fileStore.aj<ushort>(key, 2);
+				values = fileStore.GetArray<ushort>(key, 2);
 			}
 			// does it exist in memory?
-			else if (memoryStore.z(key))
+			else if (memoryStore.Contains(key))
 			{
 				// return the stored value
 				if (this.IsNullEntry(key))
@@ -276,10 +276,10 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, ICollection<ushort> target, ICollection<ushort> defaults)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				fileStore.ak<ushort>(key, target, 2);
+				fileStore.GetCollection<ushort>(key, target, 2);
 			}
 			else
 			{
@@ -303,7 +303,7 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out int value, int defaultValue)
 		{
 			// call our helper to do it
-			value = this.memoryStore.p<int>(key, defaultValue);
+			value = this.memoryStore.GetValue<int>(key, defaultValue);
 		}
 		/// <summary>
 		/// Element size 4 for int arrays read from the file.
@@ -311,13 +311,13 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out int[] values, int[] defaultValues)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				values = fileStore.aj<int>(key, 4);
+				values = fileStore.GetArray<int>(key, 4);
 			}
 			// does it exist in memory?
-			else if (memoryStore.z(key))
+			else if (memoryStore.Contains(key))
 			{
 				// return the stored value
 				if (this.IsNullEntry(key))
@@ -347,10 +347,10 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, ICollection<int> target, ICollection<int> defaults)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				fileStore.ak<int>(key, target, 4);
+				fileStore.GetCollection<int>(key, target, 4);
 			}
 			else
 			{
@@ -374,7 +374,7 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out uint value, uint defaultValue)
 		{
 			// call our helper to do it
-			value = this.memoryStore.p<uint>(key, defaultValue);
+			value = this.memoryStore.GetValue<uint>(key, defaultValue);
 		}
 		/// <summary>
 		/// Element size 4 for uint arrays read from the file.
@@ -382,13 +382,13 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out uint[] values, uint[] defaultValues)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				values = fileStore.aj<uint>(key, 4);
+				values = fileStore.GetArray<uint>(key, 4);
 			}
 			// does it exist in memory?
-			else if (memoryStore.z(key))
+			else if (memoryStore.Contains(key))
 			{
 				// return the stored value
 				if (this.IsNullEntry(key))
@@ -418,10 +418,10 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, ICollection<uint> target, ICollection<uint> defaults)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				fileStore.ak<uint>(key, target, 4);
+				fileStore.GetCollection<uint>(key, target, 4);
 			}
 			else
 			{
@@ -445,7 +445,7 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out long value, long defaultValue)
 		{
 			// call our helper to do it
-			value = this.memoryStore.p<long>(key, defaultValue);
+			value = this.memoryStore.GetValue<long>(key, defaultValue);
 		}
 		/// <summary>
 		/// Element size 8 for long arrays read from the file.
@@ -453,13 +453,13 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out long[] values, long[] defaultValues)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				values = fileStore.aj<long>(key, 8);
+				values = fileStore.GetArray<long>(key, 8);
 			}
 			// does it exist in memory?
-			else if (memoryStore.z(key))
+			else if (memoryStore.Contains(key))
 			{
 				// return the stored value
 				if (this.IsNullEntry(key))
@@ -489,10 +489,10 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, ICollection<long> target, ICollection<long> defaults)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				fileStore.ak<long>(key, target, 8);
+				fileStore.GetCollection<long>(key, target, 8);
 			}
 			else
 			{
@@ -516,7 +516,7 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out ulong value, ulong defaultValue)
 		{
 			// call our helper to do it
-			value = this.memoryStore.p<ulong>(key, defaultValue);
+			value = this.memoryStore.GetValue<ulong>(key, defaultValue);
 		}
 		/// <summary>
 		/// Element size 8 for ulong arrays read from the file.
@@ -524,13 +524,13 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out ulong[] values, ulong[] defaultValues)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				values = fileStore.aj<ulong>(key, 8);
+				values = fileStore.GetArray<ulong>(key, 8);
 			}
 			// does it exist in memory?
-			else if (memoryStore.z(key))
+			else if (memoryStore.Contains(key))
 			{
 				// return the stored value
 				if (this.IsNullEntry(key))
@@ -560,10 +560,10 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, ICollection<ulong> target, ICollection<ulong> defaults)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				fileStore.ak<ulong>(key, target, 8);
+				fileStore.GetCollection<ulong>(key, target, 8);
 			}
 			else
 			{
@@ -587,7 +587,7 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out float value, float defaultValue)
 		{
 			// call our helper to do it
-			value = this.memoryStore.p<float>(key, defaultValue);
+			value = this.memoryStore.GetValue<float>(key, defaultValue);
 		}
 		/// <summary>
 		/// Element size 4 for float arrays read from the file.
@@ -595,13 +595,13 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out float[] values, float[] defaultValues)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				values = fileStore.aj<float>(key, 4);
+				values = fileStore.GetArray<float>(key, 4);
 			}
 			// does it exist in memory?
-			else if (memoryStore.z(key))
+			else if (memoryStore.Contains(key))
 			{
 				// return the stored value
 				if (this.IsNullEntry(key))
@@ -631,10 +631,10 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, ICollection<float> target, ICollection<float> defaults)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				fileStore.ak<float>(key, target, 4);
+				fileStore.GetCollection<float>(key, target, 4);
 			}
 			else
 			{
@@ -658,7 +658,7 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out double value, double defaultValue)
 		{
 			// call our helper to do it
-			value = this.memoryStore.p<double>(key, defaultValue);
+			value = this.memoryStore.GetValue<double>(key, defaultValue);
 		}
 		/// <summary>
 		/// Element size 8 for double arrays read from the file.
@@ -666,13 +666,13 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out double[] values, double[] defaultValues)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				values = fileStore.aj<double>(key, 8);
+				values = fileStore.GetArray<double>(key, 8);
 			}
 			// does it exist in memory?
-			else if (memoryStore.z(key))
+			else if (memoryStore.Contains(key))
 			{
 				// return the stored value
 				if (this.IsNullEntry(key))
@@ -702,10 +702,10 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, ICollection<double> target, ICollection<double> defaults)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				fileStore.ak<double>(key, target, 8);
+				fileStore.GetCollection<double>(key, target, 8);
 			}
 			else
 			{
@@ -729,7 +729,7 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out byte value, byte defaultValue)
 		{
 			// call our helper to do it
-			value = this.memoryStore.p<byte>(key, defaultValue);
+			value = this.memoryStore.GetValue<byte>(key, defaultValue);
 		}
 		/// <summary>
 		/// Element size 1 for byte arrays read from the file.
@@ -737,13 +737,13 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out byte[] values, byte[] defaultValues)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				values = fileStore.aj<byte>(key, 1);
+				values = fileStore.GetArray<byte>(key, 1);
 			}
 			// does it exist in memory?
-			else if (memoryStore.z(key))
+			else if (memoryStore.Contains(key))
 			{
 				// return the stored value
 				if (this.IsNullEntry(key))
@@ -773,10 +773,10 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, ICollection<byte> target, ICollection<byte> defaults)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				fileStore.ak<byte>(key, target, 1);
+				fileStore.GetCollection<byte>(key, target, 1);
 			}
 			else
 			{
@@ -800,7 +800,7 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out sbyte value, sbyte defaultValue)
 		{
 			// call our helper to do it
-			value = this.memoryStore.p<sbyte>(key, defaultValue);
+			value = this.memoryStore.GetValue<sbyte>(key, defaultValue);
 		}
 		/// <summary>
 		/// Element size 1 for sbyte arrays read from the file.
@@ -808,13 +808,13 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out sbyte[] values, sbyte[] defaultValues)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				values = fileStore.aj<sbyte>(key, 1);
+				values = fileStore.GetArray<sbyte>(key, 1);
 			}
 			// does it exist in memory?
-			else if (memoryStore.z(key))
+			else if (memoryStore.Contains(key))
 			{
 				// return the stored value
 				if (this.IsNullEntry(key))
@@ -844,10 +844,10 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, ICollection<sbyte> target, ICollection<sbyte> defaults)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				fileStore.ak<sbyte>(key, target, 1);
+				fileStore.GetCollection<sbyte>(key, target, 1);
 			}
 			else
 			{
@@ -871,7 +871,7 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out decimal value, decimal defaultValue)
 		{
 			// call our helper to do it
-			value = this.memoryStore.p<decimal>(key, defaultValue);
+			value = this.memoryStore.GetValue<decimal>(key, defaultValue);
 		}
 		/// <summary>
 		/// Element size 16 for decimal arrays read from the file.
@@ -879,13 +879,13 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out decimal[] values, decimal[] defaultValues)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				values = fileStore.aj<decimal>(key, 16);
+				values = fileStore.GetArray<decimal>(key, 16);
 			}
 			// does it exist in memory?
-			else if (memoryStore.z(key))
+			else if (memoryStore.Contains(key))
 			{
 				// return the stored value
 				if (this.IsNullEntry(key))
@@ -915,10 +915,10 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, ICollection<decimal> target, ICollection<decimal> defaults)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				fileStore.ak<decimal>(key, target, 16);
+				fileStore.GetCollection<decimal>(key, target, 16);
 			}
 			else
 			{
@@ -942,7 +942,7 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out char value, char defaultValue)
 		{
 			// call our helper to do it
-			value = this.memoryStore.p<char>(key, defaultValue);
+			value = this.memoryStore.GetValue<char>(key, defaultValue);
 		}
 		/// <summary>
 		/// The char reader passes 16 as the size argument, the same value used for decimal, string
@@ -951,13 +951,13 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out char[] values, char[] defaultValues)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				values = fileStore.aj<char>(key, 16);
+				values = fileStore.GetArray<char>(key, 16);
 			}
 			// does it exist in memory?
-			else if (memoryStore.z(key))
+			else if (memoryStore.Contains(key))
 			{
 				// return the stored value
 				if (this.IsNullEntry(key))
@@ -987,10 +987,10 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, ICollection<char> target, ICollection<char> defaults)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				fileStore.ak<char>(key, target, 16);
+				fileStore.GetCollection<char>(key, target, 16);
 			}
 			else
 			{
@@ -1015,7 +1015,7 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out string value, string defaultValue)
 		{
 			// call our helper to do it
-			value = this.memoryStore.p<string>(key, defaultValue);
+			value = this.memoryStore.GetValue<string>(key, defaultValue);
 		}
 		/// <summary>
 		/// Strings have no fixed width; 16 is passed as the size argument here as for the other
@@ -1024,13 +1024,13 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out string[] values, string[] defaultValues)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				values = fileStore.aj<string>(key, 16);
+				values = fileStore.GetArray<string>(key, 16);
 			}
 			// does it exist in memory?
-			else if (memoryStore.z(key))
+			else if (memoryStore.Contains(key))
 			{
 				// return the stored value
 				if (this.IsNullEntry(key))
@@ -1060,10 +1060,10 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, ICollection<string> target, ICollection<string> defaults)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				fileStore.ak<string>(key, target, 16);
+				fileStore.GetCollection<string>(key, target, 16);
 			}
 			else
 			{
@@ -1087,7 +1087,7 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out Complex value, Complex defaultValue)
 		{
 			// call our helper to do it
-			value = this.memoryStore.p<Complex>(key, defaultValue);
+			value = this.memoryStore.GetValue<Complex>(key, defaultValue);
 		}
 		/// <summary>
 		/// Element size 16 for Complex arrays, two 8-byte doubles per element.
@@ -1095,13 +1095,13 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, out Complex[] values, Complex[] defaultValues)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				values = fileStore.aj<Complex>(key, 16);
+				values = fileStore.GetArray<Complex>(key, 16);
 			}
 			// does it exist in memory?
-			else if (memoryStore.z(key))
+			else if (memoryStore.Contains(key))
 			{
 				// return the stored value
 				if (this.IsNullEntry(key))
@@ -1131,10 +1131,10 @@ namespace BrivaTia
 		public override void GetValue(ConfigKey key, ICollection<Complex> target, ICollection<Complex> defaults)
 		{
 			// does it exist?
-			if (fileStore.a(key))
+			if (fileStore.Contains(key))
 			{
 				// return the data stored in the file
-				fileStore.ak<Complex>(key, target, 16);
+				fileStore.GetCollection<Complex>(key, target, 16);
 			}
 			else
 			{
@@ -1158,7 +1158,7 @@ namespace BrivaTia
 		public override bool Contains(ConfigKey key)
 		{
 			// check if it is in memory or the file
-			return ((memoryStore.z(key))|| (fileStore.a(key)));
+			return ((memoryStore.Contains(key))|| (fileStore.Contains(key)));
 		}
 		#endregion
 	}

@@ -11,7 +11,7 @@ namespace BrivaTia
         internal override bool Exists(ConfigKey key)
         {
             // call our helper to do it
-            return this.memoryStore.aa(key);
+            return this.memoryStore.Exists(key);
         }
         /// <summary>
         /// All internal accessors below go to the memory store only, never to the file store.
@@ -19,27 +19,27 @@ namespace BrivaTia
         internal override string ReadString(ConfigKey key)
         {
             // call our helper to do it
-            return this.memoryStore.ac(key);
+            return this.memoryStore.ReadTypeName(key);
         }
         internal override int ReadSize(ConfigKey key)
         {
             // call our helper to do it
-            return this.memoryStore.ad(key);
+            return this.memoryStore.ReadMajorVersion(key);
         }
         internal override int ReadCount(ConfigKey key)
         {
             // call our helper to do it
-            return this.memoryStore.ae(key);
+            return this.memoryStore.ReadMinorVersion(key);
         }
         internal override bool IsEmptyEntry(ConfigKey key)
         {
             // call our helper to do it
-            return this.memoryStore.ab(key);
+            return this.memoryStore.IsReference(key);
         }
         internal override ConfigKey ResolveKey(ConfigKey key)
         {
             // call our helper to do it
-            return this.memoryStore.af(key);
+            return this.memoryStore.ResolveReference(key);
         }
         /// <summary>
         /// Used by the array readers to recognise the marker left by putting a null array.
@@ -47,27 +47,27 @@ namespace BrivaTia
         internal override bool IsNullEntry(ConfigKey key)
         {
             // call our helper to do it
-            return this.memoryStore.ag(key);
+            return this.memoryStore.IsNullEntry(key);
         }
         internal override void WriteString(ConfigKey key, string value)
         {
             // call our helper to do it
-            this.memoryStore.u(key, value);
+            this.memoryStore.WriteTypeName(key, value);
         }
         internal override void WriteInt(ConfigKey key, int value)
         {
             // call our helper to do it
-            this.memoryStore.v(key, value);
+            this.memoryStore.WriteMajorVersion(key, value);
         }
         internal override void WriteSize(ConfigKey key, int value)
         {
             // call our helper to do it
-            this.memoryStore.w(key, value);
+            this.memoryStore.WriteMinorVersion(key, value);
         }
         internal override void WriteLabel(ConfigKey key, string value)
         {
             // call our helper to do it
-            this.memoryStore.x(key, value);
+            this.memoryStore.WriteReference(key, value);
         }
         /// <summary>
         /// Writes the same null marker that putting a null array leaves, so array reads of this key
@@ -76,7 +76,7 @@ namespace BrivaTia
         internal override void WriteNull(ConfigKey key)
         {
             // call our helper to do it
-            this.memoryStore.y(key);
+            this.memoryStore.WriteNull(key);
         }
         /// <summary>
         /// Always true for this store, since its data can be written back to the file.

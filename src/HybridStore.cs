@@ -35,7 +35,7 @@ namespace BrivaTia
 			if (mode== StoreMode.Load)
 			{
 				// load the data into memory
-				this.memoryStore.t(this.fileStore.c());
+				this.memoryStore.ImportBytes(this.fileStore.GetMemoryData());
 			}
 		}
 
@@ -43,7 +43,7 @@ namespace BrivaTia
 		public void Flush()
 		{
 			// write the data back to the file
-			this.fileStore.b(this.memoryStore.s());
+			this.fileStore.SaveMemoryData(this.memoryStore.ExportBytes());
 		}
 	}
 }

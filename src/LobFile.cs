@@ -69,7 +69,7 @@ namespace BrivaTia
 		internal static bool TrySave(string path, string kind, PatchData[] records, bool failIfExists, out string error)
 		{
 			error = "";
-			if (failIfExists && FileStore2.k(path))
+			if (failIfExists && FileStore2.FileExists(path))
 			{
 				error = path + " - file already exists";
 				return false;

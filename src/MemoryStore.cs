@@ -61,82 +61,82 @@ namespace BrivaTia
 		}
 
 		#region single values
-		internal void a(ConfigKey key, bool value)
+		internal void PutValue(ConfigKey key, bool value)
 		{
 			Put(key, value);
 		}
 
-		internal void b(ConfigKey key, short value)
+		internal void PutValue(ConfigKey key, short value)
 		{
 			Put(key, value);
 		}
 
-		internal void c(ConfigKey key, ushort value)
+		internal void PutValue(ConfigKey key, ushort value)
 		{
 			Put(key, value);
 		}
 
-		internal void d(ConfigKey key, int value)
+		internal void PutValue(ConfigKey key, int value)
 		{
 			Put(key, value);
 		}
 
-		internal void e(ConfigKey key, uint value)
+		internal void PutValue(ConfigKey key, uint value)
 		{
 			Put(key, value);
 		}
 
-		internal void f(ConfigKey key, long value)
+		internal void PutValue(ConfigKey key, long value)
 		{
 			Put(key, value);
 		}
 
-		internal void g(ConfigKey key, ulong value)
+		internal void PutValue(ConfigKey key, ulong value)
 		{
 			Put(key, value);
 		}
 
-		internal void h(ConfigKey key, float value)
+		internal void PutValue(ConfigKey key, float value)
 		{
 			Put(key, value);
 		}
 
-		internal void i(ConfigKey key, double value)
+		internal void PutValue(ConfigKey key, double value)
 		{
 			Put(key, value);
 		}
 
-		internal void j(ConfigKey key, byte value)
+		internal void PutValue(ConfigKey key, byte value)
 		{
 			Put(key, value);
 		}
 
-		internal void k(ConfigKey key, sbyte value)
+		internal void PutValue(ConfigKey key, sbyte value)
 		{
 			Put(key, value);
 		}
 
-		internal void l(ConfigKey key, decimal value)
+		internal void PutValue(ConfigKey key, decimal value)
 		{
 			Put(key, value);
 		}
 
-		internal void m(ConfigKey key, Complex value)
+		internal void PutValue(ConfigKey key, Complex value)
 		{
 			Put(key, value);
 		}
 
-		internal void n(ConfigKey key, char value)
+		internal void PutValue(ConfigKey key, char value)
 		{
 			Put(key, value);
 		}
 
-		internal void o(ConfigKey key, string value)
+		internal void PutValue(ConfigKey key, string value)
 		{
 			Put(key, value);
 		}
 
-		internal void q<T>(ConfigKey key, T value) where T : struct
+		internal void PutValue<T>(ConfigKey key, T value) where T : struct
 		{
 			Put(key, value);
 		}
@@ -145,7 +145,7 @@ namespace BrivaTia
 		/// The value under the key, or <paramref name="defaultValue"/> when there is none or it has
 		/// another type.
 		/// </summary>
-		internal T p<T>(ConfigKey key, T defaultValue)
+		internal T GetValue<T>(ConfigKey key, T defaultValue)
 		{
 			Entry entry = this.Find(key);
 			if (entry != null && entry.HasValue && (entry.Value is T || (entry.Value == null && default(T) == null)))
@@ -153,39 +153,39 @@ namespace BrivaTia
 			return defaultValue;
 		}
 
-		internal void r<T>(ConfigKey key, out T value, T defaultValue) where T : struct
+		internal void GetValue<T>(ConfigKey key, out T value, T defaultValue) where T : struct
 		{
-			value = this.p<T>(key, defaultValue);
+			value = this.GetValue<T>(key, defaultValue);
 		}
 		#endregion
 
 		#region bookkeeping entries
 		/// <summary> Type name of the object saved under the key. </summary>
-		internal void u(ConfigKey key, string value)
+		internal void WriteTypeName(ConfigKey key, string value)
 		{
 			this.Open(key).TypeName = value;
 		}
 
 		/// <summary> Major version of the object saved under the key. </summary>
-		internal void v(ConfigKey key, int value)
+		internal void WriteMajorVersion(ConfigKey key, int value)
 		{
 			this.Open(key).MajorVersion = value;
 		}
 
 		/// <summary> Minor version of the object saved under the key. </summary>
-		internal void w(ConfigKey key, int value)
+		internal void WriteMinorVersion(ConfigKey key, int value)
 		{
 			this.Open(key).MinorVersion = value;
 		}
 
 		/// <summary> A reference: the text of the key the data stands under. </summary>
-		internal void x(ConfigKey key, string value)
+		internal void WriteReference(ConfigKey key, string value)
 		{
 			this.Open(key).Reference = value;
 		}
 
 		/// <summary> The null marker; it replaces everything else under the key. </summary>
-		internal void y(ConfigKey key)
+		internal void WriteNull(ConfigKey key)
 		{
 			Entry entry = this.Open(key);
 			entry.HasValue = false;
@@ -198,46 +198,46 @@ namespace BrivaTia
 		}
 
 		/// <summary> True when anything, even only a null marker, is stored under the key. </summary>
-		internal bool z(ConfigKey key)
+		internal bool Contains(ConfigKey key)
 		{
 			return this.Find(key) != null;
 		}
 
 		/// <summary> True when a value or an object's type name is stored under the key. </summary>
-		internal bool aa(ConfigKey key)
+		internal bool Exists(ConfigKey key)
 		{
 			Entry entry = this.Find(key);
 			return entry != null && (entry.HasValue || entry.TypeName != null);
 		}
 
 		/// <summary> True when the key holds a reference to another key. </summary>
-		internal bool ab(ConfigKey key)
+		internal bool IsReference(ConfigKey key)
 		{
 			Entry entry = this.Find(key);
 			return entry != null && entry.Reference != null;
 		}
 
 		/// <summary> The type name under the key; empty when there is none. </summary>
-		internal string ac(ConfigKey key)
+		internal string ReadTypeName(ConfigKey key)
 		{
 			Entry entry = this.Find(key);
 			return entry == null || entry.TypeName == null ? "" : entry.TypeName;
 		}
 
-		internal int ad(ConfigKey key)
+		internal int ReadMajorVersion(ConfigKey key)
 		{
 			Entry entry = this.Find(key);
 			return entry == null ? 0 : entry.MajorVersion;
 		}
 
-		internal int ae(ConfigKey key)
+		internal int ReadMinorVersion(ConfigKey key)
 		{
 			Entry entry = this.Find(key);
 			return entry == null ? 0 : entry.MinorVersion;
 		}
 
 		/// <summary> The key a reference entry points to. </summary>
-		internal ConfigKey af(ConfigKey key)
+		internal ConfigKey ResolveReference(ConfigKey key)
 		{
 			Entry entry = this.Find(key);
 			if (entry == null || entry.Reference == null)
@@ -245,7 +245,7 @@ namespace BrivaTia
 			return ConfigKey.FromText(entry.Reference);
 		}
 
-		internal bool ag(ConfigKey key)
+		internal bool IsNullEntry(ConfigKey key)
 		{
 			Entry entry = this.Find(key);
 			return entry != null && entry.IsNull;
@@ -257,7 +257,7 @@ namespace BrivaTia
 		/// The whole store as bytes: Int32 format version, Int32 count, then per key its text, a
 		/// flag byte and the parts the flags name.
 		/// </summary>
-		internal byte[] s()
+		internal byte[] ExportBytes()
 		{
 			using (MemoryStream stream = new MemoryStream())
 			using (BinaryWriter writer = new BinaryWriter(stream, System.Text.Encoding.UTF8))
@@ -291,7 +291,7 @@ namespace BrivaTia
 		/// <summary>
 		/// Replaces the contents with the bytes written by s(); null or no bytes give an empty store.
 		/// </summary>
-		internal void t(byte[] data)
+		internal void ImportBytes(byte[] data)
 		{
 			this.entries.Clear();
 			if (data == null || data.Length == 0)

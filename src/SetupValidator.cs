@@ -36,7 +36,7 @@ namespace BrivaTia
           // Relative paths are resolved against the folder taken from the setup file name, so the
           // same setup can be loaded from different places.
           path = FileStore2.m(path, FileStore2.c(fileName));
-          string extension = FileStore2.f(path, false).ToLower();
+          string extension = FileStore2.GetExtension(path, false).ToLower();
           // The extension is lower-cased before the test, so "PNG" and "png" are both accepted.
           // Any other type fails before the file is read.
           if (extension == "png" || extension == "gif" || extension == "jpg")

@@ -10,7 +10,7 @@ namespace BrivaTia
 		{
 			error = "";
 			file = new SpecFile();
-			if (!FileStore2.k(path))
+			if (!FileStore2.FileExists(path))
 			{
 				return false;
 			}
@@ -20,9 +20,9 @@ namespace BrivaTia
 				return false;
 			}
 			// Path swaps to the "lob" companion file; the next swap starts from this path.
-			path = FileStore2.l(path, "lob");
+			path = FileStore2.ChangeExtension(path, "lob");
 			PatchData[] boxes;
-			if (FileStore2.k(path))
+			if (FileStore2.FileExists(path))
 			{
 				if (!LobFile.TryRead(path, out boxes, out error))
 				{
@@ -34,8 +34,8 @@ namespace BrivaTia
 				return false;
 			}
 			PatchData[] phases = null;
-			path = FileStore2.l(path, "phs");
-			if (FileStore2.k(path))
+			path = FileStore2.ChangeExtension(path, "phs");
+			if (FileStore2.FileExists(path))
 			{
 				string phaseError = "";
 				// An unreadable phase file is not fatal; defaults replace it.
@@ -71,12 +71,12 @@ namespace BrivaTia
 			{
 				return false;
 			}
-			path = FileStore2.l(path, "lob");
+			path = FileStore2.ChangeExtension(path, "lob");
 			if (!LobFile.TryWrite(path, file.Boxes, false, out error))
 			{
 				return false;
 			}
-			path = FileStore2.l(path, "phs");
+			path = FileStore2.ChangeExtension(path, "phs");
 			if (!PhsFile.TryWrite(path, file.Phases, false, out error))
 			{
 				return false;

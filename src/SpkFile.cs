@@ -54,7 +54,7 @@ namespace BrivaTia
 		public static bool TryWrite(string path, MotionClip header, bool failIfExists, out string error)
 		{
 			error = "";
-			if (failIfExists && FileStore2.k(path))
+			if (failIfExists && FileStore2.FileExists(path))
 			{
 				error = path + " - file already exists";
 				return false;
