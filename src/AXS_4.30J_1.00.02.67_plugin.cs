@@ -359,7 +359,7 @@ namespace BrivaTia
 
         public string GetGllFileName()
         {
-            var ck = PathResolver.a();
+            var ck = PathResolver.GetPluginFolder();
             
             if (File.Exists(ck + "WelriZo-v2.gll"))
             {

@@ -1,7 +1,7 @@
 namespace BrivaTia
 {
 	/// <summary>
-	/// The presets of the library: each a name, the path of its ".xglc" file (c) and the array
+	/// The presets of the library: each a name, the path of its ".xglc" file (FilePath) and the array
 	/// configuration read from it, which is stored with the library.
 	/// </summary>
 	public class AdditionalDataFileList : CopyableList<AdditionalDataFileList.Preset>
@@ -12,7 +12,7 @@ namespace BrivaTia
 
 			private TrackSequence configuration;
 
-			public string c = "";
+			public string FilePath = "";
 
 			public Preset()
 			{
@@ -21,7 +21,7 @@ namespace BrivaTia
 			public Preset(string name, string path)
 			{
 				this.name = name ?? "";
-				this.c = path ?? "";
+				this.FilePath = path ?? "";
 			}
 
 			public string Name
@@ -53,7 +53,7 @@ namespace BrivaTia
 
 			public Preset Clone()
 			{
-				Preset copy = new Preset(this.name, this.c);
+				Preset copy = new Preset(this.name, this.FilePath);
 				if (this.configuration != null)
 				{
 					copy.configuration = new TrackSequence();
@@ -80,7 +80,7 @@ namespace BrivaTia
 				if (version >= 0)
 				{
 					this.name = reader.ReadString();
-					this.c = reader.ReadString();
+					this.FilePath = reader.ReadString();
 					this.configuration = null;
 					if (reader.ReadInt32() != 0)
 					{
@@ -104,7 +104,7 @@ namespace BrivaTia
 				writer.WriteInt16(0);
 				writer.WriteInt16(0);
 				writer.WriteString(this.name);
-				writer.WriteString(this.c);
+				writer.WriteString(this.FilePath);
 				writer.WriteInt32(this.configuration != null ? 1 : 0);
 				if (this.configuration != null)
 				{

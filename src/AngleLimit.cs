@@ -6,13 +6,13 @@ namespace BrivaTia
     /// </summary>
     public class AngleLimit
     {
-        public readonly bool ea;
-        public readonly double dz;
+        public readonly bool IsSet;
+        public readonly double Value;
 
         public AngleLimit(bool isSet, double value)
         {
-            this.ea = isSet;
-            this.dz = value;
+            this.IsSet = isSet;
+            this.Value = value;
         }
     }
 }

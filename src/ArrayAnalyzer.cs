@@ -306,7 +306,7 @@ namespace BrivaTia
         {
             PointSet pvv_ha = new PointSet();
             for (int pvt_Speaker = 0; pvt_Speaker < this.Model.Cabinets.Count; pvt_Speaker++)
-                pvv_ha.b(this.GetPoints(pvt_Speaker));
+                pvv_ha.AddRange(this.GetPoints(pvt_Speaker));
             return pvv_ha;
         }
         private MainSection GetMinimumLevel(Spectrum pvv_Win)
@@ -430,7 +430,7 @@ namespace BrivaTia
             Spectrum qvv_win = Catalog.Get(Catalog.CatalogKind.Hann);
             PointSet pvt_ha = SumPoints();
             double pvt_ha_min, pvt_ha_max;
-            pvt_ha.e(out pvt_ha_min, out pvt_ha_max);
+            pvt_ha.GetHeightRange(out pvt_ha_min, out pvt_ha_max);
             // The measurement-point range spans the combined extent of every cabinet's points.
             SpeakerArray pvt_ma = new SpeakerArray(pvt_ha_min, pvt_ha_max);
             MainSection pvt_Pegel_min, pvt_Pegel_max;

@@ -143,14 +143,14 @@ namespace BrivaTia {
             target.Duration = duration;
             target.Pressure = pressure;
             if (calibration != null) {
-                target.Calibration = calibration.a();
+                target.Calibration = calibration.Clone();
             }
             if (spectrum != null) {
                 target.SetSpectrum(spectrum.Clone2());
             }
             target.Spacing = spacing;
             if (correction != null) {
-                target.Correction = correction.a();
+                target.Correction = correction.Clone();
             }
             if (band != null) {
                 target.Band = band.Clone2();
@@ -574,7 +574,7 @@ namespace BrivaTia {
             double lower;
             double upper;
             // Only the first of the two integration outputs is returned.
-            BuildSpectrum().GetRange(Scaling.a(lowFrequency),Scaling.a(highFrequency), out lower, out upper);
+            BuildSpectrum().GetRange(Scaling.ToPosition(lowFrequency),Scaling.ToPosition(highFrequency), out lower, out upper);
             return lower;
         }
         /// <summary>
@@ -896,7 +896,7 @@ namespace BrivaTia {
                 // spacing term. With spacing 16, a stored 100 dB gives about 96.99 dB.
                 if (revision < 2) {
                     var referenceCurve = spectrum.FromSamples(Catalog.Get(Catalog.CatalogKind.b));
-                    var position = Scaling.a(frequency);
+                    var position = Scaling.ToPosition(frequency);
                     var offset = -referenceCurve.Value(position);
                     spectrum.SetValue(offset);
                     levelValue -= 10*Math.Log10(spacing / 8);

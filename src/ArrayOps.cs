@@ -62,7 +62,7 @@ namespace BrivaTia
         /// <summary>
         /// values[i] = e^values[i].
         /// </summary>
-        public static void o(double[] values)
+        public static void Exp(double[] values)
         {
             for (int i = 0; i < values.Length; i++)
             {
@@ -73,7 +73,7 @@ namespace BrivaTia
         /// <summary>
         /// values[i] = ln(values[i]).
         /// </summary>
-        public static void q(double[] values)
+        public static void Log(double[] values)
         {
             for (int i = 0; i < values.Length; i++)
             {
@@ -84,7 +84,7 @@ namespace BrivaTia
         /// <summary>
         /// values[i] = sqrt(values[i]).
         /// </summary>
-        public static void u(double[] values)
+        public static void Sqrt(double[] values)
         {
             for (int i = 0; i < values.Length; i++)
             {
@@ -95,7 +95,7 @@ namespace BrivaTia
         /// <summary>
         /// values[i] = values[i]^2.
         /// </summary>
-        public static void s(double[] values)
+        public static void Square(double[] values)
         {
             for (int i = 0; i < values.Length; i++)
             {
@@ -106,7 +106,7 @@ namespace BrivaTia
         /// <summary>
         /// New arrays real = m * cos(phase), imaginary = m * sin(phase).
         /// </summary>
-        public static void af(double[] magnitudes, double[] phases, out double[] real, out double[] imaginary)
+        public static void PolarToRect(double[] magnitudes, double[] phases, out double[] real, out double[] imaginary)
         {
             real = new double[magnitudes.Length];
             imaginary = new double[magnitudes.Length];
@@ -120,7 +120,7 @@ namespace BrivaTia
         /// <summary>
         /// Fills magnitudes and phases (-pi..pi) from real and imaginary.
         /// </summary>
-        public static void ah(double[] real, double[] imaginary, double[] magnitudes, double[] phases)
+        public static void RectToPolar(double[] real, double[] imaginary, double[] magnitudes, double[] phases)
         {
             for (int i = 0; i < real.Length; i++)
             {
@@ -133,7 +133,7 @@ namespace BrivaTia
         /// Converts the first count Int16 values to doubles, scaled by 2^-scaleExponent; bits is
         /// the source word width and must be 16. A count beyond either array throws.
         /// </summary>
-        public static void i(short[] source, double[] destination, int count, int bits, int scaleExponent)
+        public static void FromInt16(short[] source, double[] destination, int count, int bits, int scaleExponent)
         {
             if (bits != 16)
             {

@@ -105,8 +105,8 @@ namespace BrivaTia
                 return this.orientation[1];
             }
             PositionVector centre = this.boxes.Peak;
-            double dy = centre[1] - pins[index].c[1];
-            double dz = centre[2] - pins[index].c[2];
+            double dy = centre[1] - pins[index].Position[1];
+            double dz = centre[2] - pins[index].Position[2];
             if (dy == 0.0 && dz == 0.0)
             {
                 return this.orientation[1];
@@ -141,7 +141,7 @@ namespace BrivaTia
         public PositionVector GetBlock(int index)
         {
             List<LoadPoint> pins = this.boxes.Frame.Snapshot.Entries.ToList();
-            return BoxCalculator.Einziel(pins[index].c, this.origin, this.orientation);
+            return BoxCalculator.Einziel(pins[index].Position, this.origin, this.orientation);
         }
 
         public IMergeable AddPeak(PositionVector peak)
@@ -424,7 +424,7 @@ namespace BrivaTia
             PositionVector sum = new PositionVector(0.0, 0.0, 0.0);
             foreach (LoadPoint pin in pins)
             {
-                sum = sum + pin.c;
+                sum = sum + pin.Position;
             }
             return sum * (1.0 / pins.Count);
         }
@@ -437,12 +437,12 @@ namespace BrivaTia
         {
             List<Tuple<double, ISample>> limits = new List<Tuple<double, ISample>>();
             double count = sources.Count;
-            limits.Add(new Tuple<double, ISample>(count, new LimitSample("Number of boxes under " + frame.Label, true, frame.Left.dz, frame.Left.ea, count)));
-            limits.Add(new Tuple<double, ISample>(count, new LimitSample("Number of boxes under " + frame.Label, false, frame.Right.dz, frame.Right.ea, count)));
+            limits.Add(new Tuple<double, ISample>(count, new LimitSample("Number of boxes under " + frame.Label, true, frame.Left.Value, frame.Left.IsSet, count)));
+            limits.Add(new Tuple<double, ISample>(count, new LimitSample("Number of boxes under " + frame.Label, false, frame.Right.Value, frame.Right.IsSet, count)));
             foreach (KeyValuePair<string, AngleLimit> limit in frame.Lookup)
             {
                 double ofType = sources.Count(source => source.Bands.Name == limit.Key);
-                limits.Add(new Tuple<double, ISample>(ofType, new LimitSample("Number of boxes " + limit.Key + " under " + frame.Label, true, limit.Value.dz, limit.Value.ea, ofType)));
+                limits.Add(new Tuple<double, ISample>(ofType, new LimitSample("Number of boxes " + limit.Key + " under " + frame.Label, true, limit.Value.Value, limit.Value.IsSet, ofType)));
             }
             return limits;
         }

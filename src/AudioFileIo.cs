@@ -50,12 +50,12 @@ namespace BrivaTia
             if (!FileStore2.FileExists(FilePath))
             {
                 sErrorString = LoadDetails.Failure("Could not find file!");
-                return sErrorString.a;
+                return sErrorString.Result;
             }
             if (new System.IO.FileInfo(FilePath).Length == 0L)
             {
                 sErrorString = LoadDetails.Failure("File has zero length!");
-                return sErrorString.a;
+                return sErrorString.Result;
             }
             double[] channel_data_or_point_list;
             bool isFreqDomain;
@@ -80,13 +80,13 @@ namespace BrivaTia
                 
                 if (ret != Direction.Up)
                 {
-                    return sErrorString.a;
+                    return sErrorString.Result;
                 }
             }
             catch
             {
                 sErrorString = LoadDetails.Failure("Could not access file reading functions! (EASELaud.dll missing?)");
-                return sErrorString.a;
+                return sErrorString.Result;
             }
            
             double[] yData = null;
@@ -143,7 +143,7 @@ namespace BrivaTia
                     channel = new SpectrumReader(SpectrumReader.SampleLayout.RealOnly, false, yData, null, yData.Length % 2 == 0);
                 else
                     channel = new SpectrumReader(SpectrumReader.SampleLayout.Paired, false, yData, array2, true);
-                channel.d = fIncrement;
+                channel.SampleRate = fIncrement;
                 atomicResult = channel;
             }
             else
@@ -184,9 +184,9 @@ namespace BrivaTia
                 atomicResult = response;
             }
 
-            sErrorString = LoadDetails.b();
+            sErrorString = LoadDetails.Success();
             oResult = atomicResult;
-            return sErrorString.a;
+            return sErrorString.Result;
         }
 
         /// <summary>
@@ -229,11 +229,11 @@ namespace BrivaTia
             }
             else
             {
-                if (SeriesLoader.d((SpectrumReader)oResult1, fLowFreq, fHighFreq, out oResult, out sErrorString) == Direction.Down)
+                if (SeriesLoader.AverageToWaveform((SpectrumReader)oResult1, fLowFreq, fHighFreq, out oResult, out sErrorString) == Direction.Down)
                     return Direction.Down;
             }
-            sErrorString = LoadDetails.b();
-            return sErrorString.a;
+            sErrorString = LoadDetails.Success();
+            return sErrorString.Result;
         }
 
         /// <summary>
@@ -249,10 +249,10 @@ namespace BrivaTia
             oResult = null;
             if (AudioFileIo.LoadSignal(FilePath, eFileFormat, out var oResult1, out sErrorString) == Direction.Down)
                 return Direction.Down;
-            if (SeriesLoader.e((SpectrumReader)oResult1, out oResult, out sErrorString) == Direction.Down)
+            if (SeriesLoader.AverageToImpedance((SpectrumReader)oResult1, out oResult, out sErrorString) == Direction.Down)
                 return Direction.Down;
-            sErrorString = LoadDetails.b();
-            return sErrorString.a;
+            sErrorString = LoadDetails.Success();
+            return sErrorString.Result;
         }
 
         /// <summary>
@@ -274,30 +274,30 @@ namespace BrivaTia
                 if (!AudioFileIo.SupportsTimeData(eFileFormat))
                 {
                     sErrorString = LoadDetails.Failure("The specified file format does not support time domain data.");
-                    return sErrorString.a;
+                    return sErrorString.Result;
                 }
             }
             else if (eDomainFlag == AudioFileIo.DataDomain.Frequency && !AudioFileIo.SupportsFrequencyData(eFileFormat))
             {
                 sErrorString = LoadDetails.Failure("The specified file format does not support frequency domain data.");
-                return sErrorString.a;
+                return sErrorString.Result;
             }
             var helperFunctionsErrorConstants = Direction.Up;
             if (eDomainFlag != AudioFileIo.DataDomain.Time)
             {
-                helperFunctionsErrorConstants = SeriesLoader.c(eales_data_log_scale, false, numYValues, initial_y_value, out outImgResponse, out sErrorString);
+                helperFunctionsErrorConstants = SeriesLoader.SampleResponse(eales_data_log_scale, false, numYValues, initial_y_value, out outImgResponse, out sErrorString);
                 if (helperFunctionsErrorConstants == Direction.Down)
-                    return sErrorString.a;
-                outImgResponse.f(out var z1Row, out var z2Row);
+                    return sErrorString.Result;
+                outImgResponse.GetRows(out var z1Row, out var z2Row);
                 helperFunctionsErrorConstants = AudioFileIo.WriteFrequencyData(sFilePath, eFileFormat, numYValues, initial_y_value, z1Row, z2Row, out sErrorString);
-                return sErrorString.a;
+                return sErrorString.Result;
             }
-            helperFunctionsErrorConstants = SeriesLoader.c(eales_data_log_scale, true, numYValues, initial_y_value, out outImgResponse, out sErrorString);
+            helperFunctionsErrorConstants = SeriesLoader.SampleResponse(eales_data_log_scale, true, numYValues, initial_y_value, out outImgResponse, out sErrorString);
             if (helperFunctionsErrorConstants == Direction.Down)
-                return sErrorString.a;
-            outImgResponse.f(out var timeRow, out var otherRow);
+                return sErrorString.Result;
+            outImgResponse.GetRows(out var timeRow, out var otherRow);
             helperFunctionsErrorConstants = AudioFileIo.WriteTimeData(sFilePath, eFileFormat, initial_y_value, timeRow, out sErrorString);
-            return sErrorString.a;
+            return sErrorString.Result;
         }
 
         /// <summary>
@@ -314,7 +314,7 @@ namespace BrivaTia
             if (!AudioFileIo.SupportsTimeData(eFileFormat))
             {
                 sErrorString = LoadDetails.Failure("Specified file format does not support time data.");
-                return sErrorString.a;
+                return sErrorString.Result;
             }
             if (AudioFileIo.IsClioTimeFormat(eFileFormat))
             {
@@ -343,12 +343,12 @@ namespace BrivaTia
             if (length1 != length2)
             {
                 sErrorString = LoadDetails.Failure("Lengths of real and imaginary part must be equal.");
-                return sErrorString.a;
+                return sErrorString.Result;
             }
             if (!AudioFileIo.SupportsFrequencyData(eFileFormat))
             {
                 sErrorString = LoadDetails.Failure("Specified file format does not support frequency data.");
-                return sErrorString.a;
+                return sErrorString.Result;
             }
             var length3 = YReal.Length;
             var destinationArray = new double[length3 * 2];
@@ -1119,13 +1119,13 @@ namespace BrivaTia
                 if (initError != "")
                 {
                     sOut = LoadDetails.Failure(initError);
-                    return sOut.a;
+                    return sOut.Result;
                 }
                 initError = AudioFileIo.NativeAudioLibrary.CheckInterfaceVersion();
                 if (initError != "")
                 {
                     sOut = LoadDetails.Failure(initError);
-                    return sOut.a;
+                    return sOut.Result;
                 }
                 AudioFileIo.NativeAudioLibrary.Aud_GetDllVersion();
                 var num1 = 0;
@@ -1137,13 +1137,13 @@ namespace BrivaTia
                 if (errorNr1 != 0)
                 {
                     sOut = LoadDetails.Failure("Could not open file: " + System.Environment.NewLine + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr1));
-                    return sOut.a;
+                    return sOut.Result;
                 }
                 int errorNr2;
                 if ((errorNr2 = AudioFileIo.NativeAudioLibrary.Aud_GetNumberOfFiles(ref num1)) != 0)
                 {
                     sOut = LoadDetails.Failure("Could not read file: " + System.Environment.NewLine + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr2));
-                    return sOut.a;
+                    return sOut.Result;
                 }
                 var channelFlags = 0;
                 if (eFileFormat == AudioFileIo.FileFormat.Emd && num1 > 1 && num1 % 2 == 0)
@@ -1151,28 +1151,28 @@ namespace BrivaTia
                 if ((errorNr2 = AudioFileIo.NativeAudioLibrary.Aud_GetNumberOfChannels(channelFlags, ref lpChannelCount)) != 0)
                 {
                     sOut = LoadDetails.Failure("Could not read number of channels in file: " + System.Environment.NewLine + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr2));
-                    return sOut.a;
+                    return sOut.Result;
                 }
                 var lpFileProperties = new AudioFileIo.NativeAudioLibrary.FileProperties();
                 var lpFilePropExtension = new AudioFileIo.NativeAudioLibrary.FileDetails();
                 if ((errorNr2 = AudioFileIo.NativeAudioLibrary.Aud_GetFileProperties(channelFlags, ref lpFileProperties, ref lpFilePropExtension)) != 0)
                 {
                     sOut = LoadDetails.Failure("Could not read file properties: " + System.Environment.NewLine + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr2));
-                    return sOut.a;
+                    return sOut.Result;
                 }
                 var lpChannelProperties = new AudioFileIo.NativeAudioLibrary.ChannelProperties();
                 var iChannelIndex = 0;
                 if ((errorNr2 = AudioFileIo.NativeAudioLibrary.Aud_GetChannelProperties(channelFlags, iChannelIndex, ref lpChannelProperties)) != 0)
                 {
                     sOut = LoadDetails.Failure("Could not read channel properties: " + System.Environment.NewLine + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr2));
-                    return sOut.a;
+                    return sOut.Result;
                 }
                 z_resolution = lpChannelProperties.Level;
                 data_values = new double[lpFileProperties.SampleCount];
                 if ((errorNr2 = AudioFileIo.NativeAudioLibrary.Aud_GetChannelDataDoubles(channelFlags, iChannelIndex, ref data_values[0])) != 0)
                 {
                     sOut = LoadDetails.Failure("Could not read channel data: " + System.Environment.NewLine + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr2));
-                    return sOut.a;
+                    return sOut.Result;
                 }
                 AudioFileIo.NativeAudioLibrary.Aud_CloseGetFile();
                 if (lpFileProperties.RangeFlag != (short)0)
@@ -1196,14 +1196,14 @@ namespace BrivaTia
                 {
                     string str = "Could not read file data: " + System.Environment.NewLine + "Unknown Data Type";
                     sOut = LoadDetails.Failure(str);
-                    return sOut.a;
+                    return sOut.Result;
                 }
                 measurementPoints = lpFilePropExtension.HasImaginary != 0;
                 xdata_type_and_representation = AudioFileIo.NativeAudioLibrary.FromNativeDataType(lpFileProperties.PrimaryCode);
                 if (measurementPoints)
                     ydata_type_and_representation = AudioFileIo.NativeAudioLibrary.FromNativeDataType(lpFileProperties.SecondaryCode);
-                sOut = LoadDetails.b();
-                return sOut.a;
+                sOut = LoadDetails.Success();
+                return sOut.Result;
             }
 
             /// <summary>
@@ -1224,13 +1224,13 @@ namespace BrivaTia
                 if (initError != "")
                 {
                     sOut = LoadDetails.Failure(initError);
-                    return sOut.a;
+                    return sOut.Result;
                 }
                 initError = AudioFileIo.NativeAudioLibrary.CheckInterfaceVersion();
                 if (initError != "")
                 {
                     sOut = LoadDetails.Failure(initError);
-                    return sOut.a;
+                    return sOut.Result;
                 }
                 AudioFileIo.NativeAudioLibrary.Aud_GetDllVersion();
                 var fileFormat = AudioFileIo.NativeAudioLibrary.ToNativeFormat(eFileFormat);
@@ -1240,14 +1240,14 @@ namespace BrivaTia
                 {
                     string str = "Could not open file for save." + "\n" + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr1);
                     sOut = LoadDetails.Failure(str);
-                    return sOut.a;
+                    return sOut.Result;
                 }
                 var numChannels = 1;
                 if ((errorNr1 = AudioFileIo.NativeAudioLibrary.Aud_PutNumberOfChannels(0, numChannels)) != 0)
                 {
                     string str = "Could not set number of channels." + "\n" + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr1);
                     sOut = LoadDetails.Failure(str);
-                    return sOut.a;
+                    return sOut.Result;
                 }
                 var lpFileProperties = new AudioFileIo.NativeAudioLibrary.FileProperties()
                 {
@@ -1275,23 +1275,23 @@ namespace BrivaTia
                 {
                     string str = "Could not set file properties." + "\n" + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr1);
                     sOut = LoadDetails.Failure(str);
-                    return sOut.a;
+                    return sOut.Result;
                 }
                 if ((errorNr1 = AudioFileIo.NativeAudioLibrary.Aud_PutChannelDataDoubles(0, 0, ref data_values[0])) != 0)
                 {
                     string str = "Could not set channel data." + "\n" + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr1);
                     sOut = LoadDetails.Failure(str);
-                    return sOut.a;
+                    return sOut.Result;
                 }
                 var errorNr2 = AudioFileIo.NativeAudioLibrary.Aud_ClosePutFile();
                 if (errorNr2 != 0)
                 {
                     string str = "Could not save file." + "\n" + AudioFileIo.NativeAudioLibrary.GetErrorDescription(errorNr2);
                     sOut = LoadDetails.Failure(str);
-                    return sOut.a;
+                    return sOut.Result;
                 }
-                sOut = LoadDetails.b();
-                return sOut.a;
+                sOut = LoadDetails.Success();
+                return sOut.Result;
             }
             #region Extra Structs
             /// <summary>

@@ -501,7 +501,7 @@ namespace BrivaTia
                     // The linear phase of the node delay (2πf·delay) is removed first. The result
                     // is then wrapped into the range given by the π argument, before being
                     // converted to degrees.
-                    double phase = TrigHelpers.WrapAngle(nodePhases[band] - frequencies.h(band) * 2 * Math.PI * nodeDelay, Math.PI);
+                    double phase = TrigHelpers.WrapAngle(nodePhases[band] - frequencies.BandFrequency(band) * 2 * Math.PI * nodeDelay, Math.PI);
                     balloon.Balloons[band].Phase[azimuthIndices[node], polarIndices[node]] = phase * (180d / Math.PI);
                     // At the poles every azimuth row describes the same direction. The pole value
                     // is copied into all rows so that no row stays at the zero it was allocated
@@ -523,7 +523,7 @@ namespace BrivaTia
         /// </summary>
         private static void ToSpecFile(BalloonData balloon, out SpecFile specFile)
         {
-            Spectrum fileFrequencies = Catalog.b();
+            Spectrum fileFrequencies = Catalog.SpkBands();
             specFile = new SpecFile();
             specFile.Header.data.Title = balloon.Name;
             specFile.Header.data.Description = balloon.Designer;
@@ -534,7 +534,7 @@ namespace BrivaTia
             int source;
             for (band = 0; band < fileFrequencies.Count; band++)
             {
-                source = balloon.Frequencies.d(fileFrequencies.h(band));
+                source = balloon.Frequencies.IndexOfFrequency(fileFrequencies.BandFrequency(band));
                 specFile.Header.data.Tracks[band].Minimum = (float)Math.Round(balloon.Sensitivity[source], 1);
                 specFile.Header.data.Tracks[band].Maximum = 0;
                 specFile.Header.data.Tracks[band].Value = (float)Math.Round(balloon.Sensitivity[source], 1);
@@ -545,7 +545,7 @@ namespace BrivaTia
                 specFile.Header.data.Tracks[band].Index = 0;
                 // An SPK band is marked valid only if its frequency lies within the balloon's
                 // outer band limits.
-                if (fileFrequencies.h(band) >= balloon.Frequencies.LowerEdge(0) && fileFrequencies.h(band) <= balloon.Frequencies.UpperEdge(balloon.Frequencies.Count - 1))
+                if (fileFrequencies.BandFrequency(band) >= balloon.Frequencies.LowerEdge(0) && fileFrequencies.BandFrequency(band) <= balloon.Frequencies.UpperEdge(balloon.Frequencies.Count - 1))
                 {
                     specFile.Header.data.Tracks[band].Index = 1;
                 }
@@ -556,7 +556,7 @@ namespace BrivaTia
                 {
                     for (int fileBand = 0; fileBand < fileFrequencies.Count; fileBand++)
                     {
-                        int sourceBand = balloon.Frequencies.d(fileFrequencies.h(fileBand));
+                        int sourceBand = balloon.Frequencies.IndexOfFrequency(fileFrequencies.BandFrequency(fileBand));
                         // SPK stores levels and phases as shorts in hundredths, transposed to
                         // column-major order. Values beyond ±327.67 overflow the short cast.
                         specFile.Boxes[fileBand].header.Grid[column, row] = (short)(balloon.Balloons[sourceBand].Real[row, column] * 100);
@@ -724,7 +724,7 @@ namespace BrivaTia
             }
             if (fileIo.SaveFile(path, balloon.angleGrid, hasPhase, balloon.frequencies, absoluteLevels, keepSign, extraFlag, ref details) == Direction.Down)
             {
-                error = details.c;
+                error = details.Message;
                 return false;
             }
             return true;
@@ -779,10 +779,10 @@ namespace BrivaTia
                 return false;
             }
             SphericalMath.SymmetryGrid grid = balloon.AngleGrid.Clone();
-            double lowestFrequency = balloon.Frequencies.h(0);
-            double highestFrequency = balloon.Frequencies.h(balloon.Frequencies.Count - 1);
-            int lowerEdge = modelFrequencies.d(lowestFrequency);
-            int upperEdge = modelFrequencies.d(highestFrequency);
+            double lowestFrequency = balloon.Frequencies.BandFrequency(0);
+            double highestFrequency = balloon.Frequencies.BandFrequency(balloon.Frequencies.Count - 1);
+            int lowerEdge = modelFrequencies.IndexOfFrequency(lowestFrequency);
+            int upperEdge = modelFrequencies.IndexOfFrequency(highestFrequency);
             double[] levels = new double[modelFrequencies.Count];
             double[] phases = new double[modelFrequencies.Count];
             model = new ArrayFile2(balloon.Name, balloon.Designer, resolution);
@@ -799,7 +799,7 @@ namespace BrivaTia
             {
                 for (int band = 0; band < balloon.Frequencies.Count; band++)
                 {
-                    int target = modelFrequencies.d(balloon.Frequencies.h(band));
+                    int target = modelFrequencies.IndexOfFrequency(balloon.Frequencies.BandFrequency(band));
                     // The levels and phases arrays are reused for every node and for the later
                     // curves. Entries that are not written here keep values from the previous pass
                     // or are filled by ExtendEdges.
@@ -820,7 +820,7 @@ namespace BrivaTia
             float referenceImpedance = 8f;
             for (int band = 0; band < balloon.Frequencies.Count; band++)
             {
-                int target = modelFrequencies.d(balloon.Frequencies.h(band));
+                int target = modelFrequencies.IndexOfFrequency(balloon.Frequencies.BandFrequency(band));
                 // This reverses the 8 ohm reference used in FromExport. At a rated 16 ohm,
                 // 10*log10(16/8) ≈ 3.0 dB is subtracted.
                 levels[target] = balloon.Sensitivity[band] - (10 * Math.Log10(ratedImpedance / referenceImpedance));
@@ -837,7 +837,7 @@ namespace BrivaTia
             model.SetSpectrum(sensitivityCurve);
             for (int band = 0; band < balloon.Frequencies.Count; band++)
             {
-                int target = modelFrequencies.d(balloon.Frequencies.h(band));
+                int target = modelFrequencies.IndexOfFrequency(balloon.Frequencies.BandFrequency(band));
                 levels[target] = balloon.Impedance[band];
                 phases[target] = 0;
             }
@@ -926,7 +926,7 @@ namespace BrivaTia
                         bool mirrored = false;
                         if (fileIo.OpenFile(path, ref grid, ref hasPhase, ref frequencies, ref absoluteLevels, ref positiveLevels, ref mirrored, ref details) == Direction.Down)
                         {
-                            error = "Import error:" + details.c;
+                            error = "Import error:" + details.Message;
                             return false;
                         }
                         switch (grid.Symmetry)
@@ -1170,7 +1170,7 @@ namespace BrivaTia
                             }
                         }
 
-                        frequencies = Catalog.b();
+                        frequencies = Catalog.SpkBands();
                         if (!hasThirdOctaveDetail)
                         {
                             frequencies = new Spectrum(125d, 1, 7);
@@ -1214,7 +1214,7 @@ namespace BrivaTia
                             }
                             // The band list is cut down to the SPK bands marked valid. If no band
                             // is marked valid, the full list is kept.
-                            frequencies = new Spectrum(frequencies.h(firstBand), ((Scaling)frequencies).Resolution, lastBand - firstBand + 1);
+                            frequencies = new Spectrum(frequencies.BandFrequency(firstBand), ((Scaling)frequencies).Resolution, lastBand - firstBand + 1);
                             float[,,] validLevels = new float[72, 37, frequencies.Count];
                             float[,,] validPhases = new float[72, 37, frequencies.Count];
                             float[] validMaxPower = new float[frequencies.Count];

@@ -62,7 +62,7 @@ namespace BrivaTia
             int index;
             for (index = 0; index < loadPoints.Count; index++)
             {
-                pinPointLabels.Add(loadPoints[index].b);
+                pinPointLabels.Add(loadPoints[index].Label);
             }
 
             double orientationOffset = this.controller.OrientationOffset;
@@ -153,19 +153,19 @@ namespace BrivaTia
             int first;
             int last;
 
-            if (minimum.ea && minimum.dz > 0)
+            if (minimum.IsSet && minimum.Value > 0)
             {
                 // Casting to int truncates any fraction of the limit.
-                first = (int)minimum.dz;
+                first = (int)minimum.Value;
             }
             else
             {
                 first = 1;
             }
 
-            if (maximum.ea && maximum.dz <= 30)
+            if (maximum.IsSet && maximum.Value <= 30)
             {
-                last = (int)maximum.dz;
+                last = (int)maximum.Value;
             }
             else
             {
@@ -306,7 +306,7 @@ namespace BrivaTia
                     int index;
                     for (index = 0; index < loadPoints.Count; index++)
                     {
-                        labels.Add(loadPoints[index].b);
+                        labels.Add(loadPoints[index].Label);
                     }
 
                     this.riggingControl.PinPointLabels = labels;

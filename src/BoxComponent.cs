@@ -48,7 +48,7 @@ namespace BrivaTia
         /// <summary>
         /// Rebuilds the component for a new configuration and box type.
         /// </summary>
-        internal void d(JobConfig newConfig, IBand newBand)
+        internal void Rebuild(JobConfig newConfig, IBand newBand)
         {
             ILabelSet previous = this.Header;
             this.config = newConfig;

@@ -5,7 +5,7 @@ namespace BrivaTia
 	/// </summary>
 	public class BranchList : ItemCollection<VertexEntry>
 	{
-		public BranchList a()
+		public BranchList Clone()
 		{
 			BranchList copy = new BranchList();
 			this.CopyTo(copy);
@@ -17,7 +17,7 @@ namespace BrivaTia
 		/// negative returns a mirrored copy whose ends point at the mirror images of mirrored
 		/// joints (joints on the symmetry plane keep their id). Zero throws.
 		/// </summary>
-		public VertexEntry b(int index, ArrayConstraint constraint, SymmetryCollection2 joints)
+		public VertexEntry GetSymmetric(int index, ArrayConstraint constraint, SymmetryCollection2 joints)
 		{
 			VertexEntry item = this[System.Math.Abs(index) - 1];
 			if (index > 0)
@@ -29,12 +29,12 @@ namespace BrivaTia
 				item = item.Clone();
 				for (int end = 0; end < 2; end++)
 				{
-					if (joints.GetMirrored(item.b(end), constraint).IsMirrored)
+					if (joints.GetMirrored(item.GetJointId(end), constraint).IsMirrored)
 					{
-						item.c(end, -item.b(end));
+						item.SetJointId(end, -item.GetJointId(end));
 					}
 				}
-				item.e = false;
+				item.NeedsMirror = false;
 				return item;
 			}
 			throw new System.Exception("Symmetry Index cannot be zero!");
@@ -44,12 +44,12 @@ namespace BrivaTia
 		/// Marks each segment that needs a mirrored copy: one that touches a mirrored joint and does
 		/// not already join a joint to its own mirror image. Joints must be up to date.
 		/// </summary>
-		public void c(ArrayConstraint constraint, SymmetryCollection2 joints)
+		public void ApplyAll(ArrayConstraint constraint, SymmetryCollection2 joints)
 		{
 			for (int i = 0; i < this.Count; i++)
 			{
 				VertexEntry item = this[i];
-				item.e = constraint.Enabled && constraint.HasConflict(new int[] { item.b(0), item.b(1) }, joints);
+				item.NeedsMirror = constraint.Enabled && constraint.HasConflict(new int[] { item.GetJointId(0), item.GetJointId(1) }, joints);
 			}
 		}
 	}

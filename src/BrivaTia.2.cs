@@ -193,7 +193,7 @@ namespace BrivaTia
                     for (int i = av - 1; i > foundPasteIndex; i--)
                     {
                         qx.Add(this.Frames[i].Clone());
-                        this.Frames.d(i);
+                        this.Frames.RemoveAt(i);
                     }
 
                     for (int j = 0; j < count - av; j++)
@@ -217,7 +217,7 @@ namespace BrivaTia
                 // Shrinking drops frames from the end.
                 for (int k = av - 1; k >= count; k--)
                 {
-                    this.Frames.d(k);
+                    this.Frames.RemoveAt(k);
                 }
             }
         }

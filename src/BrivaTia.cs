@@ -322,8 +322,8 @@ namespace BrivaTia
                         SpeakerData speakerData = new SpeakerData();
                         speakerData.Process(buffer);
                         speakerData.Process(buffer);
-                        frameSet.a = speakerData.Flag;
-                        frameSet.b = speakerData.Sensitivity;
+                        frameSet.Flag = speakerData.Flag;
+                        frameSet.Sensitivity = speakerData.Sensitivity;
                         break;
                     }
                 case 1:

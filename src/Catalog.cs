@@ -41,7 +41,7 @@ namespace BrivaTia
         /// <summary>
         /// The 21 third-octave bands from 100 Hz of the host's SPK balloons.
         /// </summary>
-        public static Spectrum b()
+        public static Spectrum SpkBands()
         {
             return new Spectrum(100.0, 3, 21);
         }

@@ -15,7 +15,7 @@ namespace BrivaTia
             // Scaling by ln(10)/20 and then exponentiating gives 10^(level/20); for example 20 dB
             // becomes exp(2.3026), which is 10.
             ArrayOps.Scale(Math.Log(10) / 20, levels);
-            ArrayOps.o(levels);
+            ArrayOps.Exp(levels);
         }
 
         public static double PowerFromDb(double level)
@@ -27,7 +27,7 @@ namespace BrivaTia
         {
             // Scaling by ln(10)/10 turns exp into 10^(level/10); 10 dB gives a power of 10.
             ArrayOps.Scale(Math.Log(10) / 10, levels);
-            ArrayOps.o(levels);
+            ArrayOps.Exp(levels);
         }
 
         public static double DbFromAmplitude(double amplitude)
@@ -39,7 +39,7 @@ namespace BrivaTia
         {
             // Natural log first, then scaling by 20/ln(10), gives 20·log10; an amplitude of 10
             // gives 20 dB.
-            ArrayOps.q(amplitudes);
+            ArrayOps.Log(amplitudes);
             ArrayOps.Scale(20 / Math.Log(10), amplitudes);
         }
 
@@ -50,7 +50,7 @@ namespace BrivaTia
 
         public static void DbFromPowerInPlace(double[] powers)
         {
-            ArrayOps.q(powers);
+            ArrayOps.Log(powers);
             ArrayOps.Scale(10 / Math.Log(10), powers);
         }
 
@@ -61,7 +61,7 @@ namespace BrivaTia
 
         public static void SquareRootInPlace(double[] values)
         {
-            ArrayOps.u(values);
+            ArrayOps.Sqrt(values);
         }
 
         public static double Square(double value)
@@ -71,7 +71,7 @@ namespace BrivaTia
 
         public static void SquareInPlace(double[] values)
         {
-            ArrayOps.s(values);
+            ArrayOps.Square(values);
         }
 
         public static void DbPolarToRect(double level, double phase, out double real, out double imaginary)
@@ -86,7 +86,7 @@ namespace BrivaTia
             // The levels are copied first so the caller's array is not converted in place.
             var amplitudes = VectorOps.Copy(levels);
             AmplitudeFromDbInPlace(amplitudes);
-            ArrayOps.af(amplitudes, phases, out real, out imaginary);
+            ArrayOps.PolarToRect(amplitudes, phases, out real, out imaginary);
         }
 
         public static void MultiplyInPlace(double[] levels, double[] values)
@@ -107,7 +107,7 @@ namespace BrivaTia
         {
             var amplitudes = VectorOps.Copy(powers);
             SquareRootInPlace(amplitudes);
-            ArrayOps.af(amplitudes, phases, out real, out imaginary);
+            ArrayOps.PolarToRect(amplitudes, phases, out real, out imaginary);
         }
 
         public static void SqrtMultiplyInPlace(double[] powers, double[] values)
@@ -125,7 +125,7 @@ namespace BrivaTia
 
         public static void PolarToRectArrays(double[] amplitudes, double[] phases, out double[] real, out double[] imaginary)
         {
-            ArrayOps.af(amplitudes, phases, out real, out imaginary);
+            ArrayOps.PolarToRect(amplitudes, phases, out real, out imaginary);
         }
 
         public static void ApplyGain(double[] gains, double[] values)
@@ -207,20 +207,20 @@ namespace BrivaTia
 
         public static void ConvertToDbPolar(double[] real, double[] imaginary, double[] magnitudes, double[] phases)
         {
-            ArrayOps.ah(real, imaginary, magnitudes, phases);
+            ArrayOps.RectToPolar(real, imaginary, magnitudes, phases);
             DbFromAmplitudeInPlace(magnitudes);
         }
 
         public static void ConvertToLinearPolar(double[] real, double[] imaginary, double[] magnitudes, double[] phases)
         {
-            ArrayOps.ah(real, imaginary, magnitudes, phases);
+            ArrayOps.RectToPolar(real, imaginary, magnitudes, phases);
             // Squaring the magnitudes yields power rather than amplitude.
             SquareInPlace(magnitudes);
         }
 
         public static void ConvertPolarArrays(double[] real, double[] imaginary, double[] magnitudes, double[] phases)
         {
-            ArrayOps.ah(real, imaginary, magnitudes, phases);
+            ArrayOps.RectToPolar(real, imaginary, magnitudes, phases);
         }
 
         public static void InterpolateSpectrum(Spectrum source, double[] levels, Spectrum target, double bandwidth, out double[] result)
@@ -247,7 +247,7 @@ namespace BrivaTia
                 // through Scaling.b before integration.
                 var lower = Scaling.ToHertz(target.CenterFrequency(i) - 0.5 * bandwidth);
                 var upper = Scaling.ToHertz(target.CenterFrequency(i) + 0.5 * bandwidth);
-                result[i] = Fitter.d(quadrature, sourceEdges, lower, upper);
+                result[i] = Fitter.MeanPower(quadrature, sourceEdges, lower, upper);
             }
             // The integrated values are powers, so they are converted with the 10·log10 rule, not
             // 20·log10.
@@ -265,10 +265,10 @@ namespace BrivaTia
             }
             var interpolator = new Interpolator(source.Count, ref positions, ref levels, startSlope, endSlope, -200, 200);
             var quadrature = new Optimizer(interpolator, 10, 0.1, 0.001, 2);
-            var targetEdges = target.g();
+            var targetEdges = target.GetEdges();
             var sourceEdges = source.GetFrequencies();
             result = new double[target.Count];
-            Fitter.f(quadrature, sourceEdges, targetEdges, result);
+            Fitter.MeanPowers(quadrature, sourceEdges, targetEdges, result);
             DbFromPowerInPlace(result);
         }
 
@@ -279,7 +279,7 @@ namespace BrivaTia
             {
                 // The fractional source index is rounded and clamped to the valid range, so
                 // targets outside the source repeat the first or last value.
-                var index = (int)Math.Round(target.q(i, source));
+                var index = (int)Math.Round(target.FractionalIndexIn(i, source));
                 if (index < 0)
                 {
                     index = 0;

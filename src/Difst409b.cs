@@ -262,7 +262,7 @@ namespace BrivaTia
             {
                 if ((this[index].b == "" || this[index].b == name))
                 {
-                    if (this[index].a == kind)
+                    if (this[index].Kind == kind)
                     {
                         return index;
                     }
@@ -283,7 +283,7 @@ namespace BrivaTia
                 {
                     if (this[index].d == "" || this[index].d == detail)
                     {
-                        if (this[index].a == kind)
+                        if (this[index].Kind == kind)
                         {
                             return index;
                         }

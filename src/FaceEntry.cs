@@ -7,11 +7,11 @@ namespace BrivaTia
 	/// </summary>
 	public class FaceEntry : ISampleProcessor, ISampleWriter, IBoxed, IEditable
 	{
-		public int[] a = new int[0];
+		public int[] CornerIds = new int[0];
 
-		public int b;
+		public int Number;
 
-		public bool d;
+		public bool NeedsMirror;
 
 		private string name = "";
 
@@ -22,14 +22,14 @@ namespace BrivaTia
 		public FaceEntry(string name, int[] ids)
 		{
 			this.name = name;
-			this.a = (int[])ids.Clone();
+			this.CornerIds = (int[])ids.Clone();
 		}
 
 		public FaceEntry Clone()
 		{
-			FaceEntry copy = new FaceEntry(this.name, this.a);
-			copy.b = this.b;
-			copy.d = this.d;
+			FaceEntry copy = new FaceEntry(this.name, this.CornerIds);
+			copy.Number = this.Number;
+			copy.NeedsMirror = this.NeedsMirror;
 			return copy;
 		}
 
@@ -50,18 +50,18 @@ namespace BrivaTia
 			short version = reader.ReadInt16();
 			if (version >= 0)
 			{
-				this.d = reader.ReadInt32() != 0;
-				this.b = reader.ReadInt32();
+				this.NeedsMirror = reader.ReadInt32() != 0;
+				this.Number = reader.ReadInt32();
 				int count = reader.ReadInt32();
 				if (count < 0)
 				{
 					reader.SeekInt64(start + length);
 					return -1;
 				}
-				this.a = new int[count];
+				this.CornerIds = new int[count];
 				for (int i = 0; i < count; i++)
 				{
-					this.a[i] = reader.ReadInt32();
+					this.CornerIds[i] = reader.ReadInt32();
 				}
 				this.name = reader.ReadString();
 			}
@@ -75,12 +75,12 @@ namespace BrivaTia
 			scope.Begin();
 			writer.WriteInt16(0);
 			writer.WriteInt16(0);
-			writer.WriteInt32(this.d ? 1 : 0);
-			writer.WriteInt32(this.b);
-			writer.WriteInt32(this.a.Length);
-			for (int i = 0; i < this.a.Length; i++)
+			writer.WriteInt32(this.NeedsMirror ? 1 : 0);
+			writer.WriteInt32(this.Number);
+			writer.WriteInt32(this.CornerIds.Length);
+			for (int i = 0; i < this.CornerIds.Length; i++)
 			{
-				writer.WriteInt32(this.a[i]);
+				writer.WriteInt32(this.CornerIds[i]);
 			}
 			writer.WriteString(this.name);
 			scope.End();

@@ -168,10 +168,10 @@ namespace BrivaTia
             catch (Exception exception)
             {
                 details = LoadDetails.Failure(exception.Message);
-                return details.a;
+                return details.Result;
             }
-            details = LoadDetails.b();
-            return details.a;
+            details = LoadDetails.Success();
+            return details.Result;
         }
 
         public Direction OpenFile(string path, ref SphericalMath.SymmetryGrid grid, ref bool hasPhase, ref Spectrum frequencies, ref bool absoluteLevels, ref bool positiveLevels, ref bool mirrored, ref LoadDetails details)
@@ -181,13 +181,13 @@ namespace BrivaTia
                 if (!File.Exists(path))
                 {
                     details = LoadDetails.Failure("Could not find file!");
-                    return details.a;
+                    return details.Result;
                 }
                 string[] lines = File.ReadAllText(path, Encoding.UTF8).Split('\n');
                 if (lines.Length == 0 || lines[0].TrimEnd('\r') != Signature)
                 {
                     details = LoadDetails.Failure("Unknown balloon file layout.");
-                    return details.a;
+                    return details.Result;
                 }
                 Dictionary<string, string> values = new Dictionary<string, string>();
                 int index = 1;
@@ -245,10 +245,10 @@ namespace BrivaTia
             catch (Exception exception)
             {
                 details = LoadDetails.Failure(exception.Message);
-                return details.a;
+                return details.Result;
             }
-            details = LoadDetails.b();
-            return details.a;
+            details = LoadDetails.Success();
+            return details.Result;
         }
 
         private static void AppendTable(StringBuilder text, double[,] table)

@@ -11,10 +11,10 @@ namespace BrivaTia
         /// Mean power over lower..upper Hz; the range is taken on the position axis and split at
         /// the source band frequencies, where the curve has its nodes.
         /// </summary>
-        public static double d(Optimizer quadrature, double[] sourceFrequencies, double lower, double upper)
+        public static double MeanPower(Optimizer quadrature, double[] sourceFrequencies, double lower, double upper)
         {
-            double from = Scaling.a(lower);
-            double to = Scaling.a(upper);
+            double from = Scaling.ToPosition(lower);
+            double to = Scaling.ToPosition(upper);
             if (to < from)
             {
                 double swap = from;
@@ -29,7 +29,7 @@ namespace BrivaTia
             double start = from;
             for (int i = 0; i < sourceFrequencies.Length; i++)
             {
-                double node = Scaling.a(sourceFrequencies[i]);
+                double node = Scaling.ToPosition(sourceFrequencies[i]);
                 if (node > start && node < to)
                 {
                     sum = sum + quadrature.Integrate(start, node);
@@ -43,11 +43,11 @@ namespace BrivaTia
         /// <summary>
         /// result[i] = mean power between edges[i] and edges[i + 1] Hz.
         /// </summary>
-        public static void f(Optimizer quadrature, double[] sourceFrequencies, double[] edges, double[] result)
+        public static void MeanPowers(Optimizer quadrature, double[] sourceFrequencies, double[] edges, double[] result)
         {
             for (int i = 0; i < result.Length && i + 1 < edges.Length; i++)
             {
-                result[i] = d(quadrature, sourceFrequencies, edges[i], edges[i + 1]);
+                result[i] = MeanPower(quadrature, sourceFrequencies, edges[i], edges[i + 1]);
             }
         }
     }

@@ -14,7 +14,7 @@ namespace BrivaTia
 			MinimumCabinets = 5
 		}
 
-		public EntryKind a = EntryKind.MaximumCabinets;
+		public EntryKind Kind = EntryKind.MaximumCabinets;
 
 		public string b = "";
 
@@ -59,7 +59,7 @@ namespace BrivaTia
 		public FrameLimits Clone()
 		{
 			FrameLimits copy = new FrameLimits();
-			copy.a = this.a;
+			copy.Kind = this.Kind;
 			copy.b = this.b;
 			copy.value = this.value;
 			copy.d = this.d;
@@ -83,7 +83,7 @@ namespace BrivaTia
 			short version = reader.ReadInt16();
 			if (version >= 0)
 			{
-				this.a = (EntryKind)reader.ReadInt32();
+				this.Kind = (EntryKind)reader.ReadInt32();
 				this.b = reader.ReadString();
 				this.value = reader.ReadDouble();
 				this.d = reader.ReadString();
@@ -98,7 +98,7 @@ namespace BrivaTia
 			scope.Begin();
 			writer.WriteInt16(0);
 			writer.WriteInt16(0);
-			writer.WriteInt32((int)this.a);
+			writer.WriteInt32((int)this.Kind);
 			writer.WriteString(this.b);
 			writer.WriteDouble(this.value);
 			writer.WriteString(this.d);

@@ -8,9 +8,9 @@ namespace BrivaTia
 	/// </summary>
 	public class FrameSet : ISampleProcessor, ISampleWriter
 	{
-		public bool a;
+		public bool Flag;
 
-		public double b;
+		public double Sensitivity;
 
 		public FrameSet()
 		{
@@ -18,15 +18,15 @@ namespace BrivaTia
 
 		public int Process(IIntegerReader reader)
 		{
-			this.a = reader.ReadInt16() != 0;
-			this.b = reader.ReadDouble();
+			this.Flag = reader.ReadInt16() != 0;
+			this.Sensitivity = reader.ReadDouble();
 			return 0;
 		}
 
 		public void Write(IIntegerWriter writer)
 		{
-			writer.WriteInt16((short)(this.a ? -1 : 0));
-			writer.WriteDouble(this.b);
+			writer.WriteInt16((short)(this.Flag ? -1 : 0));
+			writer.WriteDouble(this.Sensitivity);
 		}
 	}
 }

@@ -71,7 +71,7 @@ namespace BrivaTia
 		/// <summary>
 		/// Names of the sections linked to the primary section, without the primary one.
 		/// </summary>
-		public string[] d()
+		public string[] GetLinkedSections()
 		{
 			if (this.sections.Count <= 1)
 			{

@@ -59,7 +59,7 @@ namespace BrivaTia
 		/// <summary>
 		/// Removes the item at the index.
 		/// </summary>
-		public void d(int index)
+		public void RemoveAt(int index)
 		{
 			this.CaMyItems.RemoveAt(index);
 		}

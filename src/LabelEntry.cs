@@ -36,7 +36,7 @@ namespace BrivaTia
             for (int index = 0; index < gll.Set.Limits.Count; index++)
             {
                 FrameLimits limit = gll.Set.Limits[index];
-                if (limit.a == FrameLimits.EntryKind.b && limit.b == frame.Name && limit.d != "" && !this.lookup.ContainsKey(limit.d))
+                if (limit.Kind == FrameLimits.EntryKind.b && limit.b == frame.Name && limit.d != "" && !this.lookup.ContainsKey(limit.d))
                 {
                     this.lookup.Add(limit.d, new AngleLimit(true, limit.Value));
                 }

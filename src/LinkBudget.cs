@@ -526,12 +526,12 @@ namespace BrivaTia
             }
             // Air absorption depends on the catalog entry's frequency for each band and on the
             // environment's MidGain.
-            Spectrum conditions = Catalog.b();
+            Spectrum conditions = Catalog.SpkBands();
             Environment2 environment = new Environment2(new BaseEnvironment(), conditions);
             double[] coefficients = new double[21];
             for (int band = 0; band < coefficients.Length; band++)
             {
-                coefficients[band] = OutageProbability(conditions.h(band), decayTimes[band], volume, area, environment);
+                coefficients[band] = OutageProbability(conditions.BandFrequency(band), decayTimes[band], volume, area, environment);
             }
             double result = ComputeEffectiveError(delays, directLevels, spreadMatrix, decayTimes, coefficients, volume, area, noiseLevels, ErrorModel.CorrelatedErrors);
             return result;

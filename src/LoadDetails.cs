@@ -8,8 +8,8 @@ namespace BrivaTia
     /// </summary>
     public struct LoadDetails
     {
-        public Direction a;
-        public string c;
+        public Direction Result;
+        public string Message;
 
         /// <summary>
         /// A failure with the given message.
@@ -17,19 +17,19 @@ namespace BrivaTia
         public static LoadDetails Failure(string message)
         {
             LoadDetails details = new LoadDetails();
-            details.a = Direction.Down;
-            details.c = message ?? "";
+            details.Result = Direction.Down;
+            details.Message = message ?? "";
             return details;
         }
 
         /// <summary>
         /// A success.
         /// </summary>
-        public static LoadDetails b()
+        public static LoadDetails Success()
         {
             LoadDetails details = new LoadDetails();
-            details.a = Direction.Up;
-            details.c = "";
+            details.Result = Direction.Up;
+            details.Message = "";
             return details;
         }
     }

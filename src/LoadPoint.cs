@@ -6,15 +6,15 @@ namespace BrivaTia
     /// </summary>
     public class LoadPoint
     {
-        public readonly int a;
-        public readonly string b;
-        public readonly PositionVector c;
+        public readonly int Index;
+        public readonly string Label;
+        public readonly PositionVector Position;
 
         public LoadPoint(int index, string label, PositionVector position)
         {
-            this.a = index;
-            this.b = label;
-            this.c = position;
+            this.Index = index;
+            this.Label = label;
+            this.Position = position;
         }
     }
 }

@@ -72,7 +72,7 @@ namespace BrivaTia
 		/// Brings the mirror flag up to date with the symmetry setting: with symmetry on, a joint
 		/// that is not on the plane has a mirror image; with symmetry off no joint has one.
 		/// </summary>
-		public void b(ArrayConstraint constraint)
+		public void UpdateMirrored(ArrayConstraint constraint)
 		{
 			this.mirrored = constraint.IsViolated(this.position);
 		}

@@ -12,7 +12,7 @@ namespace BrivaTia
     /// </summary>
     public static class PackingCodec
     {
-        public static void r(short[] values, bool differences, int bits, out short[] packed)
+        public static void Pack(short[] values, bool differences, int bits, out short[] packed)
         {
             CheckWidth(bits);
             int escape = -(1 << (bits - 1));
@@ -42,7 +42,7 @@ namespace BrivaTia
             }
         }
 
-        public static void t(byte[] bytes, int count, bool differences, int bits, out short[] values)
+        public static void Unpack(byte[] bytes, int count, bool differences, int bits, out short[] values)
         {
             CheckWidth(bits);
             int escape = -(1 << (bits - 1));

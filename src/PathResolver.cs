@@ -10,7 +10,7 @@ namespace BrivaTia
         /// <summary>
         /// The plug-in's folder with a trailing separator, so a file name can be appended directly.
         /// </summary>
-        internal static string a()
+        internal static string GetPluginFolder()
         {
             var location = typeof(PathResolver).Assembly.Location;
             var directory = Path.GetDirectoryName(Path.GetFullPath(location));

@@ -43,7 +43,7 @@ namespace BrivaTia
         /// </summary>
         public PinPointController(string filename)
         {
-            sessionLoader = SessionFactory.c(new FileInfo(filename));
+            sessionLoader = SessionFactory.Open(new FileInfo(filename));
             session = sessionLoader.LinearArrayNetwork();
             commandChannel = session.StateManager;
 

@@ -102,17 +102,17 @@ namespace BrivaTia
                 this.controller.Session.Layout.Response[0], this.controller.Session.Layout.Response[1], this.controller.Session.Layout.Response[2]);
             // Format and units are pushed before the handlers are attached, so the first display
             // already uses them.
-            this.viewport.q(this.formatProvider);
-            this.viewport.p(this.unitFactor, this.unitName);
+            this.viewport.SetFormatProvider(this.formatProvider);
+            this.viewport.SetUnits(this.unitFactor, this.unitName);
             this.viewport.PropertyChanged += this.OnViewportPropertyChanged;
             this.viewport.ViewChanged += this.OnViewChanged;
-            this.viewport.t(this.controller);
+            this.viewport.ShowModelAndMessages(this.controller);
 
             // The box collection controller is built after the viewport exists because its object
             // is handed to the viewport next.
             this.boxCollectionController = new BoxCollectionController(this.controller, false);
             this.boxCollectionController.RefreshRequested += this.OnBoxCollectionRefreshed;
-            this.viewport.r(this.boxCollectionController.Rigging);
+            this.viewport.SetRigging(this.boxCollectionController.Rigging);
         }
 
         #endregion Constructors and Destructors
@@ -171,18 +171,18 @@ namespace BrivaTia
             this.unitFactor = factor;
             this.unitName = unit;
 
-            this.viewport.p(this.unitFactor, this.unitName);
+            this.viewport.SetUnits(this.unitFactor, this.unitName);
         }
 
         internal void SetFormatProvider(IFormatProvider formatProvider)
         {
             this.formatProvider = formatProvider;
-            this.viewport.q(this.formatProvider);
+            this.viewport.SetFormatProvider(this.formatProvider);
         }
 
         internal void SetDisplayMode(int mode)
         {
-            this.viewport.w(mode);
+            this.viewport.SetDisplayMode(mode);
         }
 
         internal IntPtr GetViewHandle()
@@ -198,7 +198,7 @@ namespace BrivaTia
                     this.viewport.b = this.controller.Label;
                     break;
                 case "ExternalMessages":
-                    this.viewport.t(this.controller);
+                    this.viewport.ShowModelAndMessages(this.controller);
                     break;
             }
         }
@@ -208,7 +208,7 @@ namespace BrivaTia
             switch (e.PropertyName)
             {
                 case "DebugMessages":
-                    this.viewport.t(this.controller);
+                    this.viewport.ShowModelAndMessages(this.controller);
                     break;
             }
         }
@@ -272,7 +272,7 @@ namespace BrivaTia
 
         private void OnExternalMessagesChanged()
         {
-            this.viewport.t(this.controller);
+            this.viewport.ShowModelAndMessages(this.controller);
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace BrivaTia
         /// <summary>
         /// Adds all points of other.
         /// </summary>
-        public void b(PointSet other)
+        public void AddRange(PointSet other)
         {
             this.points.AddRange(other.points);
         }
@@ -26,7 +26,7 @@ namespace BrivaTia
         /// <summary>
         /// Lowest and highest z (vertical) coordinate of the points; both 0 for an empty set.
         /// </summary>
-        public void e(out double minimum, out double maximum)
+        public void GetHeightRange(out double minimum, out double maximum)
         {
             minimum = 0;
             maximum = 0;

@@ -258,7 +258,7 @@ namespace BrivaTia
 						}
 						// The call uses values.Length rather than Count as its length, so a longer values
 						// array throws.
-						ArrayOps.i(this.int16Values, values, values.Length, 16, 0);
+						ArrayOps.FromInt16(this.int16Values, values, values.Length, 16, 0);
 						break;
 					}
 				case StorageKind.Int32:
@@ -677,7 +677,7 @@ namespace BrivaTia
 						writer.WriteInt32(num);
 						writer.WriteInt32(this.int16Values.Length);
 						short[] array;
-						PackingCodec.r(this.int16Values, true, 8, out array);
+						PackingCodec.Pack(this.int16Values, true, 8, out array);
 						writer.WriteInt32(array.Length);
 						for (int i = 0; i < array.Length; i++)
 						{
@@ -784,7 +784,7 @@ namespace BrivaTia
 									return -1;
 								}
 								byte[] values = reader.ReadBytes(2 * packedLength);
-								PackingCodec.t(values, count, true, 8, out this.int16Values);
+								PackingCodec.Unpack(values, count, true, 8, out this.int16Values);
 							}
 							break;
 						}

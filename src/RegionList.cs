@@ -5,7 +5,7 @@ namespace BrivaTia
 	/// </summary>
 	public class RegionList : ItemCollection<NamedValue2>
 	{
-		public int b(NamedValue2 item)
+		public int AddItem(NamedValue2 item)
 		{
 			return this.Add(item);
 		}

@@ -37,7 +37,7 @@ namespace BrivaTia
             for (; (index < levels.Length); ++index)
             {
                 System.Data.DataRow row = table.NewRow();
-                row["RowCaption"] = spectrum.t(index, true);
+                row["RowCaption"] = spectrum.GetCaption(index, true);
                 row["Level"] = levels[index];
                 // Radians to degrees (180/π). For example, 1.5708 rad becomes 90.0°.
                 row["Phase"] = (phases[index] * 57.29577951308232);
@@ -71,7 +71,7 @@ namespace BrivaTia
             for (; (index < levels.Length); ++index)
             {
                 System.Data.DataRow row = table.NewRow();
-                row["RowCaption"] = spectrum.t(index, true);
+                row["RowCaption"] = spectrum.GetCaption(index, true);
                 row["Level"] = levels[index];
                 // Level-only models carry no phase. The column is kept at 0 so the layout matches
                 // the level-phase table, and ToLevelModel ignores it.
@@ -140,7 +140,7 @@ namespace BrivaTia
             for (; (index < values.Length); ++index)
             {
                 System.Data.DataRow row = table.NewRow();
-                row["RowCaption"] = spectrum.t(index, true);
+                row["RowCaption"] = spectrum.GetCaption(index, true);
                 row["1"] = values[index];
                 table.Rows.Add(row);
             }

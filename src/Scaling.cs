@@ -53,7 +53,7 @@ namespace BrivaTia
         /// <summary>
         /// Frequency in Hz to position (octaves re 1 kHz).
         /// </summary>
-        public static double a(double frequency)
+        public static double ToPosition(double frequency)
         {
             return Math.Log(frequency / ReferenceFrequency, 2.0);
         }

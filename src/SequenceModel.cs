@@ -89,7 +89,7 @@ namespace BrivaTia
                 // segments one to one.
                 for (int mirrored = 0; mirrored < segments.Count; mirrored++)
                 {
-                    if (segments[mirrored].e)
+                    if (segments[mirrored].NeedsMirror)
                     {
                         Node first = this.curve.Joints[System.Math.Abs(segments[mirrored][0]) - 1];
                         Node second = this.curve.Joints[System.Math.Abs(segments[mirrored][1]) - 1];

@@ -11,21 +11,21 @@ namespace BrivaTia
         /// <summary>
         /// Makes sure the reader holds a spectrum: time data is replaced by its transform.
         /// </summary>
-        public static Direction a(ref SpectrumReader reader, out LoadDetails details)
+        public static Direction EnsureSpectrum(ref SpectrumReader reader, out LoadDetails details)
         {
             if (reader == null)
             {
                 details = LoadDetails.Failure("No data loaded.");
-                return details.a;
+                return details.Result;
             }
             if (reader.Count == 0)
             {
                 details = LoadDetails.Failure("The loaded data is empty.");
-                return details.a;
+                return details.Result;
             }
             reader = reader.ToSpectrum();
-            details = LoadDetails.b();
-            return details.a;
+            details = LoadDetails.Success();
+            return details.Result;
         }
 
         /// <summary>
@@ -34,18 +34,18 @@ namespace BrivaTia
         /// and imaginary parts (points outside the bands are 0); for time data the result is the
         /// impulse response of count samples.
         /// </summary>
-        public static Direction c(Waveform response, bool timeDomain, int count, double initialValue, out SpectrumReader result, out LoadDetails details)
+        public static Direction SampleResponse(Waveform response, bool timeDomain, int count, double initialValue, out SpectrumReader result, out LoadDetails details)
         {
             result = null;
             if (response == null || count < 2)
             {
                 details = LoadDetails.Failure("At least two data points are required.");
-                return details.a;
+                return details.Result;
             }
             if (!(initialValue > 0))
             {
                 details = LoadDetails.Failure("The sample rate must be positive.");
-                return details.a;
+                return details.Result;
             }
             Spectrum bands = response.Settings;
             double lowest = bands.LowerEdge(0);
@@ -64,7 +64,7 @@ namespace BrivaTia
                 }
                 double level;
                 double phase;
-                response.Project(Scaling.a(frequency), out level, out phase);
+                response.Project(Scaling.ToPosition(frequency), out level, out phase);
                 double amplitude = DecibelMath.AmplitudeFromDb(level);
                 phase = phase - 2 * Math.PI * frequency * response.Delay;
                 real[k] = amplitude * Math.Cos(phase);
@@ -73,9 +73,9 @@ namespace BrivaTia
             if (!timeDomain)
             {
                 result = new SpectrumReader(SpectrumReader.SampleLayout.Paired, false, real, imaginary, true);
-                result.d = initialValue;
-                details = LoadDetails.b();
-                return details.a;
+                result.SampleRate = initialValue;
+                details = LoadDetails.Success();
+                return details.Result;
             }
             // Hermitian completion of the one-sided spectrum, then the inverse transform.
             double[] re = new double[count];
@@ -96,16 +96,16 @@ namespace BrivaTia
                 re[t] = re[t] / count;
             }
             result = new SpectrumReader(SpectrumReader.SampleLayout.RealOnly, true, re, null, count % 2 == 0);
-            result.d = initialValue;
-            details = LoadDetails.b();
-            return details.a;
+            result.SampleRate = initialValue;
+            details = LoadDetails.Success();
+            return details.Result;
         }
 
         /// <summary>
         /// Averages the reader's spectrum into the high-resolution bands between lowFrequency and
         /// highFrequency (0 means no limit), taking out the delay.
         /// </summary>
-        public static Direction d(SpectrumReader reader, double lowFrequency, double highFrequency, out Waveform result, out LoadDetails details)
+        public static Direction AverageToWaveform(SpectrumReader reader, double lowFrequency, double highFrequency, out Waveform result, out LoadDetails details)
         {
             result = null;
             double[] powers;
@@ -113,24 +113,24 @@ namespace BrivaTia
             double step;
             if (!Prepare(reader, out powers, out phases, out step, out details))
             {
-                return details.a;
+                return details.Result;
             }
-            Spectrum bands = Limit(Catalog.Get(Catalog.CatalogKind.Hann), lowFrequency, highFrequency > 0 ? highFrequency : 0.5 * reader.d);
+            Spectrum bands = Limit(Catalog.Get(Catalog.CatalogKind.Hann), lowFrequency, highFrequency > 0 ? highFrequency : 0.5 * reader.SampleRate);
             if (bands == null)
             {
                 details = LoadDetails.Failure("No band lies inside the frequency range.");
-                return details.a;
+                return details.Result;
             }
             result = new Waveform(bands);
             result.ProcessSpectrum(powers, phases, step, true, bands.Clone());
-            details = LoadDetails.b();
-            return details.a;
+            details = LoadDetails.Success();
+            return details.Result;
         }
 
         /// <summary>
         /// Averages the reader's complex impedance into the high-resolution bands.
         /// </summary>
-        public static Direction e(SpectrumReader reader, out ImpedanceModel result, out LoadDetails details)
+        public static Direction AverageToImpedance(SpectrumReader reader, out ImpedanceModel result, out LoadDetails details)
         {
             result = null;
             double[] powers;
@@ -138,18 +138,18 @@ namespace BrivaTia
             double step;
             if (!Prepare(reader, out powers, out phases, out step, out details))
             {
-                return details.a;
+                return details.Result;
             }
-            Spectrum bands = Limit(Catalog.Get(Catalog.CatalogKind.Hann), 0, 0.5 * reader.d);
+            Spectrum bands = Limit(Catalog.Get(Catalog.CatalogKind.Hann), 0, 0.5 * reader.SampleRate);
             if (bands == null)
             {
                 details = LoadDetails.Failure("No band lies inside the frequency range.");
-                return details.a;
+                return details.Result;
             }
             result = new ImpedanceModel(bands);
             result.ProcessSpectrum(powers, phases, step, false, bands.Clone());
-            details = LoadDetails.b();
-            return details.a;
+            details = LoadDetails.Success();
+            return details.Result;
         }
 
         private static bool Prepare(SpectrumReader reader, out double[] powers, out double[] phases, out double step, out LoadDetails details)
@@ -157,16 +157,16 @@ namespace BrivaTia
             powers = null;
             phases = null;
             step = 0;
-            if (reader == null || reader.Count < 2 || !(reader.d > 0))
+            if (reader == null || reader.Count < 2 || !(reader.SampleRate > 0))
             {
                 details = LoadDetails.Failure("The data needs at least two points and a positive sample rate.");
                 return false;
             }
-            reader.g(out powers, out phases);
+            reader.GetPowersAndPhases(out powers, out phases);
             // A stored spectrum runs up to half the rate; n time samples give n / 2 + 1 bins at
             // multiples of rate / n.
-            step = powers.Length == reader.Count ? reader.d / 2.0 / (powers.Length - 1) : reader.d / reader.Count;
-            details = LoadDetails.b();
+            step = powers.Length == reader.Count ? reader.SampleRate / 2.0 / (powers.Length - 1) : reader.SampleRate / reader.Count;
+            details = LoadDetails.Success();
             return true;
         }
 
@@ -175,11 +175,11 @@ namespace BrivaTia
         {
             int first = 0;
             int last = spectrum.Count - 1;
-            while (first <= last && spectrum.h(first) < lowFrequency)
+            while (first <= last && spectrum.BandFrequency(first) < lowFrequency)
             {
                 first++;
             }
-            while (last >= first && spectrum.h(last) > highFrequency)
+            while (last >= first && spectrum.BandFrequency(last) > highFrequency)
             {
                 last--;
             }
@@ -187,7 +187,7 @@ namespace BrivaTia
             {
                 return null;
             }
-            return new Spectrum(spectrum.h(first), spectrum.Resolution, last - first + 1);
+            return new Spectrum(spectrum.BandFrequency(first), spectrum.Resolution, last - first + 1);
         }
     }
 }

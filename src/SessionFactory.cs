@@ -12,7 +12,7 @@ namespace BrivaTia
 		/// SessionLoader. Throws when the file is missing or cannot be read as a library (and, from
 		/// SessionLoader, when it is not a line array).
 		/// </summary>
-		public static SessionLoader c(FileInfo file)
+		public static SessionLoader Open(FileInfo file)
 		{
 			if (file == null || !file.Exists)
 			{

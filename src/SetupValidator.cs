@@ -107,7 +107,7 @@ namespace BrivaTia
     {
       for (int index = 0; index < this.item.Set.AdditionalDataFiles.Count; index++)
       {
-        string path = this.item.Set.AdditionalDataFiles[index].c;
+        string path = this.item.Set.AdditionalDataFiles[index].FilePath;
         if (path == "")
         {
           errors = errors + "Preset " + this.item.Set.AdditionalDataFiles[index].Name + " : file not specified" + Environment.NewLine;
@@ -401,7 +401,7 @@ namespace BrivaTia
         return ValidationResult.Failure;
       }
       // Only entries of kind b name a box, which may be a frame or a box type.
-      if (spec.Limits[limitIndex].a == FrameLimits.EntryKind.b)
+      if (spec.Limits[limitIndex].Kind == FrameLimits.EntryKind.b)
       {
         name = spec.Limits[limitIndex].d;
         if (spec.FilterGroups.IndexOf(name) < 0 && spec.BoxTypes.IndexOf(name) < 0)
@@ -413,10 +413,10 @@ namespace BrivaTia
       // For entries of kind f, the value c must not be greater than c of any kind-e entry for the
       // same frame. An empty frame name on either side counts as matching every frame. Example: f
       // with c=5 and e with c=3 fails.
-      if (spec.Limits[limitIndex].a == FrameLimits.EntryKind.MinimumCabinets)
+      if (spec.Limits[limitIndex].Kind == FrameLimits.EntryKind.MinimumCabinets)
         for (int index = 0; index < spec.Limits.Count; index++)
         {
-          if (spec.Limits[index].a == FrameLimits.EntryKind.e && (spec.Limits[index].b == spec.Limits[limitIndex].b || spec.Limits[index].b == "" || spec.Limits[limitIndex].b == "") && spec.Limits[limitIndex].Value > spec.Limits[index].Value)
+          if (spec.Limits[index].Kind == FrameLimits.EntryKind.e && (spec.Limits[index].b == spec.Limits[limitIndex].b || spec.Limits[index].b == "" || spec.Limits[limitIndex].b == "") && spec.Limits[limitIndex].Value > spec.Limits[index].Value)
           {
             errors = errors + "Limit #" + (limitIndex + 1).ToString() + " defines a minimum number of boxes that is greater than the allowed maximum number of boxes given by Limit #" + (index + 1).ToString() + ".\r";
             return ValidationResult.Failure;
@@ -427,7 +427,7 @@ namespace BrivaTia
 
     private ValidationResult ValidateWarning(int warningIndex, Specification spec, ref string errors)
     {
-      string name = spec.Warnings[warningIndex].b;
+      string name = spec.Warnings[warningIndex].FrameName;
       if (name != "" && spec.FilterGroups.IndexOf(name) < 0)
       {
         errors = errors + "Warning #" + (warningIndex + 1).ToString() + " refers to unknown Frame: " + PathDisplay.a(name) + '\r';

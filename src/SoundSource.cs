@@ -721,7 +721,7 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 		if( this.speakerConfig != config )
 		{
 			this.speakerConfig = config;
-			this.component.d( this.speakerConfig, this.boxType );
+			this.component.Rebuild( this.speakerConfig, this.boxType );
 		}
 
 		this.Average = this.speakerConfig.Offset;
@@ -760,7 +760,7 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 			this.Levels = new AngleVector( layout.Geometry.Direction[0], layout.Geometry.Direction[1], layout.Geometry.Direction[2] );
 
 			this.Count = boxCount;
-			this.component.d( this.speakerConfig, newBoxType );
+			this.component.Rebuild( this.speakerConfig, newBoxType );
 			
 			this.boxType = newBoxType;
 
@@ -774,7 +774,7 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 		this.speakerConfig = config;
 		// The component is rebuilt for the box type named in the configuration before anything
 		// else is updated; if the name is missing from boxTypes the indexer throws.
-		this.component.d( this.speakerConfig, boxTypes[this.speakerConfig.GetName()] );
+		this.component.Rebuild( this.speakerConfig, boxTypes[this.speakerConfig.GetName()] );
 
 		this.Average = this.speakerConfig.Offset;
 

@@ -208,7 +208,7 @@ namespace BrivaTia
         /// <summary>
         /// Sets the number format and shows all values again with it.
         /// </summary>
-        internal void q(IFormatProvider provider)
+        internal void SetFormatProvider(IFormatProvider provider)
         {
             this.formatProvider = provider;
             this.RefreshValues();
@@ -217,7 +217,7 @@ namespace BrivaTia
         /// <summary>
         /// Sets the unit of length: factor from metres to the unit, and its name.
         /// </summary>
-        internal void p(double factor, string unit)
+        internal void SetUnits(double factor, string unit)
         {
             this.unitFactor = factor;
             this.unitName = unit;
@@ -228,7 +228,7 @@ namespace BrivaTia
         /// <summary>
         /// Shows the model of the controller's data file and all of its messages again.
         /// </summary>
-        internal void t(PinPointController controller)
+        internal void ShowModelAndMessages(PinPointController controller)
         {
             var item = controller.SessionLoader.Gll;
             this.textBoxModel.Text = string.IsNullOrEmpty(item.Model) ? item.Name : item.Model;
@@ -262,7 +262,7 @@ namespace BrivaTia
         /// <summary>
         /// Places the rigging panel below position and orientation.
         /// </summary>
-        internal void r(RiggingControl rigging)
+        internal void SetRigging(RiggingControl rigging)
         {
             this.panelRigging.Controls.Clear();
             rigging.Dock = DockStyle.Fill;
@@ -274,7 +274,7 @@ namespace BrivaTia
         /// Display mode from the host: the index into the themes the plug-in offers, 0 light and
         /// 1 dark. Other values leave the display as it is.
         /// </summary>
-        internal void w(int mode)
+        internal void SetDisplayMode(int mode)
         {
             if (mode != 0 && mode != 1)
             {

@@ -15,7 +15,7 @@ namespace BrivaTia {
     /// <summary>
     /// The flags with the bits of mask set or cleared.
     /// </summary>
-    public static int a(int flags, int mask, bool value) {
+    public static int SetFlag(int flags, int mask, bool value) {
       return value ? (flags | mask) : (flags & ~mask);
     }
     public SourceData(Spectrum spectrum) : base(BrivaTia.SourceData.dataKind, BrivaTia.SourceData.levelSettings, BrivaTia.SourceData.phaseSettings, spectrum) {

@@ -64,7 +64,7 @@ namespace BrivaTia
             result.Export(out bands, out values);
             for (int i = 0; i < values.Length; i++)
             {
-                if (this.HasRange && (bands.h(i) < this.minimum || bands.h(i) > this.maximum))
+                if (this.HasRange && (bands.BandFrequency(i) < this.minimum || bands.BandFrequency(i) > this.maximum))
                 {
                     values[i] = -200.0;
                 }

@@ -6,7 +6,7 @@ namespace BrivaTia
 	/// </summary>
 	public class SpeakerBlock : ISampleProcessor
 	{
-		public int[] b = new int[2];
+		public int[] Values = new int[2];
 
 		public SpeakerBlock()
 		{
@@ -14,10 +14,10 @@ namespace BrivaTia
 
 		public int Process(IIntegerReader reader)
 		{
-			this.b = new int[2];
+			this.Values = new int[2];
 			for (int i = 0; i < 2; i++)
 			{
-				this.b[i] = reader.ReadInt32();
+				this.Values[i] = reader.ReadInt32();
 			}
 			return 0;
 		}

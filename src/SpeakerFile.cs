@@ -47,8 +47,8 @@ namespace BrivaTia
 					block.Process(buffer);
 					ShapeFile item = new ShapeFile();
 					// Version 0 blocks hold only two values per shape.
-					item.Values[0] = block.b[0];
-					item.Values[1] = block.b[1];
+					item.Values[0] = block.Values[0];
+					item.Values[1] = block.Values[1];
 					shapes.Add(item);
 				}
 				return true;

@@ -437,9 +437,9 @@ namespace BrivaTia
 			}
 			for (var i = 0; i < this.warnings.Count; i++)
 			{
-				if (this.warnings[i].b == oldName)
+				if (this.warnings[i].FrameName == oldName)
 				{
-					this.warnings[i].b = newName;
+					this.warnings[i].FrameName = newName;
 				}
 			}
 		}
@@ -590,7 +590,7 @@ namespace BrivaTia
 			}
 			for (var i = 0; i < this.warnings.Count; i++)
 			{
-				if (this.warnings[i].b == name)
+				if (this.warnings[i].FrameName == name)
 				{
 					message = "Frame " + name + " still refered to by Warning #" + (i + 1).ToString();
 					return false;
@@ -739,7 +739,7 @@ namespace BrivaTia
 				job.SetNameAt(sectionIndex, "");
 				job.GetPrimary(sectionIndex).Reset();
 				job.GetSecondary(sectionIndex).Reset();
-				var names = box.Layers[index].Items[i].d();
+				var names = box.Layers[index].Items[i].GetLinkedSections();
 				for (var j = 0; j < names.Length; j++)
 				{
 					var entryIndex = box.Sections.IndexOf(names[j]);

@@ -69,13 +69,13 @@ namespace BrivaTia
         /// </summary>
         public double CenterFrequency(int index)
         {
-            return Scaling.a(this.startFrequency) + index / this.resolution;
+            return Scaling.ToPosition(this.startFrequency) + index / this.resolution;
         }
 
         /// <summary>
         /// Centre of band index in Hz.
         /// </summary>
-        public double h(int index)
+        public double BandFrequency(int index)
         {
             return this.FrequencyAt((double)index);
         }
@@ -85,7 +85,7 @@ namespace BrivaTia
         /// </summary>
         public double FractionalIndex(double position)
         {
-            return (position - Scaling.a(this.startFrequency)) * this.resolution;
+            return (position - Scaling.ToPosition(this.startFrequency)) * this.resolution;
         }
 
         /// <summary>
@@ -107,9 +107,9 @@ namespace BrivaTia
         /// <summary>
         /// Nearest band for a frequency in Hz, clamped to the layout.
         /// </summary>
-        public int d(double frequency)
+        public int IndexOfFrequency(double frequency)
         {
-            return this.IndexOf(Scaling.a(frequency));
+            return this.IndexOf(Scaling.ToPosition(frequency));
         }
 
         public double LowerEdge(int index)
@@ -130,7 +130,7 @@ namespace BrivaTia
             double[] frequencies = new double[this.count];
             for (int i = 0; i < this.count; i++)
             {
-                frequencies[i] = this.h(i);
+                frequencies[i] = this.BandFrequency(i);
             }
             return frequencies;
         }
@@ -139,7 +139,7 @@ namespace BrivaTia
         /// Band edges in Hz, Count + 1 values from the lower edge of the first band to the upper
         /// edge of the last.
         /// </summary>
-        public double[] g()
+        public double[] GetEdges()
         {
             double[] edges = new double[this.count + 1];
             for (int i = 0; i <= this.count; i++)
@@ -152,7 +152,7 @@ namespace BrivaTia
         /// <summary>
         /// Continuous index in other of this layout's band index.
         /// </summary>
-        public double q(int index, Spectrum other)
+        public double FractionalIndexIn(int index, Spectrum other)
         {
             return other.FractionalIndex(this.CenterFrequency(index));
         }
@@ -160,9 +160,9 @@ namespace BrivaTia
         /// <summary>
         /// Caption of band index, e.g. "125 Hz" or "1.25 kHz" (without the unit "125" or "1.25k").
         /// </summary>
-        public string t(int index, bool withUnit)
+        public string GetCaption(int index, bool withUnit)
         {
-            double frequency = this.h(index);
+            double frequency = this.BandFrequency(index);
             if (frequency >= 1000.0)
             {
                 string text = Nominal(frequency / 1000.0).ToString("0.##", CultureInfo.InvariantCulture);

@@ -26,7 +26,7 @@ namespace BrivaTia
         /// <summary>
         /// Sample rate in Hz.
         /// </summary>
-        public double d;
+        public double SampleRate;
 
         public SpectrumReader()
         {
@@ -34,7 +34,7 @@ namespace BrivaTia
             this.first = new double[0];
             this.second = null;
             this.evenLength = true;
-            this.d = 48000;
+            this.SampleRate = 48000;
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace BrivaTia
             this.first = first ?? new double[0];
             this.second = layout == SampleLayout.Paired ? (second ?? new double[this.first.Length]) : null;
             this.evenLength = evenLength;
-            this.d = 48000;
+            this.SampleRate = 48000;
         }
 
         public int Count
@@ -66,18 +66,18 @@ namespace BrivaTia
             get { return Channel2.Left; }
         }
 
-        public SpectrumReader a()
+        public SpectrumReader Clone()
         {
             SpectrumReader copy = new SpectrumReader(this.layout, this.timeDomain, (double[])this.first.Clone(),
                 this.second == null ? null : (double[])this.second.Clone(), this.evenLength);
-            copy.d = this.d;
+            copy.SampleRate = this.SampleRate;
             return copy;
         }
 
         /// <summary>
         /// The stored rows: real part (or time samples) and imaginary part (zeros for RealOnly).
         /// </summary>
-        public void f(out double[] real, out double[] imaginary)
+        public void GetRows(out double[] real, out double[] imaginary)
         {
             real = (double[])this.first.Clone();
             imaginary = this.second == null ? new double[this.first.Length] : (double[])this.second.Clone();
@@ -87,7 +87,7 @@ namespace BrivaTia
         /// Power (squared magnitude) and phase of the one-sided spectrum; time data is transformed
         /// first.
         /// </summary>
-        public void g(out double[] powers, out double[] phases)
+        public void GetPowersAndPhases(out double[] powers, out double[] phases)
         {
             double[] real;
             double[] imaginary;
@@ -108,7 +108,7 @@ namespace BrivaTia
         {
             if (!this.timeDomain)
             {
-                this.f(out real, out imaginary);
+                this.GetRows(out real, out imaginary);
                 return;
             }
             int n = this.first.Length;
@@ -135,7 +135,7 @@ namespace BrivaTia
             double[] imaginary;
             this.GetSpectrum(out real, out imaginary);
             SpectrumReader result = new SpectrumReader(SampleLayout.Paired, false, real, imaginary, this.first.Length % 2 == 0);
-            result.d = this.d;
+            result.SampleRate = this.SampleRate;
             return result;
         }
 
@@ -231,7 +231,7 @@ namespace BrivaTia
             writer.WriteInt32((int)this.layout);
             writer.WriteInt32(this.timeDomain ? 1 : 0);
             writer.WriteInt32(this.evenLength ? 1 : 0);
-            writer.WriteDouble(this.d);
+            writer.WriteDouble(this.SampleRate);
             writer.WriteInt32(this.first.Length);
             for (int i = 0; i < this.first.Length; i++)
             {
@@ -292,7 +292,7 @@ namespace BrivaTia
                 this.layout = (SampleLayout)layoutCode;
                 this.timeDomain = time;
                 this.evenLength = even;
-                this.d = rate;
+                this.SampleRate = rate;
                 this.first = firstRow;
                 this.second = secondRow;
             }

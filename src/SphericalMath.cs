@@ -96,8 +96,8 @@ namespace BrivaTia
             {
                 theta = theta + 6.283185307179586;
             }
-            // Phi is pi minus the value TrigHelpers.b gives for the normalised y component.
-            phi = 3.141592653589793 - TrigHelpers.b(array[1]);
+            // Phi is pi minus the value TrigHelpers.SafeAcos gives for the normalised y component.
+            phi = 3.141592653589793 - TrigHelpers.SafeAcos(array[1]);
         }
 
         /// <summary>

@@ -235,13 +235,13 @@ namespace BrivaTia
         {
             // A secondary point with a at -1 or below counts as absent. Whenever a secondary point
             // is present, no limit is applied (double.MaxValue).
-            if (secondary.a > -1)
+            if (secondary.Index > -1)
             {
                 return double.MaxValue;
             }
             // Primary points with a below 43 are allowed 1000, and from 43 up 625. CheckWeight
             // uses the same index-43 boundary.
-            if (primary.a < 43)
+            if (primary.Index < 43)
             {
                 return 1000;
             }
@@ -892,8 +892,8 @@ namespace BrivaTia
                 // the frame angle. The load check runs only if the centre lies between the two
                 // pins; otherwise it is critical.
                 double buffer = -_mainGUI.Layout.Buffer.Peak[1] * Math.Cos(_mainGUI.Layout.Response[1]) - _mainGUI.Layout.Buffer.Peak[2] * Math.Sin(_mainGUI.Layout.Response[1]);
-                double buffer1 = -_mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.PrimaryPinPointIndex].c[1] * Math.Cos(_mainGUI.Layout.Response[1]) - _mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.PrimaryPinPointIndex].c[2] * Math.Sin(_mainGUI.Layout.Response[1]);
-                double buffer2 = -_mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.SecondaryPinPointIndex].c[1] * Math.Cos(_mainGUI.Layout.Response[1]) - _mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.SecondaryPinPointIndex].c[2] * Math.Sin(_mainGUI.Layout.Response[1]);
+                double buffer1 = -_mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.PrimaryPinPointIndex].Position[1] * Math.Cos(_mainGUI.Layout.Response[1]) - _mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.PrimaryPinPointIndex].Position[2] * Math.Sin(_mainGUI.Layout.Response[1]);
+                double buffer2 = -_mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.SecondaryPinPointIndex].Position[1] * Math.Cos(_mainGUI.Layout.Response[1]) - _mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.SecondaryPinPointIndex].Position[2] * Math.Sin(_mainGUI.Layout.Response[1]);
                 if (buffer < Math.Min(buffer1, buffer2) || buffer > Math.Max(buffer1, buffer2))
                 {
                     check_Promt_48 = new StatusMessage(StatusLevel.Critical, LocalizedText.CenterOfMassOutsideSuspensionWarning);
@@ -934,8 +934,8 @@ namespace BrivaTia
             else if ((_mainGUI.Layout.Buffer.Sink.Snapshot.Name == "FFrame1") && (_enclosure.PinPointMode == PinPointMode.Both))
             {
                 double buffer = -_mainGUI.Layout.Buffer.Peak[1] * Math.Cos(_mainGUI.Layout.Response[1]) - _mainGUI.Layout.Buffer.Peak[2] * Math.Sin(_mainGUI.Layout.Response[1]);
-                double buffer1 = -_mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.PrimaryPinPointIndex].c[1] * Math.Cos(_mainGUI.Layout.Response[1]) - _mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.PrimaryPinPointIndex].c[2] * Math.Sin(_mainGUI.Layout.Response[1]);
-                double buffer2 = -_mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.SecondaryPinPointIndex].c[1] * Math.Cos(_mainGUI.Layout.Response[1]) - _mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.SecondaryPinPointIndex].c[2] * Math.Sin(_mainGUI.Layout.Response[1]);
+                double buffer1 = -_mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.PrimaryPinPointIndex].Position[1] * Math.Cos(_mainGUI.Layout.Response[1]) - _mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.PrimaryPinPointIndex].Position[2] * Math.Sin(_mainGUI.Layout.Response[1]);
+                double buffer2 = -_mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.SecondaryPinPointIndex].Position[1] * Math.Cos(_mainGUI.Layout.Response[1]) - _mainGUI.Layout.Buffer.Sink.Snapshot.Entries.ToList()[_enclosure.SecondaryPinPointIndex].Position[2] * Math.Sin(_mainGUI.Layout.Response[1]);
                 if (buffer < Math.Min(buffer1, buffer2) || buffer > Math.Max(buffer1, buffer2))
                 {
                     check_Promt_48 = new StatusMessage(StatusLevel.Critical, LocalizedText.CenterOfMassOutsideSuspensionWarning);

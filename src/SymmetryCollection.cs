@@ -26,14 +26,14 @@ namespace BrivaTia
 			if (index < 0)
 			{
 				item = item.Clone();
-				for (int corner = 0; corner < item.a.Length; corner++)
+				for (int corner = 0; corner < item.CornerIds.Length; corner++)
 				{
-					if (joints.GetMirrored(item.a[corner], constraint).IsMirrored)
+					if (joints.GetMirrored(item.CornerIds[corner], constraint).IsMirrored)
 					{
-						item.a[corner] = -item.a[corner];
+						item.CornerIds[corner] = -item.CornerIds[corner];
 					}
 				}
-				item.d = false;
+				item.NeedsMirror = false;
 				return item;
 			}
 			throw new System.Exception("Symmetry Index cannot be zero!");
@@ -48,7 +48,7 @@ namespace BrivaTia
 			for (int i = 0; i < this.Count; i++)
 			{
 				FaceEntry item = this[i];
-				item.d = constraint.HasConflictingPairs(item.a, joints);
+				item.NeedsMirror = constraint.HasConflictingPairs(item.CornerIds, joints);
 			}
 		}
 	}

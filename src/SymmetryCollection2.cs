@@ -40,7 +40,7 @@ namespace BrivaTia
 		{
 			for (int i = 0; i < CaMyItems.Count; i++)
 			{
-				((Node)this.CaMyItems[i]).b(constraint);
+				((Node)this.CaMyItems[i]).UpdateMirrored(constraint);
 			}
 		}
 	}

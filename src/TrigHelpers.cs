@@ -41,7 +41,7 @@ namespace BrivaTia
         /// Arc cosine with the argument clamped to -1..1, so rounding noise on a normalised
         /// component gives 0 or pi instead of NaN.
         /// </summary>
-        public static double b(double value)
+        public static double SafeAcos(double value)
         {
             return Math.Acos(Clamp(value, -1.0, 1.0));
         }

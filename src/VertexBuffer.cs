@@ -1,7 +1,7 @@
 namespace BrivaTia
 {
 	/// <summary>
-	/// Axis-aligned bounds of a set of points: a() starts the bounds at the first point, e()
+	/// Axis-aligned bounds of a set of points: Start() starts the bounds at the first point, Include()
 	/// widens them to take in each further point.
 	/// </summary>
 	public class VertexBuffer
@@ -14,7 +14,7 @@ namespace BrivaTia
 		{
 		}
 
-		public void a(PositionVector point)
+		public void Start(PositionVector point)
 		{
 			for (int i = 0; i < 3; i++)
 			{
@@ -23,7 +23,7 @@ namespace BrivaTia
 			}
 		}
 
-		public void e(PositionVector point)
+		public void Include(PositionVector point)
 		{
 			for (int i = 0; i < 3; i++)
 			{

@@ -11,7 +11,7 @@ namespace BrivaTia
 
 		private string name = "";
 
-		public bool e;
+		public bool NeedsMirror;
 
 		public VertexEntry()
 		{
@@ -27,7 +27,7 @@ namespace BrivaTia
 		public VertexEntry Clone()
 		{
 			VertexEntry copy = new VertexEntry(this.name, this.ids[0], this.ids[1]);
-			copy.e = this.e;
+			copy.NeedsMirror = this.NeedsMirror;
 			return copy;
 		}
 
@@ -43,12 +43,12 @@ namespace BrivaTia
 			}
 		}
 
-		public int b(int end)
+		public int GetJointId(int end)
 		{
 			return this.ids[end];
 		}
 
-		public void c(int end, int id)
+		public void SetJointId(int end, int id)
 		{
 			this.ids[end] = id;
 		}
@@ -70,7 +70,7 @@ namespace BrivaTia
 			short version = reader.ReadInt16();
 			if (version >= 0)
 			{
-				this.e = reader.ReadInt32() != 0;
+				this.NeedsMirror = reader.ReadInt32() != 0;
 				this.ids[0] = reader.ReadInt32();
 				this.ids[1] = reader.ReadInt32();
 				this.name = reader.ReadString();
@@ -85,7 +85,7 @@ namespace BrivaTia
 			scope.Begin();
 			writer.WriteInt16(0);
 			writer.WriteInt16(0);
-			writer.WriteInt32(this.e ? 1 : 0);
+			writer.WriteInt32(this.NeedsMirror ? 1 : 0);
 			writer.WriteInt32(this.ids[0]);
 			writer.WriteInt32(this.ids[1]);
 			writer.WriteString(this.name);

@@ -9,7 +9,7 @@ namespace BrivaTia
 		{
 			private string text = "";
 
-			public string b = "";
+			public string FrameName = "";
 
 			public Warning()
 			{
@@ -18,12 +18,12 @@ namespace BrivaTia
 			public Warning(string text, string frame)
 			{
 				this.text = text ?? "";
-				this.b = frame ?? "";
+				this.FrameName = frame ?? "";
 			}
 
 			public Warning Clone()
 			{
-				return new Warning(this.text, this.b);
+				return new Warning(this.text, this.FrameName);
 			}
 
 			public int Process(IIntegerReader reader)
@@ -44,7 +44,7 @@ namespace BrivaTia
 				if (version >= 0)
 				{
 					this.text = reader.ReadString();
-					this.b = reader.ReadString();
+					this.FrameName = reader.ReadString();
 				}
 				reader.SeekInt64(start + length);
 				return 0;
@@ -57,7 +57,7 @@ namespace BrivaTia
 				writer.WriteInt16(0);
 				writer.WriteInt16(0);
 				writer.WriteString(this.text);
-				writer.WriteString(this.b);
+				writer.WriteString(this.FrameName);
 				scope.End();
 			}
 

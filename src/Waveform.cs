@@ -245,7 +245,7 @@ namespace BrivaTia
             SpectrumReader reader = (SpectrumReader)loaded;
 
             source = new SourceData(Catalog.Get(Catalog.CatalogKind.Hann));
-            if (SeriesLoader.a(ref reader, out details) == Direction.Down)
+            if (SeriesLoader.EnsureSpectrum(ref reader, out details) == Direction.Down)
             {
                 return;
             }
@@ -253,12 +253,12 @@ namespace BrivaTia
             //// Get back data
             double[] magnitudes;
             double[] phases;
-            reader.g(out magnitudes, out phases);
+            reader.GetPowersAndPhases(out magnitudes, out phases);
 
             int n = magnitudes.Length;
             // Spacing of the n points across reader.d / 2; for example, d = 48000 and n = 1025
             // give 24000 / 1024 = 23.4375. When n is 1, this divides by zero and yields infinity.
-            double increment = reader.d / 2.0 / (n - 1);
+            double increment = reader.SampleRate / 2.0 / (n - 1);
 
             VectorOps.MultiplyScalar(magnitudes, frequencyFactor);
 
@@ -299,7 +299,7 @@ namespace BrivaTia
             SpectrumReader reader = (SpectrumReader)loaded;
 
             source = new SourceData(Catalog.Get(Catalog.CatalogKind.Hann));
-            if (SeriesLoader.a(ref reader, out details) == Direction.Down)
+            if (SeriesLoader.EnsureSpectrum(ref reader, out details) == Direction.Down)
             {
                 return null;
             }
@@ -307,10 +307,10 @@ namespace BrivaTia
             //// Get back data
             double[] magnitudes;
             double[] phases;
-            reader.g(out magnitudes, out phases);
+            reader.GetPowersAndPhases(out magnitudes, out phases);
 
             int n = magnitudes.Length;
-            double increment = reader.d / 2.0 / (n - 1);
+            double increment = reader.SampleRate / 2.0 / (n - 1);
 
             VectorOps.MultiplyScalar(magnitudes, frequencyFactor);
 

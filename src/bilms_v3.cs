@@ -121,35 +121,35 @@ namespace BrivaTia
 		public bool IsLocked
 		{
 			get { return (data.Flags & (1)) != 0; }
-			set { data.Flags = SourceData.a(data.Flags, 1, value); }
+			set { data.Flags = SourceData.SetFlag(data.Flags, 1, value); }
 		}
 		
 		// representation invariant property
 		public bool IsVisible
 		{
 			get { return (data.Flags & (2)) != 0; }
-			set { data.Flags = SourceData.a(data.Flags, 2, value); }
+			set { data.Flags = SourceData.SetFlag(data.Flags, 2, value); }
 		}
 		
 		// representation invariant property
 		public bool IsSelected
 		{
 			get { return (data.Flags & (4)) != 0; }
-			set { data.Flags = SourceData.a(data.Flags, 4, value); }
+			set { data.Flags = SourceData.SetFlag(data.Flags, 4, value); }
 		}
 		
 		// representation invariant property
 		public bool IsEnabled
 		{
 			get { return (data.Flags & (8)) != 0; }
-			set { data.Flags = SourceData.a(data.Flags, 8, value); }
+			set { data.Flags = SourceData.SetFlag(data.Flags, 8, value); }
 		}
 
 		// representation invariant property
 		public bool IsMarked
 		{
 			get { return (data.Flags & (16)) != 0; }
-			set { data.Flags = SourceData.a(data.Flags, 16, value); }
+			set { data.Flags = SourceData.SetFlag(data.Flags, 16, value); }
 		}
 		
 

@@ -79,7 +79,7 @@ namespace BrivaTia
 		{
 			// create a deep copy
 			Bone poi = new Bone();
-			// The position is copied through a(), so the clone keeps its own vector rather than
+			// The position is copied through Clone(), so the clone keeps its own vector rather than
 			// sharing this one.
 			poi.Transform = position.Clone();
 			poi.Name = name;
@@ -208,7 +208,7 @@ namespace BrivaTia
 		public void CopyTo(Skeleton hse)
 		{
 			hse.Joints = joints.Clone();
-			hse.Segments = segments.a();
+			hse.Segments = segments.Clone();
 			hse.Faces = faces.Clone();
 			hse.Materials = materials.Copy();
 			hse.Label = label;
@@ -285,9 +285,9 @@ namespace BrivaTia
 			// move and assign beam centres
 			for(i = 0, av1 = segments.Count; i < av1; i++)
 			{
-				if(segments[i].e == true)
+				if(segments[i].NeedsMirror == true)
 				{
-					segments.Add(segments.b(-(i + 1), materials, joints));
+					segments.Add(segments.GetSymmetric(-(i + 1), materials, joints));
 				}
 			}
 
@@ -295,25 +295,25 @@ namespace BrivaTia
 			for(i = 0; i < segments.Count; i++)
 			{
 				// update point id
-				int f1 = segments[i].b(0);
+				int f1 = segments[i].GetJointId(0);
 
 				if(f1 < 0)
 				{
-					segments[i].c(0, map[-f1]);
+					segments[i].SetJointId(0, map[-f1]);
 				}
 
-				int f2 = segments[i].b(1);
+				int f2 = segments[i].GetJointId(1);
 
 				if(f2 < 0)
 				{
-					segments[i].c(1, map[-f2]);
+					segments[i].SetJointId(1, map[-f2]);
 				}
 			}
 			
 			// move and assign face points
 			for(i = 0, av1 = faces.Count; i < av1; i++)
 			{
-				if(faces[i].d == true)
+				if(faces[i].NeedsMirror == true)
 				{
 					faces.Add(faces.GetSymmetric(-(i + 1), materials, joints));
 				}
@@ -322,12 +322,12 @@ namespace BrivaTia
 			// assign beam ids
 			for(int k = 0; k < faces.Count; k++)
 			{
-				for(int j = 0; j < faces[k].a.Length; j++)
+				for(int j = 0; j < faces[k].CornerIds.Length; j++)
 				{
-					int v = faces[k].a[j];
+					int v = faces[k].CornerIds[j];
 					if(v < 0)
 					{
-						faces[k].a[j] = map[-v];
+						faces[k].CornerIds[j] = map[-v];
 					}
 				}
 			}
@@ -364,7 +364,7 @@ namespace BrivaTia
 			}
 			
 			// move and assign beam centres
-			segments.c(materials, joints); // requires up to date
+			segments.ApplyAll(materials, joints); // requires up to date
 	
 			// move and assign face points
 			faces.ApplyAll(materials, joints); // requires up to date
@@ -415,8 +415,8 @@ namespace BrivaTia
 	    	{
 	      		PositionVector[] v2 = new PositionVector[2];
 	
-	      		v2[0] = this.Joints.GetMirrored(this.Segments[j].b(0), materials).Position;
-	      		v2[1] = this.Joints.GetMirrored(this.Segments[j].b(1), materials).Position;
+	      		v2[0] = this.Joints.GetMirrored(this.Segments[j].GetJointId(0), materials).Position;
+	      		v2[1] = this.Joints.GetMirrored(this.Segments[j].GetJointId(1), materials).Position;
 	
 	      		g1.DrawRect(v1, v2[0][0], v2[0][2], v2[1][0], v2[1][2]);
 	    	}
@@ -511,7 +511,7 @@ namespace BrivaTia
 			}
 			
 			/// <summary>
-			/// The first joint goes through a() and the rest through e(); an empty array gives an
+			/// The first joint goes through Start() and the rest through Include(); an empty array gives an
 			/// empty buffer.
 			/// </summary>
 			public VertexBuffer Create()
@@ -521,9 +521,9 @@ namespace BrivaTia
 				for(int i = 0; i < joints.Count; i++)
 				{
 					if(i == 0)
-						p1.a(joints[i].Position);
+						p1.Start(joints[i].Position);
 					else
-						p1.e(joints[i].Position);
+						p1.Include(joints[i].Position);
 				}
 		
 				return p1;
@@ -558,35 +558,35 @@ namespace BrivaTia
 		public DetailedSkeleton(SourceData k) : this()
 		{
 			// copy points
-			base.Materials.Enabled = k.a.a;
-			base.Materials.Value = k.a.b;
+			base.Materials.Enabled = k.Symmetry.Enabled;
+			base.Materials.Value = k.Symmetry.Value;
 
       		base.Joints.Clear();
 
-			for(int i = 0; i < k.b.Count; i++)
+			for(int i = 0; i < k.Joints.Count; i++)
 			{
-				base.Joints.FindIndex(new Node("", k.b[i][0], k.b[i][1], k.b[i][2]));
+				base.Joints.FindIndex(new Node("", k.Joints[i][0], k.Joints[i][1], k.Joints[i][2]));
 			}
 
 			// copy beam data
 			base.Segments.Clear();
 			
-			for(int i = 0; i < k.c.Count; i++)
-			    base.Segments.Add(new VertexEntry("", k.c[i].a[0], k.c[i].a[1]));
+			for(int i = 0; i < k.Segments.Count; i++)
+			    base.Segments.Add(new VertexEntry("", k.Segments[i].Ids[0], k.Segments[i].Ids[1]));
 			    
 			// copy lspk data
 			base.Faces.Clear();
 
-			for(int i = 0; i < k.d.Count; i++)
+			for(int i = 0; i < k.Faces.Count; i++)
 			{
-				int[] ids = new int[k.d[i].a.Length - 1];
-				for(int j = 1; j < k.d[i].a.Length; j++)
+				int[] ids = new int[k.Faces[i].Ids.Length - 1];
+				for(int j = 1; j < k.Faces[i].Ids.Length; j++)
 				{
-					ids[j - 1] = k.d[i].a[j];
+					ids[j - 1] = k.Faces[i].Ids[j];
 				}
 
 				base.Faces.Add(new FaceEntry("", ids));
-				base.Faces[i].b = k.d[i].b;
+				base.Faces[i].Number = k.Faces[i].Number;
 			}
 
 			// copy hor_ba helper data
@@ -594,7 +594,7 @@ namespace BrivaTia
 			
 			for(int i = 0; i < k.e.Count; i++)
 			{
-				this.nodes.AddItem(new PositionedLabel(k.e[i].f, k.e[i][0], k.e[i][1], k.e[i][2]));
+				this.nodes.AddItem(new PositionedLabel(k.e[i].Text, k.e[i][0], k.e[i][1], k.e[i][2]));
 			}
 			
 			// copy hor_ted helper data
@@ -602,7 +602,7 @@ namespace BrivaTia
 			
 			for(int i = 0; i < k.g.Count; i++)
 			{
-				this.labels.IndexOfItem(new PositionedLabel(k.g[i].f, k.g[i][0], k.g[i][1], k.g[i][2]));
+				this.labels.IndexOfItem(new PositionedLabel(k.g[i].Text, k.g[i][0], k.g[i][1], k.g[i][2]));
 			}
 			
 			// copy hor_mba helper data
@@ -610,7 +610,7 @@ namespace BrivaTia
 			
 			for(int i = 0; i < k.f.Count; i++)
 			{
-				this.regions.b(new NamedValue2(k.f[i].c));
+				this.regions.AddItem(new NamedValue2(k.f[i].Text));
 			}
 			
 			// copy ver_su helper data
@@ -618,7 +618,7 @@ namespace BrivaTia
 			
 			for(int i = 0; i < k.h.Count; i++)
 			{
-				this.planes.AddItem(new PositionedLabel(k.h[i].f, k.h[i][0], k.h[i][1], k.h[i][2]));
+				this.planes.AddItem(new PositionedLabel(k.h[i].Text, k.h[i][0], k.h[i][1], k.h[i][2]));
 			}
 			
 			// copy ver_cm helper data
@@ -626,7 +626,7 @@ namespace BrivaTia
 			
 			for(int i = 0; i < k.i.Count; i++)
 			{
-				this.bounds.AddItem(new PositionedLabel(k.i[i].f, k.i[i][0], k.i[i][1], k.i[i][2]));
+				this.bounds.AddItem(new PositionedLabel(k.i[i].Text, k.i[i][0], k.i[i][1], k.i[i][2]));
 			}
 			
 			// post copy processing
@@ -750,17 +750,17 @@ namespace BrivaTia
 		}
 		
 		/// <summary>
-		/// The legacy array data set the copy constructor reads: symmetry (a: flag a, value b),
-		/// joints (b), beams over joints (c), loudspeaker faces (d: the first id is no corner, b is
+		/// The legacy array data set the copy constructor reads: symmetry (flag and value),
+		/// joints, beams over joints (segments), loudspeaker faces (the first id is no corner, Number is
 		/// the face number), and the named helper points and regions (e, f, g, h, i). Inside
 		/// DetailedSkeleton this name stands for the data set, not for the response type.
 		/// </summary>
 		public class SourceData
 		{
-			public SymmetryData a = new SymmetryData();
-			public List<double[]> b = new List<double[]>();
-			public List<IdList> c = new List<IdList>();
-			public List<IdList> d = new List<IdList>();
+			public SymmetryData Symmetry = new SymmetryData();
+			public List<double[]> Joints = new List<double[]>();
+			public List<IdList> Segments = new List<IdList>();
+			public List<IdList> Faces = new List<IdList>();
 			public List<NamedPoint> e = new List<NamedPoint>();
 			public List<NamedText> f = new List<NamedText>();
 			public List<NamedPoint> g = new List<NamedPoint>();
@@ -769,20 +769,20 @@ namespace BrivaTia
 
 			public class SymmetryData
 			{
-				public bool a;
-				public double b;
+				public bool Enabled;
+				public double Value;
 			}
 
 			public class IdList
 			{
-				public int[] a = new int[0];
-				public int b;
+				public int[] Ids = new int[0];
+				public int Number;
 			}
 
 			public class NamedPoint
 			{
 				private double[] coordinates = new double[3];
-				public string f = "";
+				public string Text = "";
 
 				public double this[int iCoord]
 				{
@@ -793,7 +793,7 @@ namespace BrivaTia
 
 			public class NamedText
 			{
-				public string c = "";
+				public string Text = "";
 			}
 		}
 		

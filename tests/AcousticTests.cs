@@ -46,7 +46,7 @@ namespace BrivaTia.Tests
         // Level (dB) of a response at the band whose centre is the given frequency.
         private static double LevelAt(ChannelModel curve, double hertz)
         {
-            return curve.Value(Scaling.a(hertz));
+            return curve.Value(Scaling.ToPosition(hertz));
         }
 
         // A balloon on an axially symmetric 10 degree grid that falls by 1 dB per 10 degrees off
@@ -146,7 +146,7 @@ namespace BrivaTia.Tests
             // -6 dB is reached at 60 degrees off axis.
             double[] angles;
             balloon.ComputeSteeringAngles(0.0, thirds, 1.0 / 3.0, false, -6.0, out angles);
-            Assert.Equal(60.0, angles[thirds.d(1000)], 1);
+            Assert.Equal(60.0, angles[thirds.IndexOfFrequency(1000)], 1);
 
             // A balloon of the same level everywhere radiates without directivity; one that is
             // silent behind radiates into half the sphere.
@@ -177,7 +177,7 @@ namespace BrivaTia.Tests
             late.AttachFirst(Flat(thirds, 0, 0));
             Assert.True(LevelAt(late, 500) < -60);
             Assert.Equal(3.01, LevelAt(late, 250), 2);
-            Assert.Equal(-Math.PI / 4, late.GetAt(Scaling.a(250)), 0.002);
+            Assert.Equal(-Math.PI / 4, late.GetAt(Scaling.ToPosition(250)), 0.002);
             Assert.Equal(0.0, late.Delay);
             // The same sum in complex form.
             ForwardStage lateComplex = new ForwardStage(thirds.Clone());
@@ -188,7 +188,7 @@ namespace BrivaTia.Tests
             Flat(thirds, 0, 0).ApplyTo(early);
             lateComplex.AttachAll(new Stage[] { early });
             Assert.Equal(3.01, LevelAt(lateComplex, 250), 2);
-            Assert.Equal(-Math.PI / 4, lateComplex.GetAt(Scaling.a(250)), 0.002);
+            Assert.Equal(-Math.PI / 4, lateComplex.GetAt(Scaling.ToPosition(250)), 0.002);
             Assert.True(LevelAt(lateComplex, 500) < -60);
             Assert.Equal(0.0, lateComplex.Delay);
 
@@ -240,7 +240,7 @@ namespace BrivaTia.Tests
             // A response's rows in table form and back.
             DataTable table = ResponseDataTables.CreateLevelPhaseTable(added);
             Assert.Equal(thirds.Count, table.Rows.Count);
-            table.Rows[thirds.d(1000)]["Level"] = 50.0;
+            table.Rows[thirds.IndexOfFrequency(1000)]["Level"] = 50.0;
             Waveform fromTable = ResponseDataTables.ToLevelPhaseModel(table, thirds.Clone());
             Assert.Equal(50.0, LevelAt(fromTable, 1000), 2);
             Assert.Equal(7.0, LevelAt(fromTable, 500), 2);
@@ -346,7 +346,7 @@ namespace BrivaTia.Tests
             box.Sections.Add(turned);
             box.AnalyzeSubset(listener, air, config, new[] { 2 }, thirds, out result);
             Assert.Equal(90 - 20 - 9, LevelAt(result, 1000), 1);
-            box.Sections.d(2);
+            box.Sections.RemoveAt(2);
 
             // Maximum level at 1 m: 90 dB at 2.83 V driven with 28.3 V is 110 dB; a section whose
             // filter raises the level by 6 dB reaches its limit 6 dB earlier.
@@ -367,7 +367,7 @@ namespace BrivaTia.Tests
             SphericalMath.SymmetryGrid grid = new SphericalMath.SymmetryGrid(SphericalMath.SymmetryKind.None, false, 5, 5);
             BalloonData balloon;
             BalloonData.FromExport(definition, new CabinetSpecs(), grid, Catalog.Get(Catalog.CatalogKind.c), out balloon);
-            int band = balloon.Frequencies.d(1000);
+            int band = balloon.Frequencies.IndexOfFrequency(1000);
             Assert.Equal(3.0, balloon.Balloons[band].Real[0, 6], 1);
             Assert.Equal(96.0, balloon.Sensitivity[band], 1);
 
@@ -380,7 +380,7 @@ namespace BrivaTia.Tests
                 string warnings;
                 Assert.True(BalloonData.SaveToFile(balloon, format, path, out error, out warnings), error);
                 Assert.True(BalloonData.LoadFile(path, out loaded, out error), format + ": " + error);
-                int loadedBand = loaded.Frequencies.d(1000);
+                int loadedBand = loaded.Frequencies.IndexOfFrequency(1000);
                 int column = (int)(30 / loaded.AngleGrid.RadialStep);
                 Assert.Equal(3.0, loaded.Balloons[loadedBand].Real[0, column], 1);
                 Assert.Equal(96.0, loaded.Sensitivity[loadedBand], 1);

@@ -61,8 +61,8 @@ namespace BrivaTia.Tests
 
             Assert.Equal(Direction.Up, AudioFileIo.LoadSignal(stereo, AudioFileIo.FileFormat.Wav, out IHasArea loaded, out LoadDetails details));
             var signal = Assert.IsType<SpectrumReader>(loaded);
-            Assert.Equal(44100.0, signal.d);
-            signal.f(out double[] samples, out double[] unused);
+            Assert.Equal(44100.0, signal.SampleRate);
+            signal.GetRows(out double[] samples, out double[] unused);
             Assert.Equal(left.Select(v => v / 32768.0), samples);   // the first of two channels, de-interleaved
 
             // A half-scale impulse has a flat response at -6 dB in every band.
@@ -78,7 +78,7 @@ namespace BrivaTia.Tests
             string odd = WriteWav("odd.wav", 48000, Enumerable.Range(0, 49).Select(t => (short)(16384 * Math.Sin(2 * Math.PI * t / 49))).ToArray());
             Assert.Equal(Direction.Up, AudioFileIo.LoadSpectrum(odd, AudioFileIo.FileFormat.Wav, 100, 10000, out response, out details));
             response.Unpack(out Spectrum bands, out double[] levels, out double[] phases, out double delay);
-            int own = Enumerable.Range(0, bands.Count).OrderBy(band => Math.Abs(Math.Log(bands.h(band) * 49 / 48000))).First();
+            int own = Enumerable.Range(0, bands.Count).OrderBy(band => Math.Abs(Math.Log(bands.BandFrequency(band) * 49 / 48000))).First();
             Assert.Equal(own, Array.IndexOf(levels, levels.Max()));
         }
 
@@ -94,7 +94,7 @@ namespace BrivaTia.Tests
             var response = Assert.IsType<Waveform>(loaded);
             response.Unpack(out Spectrum bands, out double[] levels, out double[] phases, out double delay);
             Assert.Equal(21, bands.Count);
-            Assert.Equal(100.0, bands.h(0), 6);
+            Assert.Equal(100.0, bands.BandFrequency(0), 6);
             Assert.Equal(3.0, bands.Resolution, 6);
             for (int k = 0; k < 21; k++)
             {
@@ -110,17 +110,17 @@ namespace BrivaTia.Tests
             var time = new[] { 0.5, -0.25, 0.125, 0.0, -1.0 };
             Assert.Equal(Direction.Up, AudioFileIo.WriteTimeData(timePath, AudioFileIo.FileFormat.Wav, 8000, time, out LoadDetails details));
             Assert.Equal(Direction.Up, AudioFileIo.LoadSignal(timePath, AudioFileIo.FileFormat.Wav, out IHasArea loaded, out details));
-            ((SpectrumReader)loaded).f(out double[] samples, out double[] unused);
+            ((SpectrumReader)loaded).GetRows(out double[] samples, out double[] unused);
             Assert.Equal(time, samples);
-            Assert.Equal(8000.0, ((SpectrumReader)loaded).d);
+            Assert.Equal(8000.0, ((SpectrumReader)loaded).SampleRate);
 
             string frequencyPath = Path.Combine(folder, "frequency.txt");
             var real = new[] { 1.0, 0.0, -0.5, 0.25 };
             var imaginary = new[] { 0.0, 2.0, 0.5, -0.25 };
             Assert.Equal(Direction.Up, AudioFileIo.WriteFrequencyData(frequencyPath, AudioFileIo.FileFormat.LmsFrequency, 4, 1200, real, imaginary, out details));
             Assert.Equal(Direction.Up, AudioFileIo.LoadSignal(frequencyPath, AudioFileIo.FileFormat.LmsFrequency, out loaded, out details));
-            ((SpectrumReader)loaded).f(out double[] loadedReal, out double[] loadedImaginary);
-            Assert.Equal(1200.0, ((SpectrumReader)loaded).d, 9);
+            ((SpectrumReader)loaded).GetRows(out double[] loadedReal, out double[] loadedImaginary);
+            Assert.Equal(1200.0, ((SpectrumReader)loaded).SampleRate, 9);
             for (int i = 0; i < real.Length; i++)
             {
                 Assert.Equal(real[i], loadedReal[i], 9);
@@ -160,29 +160,29 @@ namespace BrivaTia.Tests
         public void MissingFilesAndUnreadableFormatsGiveTheErrorText()
         {
             Assert.Equal(Direction.Down, AudioFileIo.LoadSignal(Path.Combine(folder, "missing.wav"), AudioFileIo.FileFormat.Wav, out IHasArea loaded, out LoadDetails details));
-            Assert.Equal("Could not find file!", details.c);
+            Assert.Equal("Could not find file!", details.Message);
             Assert.Null(loaded);
 
             string empty = Path.Combine(folder, "empty.wav");
             File.WriteAllBytes(empty, new byte[0]);
             Assert.Equal(Direction.Down, AudioFileIo.LoadSignal(empty, AudioFileIo.FileFormat.Wav, out loaded, out details));
-            Assert.Equal("File has zero length!", details.c);
+            Assert.Equal("File has zero length!", details.Message);
 
             string wav = WriteWav("ok.wav", 48000, new short[] { 1, 2, 3 });
             Assert.Equal(Direction.Down, AudioFileIo.LoadSignal(wav, AudioFileIo.FileFormat.MfSpk, out loaded, out details));
-            Assert.StartsWith("Could not open file:", details.c);
-            Assert.Contains("not supported", details.c);
+            Assert.StartsWith("Could not open file:", details.Message);
+            Assert.Contains("not supported", details.Message);
 
             string garbage = Path.Combine(folder, "garbage.wav");
             File.WriteAllText(garbage, "not a wave file");
             Assert.Equal(Direction.Down, AudioFileIo.LoadSignal(garbage, AudioFileIo.FileFormat.Wav, out loaded, out details));
-            Assert.StartsWith("Could not open file:", details.c);
-            Assert.Contains("does not match", details.c);
+            Assert.StartsWith("Could not open file:", details.Message);
+            Assert.Contains("does not match", details.Message);
 
             Assert.Equal(Direction.Down, AudioFileIo.WriteTimeData(Path.Combine(folder, "x.etm"), AudioFileIo.FileFormat.Etm, 48000, new[] { 0.5 }, out details));
-            Assert.StartsWith("Could not open file for save.", details.c);
+            Assert.StartsWith("Could not open file for save.", details.Message);
             Assert.Equal(Direction.Down, AudioFileIo.WriteFrequencyData(Path.Combine(folder, "x.wav"), AudioFileIo.FileFormat.Wav, 1, 1000, new[] { 1.0 }, new[] { 0.0 }, out details));
-            Assert.Equal("Specified file format does not support frequency data.", details.c);
+            Assert.Equal("Specified file format does not support frequency data.", details.Message);
         }
     }
 }

@@ -286,7 +286,7 @@ namespace BrivaTia.Tests
             controller.CommandChannel.ExecuteChange(boxes.Sink.Observe(frame));
             string limited = frame.Lookup.Keys.First();
             AngleLimit limit = frame.Lookup[limited];
-            for (int index = 0; index < boxes.Count && boxes.Results.Count(box => box.Bands.Name == limited) <= limit.dz; index++)
+            for (int index = 0; index < boxes.Count && boxes.Results.Count(box => box.Bands.Name == limited) <= limit.Value; index++)
             {
                 IAnalysisResult box = boxes.Results[index];
                 if (box.Bands.Name != limited && box.BandMap.ContainsKey(limited))

@@ -159,13 +159,13 @@ namespace BrivaTia.Tests
         public void FrdFileKeepsItsFrameSetAndReadsTheOldSpeakerRecord()
         {
             FrameSet set = new FrameSet();
-            set.a = true;
-            set.b = 93.5;
+            set.Flag = true;
+            set.Sensitivity = 93.5;
             string path = this.PathOf("a.frd");
             FrameFile.Save(path, set);
             Assert.True(FrameFile.TryLoad(path, out FrameSet read, out string error), error);
-            Assert.True(read.a);
-            Assert.Equal(93.5, read.b);
+            Assert.True(read.Flag);
+            Assert.Equal(93.5, read.Sensitivity);
 
             // Version 0: two fixed 604-byte speaker records, the second one counts; its enabled
             // flag sits at byte 90 and its sensitivity at byte 92.
@@ -180,8 +180,8 @@ namespace BrivaTia.Tests
             Array.Copy(BitConverter.GetBytes(88.25f), 0, file, 30 + 604 + 92, 4);
             File.WriteAllBytes(path, file);
             Assert.True(FrameFile.TryLoad(path, out read, out error), error);
-            Assert.True(read.a);
-            Assert.Equal(88.25, read.b);
+            Assert.True(read.Flag);
+            Assert.Equal(88.25, read.Sensitivity);
         }
 
         [Fact]

@@ -75,7 +75,7 @@ namespace BrivaTia.Tests
             link.Table.Add(new SplayAngleList.Item(0.1));
             set.Connectors.Add(link);
             FrameLimits limit = new FrameLimits();
-            limit.a = FrameLimits.EntryKind.MaximumCabinets;
+            limit.Kind = FrameLimits.EntryKind.MaximumCabinets;
             limit.b = "F";
             limit.Value = 6;
             set.Limits.Add(limit);
@@ -145,10 +145,10 @@ namespace BrivaTia.Tests
             File.WriteAllBytes(cut, whole.Take(whole.Length - 10).ToArray());
             Assert.False(SpeakerItemLoader.TryLoad(cut, out item));
             Assert.Null(item);
-            Assert.Throws<InvalidDataException>(() => SessionFactory.c(new FileInfo(cut)));
+            Assert.Throws<InvalidDataException>(() => SessionFactory.Open(new FileInfo(cut)));
 
             Assert.False(SpeakerItemLoader.TryLoad(Path.Combine(folder, "missing.gll"), out item));
-            Assert.Throws<FileNotFoundException>(() => SessionFactory.c(new FileInfo(Path.Combine(folder, "missing.gll"))));
+            Assert.Throws<FileNotFoundException>(() => SessionFactory.Open(new FileInfo(Path.Combine(folder, "missing.gll"))));
 
             // A readable library that is not a line array does not open as a session.
             SpeakerItem single = MakeLibrary();
@@ -156,13 +156,13 @@ namespace BrivaTia.Tests
             string loudspeaker = Path.Combine(folder, "single.gll");
             SpeakerItemLoader.Save(loudspeaker, single);
             Assert.True(SpeakerItemLoader.TryLoad(loudspeaker, out item));
-            Assert.Throws<ArgumentException>(() => SessionFactory.c(new FileInfo(loudspeaker)));
+            Assert.Throws<ArgumentException>(() => SessionFactory.Open(new FileInfo(loudspeaker)));
         }
 
         [Fact]
         public void ShippedFileOpensThroughSessionFactoryWithItsBoxTypesAndFrames()
         {
-            SessionLoader loader = SessionFactory.c(new FileInfo(ShippedFile()));
+            SessionLoader loader = SessionFactory.Open(new FileInfo(ShippedFile()));
 
             Assert.Equal(new[] { "key_10N", "key_10W", "key_5B", "key_5W" }, loader.SoundSources.Keys.OrderBy(k => k));
             IBand wide = loader.SoundSources["key_10W"];
@@ -181,7 +181,7 @@ namespace BrivaTia.Tests
             Assert.True(flown.IsValid);
             Assert.Equal(8, flown.Entries.Count());
             Assert.Equal(20.0, flown.Weight);
-            Assert.Equal(24, flown.Left.dz);
+            Assert.Equal(24, flown.Left.Value);
             LabelEntry stacked = loader.Configuration["SFrame"];
             Assert.False(stacked.IsValid);
             Assert.Empty(stacked.Entries);
@@ -319,7 +319,7 @@ namespace BrivaTia.Tests
             SpeakerItemLoader.Save(path, item);
 
             // The blob comes back with the library, but no licence is built from it.
-            SessionLoader loader = SessionFactory.c(new FileInfo(path));
+            SessionLoader loader = SessionFactory.Open(new FileInfo(path));
             SpeakerItem back = loader.Gll;
             Assert.Equal(blob, back.Set.FrameSetups[0].Data);
             Assert.Empty(back.Sections);

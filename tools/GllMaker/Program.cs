@@ -45,7 +45,7 @@ namespace BrivaTia
 			for (int corner = 0; corner < corners.Length; corner++)
 			{
 				VertexEntry side = new VertexEntry("s" + (corner + 1), corner + 1, (corner + 1) % corners.Length + 1);
-				side.e = true;
+				side.NeedsMirror = true;
 				box.Options.Segments.Add(side);
 				box.Options.Segments.Add(new VertexEntry("c" + (corner + 1), corner + 1, -(corner + 1)));
 			}
@@ -102,7 +102,7 @@ namespace BrivaTia
 		private static FrameLimits Limit(FrameLimits.EntryKind kind, string frame, string box, double value)
 		{
 			FrameLimits limit = new FrameLimits();
-			limit.a = kind;
+			limit.Kind = kind;
 			limit.b = frame;
 			limit.d = box;
 			limit.Value = value;
