@@ -138,12 +138,11 @@ namespace BrivaTia
         	UnitScale = 1;
             UnitLabel = "m";
 
-            var wf = new List<string>
+            themes = new List<string>
             {
                 LightTheme,
                 DarkTheme
             };
-            themes = wf;
             // Starts as true so the first query of GetGllConfigurationChanged reports a change.
             ConfigurationDirty = true;
 
@@ -208,45 +207,45 @@ namespace BrivaTia
         /// </summary>
         private void OnSourcePropertiesChanged(IEnumerable<Tuple<IStreamSource, PropertyChangedEventArgs>> changes)
         {
-            var wa = false;
+            var configurationChanged = false;
             
-            foreach (var we in changes)
+            foreach (var change in changes)
             {
-                switch (we.Item2.PropertyName)
+                switch (change.Item2.PropertyName)
                 {
                     case "Position":
-                        var wb = positionChanged;
+                        var positionHandler = positionChanged;
                         
-                        if (wb != (null))
+                        if (positionHandler != null)
                         {
                             // Listeners receive the position in external axes, the same values
                             // GetPosition returns.
-                            var wc = ToExternal(Gll.Session.Layout.Curve);
-                            wb(null, new SourcePositionChangedEventArgs(wc[0], wc[1], wc[2]));
+                            var position = ToExternal(Gll.Session.Layout.Curve);
+                            positionHandler(null, new SourcePositionChangedEventArgs(position[0], position[1], position[2]));
                         }
                         
                         break;
                     
                     case "Orientation":
-                        var wd = orientationChanged;
+                        var orientationHandler = orientationChanged;
                         
-                        if (wd != (null))
+                        if (orientationHandler != null)
                         {
                             // Orientation is passed through in radians without any axis mapping,
                             // unlike position.
-                            wd(null, new SourceOrientationChangedEventArgs(Gll.Session.Layout.Response[0], Gll.Session.Layout.Response[1], Gll.Session.Layout.Response[2]));
+                            orientationHandler(null, new SourceOrientationChangedEventArgs(Gll.Session.Layout.Response[0], Gll.Session.Layout.Response[1], Gll.Session.Layout.Response[2]));
                         }
                         
                         break;
                     
                     case "XglcConfig":
-                        wa = true;
+                        configurationChanged = true;
                         ConfigurationDirty = true;
                         break;
                 }
             }
             
-            if (wa)
+            if (configurationChanged)
             {
                 RaiseGllConfigurationChanged();
             }
@@ -258,19 +257,19 @@ namespace BrivaTia
         /// </summary>
         private void OnStatePropertiesChanged(IEnumerable<Tuple<IStreamState, PropertyChangedEventArgs>> changes)
         {
-            var wd = false;
+            var boxCountChanged = false;
             
-            foreach (var we in changes)
+            foreach (var change in changes)
             {
-                switch (we.Item2.PropertyName)
+                switch (change.Item2.PropertyName)
                 {
                     case "NumberOfBoxes":
-                        wd = true;
+                        boxCountChanged = true;
                         break;
                 }
             }
             
-            if (wd)
+            if (boxCountChanged)
             {
                 RaiseMouseHandlesChanged(null, new MouseHandlesChangedEventArgs(-1));
             }
@@ -288,13 +287,13 @@ namespace BrivaTia
 
         private void RaiseGllConfigurationChanged()
         {
-            var wa = gllConfigurationChanged;
+            var handler = gllConfigurationChanged;
             
-            if (wa != null)
+            if (handler != null)
             {
                 // The raw data is sent with encoding 0, the same values GetGllConfiguration
                 // returns.
-                wa(null, new GllConfigurationChangedEventArgs(true, Gll.Session.Layout.Raw, 0));
+                handler(null, new GllConfigurationChangedEventArgs(true, Gll.Session.Layout.Raw, 0));
             }
         }
 
@@ -418,14 +417,14 @@ namespace BrivaTia
         /// </summary>
         public bool GetGllConfigurationChanged(bool resetFlag)
         {
-            var wa = ConfigurationDirty;
+            var changed = ConfigurationDirty;
             
             if (resetFlag)
             {
                 ConfigurationDirty = false;
             }
             
-            return wa;
+            return changed;
         }
 
         /// <summary>
@@ -459,29 +458,28 @@ namespace BrivaTia
         /// </summary>
         public MouseHandleProperties GetMouseHandleProperties(int handleNum)
         {
-            for (var we = handleNum; we >= 0; )
+            for (var index = handleNum; index >= 0; )
             {
                 if (handleNum >= GetMouseHandleCount())
                 {
                     break;
                 }
                 
-                var wg = Gll.Session.Layout.Buffer.Results[handleNum];
-                var wa = this.ToExternal(wg.Minimum)[0];
-                var wb = this.ToExternal(wg.Minimum)[2];
+                var box = Gll.Session.Layout.Buffer.Results[handleNum];
+                var x = this.ToExternal(box.Minimum)[0];
+                var z = this.ToExternal(box.Minimum)[2];
                 
                 // A channel the controller reports as empty gets a fixed height of
                 // LockedHandleHeight in place of its own z coordinate.
                 if (Gll.IsChannelEmpty(handleNum))
                 {
-                    wb = LockedHandleHeight;
+                    z = LockedHandleHeight;
                 }
                 
-                var wc = 999;
+                var length = 999;
                 // Converts radians to degrees as radians / 2 / pi * 360. For example, pi/2 gives
                 // 90.
-                var wd = new MouseHandlePropertiesLineSegment(wa, wb, wg.Levels[1] / 2 / Math.PI * 360, false, wc, false);
-                return wd;
+                return new MouseHandlePropertiesLineSegment(x, z, box.Levels[1] / 2 / Math.PI * 360, false, length, false);
             }
 
             return new MouseHandleProperties();
@@ -489,7 +487,7 @@ namespace BrivaTia
 
         internal void RaiseMouseHandlesChanged(object sender, MouseHandlesChangedEventArgs args)
         {
-            if (mouseHandlesChanged != (null))
+            if (mouseHandlesChanged != null)
             {
                 mouseHandlesChanged(sender, args);
             }
@@ -497,23 +495,23 @@ namespace BrivaTia
 
         public bool SetMouseHandleProperties(int handleNum, MouseHandleProperties properties, bool finished)
         {
-            var we = properties as MouseHandlePropertiesLineSegment;
+            var segment = properties as MouseHandlePropertiesLineSegment;
             
             // Rejects out-of-range indices and any properties that are not a line segment, and
             // reports failure with false without sending a command.
-            if (handleNum < 0 || handleNum >= Gll.Session.Layout.Buffer.Count || we == null)
+            if (handleNum < 0 || handleNum >= Gll.Session.Layout.Buffer.Count || segment == null)
             {
                 return false;
             }
             
-            var wg = Gll.Session.Layout.Buffer.Results[handleNum];
+            var box = Gll.Session.Layout.Buffer.Results[handleNum];
             // Reverse of the degree conversion in GetMouseHandleProperties. For example, 90
             // degrees gives pi/2. Only the second orientation component is replaced; the first and
             // third are kept from the current result.
-            var wb = ((MouseHandlePropertiesLine)we).AngleDegrees / 360 * 2 * Math.PI;
-            var wc = new AngleVector(wg.Levels[0], wb, wg.Levels[2]);
-            var wd = wg.AddLevel(wc);
-            Gll.CommandChannel.ExecuteChange(wd);
+            var angle = segment.AngleDegrees / 360 * 2 * Math.PI;
+            var orientation = new AngleVector(box.Levels[0], angle, box.Levels[2]);
+            var change = box.AddLevel(orientation);
+            Gll.CommandChannel.ExecuteChange(change);
             
             return true;
         }
@@ -537,10 +535,10 @@ namespace BrivaTia
 
         public void GetPosition(out double x, out double y, out double z)
         {
-            var wa = ToExternal(Gll.Session.Layout.Curve);
-            x = wa[0];
-            y = wa[1];
-            z = wa[2];
+            var position = ToExternal(Gll.Session.Layout.Curve);
+            x = position[0];
+            y = position[1];
+            z = position[2];
         }
 
         /// <summary>
@@ -549,9 +547,9 @@ namespace BrivaTia
         /// </summary>
         public void SetPosition(double x, double y, double z)
         {
-            var wb = ToInternal(new PositionVector(x, y, z));
-            var wa = Gll.Session.Layout.AddPeak(wb);
-            Gll.CommandChannel.ExecuteChange(wa);
+            var position = ToInternal(new PositionVector(x, y, z));
+            var change = Gll.Session.Layout.AddPeak(position);
+            Gll.CommandChannel.ExecuteChange(change);
         }
 
         public void GetOrientation(out double horRadians, out double verRadians, out double rotRadians)
@@ -566,13 +564,13 @@ namespace BrivaTia
             // Only a change of more than 1E-06 radians in the vertical angle counts as a real
             // change. Smaller differences, such as rounding from a round trip, leave the pin point
             // state alone.
-            var wb = Math.Abs(verRadians - Gll.Session.Layout.Response[1]) > 1E-06;
-            var wc = Gll.Session.Layout.AddLevel(new AngleVector(horRadians, verRadians, rotRadians));
-            Gll.CommandChannel.ExecuteChange(wc);
+            var verticalChanged = Math.Abs(verRadians - Gll.Session.Layout.Response[1]) > 1E-06;
+            var change = Gll.Session.Layout.AddLevel(new AngleVector(horRadians, verRadians, rotRadians));
+            Gll.CommandChannel.ExecuteChange(change);
             
             // A vertical change resets the pin point state to Primary with both indices 0, the
             // same state LoadGllData sets after applying new data.
-            if (wb)
+            if (verticalChanged)
             {
                 Gll.SetPinPointState(PinPointMode.Primary, 0, 0);
             }
@@ -580,31 +578,31 @@ namespace BrivaTia
 
         private void RaiseLabelChanged()
         {
-            var wa = labelChanged;
+            var handler = labelChanged;
             
-            if (wa != null)
+            if (handler != null)
             {
-                wa(null, new SourceLabelChangedEventArgs(Gll.Label));
+                handler(null, new SourceLabelChangedEventArgs(Gll.Label));
             }
         }
 
         private void RaisePinPointModeChanged()
         {
-            var wa = pinPointModeChanged;
+            var handler = pinPointModeChanged;
             
-            if (wa != null)
+            if (handler != null)
             {
-                wa(Gll.PinPointMode);
+                handler(Gll.PinPointMode);
             }
         }
 
         private void RaisePinPointsChanged()
         {
-            var wa = pinPointsChanged;
+            var handler = pinPointsChanged;
             
-            if (wa != null)
+            if (handler != null)
             {
-                wa(Gll.PrimaryPinPointIndex, Gll.SecondaryPinPointIndex);
+                handler(Gll.PrimaryPinPointIndex, Gll.SecondaryPinPointIndex);
             }
         }
 
@@ -623,11 +621,11 @@ namespace BrivaTia
 
         private void RaiseAutoSplayRequested()
         {
-            var wa = autoSplayRequested;
+            var handler = autoSplayRequested;
             
-            if (wa != null)
+            if (handler != null)
             {
-                wa();
+                handler();
             }
         }
 
@@ -748,11 +746,11 @@ namespace BrivaTia
 
         private void RaiseSpawnInternalHeightLimitEditor()
         {
-            var wa = spawnInternalHeightLimitEditor;
+            var handler = spawnInternalHeightLimitEditor;
             
-            if (wa != null)
+            if (handler != null)
             {
-                wa();
+                handler();
             }
         }
 
@@ -794,7 +792,7 @@ namespace BrivaTia
 
         public void DetachCommonConfiguration()
         {
-            if (commonConfiguration != (null))
+            if (commonConfiguration != null)
             {
                 commonConfiguration.ActiveUnitSystemChanged -= this.ApplyUnitSystem;
             }
