@@ -155,8 +155,8 @@ namespace BrivaTia
                         for (var index = 0; index < yData.Length; ++index)
                         {
                             var kjMagnitudePhase = new Complex2(yData[index], array2[index]);
-                            yData[index] = kjMagnitudePhase.d;
-                            array2[index] = kjMagnitudePhase.e;
+                            yData[index] = kjMagnitudePhase.Magnitude;
+                            array2[index] = kjMagnitudePhase.Phase;
                         }
                     }
                     else if (ydata_type_and_representation == AudioFileIo.RawDataCode.Angle)

@@ -3,8 +3,8 @@ using System;
 namespace BrivaTia
 {
     /// <summary>
-    /// A complex value given as real and imaginary part, read back in polar form: d is the
-    /// magnitude, e the phase in -pi..pi and f the level 20*log10(magnitude) in dB.
+    /// A complex value given as real and imaginary part, read back in polar form: the
+    /// magnitude, the phase in -pi..pi and the level 20*log10(magnitude) in dB.
     /// </summary>
     public class Complex2
     {
@@ -20,7 +20,7 @@ namespace BrivaTia
         /// <summary>
         /// Magnitude.
         /// </summary>
-        public double d
+        public double Magnitude
         {
             get { return Math.Sqrt(this.real * this.real + this.imaginary * this.imaginary); }
         }
@@ -28,7 +28,7 @@ namespace BrivaTia
         /// <summary>
         /// Phase in radians; a negative real value gives pi.
         /// </summary>
-        public double e
+        public double Phase
         {
             get { return Math.Atan2(this.imaginary, this.real); }
         }
@@ -36,9 +36,9 @@ namespace BrivaTia
         /// <summary>
         /// Level in dB; a zero value gives negative infinity.
         /// </summary>
-        public double f
+        public double Level
         {
-            get { return 20.0 * Math.Log10(this.d); }
+            get { return 20.0 * Math.Log10(this.Magnitude); }
         }
     }
 }

@@ -52,8 +52,8 @@ namespace BrivaTia
                     // Wave number k = 2πf/c. At 1000 Hz, k = 6283.19/340 ≈ 18.48 rad/m.
                     double waveNumber = ((6.283185307179586 * frequencies[index]) / speedOfSound);
                     Complex2 value = new Complex2((2 * (BesselFunctions.BesselJ1((projected * waveNumber)) / (projected * waveNumber))), 0);
-                    levels[index] = value.f;
-                    phases[index] = value.e;
+                    levels[index] = value.Level;
+                    phases[index] = value.Phase;
                 }
             }
             result.Store(spectrum.Clone(), levels, phases, 0);
@@ -186,8 +186,8 @@ namespace BrivaTia
                         factor = (factor * ((System.Math.Sin(argumentY)) / argumentY));
                     }
                     Complex2 value = new Complex2(factor, 0);
-                    levels[index] = value.f;
-                    phases[index] = value.e;
+                    levels[index] = value.Level;
+                    phases[index] = value.Phase;
                 }
             }
             result.Store(spectrum.Clone(), levels, phases, 0);

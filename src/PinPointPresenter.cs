@@ -95,10 +95,10 @@ namespace BrivaTia
             // The viewport is seeded from the session before its handlers are attached, so this
             // seeding raises no edit back to the controller.
             this.viewport = new SoundSourceViewport();
-            this.viewport.b = this.controller.Label;
-            this.viewport.c =
+            this.viewport.SourceLabel = this.controller.Label;
+            this.viewport.SourcePosition =
                 new PositionVector(this.controller.Session.Layout.Curve[0], this.controller.Session.Layout.Curve[1], this.controller.Session.Layout.Curve[2]);
-            this.viewport.d = new AngleVector(
+            this.viewport.SourceOrientation = new AngleVector(
                 this.controller.Session.Layout.Response[0], this.controller.Session.Layout.Response[1], this.controller.Session.Layout.Response[2]);
             // Format and units are pushed before the handlers are attached, so the first display
             // already uses them.
@@ -195,7 +195,7 @@ namespace BrivaTia
             switch (e.PropertyName)
             {
                 case "Label":
-                    this.viewport.b = this.controller.Label;
+                    this.viewport.SourceLabel = this.controller.Label;
                     break;
                 case "ExternalMessages":
                     this.viewport.ShowModelAndMessages(this.controller);
@@ -225,12 +225,12 @@ namespace BrivaTia
                 switch (change.Item2.PropertyName)
                 {
                     case "Position":
-                        this.viewport.c =
+                        this.viewport.SourcePosition =
                             new PositionVector(
                             this.controller.Session.Layout.Curve[0], this.controller.Session.Layout.Curve[1], this.controller.Session.Layout.Curve[2]);
                         continue;
                     case "Orientation":
-                        this.viewport.d = new AngleVector(
+                        this.viewport.SourceOrientation = new AngleVector(
                             this.controller.Session.Layout.Response[0], this.controller.Session.Layout.Response[1], this.controller.Session.Layout.Response[2]);
                         // The splay angle of the box collection follows every orientation change.
                         this.boxCollectionController.Rigging.SplayAngle = this.controller.OrientationOffset;
@@ -284,13 +284,13 @@ namespace BrivaTia
             switch (e.PropertyName)
             {
                 case "Label":
-                    this.controller.Label = this.viewport.b;
+                    this.controller.Label = this.viewport.SourceLabel;
                     this.undoStack.CreateCheckpoint();
                     break;
                 case "Position":
                     var positionChange =
                         this.controller.Session.Layout.AddPeak(
-                            new PositionVector(this.viewport.c[0], this.viewport.c[1], this.viewport.c[2]));
+                            new PositionVector(this.viewport.SourcePosition[0], this.viewport.SourcePosition[1], this.viewport.SourcePosition[2]));
                     this.controller.CommandChannel.ExecuteChange(positionChange);
                     this.undoStack.CreateCheckpoint();
                     break;
@@ -309,7 +309,7 @@ namespace BrivaTia
                     var rotation = this.controller.Session.Layout.Response[2];
                     var orientationChange =
                         this.controller.Session.Layout.AddLevel(
-                            new AngleVector(this.viewport.d[0], this.viewport.d[1], rotation));
+                            new AngleVector(this.viewport.SourceOrientation[0], this.viewport.SourceOrientation[1], rotation));
                     this.controller.CommandChannel.ExecuteChange(orientationChange);
                     this.undoStack.CreateCheckpoint();
                     break;

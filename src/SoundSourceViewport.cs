@@ -144,7 +144,7 @@ namespace BrivaTia
         /// <summary>
         /// The source label.
         /// </summary>
-        internal string b
+        internal string SourceLabel
         {
             get
             {
@@ -161,7 +161,7 @@ namespace BrivaTia
         /// The position in metres; a copy is stored and handed out, so callers cannot change the
         /// shown value behind the view's back.
         /// </summary>
-        internal PositionVector c
+        internal PositionVector SourcePosition
         {
             get
             {
@@ -177,7 +177,7 @@ namespace BrivaTia
         /// <summary>
         /// The orientation in radians: [0] horizontal, [1] vertical, [2] rotation (not editable).
         /// </summary>
-        internal AngleVector d
+        internal AngleVector SourceOrientation
         {
             get
             {
