@@ -499,10 +499,10 @@ namespace BrivaTia
                 {
                     balloon.Balloons[band].Real[azimuthIndices[node], polarIndices[node]] = -(nodeLevels[band] - referenceLevels[band]);
                     // The linear phase of the node delay (2πf·delay) is removed first. The result
-                    // is then wrapped into the range given by the π argument, before being
-                    // converted to degrees.
+                    // is then wrapped into the range given by the π argument and kept in radians,
+                    // the unit LoadFile and ToSpeakerModel use.
                     double phase = TrigHelpers.WrapAngle(nodePhases[band] - frequencies.BandFrequency(band) * 2 * Math.PI * nodeDelay, Math.PI);
-                    balloon.Balloons[band].Phase[azimuthIndices[node], polarIndices[node]] = phase * (180d / Math.PI);
+                    balloon.Balloons[band].Phase[azimuthIndices[node], polarIndices[node]] = phase;
                     // At the poles every azimuth row describes the same direction. The pole value
                     // is copied into all rows so that no row stays at the zero it was allocated
                     // with.
@@ -550,17 +550,33 @@ namespace BrivaTia
                     specFile.Header.data.Tracks[band].Index = 1;
                 }
             }
+            short[] polarIndices;
+            short[] azimuthIndices;
+            balloon.AngleGrid.GetNodeIndices(out polarIndices, out azimuthIndices);
             for (int row = 0; row < 72; row++)
             {
                 for (int column = 0; column < 37; column++)
                 {
+                    // Each 5° SPK node is read from the balloon's own grid, so a 10° or symmetric
+                    // balloon is unfolded and interpolated onto the full 72x37 sphere.
+                    int[] nodes;
+                    double[] weights;
+                    balloon.AngleGrid.Interpolate(row * 5 * (Math.PI / 180d), column * 5 * (Math.PI / 180d), out nodes, out weights);
                     for (int fileBand = 0; fileBand < fileFrequencies.Count; fileBand++)
                     {
                         int sourceBand = balloon.Frequencies.IndexOfFrequency(fileFrequencies.BandFrequency(fileBand));
-                        // SPK stores levels and phases as shorts in hundredths, transposed to
-                        // column-major order. Values beyond ±327.67 overflow the short cast.
-                        specFile.Boxes[fileBand].header.Grid[column, row] = (short)(balloon.Balloons[sourceBand].Real[row, column] * 100);
-                        specFile.Phases[fileBand].header.Grid[column, row] = (short)(balloon.Balloons[sourceBand].Phase[row, column] * 100);
+                        double level = 0;
+                        double phase = 0;
+                        for (int corner = 0; corner < 4; corner++)
+                        {
+                            level += weights[corner] * balloon.Balloons[sourceBand].Real[azimuthIndices[nodes[corner]], polarIndices[nodes[corner]]];
+                            phase += weights[corner] * balloon.Balloons[sourceBand].Phase[azimuthIndices[nodes[corner]], polarIndices[nodes[corner]]];
+                        }
+                        // SPK stores levels in hundredths of a dB and phases in hundredths of a
+                        // degree, as shorts transposed to column-major order. Values beyond
+                        // ±327.67 overflow the short cast.
+                        specFile.Boxes[fileBand].header.Grid[column, row] = (short)(level * 100);
+                        specFile.Phases[fileBand].header.Grid[column, row] = (short)(phase * (180d / Math.PI) * 100);
                     }
                 }
             }
@@ -704,6 +720,11 @@ namespace BrivaTia
                         int source = MapHorizontalIndex(format, row, rows, balloon.AngleGrid.Symmetry);
                         levels[row, column] = balloon.Balloons[band].Real[source, column];
                         phases[row, column] = balloon.Balloons[band].Phase[source, column];
+                        if (format == BalloonData.FileFormat.EaseXhn)
+                        {
+                            // XHN holds degrees, which LoadFile turns back into radians.
+                            phases[row, column] = phases[row, column] * (180d / Math.PI);
+                        }
                         if (!keepSign)
                         {
                             levels[row, column] = -levels[row, column];

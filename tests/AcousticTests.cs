@@ -369,6 +369,7 @@ namespace BrivaTia.Tests
             BalloonData.FromExport(definition, new CabinetSpecs(), grid, Catalog.Get(Catalog.CatalogKind.c), out balloon);
             int band = balloon.Frequencies.IndexOfFrequency(1000);
             Assert.Equal(3.0, balloon.Balloons[band].Real[0, 6], 1);
+            Assert.Equal(0.3, balloon.Balloons[band].Phase[0, 6], 2);
             Assert.Equal(96.0, balloon.Sensitivity[band], 1);
 
             BalloonData loaded = null;
@@ -383,8 +384,20 @@ namespace BrivaTia.Tests
                 int loadedBand = loaded.Frequencies.IndexOfFrequency(1000);
                 int column = (int)(30 / loaded.AngleGrid.RadialStep);
                 Assert.Equal(3.0, loaded.Balloons[loadedBand].Real[0, column], 1);
+                Assert.Equal(0.3, loaded.Balloons[loadedBand].Phase[0, column], 2);
                 Assert.Equal(96.0, loaded.Sensitivity[loadedBand], 1);
             }
+
+            // An SPK file read in on its 10 degree grid is written back to SPK and reads the same.
+            Assert.Equal(10, loaded.AngleGrid.RadialStep);
+            string again = Path.Combine(this.folder, "again." + BalloonData.GetFileExtension(BalloonData.FileFormat.EaseSpk));
+            string spkError;
+            string spkWarnings;
+            Assert.True(BalloonData.SaveToFile(loaded, BalloonData.FileFormat.EaseSpk, again, out spkError, out spkWarnings), spkError);
+            BalloonData reloaded;
+            Assert.True(BalloonData.LoadFile(again, out reloaded, out spkError), spkError);
+            Assert.Equal(3.0, reloaded.Balloons[reloaded.Frequencies.IndexOfFrequency(1000)].Real[0, 3], 1);
+            Assert.Equal(0.3, reloaded.Balloons[reloaded.Frequencies.IndexOfFrequency(1000)].Phase[0, 3], 2);
 
             // The last one read back into a source definition again.
             ArrayFile2 model;
