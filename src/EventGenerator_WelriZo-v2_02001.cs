@@ -295,10 +295,10 @@ namespace BrivaTia
 				
 				// Elements are read from index 0 until the first missing index; the count written
 				// at save time is not consulted, so a gap ends the list early.
-				while (dicLoad.Exists(loadKey) || dicLoad.IsEmptyEntry(loadKey))
+				while (Exists(dicLoad, loadKey))
 				{
-					// A saved null element leaves neither data nor a reference, so the loop stops
-					// there and later elements are not loaded.
+					// A saved null element leaves its null marker, which Exists counts, so it loads
+					// as null and the later elements follow.
 					loadToCollection.Add((_ReturnType) Load(dicLoad, loadKey, loadHelpData));
 
 					++loadCount;
@@ -410,9 +410,10 @@ namespace BrivaTia
 			{
 				ConfigKey entryKey = newKey.Append(i);
 				ConfigKey keyKey = entryKey + KeySuffix, valueKey = entryKey + ValueSuffix;
-				// Entries whose value is missing are skipped; a duplicate or missing stored key
-				// would make Add throw, since a missing key reads as "".
-				if (dicLoad.Exists(valueKey) || dicLoad.IsEmptyEntry(valueKey))
+				// Entries whose value is missing are skipped, while a null value is kept; a
+				// duplicate or missing stored key would make Add throw, since a missing key reads
+				// as "".
+				if (Exists(dicLoad, valueKey))
 				{
 					string key;
 					dicLoad.GetValue(keyKey, out key, "");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -29,6 +30,8 @@ namespace BrivaTia.Tests
                 SerializationHelper.Save(polygon, store, new ConfigKey("Polygon"), saving);
                 SerializationHelper.Save(segment, store, new ConfigKey("Segment"), saving);
                 SerializationHelper.Save(pose, store, new ConfigKey("Pose"), saving);
+                SerializationHelper.SaveCollection(new List<Quaternion> { new Quaternion(), null, new Quaternion() }, store, new ConfigKey("Turns"), saving);
+                SerializationHelper.SaveDictionary(new Dictionary<string, Quaternion> { { "none", null }, { "one", new Quaternion() } }, store, new ConfigKey("Named"), saving);
                 store.Flush();
 
                 var reopened = new HybridStore(file, HybridStore.StoreMode.Load, false);
@@ -45,6 +48,13 @@ namespace BrivaTia.Tests
                 loadedPose.Changed += () => changes++;
                 loadedPose.Translation.Add(new Translation(new Point3D(1, 0, 0)));
                 Assert.Equal(1, changes);
+                // A null element or value loads as null and keeps the entries after it.
+                var turns = new List<Quaternion>();
+                SerializationHelper.LoadCollection(turns, reopened, new ConfigKey("Turns"), loading);
+                Assert.Equal(new[] { false, true, false }, turns.Select(turn => turn == null));
+                var named = SerializationHelper.LoadDictionary<Quaternion>(reopened, new ConfigKey("Named"), loading);
+                Assert.Null(named["none"]);
+                Assert.Equal(2, named.Count);
             }
             finally
             {
