@@ -29,7 +29,7 @@ namespace BrivaTia
         private List<StatusMessage> check_Fbb;
         private List<StatusMessage> check_SigmaBv;
         private List<StatusMessage> check_SigmaBh;
-        private List<StatusMessage> check_DIN_18800_2;
+        private List<StatusMessage> check_DIN_18800_2 = new List<StatusMessage>();
 
         // Ergebnis der einzelnen Prüfungen (für Meldungen verwendet)
         private StatusMessage check_Promt_48;
@@ -189,9 +189,9 @@ namespace BrivaTia
                     message.Add(mes);
                 }
 
-                // This assumes check_DIN_18800_2 has one entry per current cabinet, which holds
-                // only if the last Recalc reached CheckMetricsOnEachBox.
-                for (int i = 0; i < _mainGUI.Layout.Buffer.Count; i++)
+                // check_DIN_18800_2 holds one entry per cabinet of the last Recalc that reached
+                // CheckMetricsOnEachBox; one that failed earlier leaves it empty or shorter.
+                for (int i = 0; i < check_DIN_18800_2.Count; i++)
                 {
                     if (check_DIN_18800_2[i].Level == StatusLevel.Warning || check_DIN_18800_2[i].Level == StatusLevel.Critical)
                     {
@@ -1281,10 +1281,9 @@ namespace BrivaTia
             {
                 for (int jx = 0; jx < no; jx++)
                 {
-                    // In FFrame1 every cabinet goes through GetNhLimit, including adapters. An
-                    // unknown type throws a plain Exception, which Recalc does not catch, so it
-                    // escapes the calculation.
-                    if (Math.Abs(_NhVector[jx]) < GetNhLimit(boxGeometries[jx].Bands.Name) || double.IsNaN(_NhVector[jx]))
+                    // The NaN test comes first: cabinets outside the five family, such as adapters,
+                    // carry NaN and never reach GetNhLimit, which throws for their types.
+                    if (double.IsNaN(_NhVector[jx]) || Math.Abs(_NhVector[jx]) < GetNhLimit(boxGeometries[jx].Bands.Name))
                     {
                         check_Nh[jx] = new StatusMessage(StatusLevel.NotChecked, "");
                     }
