@@ -418,9 +418,7 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 				{
 					throw new Exception( "Atempting to set BoxTypeDefinition to a value that is not available for this Box" );
 				}
-				// Attaching listeners are notified a second time here, and the new component gets
-				// its change subscription at this point.
-				EventBroadcaster.OnChange( this.attachingHandlers, this, new List<BoxComponent>() { this.component } );
+				// The new component gets its change subscription at this point.
 				this.component.SetChanged += new ChangeHandler( this.OnInputConfigChanged );
 
 				this.RaisePropertyChanged( "BoxTypeDefinition" );
@@ -745,7 +743,8 @@ public class SoundSource : LockableResource, IDescribable, IAnalysisResult
 			this.Count = boxCount;
 
 			// The box type is assigned directly rather than through Bands, so the available-type
-			// check and the component rebuild are skipped here.
+			// check is skipped here; the component is rebuilt for the new configuration.
+			this.component.Rebuild( this.speakerConfig, newBoxType );
 			this.boxType = newBoxType;
 			
 			this.RaisePropertyChanged( "BoxTypeDefinition" );

@@ -140,9 +140,13 @@ namespace BrivaTia.Tests
             seen.Clear();
             IAnalysisResult first = boxes.Results[0];
             IBand otherType = first.BandMap.Values.First(type => type.Name != first.Bands.Name);
+            List<IDescribable> attached = new List<IDescribable>();
+            ((SoundSource)first).RecordsAdded += (parent, children) => attached.AddRange(children);
             tracker.ExecuteChange(first.AddBand(otherType));
             Assert.Equal(otherType.Name, boxes.Results[0].Bands.Name);
             Assert.Contains("box:BoxTypeDefinition", seen);
+            // The new component is announced once.
+            Assert.Single(attached);
 
             seen.Clear();
             controller.SetChannelValue(0, -3);
