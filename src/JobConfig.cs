@@ -230,8 +230,8 @@ namespace BrivaTia
 
         /// <summary>
         /// Recomputes the waveform for one index only when nothing is cached or the conditions
-        /// differ from the last ones. The conditions are shared by all indices. A change resets
-        /// them, but the waveforms of other indices stay cached until each one is evaluated again.
+        /// differ from the last ones. The conditions are shared by all indices, so a change clears
+        /// the waveforms of every index.
         /// </summary>
         public void Evaluate(int index, Spectrum conditions)
         {
@@ -242,7 +242,7 @@ namespace BrivaTia
             }
             else if (!lastConditions.IsSameAs(conditions))
             {
-                lastConditions = null;
+                ClearEnvironment();
                 recompute = true;
             }
             if (!recompute)

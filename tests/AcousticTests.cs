@@ -354,6 +354,11 @@ namespace BrivaTia.Tests
             config.GetPrimary(1).Gain = 6;
             config.ClearEnvironment();
             Assert.Equal(104.0, box.MinimumResponse(config, thirds).ValueAt(0.0), 1);
+
+            // Asked for other bands, every section's filter is worked out again for them.
+            Spectrum octaves = Catalog.Get(Catalog.CatalogKind.c);
+            config.Predict(0, octaves);
+            Assert.True(config.Predict(1, octaves).Settings.IsSameAs(octaves));
         }
 
         [Fact]
