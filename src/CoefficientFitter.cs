@@ -62,8 +62,9 @@ namespace BrivaTia
             strRem2 = chinBinStream.ReadString();
 
             // The MeasurementPoint constructor divides its speed argument by 1000, so t_DeltaL is
-            // scaled down by 1000 again inside the point.
-            MeasurementPoint dan = new MeasurementPoint(0, big, loudspeaker, length, depth / 1000, throughput, t_DeltaL, 4, 0.0, 0.0, 0);
+            // scaled down by 1000 again inside the point. The depth is divided without truncation,
+            // so 103500 gives 103.5.
+            MeasurementPoint dan = new MeasurementPoint(0, big, loudspeaker, length, depth / 1000.0, throughput, t_DeltaL, 4, 0.0, 0.0, 0);
             // The same buffer is reloaded with the coefficient file, so no job-file field can be
             // read after this line.
             FileStore2.TryReadAllBytes(fp2, out heapObjects);
@@ -358,7 +359,7 @@ namespace BrivaTia
             public int Rating;
             public int Width;
             public int Length;
-            public int Depth;
+            public double Depth;
             public int Throughput;
             public double Speed;
             public int Passes;
@@ -366,7 +367,7 @@ namespace BrivaTia
             public double Loss;
             public double Margin;
 
-            public MeasurementPoint(int id, int rating, int width, int length, int depth, int throughput, double speed, int passes, double cost, double loss, double margin)
+            public MeasurementPoint(int id, int rating, int width, int length, double depth, int throughput, double speed, int passes, double cost, double loss, double margin)
             {
                 Id = id;
                 Rating = rating;

@@ -105,7 +105,8 @@ namespace BrivaTia.Tests
                     Assert.True(Math.Abs(residual) < 1e-6 * scale, "term " + term);
                 }
 
-                // A job made here: the first reference case (60 x 362, depth 103, 5000 at speed 57.4).
+                // A job made here: the first reference case (60 x 362, 5000 at speed 57.4) at depth 103.5,
+                // given in thousandths.
                 var job = new ByteBuffer();
                 job.WriteInt32(0);
                 job.WriteInt32(0);
@@ -118,7 +119,7 @@ namespace BrivaTia.Tests
                     job.WriteString("L" + i);
                 }
                 job.WriteInt32(362);
-                job.WriteInt32(103000);
+                job.WriteInt32(103500);
                 job.WriteInt32(5000);
                 job.WriteDouble(57.4 * 340 / 4);
                 job.WriteDouble(1000);
@@ -131,7 +132,9 @@ namespace BrivaTia.Tests
                 Assert.Equal(new[] { "first", "second" }, new[] { first, second });
                 Assert.Equal(8, rows.Count);
                 double[] reference;
-                CoefficientFitter.ComputeBasis(table[0], out reference);
+                var deeper = table[0];
+                deeper.Depth = 103.5;
+                CoefficientFitter.ComputeBasis(deeper, out reference);
                 double model = reference.Zip(coefficients, (b, c) => b * c).Sum();
                 Assert.InRange(model, 0.8 * table[0].Cost, 1.2 * table[0].Cost);
                 Assert.Equal(4.0 * model / 2 * 1.1, rows[1].Value, 6);
