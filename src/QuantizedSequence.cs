@@ -753,9 +753,10 @@ namespace BrivaTia
 				// The data must be read back with the same Kind that wrote it; the kind is not
 				// stored in the stream.
 				bool packed = this.settings.Kind == StorageKind.Int16 && mode == 1;
-				// For unpacked data, count times the element size must fit within the block, which
-				// bounds the allocation; for example, 1000 Double values need 8000 bytes.
-				if (count < 0 || (!packed && (long)count * this.ElementSize() > num2))
+				// Count times the element size must fit within the block, which bounds the
+				// allocation; for example, 1000 Double values need 8000 bytes. A packed value takes
+				// at least one byte.
+				if (count < 0 || (long)count * (packed ? 1 : this.ElementSize()) > num2)
 				{
 					reader.SeekInt64(num + num2);
 					return -1;
