@@ -86,6 +86,10 @@ namespace BrivaTia
 
             this.splayAngleControl = new SplayAngleControl(source.Series.ToList(), splayAngle);
             this.splayAngleControl.PropertyChangedEvent += this.OnSplayControlChanged;
+            // Adapter types disable both gain and splay editing from the start, as a later type
+            // change does.
+            this.gainControl.Enabled = !PinPointController.IsAdapterKey(boxType.Name);
+            this.splayAngleControl.Enabled = !PinPointController.IsAdapterKey(boxType.Name);
 
             // Create the filter
             if (PinPointController.IsWattKey(boxType.Name))
