@@ -313,13 +313,13 @@ namespace BrivaTia
                     if (_gi == "7°") { return new Tuple<double, double>(.04520402762665313, .2280); }
                 }
             }
-            // A 5N or 5W cabinet under key_Adapter throws a plain Exception, not
-            // CalculationException, so Recalc does not catch it.
+            // A 5N or 5W cabinet under key_Adapter has no hinge; like any combination not listed,
+            // it ends in CalculationException, which Recalc reports as a failed calculation.
             if (_gs_frame == "key_Adapter")
             {
                 if (_enclosure_bi == "key_5N" || _enclosure_bi == "key_5W")
                 {
-                    throw new Exception();
+                    throw new CalculationException();
                 }
             }
             if (_gs_frame == "FFrame1")
