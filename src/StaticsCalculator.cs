@@ -190,7 +190,8 @@ namespace BrivaTia
                 }
 
                 // check_DIN_18800_2 holds one entry per cabinet of the last Recalc that reached
-                // CheckMetricsOnEachBox; one that failed earlier leaves it empty or shorter.
+                // CheckMetricsOnEachBox; a Recalc that fails before it leaves the list as it was,
+                // empty at first.
                 for (int i = 0; i < check_DIN_18800_2.Count; i++)
                 {
                     if (check_DIN_18800_2[i].Level == StatusLevel.Warning || check_DIN_18800_2[i].Level == StatusLevel.Critical)
