@@ -293,7 +293,7 @@ namespace BrivaTia
                     if (_gi == "8°") { return new Tuple<double, double>(-.09564404300928926, .2315); }
                     if (_gi == "9°") { return new Tuple<double, double>(.19879300180215415, .2215); }
                     if (_gi == "10°") { return new Tuple<double, double>(.05567600313861911, .2295); }
-                    if (_gi == "11°") { return new Tuple<double, double>(-.27872908154349446, .2315); }
+                    if (_gi == "11°") { return new Tuple<double, double>(-.08674286382411817, .2315); }
                     if (_gi == "12°") { return new Tuple<double, double>(.20612338466053035, .2243); }
                     if (_gi == "13°") { return new Tuple<double, double>(.061086523819801536, .2307); }
                     if (_gi == "14°") { return new Tuple<double, double>(-.08307767239493008, .2309); }

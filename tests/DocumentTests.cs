@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using S4.SoundSources.DllInterfaceTypes;
 using Xunit;
 
@@ -279,6 +280,13 @@ namespace BrivaTia.Tests
             messages = flown.AllMessages;
             Assert.Contains(messages, message => message.Category == "Statics-Calculation" && message.Text == LocalizedText.BgvC1PassedMessage);
             Assert.Contains(messages, message => message.Category == "Statics-Calculation" && message.Text == LocalizedText.Din18800PassedMessage);
+
+            // A top box hangs below a top box in one of three pin holes, one for every third splay;
+            // within a hole the hinge angle rises as the splay opens.
+            MethodInfo hinge = typeof(StaticsCalculator).GetMethod("GetHinge", BindingFlags.NonPublic | BindingFlags.Static);
+            Func<int, double> angle = splay => ((Tuple<double, double>)hinge.Invoke(null, new object[] { "key_5W", "key_5W", splay + "°" })).Item1;
+            for (int splay = 0; splay + 3 <= 15; splay++)
+                Assert.True(angle(splay + 3) > angle(splay), splay + "° to " + (splay + 3) + "°");
         }
 
         [Fact]
